@@ -1,0 +1,281 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// One campaign map page: styles its level nodes by state and handles swipes to neighbouring pages.
+/// </summary>
+public class CompanyLevels : MonoBehaviour
+{
+    [System.Obsolete, HideInInspector]
+    public int CompanyNum = 1;
+    public int CompanyID = 1;
+    public GatesOpenClose Gates;
+    public CompanyLevelInfo[] levels;
+
+    public MapGen.MapInfo mapInfo;
+
+    private X_Slider sliderComponent;
+    public X_Slider SliderComponent
+    {
+        get
+        {
+            if (sliderComponent == null)
+            {
+                sliderComponent = GetComponent<X_Slider>();
+            }
+
+            return sliderComponent;
+        }
+    }
+
+    void Start()
+    {
+        Debug.LogWarning("=========OnEnable============");
+        for (int i = 0; i < levels.Length; i++)
+        {
+            var li = levels[i];
+            var lvl = TeamData.GetLevelInfo(CompanyID, li.ID);
+            if (lvl == null)
+            {
+                Debug.LogErrorFormat("levelinfo is null::\nCompanyID:{0}\nlevelID:{1}", CompanyID, levels[i].ID);
+                // Nodes without server data are destroyed so they can't be tapped.
+                DestroyImmediate(li.gameObject);
+                continue;
+            }
+            Image img = levels[i].GetComponent<Image>();
+            // Highlights the node of the level that is currently selected: big levels get a flag
+            // when passed or swords otherwise; small levels always get swords.
+            if (CampaignInfo.Current != null && LevelInfo.Current != null && CampaignInfo.Current.id == CompanyID && LevelInfo.Current.ID == lvl.ID)
+            {
+                img.sprite = levels[i].highlightSprite;
+                if (lvl.IsBig)
+                {
+                    if (lvl.isPassed)
+                    {
+                        CreatePassedFlag(img, true);
+                    }
+                    else
+                    {
+                        CreateCrossSword(img);
+                    }
+                }
+                else
+                {
+                    CreateCrossSword(img);
+
+                }
+            }
+            else if (lvl.available)
+            {
+                img.sprite = levels[i].highlightSprite;
+                if (lvl.isPassed)
+                {
+                    // Passed small levels lose their button so they can't be replayed; passed big
+                    // levels stay clickable and get a plain flag.
+                    if (!lvl.IsBig)
+                    {
+                        var btn = levels[i].GetComponent<Button>();
+                        if (btn != null && !lvl.IsBig)
+                            DestroyImmediate(btn);
+                    }
+                    else
+                    {
+                        CreatePassedFlag(img, false);
+                    }
+                }
+            }
+            else
+            {
+                // Locked levels show the normal sprite and lose their button.
+                img.sprite = levels[i].normalSprite;
+                var btn = levels[i].GetComponent<Button>();
+                if (btn != null)
+                    DestroyImmediate(btn);
+            }
+        }
+        Debug.LogWarning("=========OnEnable End============");
+    }
+
+    private static void CreateCrossSword(Image parent)
+    {
+        // The marker keeps its native size and local scale when reparented. It is placed at half
+        // the parent's scaled height above the parent's anchor.
+        GameObject obj = new GameObject(string.Empty, typeof(Image));
+        Image img = obj.GetComponent<Image>();
+        img.sprite = AssetBundleLoader.Get<Sprite>(BundleNames.Maps, "map_gui_swords_highlight");
+        img.SetNativeSize();
+        var localScale = img.rectTransform.localScale;
+        img.transform.SetParent(parent.rectTransform);
+        img.rectTransform.localScale = localScale;
+        var y = parent.rectTransform.sizeDelta.y * parent.rectTransform.localScale.y * 0.5f;
+        img.rectTransform.anchoredPosition = new Vector2(0, y);
+    }
+
+    private static void CreatePassedFlag(Image parent, bool selected)
+    {
+        GameObject obj = new GameObject(string.Empty, typeof(Image));
+        Image img = obj.GetComponent<Image>();
+        img.sprite = AssetBundleLoader.Get<Sprite>(BundleNames.Maps, selected ? "map_gui_flag_highlight" : "map_gui_flag");
+        img.SetNativeSize();
+        var localScale = img.rectTransform.localScale;
+        img.transform.SetParent(parent.rectTransform);
+        img.rectTransform.localScale = localScale;
+        var y = parent.rectTransform.sizeDelta.y * parent.rectTransform.localScale.y * 0.5f;
+        img.rectTransform.anchoredPosition = new Vector2(0, y);
+    }
+    /// <summary>
+    /// update levelInfo
+    /// </summary>
+    public void UpdateMissionsInfo()
+    {
+        StartCoroutine(_UpdateMissionsInfo());
+    }
+
+    /// <summary>
+    /// Same styling as Start, except that levels neither available nor passed are hidden. It yields
+    /// after each node, spreading the work over frames.
+    /// </summary>
+    IEnumerator _UpdateMissionsInfo()
+    {
+        Debug.Log("_UpdateMissionsInfo");
+        for (var i = 0; i < levels.Length; i++)
+        {
+            var lvlInf = levels[i];
+            var lvl = TeamData.GetLevelInfo(CompanyID, lvlInf.ID);
+            if (lvl == null)
+            {
+                Debug.LogError("levelinfo is null::\nCompanyID:" + CompanyID, levels[i]);
+                DestroyImmediate(lvlInf.gameObject);
+                continue;
+            }
+            if (!lvl.available && !lvl.isPassed)
+            {
+                levels[i].gameObject.SetActive(false);
+                continue;
+            }
+            Image img = levels[i].GetComponent<Image>();
+            if (CampaignInfo.Current != null && LevelInfo.Current != null && CampaignInfo.Current.id == CompanyID && LevelInfo.Current.ID == lvl.ID)
+            {
+                img.sprite = levels[i].highlightSprite;
+                if (lvl.IsBig)
+                {
+                    if (lvl.isPassed)
+                    {
+                        CreatePassedFlag(img, true);
+                    }
+                    else
+                    {
+                        CreateCrossSword(img);
+                    }
+                }
+                else
+                {
+                    CreateCrossSword(img);
+
+                }
+            }
+            else if (lvl.available)
+            {
+                img.sprite = levels[i].highlightSprite;
+                if (lvl.isPassed)
+                {
+                    if (!lvl.IsBig)
+                    {
+                        var btn = levels[i].GetComponent<Button>();
+                        if (btn != null && !lvl.IsBig)
+                            DestroyImmediate(btn);
+                    }
+                    else
+                    {
+                        CreatePassedFlag(img, false);
+                    }
+                }
+            }
+            else
+            {
+                img.sprite = levels[i].normalSprite;
+                var btn = levels[i].GetComponent<Button>();
+                if (btn != null)
+                    DestroyImmediate(btn);
+            }
+            // Repeated runs add another flag or swords marker on top of any existing one.
+            yield return lvlInf;
+        }
+    }
+
+    public void Activated(bool instant = false) {
+        if (instant)
+        {
+            Gates.InstantOpen();
+        }
+        else
+        {
+            Gates.Open();
+        }
+    }
+
+    public void CloseGates()
+    {
+        Gates.Close();
+    }
+
+    private Vector3 startPos;
+    /// <summary>
+    /// Static, so one swipe is consumed by a single map page, even though every page checks it.
+    /// </summary>
+    public static bool IsSwipedMap;
+    public void BeginSwipeMap()
+    {
+        IsSwipedMap = true;
+        startPos = Input.mousePosition;
+    }
+
+    public void SwipeMap()
+    {
+        if (!IsSwipedMap)
+            return;
+        var mapGenController = GetComponentInParent<MapGenController>();
+        // A positive delta means the pointer moved left, which goes to the next map; a negative
+        // delta goes to the previous one.
+        var delta = (startPos.x - Input.mousePosition.x);
+        if (delta != 0)
+        {
+            var signX = Mathf.Sign(delta);
+            if (signX > 0)
+            {
+                CompanyLevels cLevel;
+                // Ignored while the slider is destroyed or already moving, so one swipe starts at
+                // most one slide.
+                if (SliderComponent != null && !SliderComponent.destroyed && !SliderComponent.SlideMoved
+                    && mapGenController.GenerateNext(mapInfo, out cLevel))
+                {
+                    SliderComponent.SlideToLeft(cLevel.SliderComponent, false);
+                }
+            }
+            else
+            {
+                CompanyLevels cLevel;
+                if (SliderComponent != null && !SliderComponent.destroyed && !SliderComponent.SlideMoved
+                    && mapGenController.GeneratePrev(mapInfo, out cLevel))
+                {
+                    SliderComponent.SlideToRight(cLevel.SliderComponent, false);
+                }
+            }
+
+            // The swipe is consumed after any horizontal movement, even when no neighbouring map
+            // was generated.
+            IsSwipedMap = false;
+            startPos = Input.mousePosition;
+        }
+    }
+
+    public void EndSwipeMap()
+    {
+        IsSwipedMap = false;
+    }
+
+    void Update()
+    {
+    }
+}

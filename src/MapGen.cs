@@ -1,0 +1,151 @@
+using UnityEngine;
+using System.Collections.Generic;
+using XControls.Xml;
+using System; 
+
+public class MapGen 
+{
+	private static List<MapInfo> maps_struct = new List<MapInfo>();
+	public static int CountColums{get;private set;}
+	public static int CountRows {get;private set;}
+
+	/// <summary>
+	/// Each call appends to the existing list and only raises the grid counts; it never clears.
+	/// </summary>
+	public static void Init( string xml ) {
+		var parser = new XMLParser(xml);
+		foreach(XmlParserNode n in parser.MainNode){
+			MapInfo mi = new MapInfo(n); 
+			CountColums = Mathf.Max(CountColums,mi.ColumnNum);
+			CountRows = Mathf.Max(CountRows,mi.RowNum);
+			maps_struct.Add(mi);
+		}
+		// Kept sorted by column so Next/Prev lookups can use Find and FindLast.
+		maps_struct.Sort(delegate(MapInfo a, MapInfo b) {
+			return a.ColumnNum.CompareTo(b.ColumnNum);
+		});
+	}
+
+	public static MapInfo[] GetMaps( int mapID ) {
+		var rlist = maps_struct.FindAll(val => val.MapID == mapID);
+		return rlist.ToArray();
+	}
+
+	public static MapInfo GetMap( int mapID,int missionID) {
+		if(maps_struct.Exists(val => val.MapID == mapID)) {
+			var map =  maps_struct.Find(val => val.MapID == mapID && Array.Exists(val.Elements,el => el.IsMission && (el as MissionInfo).MissionID == missionID));
+			// Falls back to the rightmost page of the map when no page holds the mission.
+			if(map == null || map.Elements == null || map.Elements.Length == 0) {
+				var list = maps_struct.FindAll(val => val.MapID == mapID);
+				if(list.Count > 0)  {
+					list.Sort(delegate(MapInfo a, MapInfo b) {
+						return a.ColumnNum.CompareTo(b.ColumnNum);
+					});
+					map = list[list.Count - 1];
+				}
+			}
+			return map;
+		}
+		// Unknown map id gives the last page overall, or null when none loaded.
+		return (maps_struct.Count > 0)?maps_struct[maps_struct.Count-1]:null;
+	}
+
+	public static bool GetMapNextID( int curentColumnNum, out MapInfo _mi ) {
+		int nextColumnNum = curentColumnNum + 1; 
+		// Returns the first page at or beyond the next column, skipping gaps; false when none or
+		// it has no elements.
+		_mi = maps_struct.Find(val => val.ColumnNum >= nextColumnNum);
+		
+		return  _mi != null && _mi.Elements != null && _mi.Elements.Length > 0;
+	}
+	public static bool GetMapPrevID( int curentColumnNum, out MapInfo _mi ) {
+		int prevColumnNum = curentColumnNum - 1; 
+		_mi = maps_struct.FindLast(val => val.ColumnNum <= prevColumnNum);
+		return  _mi != null && _mi.Elements != null && _mi.Elements.Length > 0;
+	}
+	public static MapInfo GetFirst() {
+		if(maps_struct.Count == 0) return null;
+		return maps_struct[0];
+	}
+	public static int GetIndex(MapInfo mi) {
+		return maps_struct.FindIndex(val => val.ColumnNum == mi.ColumnNum && val.MapID == mi.MapID);
+	}
+
+	public class MapInfo 
+	{
+		public MapInfo (XmlParserNode node) { 
+			MapID = node.GetValue<int>("id");
+			MapImageID = node.GetValue("imageId");
+			RowNum = node.GetValue<int>("gridRow");
+			ColumnNum = node.GetValue<int>("gridColumn");
+			ContractID = node.GetValue<int>("ContractID");
+			// Sized to all children, so untyped children leave trailing null slots.
+			Elements = new MapElement[node.ChildNodes.Count];
+			int cnt = 0;
+			List<MissionInfo> tmpMisslist = new List<MissionInfo>();
+			foreach(XmlParserNode childNode in node) {
+				string type = childNode.GetValue("type");
+				if(type == "element") {
+					Elements[cnt ++] = new MapElement(childNode);
+				} else if(type == "mission") {
+					MissionInfo mis = new MissionInfo(childNode);
+					tmpMisslist.Add(mis);
+				}
+			}
+			tmpMisslist.Sort(delegate(MissionInfo a, MissionInfo b) {
+				return a.MissionID.CompareTo(b.MissionID);
+			});
+			// Missions follow the plain elements, ordered by MissionID.
+			for(int i = cnt;i < Elements.Length;i ++) {
+				Elements[i] = tmpMisslist[i - cnt];
+			}
+		}
+		public MapElement[] Elements{get;private set;} 
+		public int MapID {get;private set;}
+		public string MapImageID{get;private set;}
+		public int RowNum {get; private set;}
+		public int ColumnNum {get;private set;}
+		public int ContractID{get;private set;}
+
+		public void SortElements() {
+			// False sorts before true, so plain elements precede missions; Array.Sort is not
+			// stable.
+			Array.Sort(Elements,delegate(MapElement a, MapElement b) {
+				return a.IsMission.CompareTo(b.IsMission);
+			});
+		}
+	}
+
+	public class MapElement 
+	{
+		public MapElement(XmlParserNode node) {
+			string coord = node["coord"].InnerText;
+			string[] coordinates = coord.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+			// Coord and size are "x;y" text, e.g. "120;45" gives (120, 45); a missing part throws.
+			this.coord = new Vector2(float.Parse(coordinates[0]),float.Parse(coordinates[1]));
+
+			coord = node["size"].InnerText;
+			coordinates = coord.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+			this.iconSize = new Vector2(float.Parse(coordinates[0]),float.Parse(coordinates[1]));
+
+			iconID = node.GetInnerTextValue("iconId"); 
+
+		}
+		public Vector2 coord;
+		public string iconID;
+		public Vector2 iconSize;
+		public bool IsMission {
+			get {
+				return this is MissionInfo;
+			}
+		}
+	}
+	public class MissionInfo : MapElement {
+		public MissionInfo(XmlParserNode node) : base(node) {
+			MissionID = node.GetValue<int>("id");
+			OrderNum = node.GetValue<int>("order");
+		}
+		public int MissionID;
+		public int OrderNum;
+	}
+}

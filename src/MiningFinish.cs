@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MiningFinish : MonoBehaviour 	
+{
+  public MiningLobby mLobby;
+
+  public Text Reward_2_text;
+  public Text Reward_3_text;
+  public Text Reward_1_text;
+  public Text Reward_10_text;
+	
+	void Start () 
+  {
+    SetRewards();
+	}
+
+  /// <summary>
+  /// Reads the reward entries keyed 1, 2, 3 and 10. It does nothing when no lobby is linked.
+  /// </summary>
+  void SetRewards()
+  {
+    if (mLobby == null) 
+      return;
+    Reward_2_text.text = mLobby.Model.rewards[2].ToString();
+    Reward_3_text.text = mLobby.Model.rewards[3].ToString();
+    Reward_1_text.text = mLobby.Model.rewards[1].ToString();
+    Reward_10_text.text = mLobby.Model.rewards[10].ToString();
+  }
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+using System;
+using UnityEngine.UI;
+
+[RequireComponent(typeof (Text))]
+public class MiningPremiumToolTip : MonoBehaviour
+{
+    public int id;
+
+    public MiningLobby Lobby;
+    // Use this for initialization
+    void Start () {
+        Mining caveMining;
+        if (Lobby.Model.Caves.TryGetValue(id, out caveMining))
+        {
+            var innerText = GetComponent<Text>();
+            // Minutes for one session: IterationCount times IterationTime, e.g. 6 × 10 = 60.
+            var stepTime = caveMining.IterationCount*Lobby.Model.IterationTime;
+            innerText.text = GameLanguage.GetText("mining_premium_tooltip_level")+" "+(id-1) +" <color=#F7941EFF>"+GetIntervalTime(stepTime)+"</color>";
+        }
+    }
+
+    private string GetIntervalTime(int value)
+    {
+        // Only the Hours component is shown, so 90 minutes reads as 1 hour and 30 minutes as 0;
+        // days are dropped.
+        return new TimeSpan(0,value,0).Hours + " " + GameLanguage.GetText("hour");
+    }
+}

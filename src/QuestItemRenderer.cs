@@ -1,0 +1,509 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using XControls.Xml;
+using UnityEngine.UI;
+
+/// <summary>
+/// Renders one quest card; Start fills every widget once from the assigned quest, and Update keeps
+/// the countdown running.
+/// </summary>
+public class QuestItemRenderer : MonoBehaviour
+{
+
+	public Quest quest;
+
+    public GameObject RightCircleGold;
+
+    public GameObject RightCircleGreen;
+
+    public GameObject LeftCircle;
+
+    public Text RightCircleText;
+
+    public Text TitleText;
+
+    public Text DescriptionText;
+
+    public Button GetButton;
+
+    public GameObject GreenBorder;
+
+    public GameObject GoldBorder;
+
+    public GameObject GreenTitleImage;
+
+    public GameObject GoldTitleImage;
+
+    public GameObject OkImage;
+
+    public GameObject TimeBg;
+
+    public Text TimerText;
+
+    public CostPanel CostPanelView;
+
+    public Image RewardImage;
+
+    public Text RewardCount;
+
+    public GameObject RewardCountCont;
+
+    public GameObject ButtomList;
+
+    public GameObject BottomListContent;
+
+    public CostPanel leftBottomCostPanel;
+
+    public GameObject HeroRendererPrefab;
+
+    public GameObject ItemRendererPrefab;
+
+    private Animator anim;
+
+    public QuestsWnd questWind;
+
+    private Action<string> tooltipHandlerOpen;
+
+    private Action tooltipHandlerClose;
+
+    void Start()
+    {
+        anim = GetComponent<Animator>();
+        // A renderer with no quest keeps the prefab's default widgets, and Update does nothing
+        // either.
+        if (quest != null)
+        {
+            TitleText.text = (string)GameLanguage.GetText(quest.Name);
+
+        
+
+
+            // Progress is a 0..1 fraction; 0.456 shows as "46%".
+            RightCircleText.text = Mathf.Round(quest.Progress * 100).ToString() + "%";
+
+
+
+            if (quest.QType == Quest.QuestType.AtTime) {
+				
+                // FromTime and ToTime are minutes since midnight UTC; adding the local UTC offset
+                // turns them into local clock hours and minutes for the description's format
+                // slots.
+                TimeSpan fromTime = TimeSpan.FromMinutes( quest.FromTime);
+                var timezoneFrom = DateTime.Now - DateTime.UtcNow;
+				System.TimeSpan fromLocal = fromTime + timezoneFrom;
+
+                TimeSpan toTime = TimeSpan.FromMinutes(quest.ToTime);
+                var timezoneTo = DateTime.Now - DateTime.UtcNow;
+				System.TimeSpan toLocal = toTime + timezoneTo;
+
+                DescriptionText.text = string.Format((string)GameLanguage.GetText(quest.Description),fromLocal.Hours,fromLocal.Minutes, toLocal.Hours,toLocal.Minutes);
+			} else {
+				DescriptionText.text = (string)GameLanguage.GetText (quest.Description);
+			}
+
+            Text buttonText = GetButton.gameObject.GetComponentInChildren<Text>();
+            // Exact float equality: only a progress of exactly 1 counts as claimable, both here
+            // and in the button handler.
+            if (quest.Progress == 1f)
+            {
+                buttonText.text = (string)GameLanguage.GetText("quest_get_button");
+                OkImage.SetActive(true);
+
+            }
+            else
+            {
+                buttonText.text = (string)GameLanguage.GetText("quest_search_button");
+                OkImage.SetActive(false);
+                // A timed quest cannot be searched for, so the button keeps the "get" label but
+                // stays disabled until progress reaches 1.
+                if (quest.QType == Quest.QuestType.AtTime)
+                {
+                    GetButton.interactable = false;
+                    buttonText.text = (string)GameLanguage.GetText("quest_get_button");
+                }
+
+            }
+            if (quest.IsDaily)
+            {
+                LeftCircle.SetActive(true);
+                GreenBorder.SetActive(true);
+                GoldBorder.SetActive(false);
+                GreenTitleImage.SetActive(true);
+                GoldTitleImage.SetActive(false);
+                RightCircleGreen.SetActive(true);
+                RightCircleGold.SetActive(false);
+            }
+            else
+            {
+                LeftCircle.SetActive(false);
+                GreenBorder.SetActive(false);
+                GoldBorder.SetActive(true);
+                GreenTitleImage.SetActive(false);
+                GoldTitleImage.SetActive(true);
+                RightCircleGreen.SetActive(false);
+                RightCircleGold.SetActive(true);
+            }
+
+            // ActiveTimeLeft is in minutes as of TeamData.initServerTime; the minutes passed since
+            // then are subtracted to get what remains now.
+            if (quest.ActiveTimeLeft > 0)
+            {
+                TimeBg.SetActive(true);
+                TimerText.gameObject.SetActive(true);
+
+                TimeSpan t1 = TimeSpan.FromMinutes(quest.ActiveTimeLeft);
+                var timezone = DateTime.Now - TeamData.initServerTime;
+
+                float timeSec = Mathf.Clamp(  (float) ( t1.TotalMinutes- timezone.TotalMinutes), 0f, float.MaxValue );
+                TimeSpan t2 = TimeSpan.FromMinutes(t1.TotalMinutes - timezone.TotalMinutes);
+                TimerText.text= string.Format((string)GameLanguage.GetText("quest_time_format"),t2.Hours, t2.Minutes, t2.Seconds);
+            }
+            else
+            {
+                TimeBg.SetActive(false);
+                TimerText.gameObject.SetActive(false);
+
+            }
+            // A cost list takes precedence: when costs exist the reward widgets are hidden even if
+            // rewards are present.
+            if (quest.CostsItems != null && quest.CostsItems.Count > 0)
+            {
+                CostPanelView.gameObject.SetActive(true);
+                CostPanelView.SetCost(quest.CostsItems.ToArray());
+                RewardImage.gameObject.SetActive(false);
+                RewardCount.gameObject.SetActive(false);
+                RewardCountCont.SetActive(false);
+
+            }
+            else if (quest.Rewards != null && quest.Rewards.Count > 0)
+            {
+                // Only the first reward entry is shown; the loop breaks after one pass.
+                foreach (KeyValuePair<int, int> r in quest.Rewards)
+                {
+                    RewardImage.gameObject.SetActive(true);
+                    RewardCount.gameObject.SetActive(true);
+                    RewardCountCont.SetActive(true);
+                    RewardImage.sprite = UIController.GetController().GetItemIcon(r.Key);
+                    RewardCount.text = r.Value.ToString();
+                    break;
+                }
+
+
+            }
+
+            if (quest.QType == Quest.QuestType.GatherPack)
+            {
+                ButtomList.SetActive(true);
+
+                HeroPackData pd;
+                if (TeamData.playerPacks.TryGetValue(quest.HeroPackId, out pd))
+                {
+                    if (pd.Players != null)
+                    {
+                        foreach (var p in pd.Players)
+                        {
+                            GameObject go = (GameObject)Instantiate(HeroRendererPrefab);
+                            go.transform.SetParent(BottomListContent.transform, false);
+                            QuestHeroRenderer qhr = go.GetComponent<QuestHeroRenderer>();
+                            qhr.pData = p;
+
+                        }
+                    }
+                }
+
+
+            }
+            else if (quest.QType == Quest.QuestType.GetCoins)
+            {
+                leftBottomCostPanel.gameObject.SetActive(true);
+                // Item 2 is shown with the coins still missing, floored at 0 so an overshoot never
+                // shows a negative amount.
+                var cost = new ItemInfo.ItemValue[] { new ItemInfo.ItemValue(2, Mathf.Max(0, (int)(quest.ItemCount - quest.GatheredCount)), 0) };
+                leftBottomCostPanel.SetCost(cost);
+                RightCircleText.gameObject.SetActive(false);
+
+                // The circle is hidden until the quest is complete, so a finished coin quest still
+                // shows its colour.
+                if (quest.Progress < 1)
+                {
+                    RightCircleGold.SetActive(false);
+                    RightCircleGreen.SetActive(false);
+                }
+            }
+            else if (quest.QType == Quest.QuestType.GetItems)
+            {
+                GameObject itemGo = UnityEngine.Object.Instantiate(ItemRendererPrefab);
+                itemGo.transform.SetParent(transform, false);
+                Image img = itemGo.GetComponent<Image>();
+                img.sprite = UIController.GetController().GetItemIcon(quest.ItemId);
+                RectTransform imgRect = itemGo.transform as RectTransform;
+                // The icon position and the description's new rect are fixed layout values in this
+                // prefab's coordinate space.
+                imgRect.anchoredPosition = new Vector2(464f, 86f);
+                imgRect.sizeDelta = new Vector2(110f, 110f);
+
+
+                RectTransform txtRect = DescriptionText.transform as RectTransform;
+                txtRect.anchoredPosition = new Vector2(260f, -148f);
+                txtRect.sizeDelta = new Vector2(300f, 121f);
+
+            }
+
+        }
+    }
+
+    /// <summary>
+    /// Claims the reward at full progress, otherwise navigates to where the quest can be advanced.
+    /// </summary>
+    public void handler_searchGetButton()
+    {
+        if (quest.Progress == 1f) //get
+        {
+
+            // Disabled while the request is pending so a second tap cannot send a duplicate claim;
+            // it is re-enabled whatever the outcome.
+            GetButton.interactable = false;
+            ServerSide.GetServerSide().Quests_Finish(quest.Id, delegate (XMLParser response, string error)
+            {
+                GetButton.interactable = true;
+                if (error != null)
+                {
+                    Debug.Log("Quests_Finish error " + error);
+                }
+                else
+                {
+                    // Starts the closing animation; the animation event handler_animationComplete
+                    // later destroys the card.
+                    closeMe();
+
+                    // The server may return follow-up quests, which are appended to the window as
+                    // new cards.
+                    if (response.MainNode["Quests"] != null)
+                    {
+                        var questsList = new List<Quest>();
+
+                        foreach (var questData in response.MainNode["Quests"])
+                        {
+                            questsList.Add(new Quest(questData));
+                        }
+                        questWind.SingleQuestAdded( questsList);
+                    }
+                    TeamData.UpdateServerData(response);
+
+                }
+            });
+        }
+        else
+        {
+
+            switch (quest.QType)
+            {
+
+                case Quest.QuestType.Pvp:
+                    UIController.GetController().GotoScreen(Screens.PVP_Main);
+                    break;
+                case Quest.QuestType.WearItems:
+                    UIController.GetController().GotoScreen(Screens.TeamScreen);
+                    break;
+                case Quest.QuestType.PlayDifferent:
+                    UIController.GetController().GotoScreen(Screens.Lobby);
+                    break;
+                case Quest.QuestType.GatherPack:
+                    GatherPack(quest.HeroPackId);
+                    break;
+				case Quest.QuestType.GetCoins:                    
+                    UIController.GetController().GotoScreen(Screens.Lobby);
+                    break;
+                case Quest.QuestType.GetItems:
+                    GotoLevelFindItem(quest.ItemId);
+                    break;
+                case Quest.QuestType.PassMission:
+					UIController.GetController().GotoScreen(Screens.Lobby);
+					break;
+                case Quest.QuestType.UnlockHeroes:
+					UIController.GetController().GotoScreen(Screens.Lobby);
+					break;
+            }
+
+        }
+
+    }
+
+    /// <summary>
+    /// Enabling the Animator plays the close animation; the texts are hidden so they do not show
+    /// over it.
+    /// </summary>
+    private void closeMe()
+    {
+        anim.enabled = true;
+        RightCircleText.gameObject.SetActive(false);
+        TitleText.gameObject.SetActive(false);
+        DescriptionText.gameObject.SetActive(false);
+        TimerText.gameObject.SetActive(false);
+        RewardCount.gameObject.SetActive(false);
+
+    }
+
+    public void handler_animationComplete()
+    {
+        UnityEngine.Object.Destroy(this.gameObject);
+    }
+
+
+    private void GatherPack(int packId)
+    {
+
+        int levelId = 0;
+
+
+        HeroPackData pd;
+        PlayerData availablePD = null;
+        // Picks the first hero in the pack who is not yet available as the one to pursue.
+        if (TeamData.playerPacks.TryGetValue(quest.HeroPackId, out pd))
+        {
+            if (pd.Players != null)
+            {
+                foreach (var p in pd.Players)
+                {
+                    if (!p.IsAvailable)
+                    {
+                        availablePD = p;
+                        break;
+                    }
+                }
+            }
+
+        }
+
+
+        if (availablePD != null)
+        {
+            var mm = new KeyValuePair<int, int>[] { };
+            UIController.FindMission(availablePD.ContractItem, ref mm);
+
+            if (mm.Length > 0)
+            {
+                // The last mission found is used: the pair's Key is a level-table key and its
+                // Value a level ID within that campaign.
+                CampaignInfo.Current = TeamData.levels[mm[mm.Length - 1].Key];
+                LevelInfo.Current = CampaignInfo.Current.GetLevelByID(mm[mm.Length - 1].Value);
+            }
+            else
+            {
+                // With no mission holding the item, the current mission is chosen another way
+                // before going to the lobby.
+                UIController.GetController().SetCurrentMission();
+            }
+
+        }
+
+        UIController.GetController().GotoScreen(Screens.Lobby);
+
+    }
+
+    public void GotoLevelFindItem(int itemId)
+    {
+
+        int levelId = 0;
+        int missionId = 0;
+
+        ItemInfo itemInfo;
+        // An unknown item ID does nothing at all, not even navigation.
+        if (TeamData.items.TryGetValue(itemId, out itemInfo))
+        {
+            var mm = new KeyValuePair<int, int>[] { };
+            UIController.FindMission(itemInfo, ref mm);
+
+            if (mm.Length > 0)
+            {
+                CampaignInfo.Current = TeamData.levels[mm[mm.Length - 1].Key];
+                LevelInfo.Current = CampaignInfo.Current.GetLevelByID(mm[mm.Length - 1].Value);
+            }
+            else
+            {
+                UIController.GetController().SetCurrentMission();
+            }
+            MapGenController.GenerateCurrentMap();
+            UIController.GetController().GotoScreen(Screens.Lobby);
+
+        }
+
+
+    }
+
+
+    void Update()
+    {
+        if (quest == null)
+            return;
+
+        if (quest.ActiveTimeLeft > 0)
+        {
+            TimeSpan t1 = TimeSpan.FromMinutes(quest.ActiveTimeLeft);
+            var timezone = DateTime.Now - TeamData.initServerTime;
+
+			float timeSec = Mathf.Clamp(  (float) ( t1.TotalMinutes- timezone.TotalMinutes), 0f, float.MaxValue );
+			TimeSpan t2 = TimeSpan.FromMinutes(t1.TotalMinutes - timezone.TotalMinutes);
+            // Once the countdown reaches zero the card closes itself.
+            if (t2.TotalSeconds > 0)
+                TimerText.text = string.Format((string)GameLanguage.GetText("quest_time_format"), t2.Hours, t2.Minutes, t2.Seconds);
+            else
+            {
+                closeMe();
+
+            }
+        }
+
+
+    }
+
+    public void SetTooltipHandlerOpen(Action<string> act)
+    {
+        tooltipHandlerOpen = act;
+    }
+
+    public void SetTooltipHandlerClose(Action act)
+    {
+        tooltipHandlerClose = act;
+    }
+
+    public void handler_timerDown()
+    {
+
+        // Assumes both tooltip handlers were set by QuestsWnd before any pointer event arrives.
+        tooltipHandlerOpen((string)GameLanguage.GetText("tooltip_quest_0"));
+
+    }
+
+    public void handler_bonusDown()
+    {
+
+        // Reads the first cost item, so it needs a non-empty CostsItems.
+        int itemID = quest.CostsItems[0].ItemID;//Сереброи, Хрусталь, Ключи, Печати
+
+        switch (itemID)
+        {
+            case 2: //Сереброи
+                tooltipHandlerOpen("tooltip_quest_1_0");
+                break;
+            case 3://Хрусталь
+                tooltipHandlerOpen("tooltip_quest_1_1");
+                break;
+            case 7://Ключи
+                tooltipHandlerOpen("tooltip_quest_1_2");
+                break;
+            case 5://Печати
+                tooltipHandlerOpen("tooltip_quest_1_3");
+                break;
+        }
+
+    }
+
+    public void handler_pointerOutDown()
+    {
+        tooltipHandlerClose();
+    }
+
+}

@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using XControls.Xml;
+
+/// <summary>
+/// League table: one toggle per league, and a rated player list for whichever league is chosen.
+/// </summary>
+public class RatingsWnd : MonoBehaviour
+{
+
+	public LayoutGroup Container;
+
+	public RatingWndItem RatingItemPrefab;
+
+	public Sprite[] divisionChevrones;
+
+	public Toggle[] Leagues;
+
+	public Image[] divisiones;
+
+	int currentLeagueId;
+	List<RatingWndItem> ratingWndItems = new List<RatingWndItem>();
+
+	void Start() {
+		int img = 0;
+		bool first = true;
+		// Leagues, divisiones and the missions list are matched by index, so the arrays need at
+		// least as many entries as there are leagues. Null leagues still use up a slot.
+		foreach (var league in PVP_LeagueData.leagues.missions) {
+			if (league != null) {
+				// The first league the player takes part in is switched on; the others can be
+				// toggled only if the player is involved.
+				if (league.IsInvolved && first) {
+					first = false;
+					Leagues [img].isOn = true;
+				}
+
+				Leagues[img].interactable = league.IsInvolved;
+				divisiones[img].color = Leagues[img].interactable ? Color.white: Color.gray;
+				Image chevron = divisiones [img].transform.GetChild (0).GetComponent<Image> ();
+				chevron.sprite = divisionChevrones [PVP_LeagueData.GetDivision (league.Score)];
+				chevron.color = divisiones[img].color;
+			}
+			++img;
+		}
+
+	}
+
+	public void LeagueSelected(int leagueId){
+		// currentLeagueId starts at 0, so selecting league 0 first sends no request.
+		if (currentLeagueId == leagueId)
+			return;
+
+		currentLeagueId = leagueId;
+
+		// Subscribes for one reply only; RatingsReceived unsubscribes itself.
+		PVP_LeagueData.PvpRatings.RatingsReceived += RatingsReceived;
+		PVP_LeagueData.PvpRatings.GetRatings (leagueId);
+	}
+
+	void RatingsReceived (List<PVP_LeagueData.PvpRatings.PvpRatingItem> ratingItems)
+	{
+		while (Container.transform.childCount > 0) {
+			// DestroyImmediate is used so childCount falls on each pass; deferred Destroy would
+			// never end this loop.
+			DestroyImmediate (Container.transform.GetChild (0).gameObject);
+		}
+
+		PVP_LeagueData.PvpRatings.RatingsReceived -= RatingsReceived;
+
+		int image = 0;
+		foreach (var item in ratingItems) {
+			var obj = Instantiate<RatingWndItem> (RatingItemPrefab);
+			ratingWndItems.Add (obj);
+			obj.Init (item);
+			obj.transform.SetParent (Container.transform);
+			obj.transform.localScale = Vector3.one;
+			// Odd rows (1st, 3rd, ...) get a background and are 80 tall; even rows have none and
+			// are 70.
+			obj.Back.enabled = ((++image) % 2) > 0;
+			obj.GetComponent<LayoutElement> ().preferredHeight = obj.Back.enabled ? 80 : 70;
+		}
+	}
+}

@@ -1,0 +1,255 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+
+/// <summary>
+/// Lists the player's stored items, filtered by the type toggles, and shows the details of the item
+/// held in the static SelectedItem.
+/// </summary>
+public class StorageController : MonoBehaviour
+{
+    private KeyValuePair<int, int>[] comp;
+    /// <summary>
+    /// Static so other screens can read the current pick (TeamCarddLoader polls its Count). It is
+    /// cleared in OnDestroy so a pick does not outlive this screen.
+    /// </summary>
+    public static ItemInfo SelectedItem { get; private set; }
+
+    public GameObject itemBtnPref;
+
+    [SerializeField]
+    private Transform grid;
+
+    [SerializeField]
+    private Toggle toggle_contracts;
+
+    [SerializeField]
+    private Toggle toggle_exp;
+
+    [SerializeField]
+    private Toggle toggle_equip;
+
+    [SerializeField]
+    private Toggle toggle_ticket;
+
+    /* description panel */
+
+    [SerializeField]
+    private Transform leftPanel;
+    [SerializeField]
+    private Transform DescIconImg;
+
+    [SerializeField]
+    private Text itemNameText;
+
+    [SerializeField]
+    private Text itemDescText;
+
+    [SerializeField]
+    private Text itemCost;
+
+    [SerializeField]
+    private Button itemSellBtn;
+    [SerializeField]
+    private Button Apply_Btn;
+
+    [SerializeField]
+    private Button WhereFind_Btn;
+
+    #region Start/Destroy
+
+    void Start()
+    {
+        _loadItems();
+    }
+
+    #endregion
+
+    #region Public Members
+
+    public void SetSelectedItem( ItemInfo item )
+    {
+        
+        SelectedItem = item;
+
+        if( SelectedItem == null )
+        {
+            itemNameText.text = GameLanguage.GetText("item_not_select") as string;
+            DescIconImg.gameObject.SetActive(false);
+            itemCost.gameObject.SetActive(false);
+            itemSellBtn.gameObject.SetActive(false);
+            return;
+        }
+
+        DescIconImg.gameObject.SetActive(true);
+        itemCost.gameObject.SetActive(true);
+        itemSellBtn.gameObject.SetActive(true);
+
+        // Cleared before FindMission fills it by ref, so a route found for the previous item
+        // cannot enable the where-to-find button for this one.
+        comp = new KeyValuePair<int, int>[0];
+        itemNameText.text = item.name;
+        itemDescText.text = item.description;
+        leftPanel.gameObject.SetActive( true );
+
+        if (item.sell_cost != null)
+        {
+            itemCost.gameObject.SetActive(true);
+            itemCost.text = item.sell_cost.Count.ToString();
+            itemSellBtn.interactable = item.Count > 0;
+        }
+        else
+        {
+            itemCost.gameObject.SetActive(false);
+            itemSellBtn.interactable = false;
+        }
+
+        // DestroyImmediate removes the old portrait at once. A deferred Destroy would leave two
+        // children named "portrait" until the frame ends.
+        Transform oldIco = DescIconImg.Find("portrait");
+        if (oldIco != null)
+            DestroyImmediate(oldIco.gameObject);
+
+        GameObject ico = Instantiate(itemBtnPref);
+        ico.name = "portrait";
+        // The copied cell is display-only. Setting ItemID afterwards runs FillInfo to set its icon
+        // and count.
+        Destroy(ico.GetComponent<Button>());
+        ico.GetComponent<StorageElementButton>().ItemID = item.id;
+        ico.transform.SetParent(DescIconImg, true);
+        ico.transform.localScale = Vector3.one;
+        ico.transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector2(53f, 47f);
+        (ico.transform as RectTransform).sizeDelta = DescIconImg.GetComponent<RectTransform>().sizeDelta;
+        (ico.transform as RectTransform).anchoredPosition = Vector2.zero;
+        FindMission(item);
+        // With no drop location the button stays visible but greyed out and disabled, rather than
+        // hidden.
+        if (comp.Length == 0)
+        {
+            WhereFind_Btn.gameObject.SetActive(true);
+            WhereFind_Btn.interactable = false;
+            WhereFind_Btn.GetComponentInChildren<Text>().color = new Color32(64, 64, 64, 192);
+        }
+        else
+        {
+            WhereFind_Btn.gameObject.SetActive(true);
+            WhereFind_Btn.interactable = true;
+            WhereFind_Btn.GetComponentInChildren<Text>().color = new Color32(55, 68, 42, 255);
+        }
+        Apply_Btn.gameObject.SetActive(false);
+    }
+
+    void FindMission(ItemInfo item)
+    {
+        UIController.FindMission(item,ref comp);
+    }
+
+    public void SellItem()
+    {
+        ServerSide.GetServerSide().SellItem(
+            SelectedItem.id.ToString(), 
+            1,
+            (resp, error) =>
+             {
+                // A null response leaves the list and the panel unchanged.
+                if (resp != null)
+                {
+                    TeamData.UpdateServerData(resp);
+                    UpdateItems();
+                    // The count is checked after the server data is applied. Selling the last unit
+                    // switches the panel to the "not selected" state.
+                    if (SelectedItem.Count > 0)
+                    {
+                        SetSelectedItem(SelectedItem);
+                    }
+                    else
+                    {
+                        SelectedItem = null;
+                        SetSelectedItem(SelectedItem);
+                    }
+                }
+             });
+    } 
+
+    private void OnDestroy()
+    {
+        SelectedItem = null;
+    }
+
+    #endregion
+
+    public void GotoLevelFindItem()
+    {
+        // Uses the last entry found. Key indexes TeamData.levels and Value is a level id in that
+        // campaign. comp must not be empty, or the index is -1.
+        CampaignInfo.Current = TeamData.levels[comp[comp.Length - 1].Key];
+        LevelInfo.Current = CampaignInfo.Current.GetLevelByID(comp[comp.Length -1].Value);
+        MapGenController.GenerateCurrentMap();
+        UIController.GetController().GotoScreen(Screens.Lobby);
+    }
+    public void handler_filterItemClick( uint iType )
+    {
+        for( int i = 0; i < grid.childCount; ++i )
+        {
+            Transform child = grid.GetChild(i);
+            StorageElementButton btn = child.GetComponent< StorageElementButton >();
+
+            ItemInfo.ItemType itType = btn.Item.type;
+            Debug.Log("ItemType " + itType);
+        }
+    }
+
+    public void UpdateItems()
+    {
+        _loadItems();
+    }
+
+    private void _loadItems()
+    {
+        // DestroyImmediate lowers childCount on each pass. With Destroy this loop would never end.
+        while( grid.childCount != 0 )
+            DestroyImmediate( grid.GetChild( 0 ).gameObject );
+        // True when a selected item still has stock. When false, the first listed button becomes
+        // the selection.
+        bool notEq = SelectedItem != null && SelectedItem.Count > 0;
+
+        foreach( var item in TeamData.items )
+        {
+            // Currency, Energy and type 0 never appear in storage.
+            if (item.Value.type == ItemInfo.ItemType.Currency || item.Value.type == ItemInfo.ItemType.Energy || item.Value.type == 0)
+                continue;
+
+            // Items with a zero count are hidden, as are the four toggled types whose toggle is
+            // off. Any other type is always listed.
+            if (item.Value.Count == 0 ||
+                (item.Value.type == ItemInfo.ItemType.Equip && !toggle_equip.isOn)
+                || (item.Value.type == ItemInfo.ItemType.Exp && !toggle_exp.isOn)
+                || (item.Value.type == ItemInfo.ItemType.Ticket && !toggle_ticket.isOn)
+                || (item.Value.type == ItemInfo.ItemType.Contract && !toggle_contracts.isOn)) continue;
+
+            GameObject btn = Instantiate(itemBtnPref);
+            StorageElementButton btnComp = btn.GetComponent<StorageElementButton>();
+            btnComp.ItemID = item.Value.id;
+            btnComp.controller = this;
+            btn.transform.SetParent(grid, true);
+            btn.transform.localScale = Vector3.one;
+            // Selects the first button when there is no live selection, otherwise the button whose
+            // id matches. Setting notEq stops later buttons from taking the first-button path.
+            if (!notEq || (( SelectedItem != null ) && ( item.Value.id == SelectedItem.id )))
+            {
+                notEq = true;
+                btnComp.OnSelect();
+            }
+        }
+
+        // An empty result with no selection leaves the panel in its "not selected" state.
+        if (SelectedItem == null)
+        {
+            SetSelectedItem(SelectedItem);
+        }
+
+        ScrollRect scrollR = grid.parent.GetComponent<ScrollRect>();
+        // 1 is the top of the scroll view.
+        scrollR.verticalNormalizedPosition = 1f;
+    }
+}

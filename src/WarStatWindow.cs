@@ -1,0 +1,70 @@
+using UnityEngine;
+using XControls.Xml;
+using System.Collections.Generic;
+
+/// <summary>
+/// Match history window; loads the log from the server once each time it is shown.
+/// </summary>
+public class WarStatWindow : LoadingWindow 
+{
+    public GameObject WarStatRendererPrefab;
+    public Transform ScrollGrid;
+
+    void OnEnable()
+    {
+        showLoader(GameLanguage.GetText("loading"));
+        ServerSide.GetServerSide().WarStat((XMLParser result, string error) =>
+        {
+            if (error != null)
+            {
+                hideLoderWithTimer(error);
+                return;
+            }
+            hideLoder();
+            List<WarLogMatch> items = Parse(result);
+            UpdateRenderers(items);
+        });
+    }
+
+    new void Update() {
+        if (inLoadingState)
+        {
+            loadingBallImg.rectTransform.Rotate(new Vector3(0, 0, 1), Time.deltaTime * 100);
+        }
+    }
+
+    private List<WarLogMatch> Parse(XMLParser doc)
+    {
+        List<WarLogMatch> items = new List<WarLogMatch>();
+        var node = doc.MainNode["WarLogMatches"];
+        // A missing WarLogMatches node yields an empty list instead of an exception.
+        if (node != null)
+        {
+            foreach (var item in node)
+            {
+                WarLogMatch lm = new WarLogMatch();
+                lm.InitFromXML(item);
+                items.Add(lm);
+            }
+        }
+
+        return items;
+    }
+
+    /// <summary>
+    /// Rows are appended without clearing the grid, so reopening the window adds to rows already
+    /// there.
+    /// </summary>
+    private void UpdateRenderers(List<WarLogMatch> list)
+    {
+        bool even = true;
+        foreach (var item in list)
+        {
+            GameObject obj = Instantiate(WarStatRendererPrefab);
+            obj.transform.SetParent(ScrollGrid, false);
+            WarStatRenderer renderer = obj.GetComponent<WarStatRenderer>();
+            renderer.Init(item, even);
+            even = !even;
+        }
+    }
+}

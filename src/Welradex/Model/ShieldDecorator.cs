@@ -1,0 +1,60 @@
+namespace Welradex.Model
+{
+    /// <summary>
+    /// Gives the filtered heroes a 10-second shield and applies the wrapped ability each time the
+    /// shield reflects damage.
+    /// </summary>
+    public class ShieldDecorator : AbilityDecorator
+    {
+        private HeroParameters par;
+
+        private float shieldStrength;
+
+        public ShieldDecorator(Footballer owner, Ability ability, HeroParameters parameters, bool isApplyingToEnemy)
+            : base(owner, ability, isApplyingToEnemy, null)
+        {
+            par = parameters;
+
+            // Strength is read from Value when the decorator is built.
+            shieldStrength = Value;
+        }
+
+        public override bool Apply()
+        {
+            if (!base.Apply())
+            {
+                return false;
+            }
+
+            foreach (var hero in FilteredTeam)
+            {
+                hero.Shield.Activate(hero, par, Value, 10f);
+                hero.Shield.DamageReflected += this.ShieldDamageReflected;
+                // When any hero's shield ends, this whole decorator is deactivated.
+                hero.Shield.Deactivated += this.Deactivate;
+            }
+
+            return true;
+        }
+
+        private void ShieldDamageReflected(float obj)
+        {
+            Ability.Apply();
+        }
+
+        public override void Deactivate()
+        {
+            base.Deactivate();
+
+            // Shields are turned off early here only when Endurance is among the shielded
+            // parameters.
+            if ((par & HeroParameters.Endurance) == HeroParameters.Endurance)
+            {
+                foreach (var hero in FilteredTeam)
+                {
+                    hero.Shield.Deactivate();
+                }
+            }
+        }
+    }
+}
