@@ -1,0 +1,49 @@
+// Part of the plain stand-in of the Unity engine: UnityEngine.Events (events that call their listeners).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public abstract class UnityEventBase
+    {
+        internal readonly List<Delegate> listeners = new List<Delegate>();
+
+        // What a copied object gets (Object.Instantiate): the same kind of event, without the listeners added at run time.
+        internal UnityEventBase CloneWithoutListeners()
+        {
+            return (UnityEventBase)Activator.CreateInstance(GetType());
+        }
+    }
+
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call)
+        {
+            listeners.Add(call);
+        }
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in listeners.ToArray())
+                call();
+        }
+    }
+
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call)
+        {
+            listeners.Add(call);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in listeners.ToArray())
+                call(arg0);
+        }
+    }
+}
