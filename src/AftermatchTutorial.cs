@@ -7,8 +7,8 @@ public class AftermatchTutorial : MonoBehaviour {
     void Awake () {
         // Advances one step after a match when the tutorial is running past step 0, or at step 0
         // on the level with Index 3.
-        if (TeamData.TutorialStep != (int)TutorialStep.Step_Off && TeamData.TutorialStep != 0
-          || TeamData.TutorialStep != (int)TutorialStep.Step_Off 
+        if (TeamData.TutorialStep != (int)TutorialStep.Step_End && TeamData.TutorialStep != 0
+          || TeamData.TutorialStep != (int)TutorialStep.Step_End 
             && (TeamData.TutorialStep == 0 && LevelInfo.Current.Index == 3))
         {
             LobbyTutorial.s_SetStep(TeamData.TutorialStep + 1);

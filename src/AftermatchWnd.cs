@@ -91,7 +91,7 @@ public class AftermatchWnd : MonoBehaviour
             goldText.text = gold;
             xpText.text = xp;
             teamXpText.text = team_xp;
-            PlayerData[] playerData = TeamData.TeamPlayers;
+            PlayerData[] playerData = TeamData.TeamPlayers();
             // Runs over the icon slots, so TeamPlayers must hold at least players.Length entries
             // or the index throws.
             for (int i = 0; i < players.Length; ++i)
@@ -146,7 +146,7 @@ public class AftermatchWnd : MonoBehaviour
             goldText.text = "+0";
             xpText.text = "+0";
             teamXpText.text = "+0";
-            PlayerData[] playerData = TeamData.TeamPlayers;
+            PlayerData[] playerData = TeamData.TeamPlayers();
             for (int i = 0; i < players.Length; ++i)
             {
                 players[i].SetPlayer(playerData[i]);

@@ -32,7 +32,7 @@ public class ArenaEnviroment : Evniroment {
 	}
 
 	void PlayHappy(Side side) {
-		var anims = side == Side.Team1 ? t1Fans : t2Fans;
+		var anims = side == Side.Left ? t1Fans : t2Fans;
 		StartCoroutine (PlayHappyCoroutine (anims));
 	}
 

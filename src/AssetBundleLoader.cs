@@ -80,6 +80,13 @@ public class AssetBundleLoader
         return find;
     }
 
+    public static Sprite GetPackIcon(int id)
+    {
+        var find = Get<Sprite>(BundleNames.Players, "player_pack_" + id);
+        if (!find) Debug.LogWarning("unknown pack icon id: " + id);
+        return find;
+    }
+
     public static Sprite GetSkillIcon(int id)
     {
         var find = Get<Sprite>(BundleNames.Skills, id.ToString());

@@ -21,7 +21,7 @@ public class FortEnviroment : Evniroment {
 
 	void PlayGatesDamage(Side side) {
 		// A Team1 goal damages the enemy gates, any other side damages ours.
-		if (side == Side.Team1) {
+		if (side == Side.Left) {
 			EnemyGatesDamageEffect.SetActive(true);
 		}  else {
 			OurGatesDamageEffect.SetActive(true); 

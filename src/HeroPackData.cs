@@ -11,6 +11,9 @@ public class HeroPackData
     {
         ID = node.GetInnerTextValue<int>("Id");
         ReleaseTimeLeft = node.GetInnerTextValue<float>("ReleaseTimeLeft");
+        ActiveSkillPower = node.GetInnerTextValue<int>("ActiveSkillPower");
+        selectedPlayer1 = node.GetInnerTextValue<int>("SelectedPlayer1");
+        selectedPlayer2 = node.GetInnerTextValue<int>("SelectedPlayer2");
         // The Localized objects are created before registration so they already exist when text is
         // assigned to them.
         Name = new Localized();
@@ -23,6 +26,10 @@ public class HeroPackData
     public Localized Name { get; private set; }
     public Localized Desc { get; private set; }
     public float ReleaseTimeLeft { get; private set; }
+    public int ActiveSkillPower { get; private set; }
+    public int decOrderPower { get; set; }
+    public int selectedPlayer1 { get; private set; }
+    public int selectedPlayer2 { get; private set; }
     /// <summary>
     /// Formats a live countdown, so every read gives a new value.
     /// </summary>

@@ -36,6 +36,8 @@ public class InformerScreen : MonoBehaviour
                         return instatce.skillEnergy;
                     case InformerType.SetQuest:
                         return instatce.quest;
+                    case InformerType.WarCoins:
+                        return instatce.warCoins;
                     default:
                         Debug.LogError("unknown type '" + type + "'");
                         return null;
@@ -53,6 +55,7 @@ public class InformerScreen : MonoBehaviour
         SetSkillEnergy = 4,
         SetTicket = 5,
         SetQuest = 6,
+        WarCoins = 7,
     }
 
     [SerializeField]
@@ -67,6 +70,8 @@ public class InformerScreen : MonoBehaviour
     Sprite skillEnergy;
     [SerializeField]
     Sprite quest;
+    [SerializeField]
+    Sprite warCoins;
 
     [SerializeField]
     InformerPlate[] plates;
@@ -169,6 +174,9 @@ public class InformerScreen : MonoBehaviour
                 break;
             case InformerType.SetSkillEnergy:
                 text = string.Format((string)GameLanguage.GetText("skillenergys"), arg[0]);
+                break;
+            case InformerType.WarCoins:
+                text = string.Format((string)GameLanguage.GetText("f_warcoins"), arg[0]);
                 break;
             case InformerType.SetQuest:
                 // Quest notices replace the "received" title and use arg[0] as the language key.

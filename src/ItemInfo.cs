@@ -23,7 +23,7 @@ public class ItemInfo {
     /// </summary>
     public class ItemValue : ItemValue<int, int>
     {
-        public ItemValue(int id, int c, int price) : base(id,c,price) 
+        public ItemValue(int id, int c, int price = 0) : base(id,c,price) 
         {
 
         }
@@ -36,7 +36,7 @@ public class ItemInfo {
     /// </summary>
     public class ItemValue<itemID, count>
     {
-        public ItemValue(itemID id, count c, int price)
+        public ItemValue(itemID id, count c, int price = 0)
         {
             Price = price;
             ItemID = id;
@@ -47,7 +47,7 @@ public class ItemInfo {
         /// A null argument leaves that field unchanged. Non-null ids or counts must box the exact
         /// type parameter, or the cast throws.
         /// </summary>
-        public void UpdateValue(object id, object c, int? price)
+        public void UpdateValue(object id, object c, int? price = null)
         {
             if (id != null)
                 ItemID = (itemID)id;

@@ -86,7 +86,7 @@ public class LobbyTutorial : MonoBehaviour {
         {
             elementsInterfaces[i].SetActive(true);
         }
-        SetStep((int)TutorialStep.Step_Off);
+        SetStep((int)TutorialStep.Step_End);
 
         Destroy(gameObject);
     }

@@ -76,7 +76,7 @@ public class Localized
 	/// <summary>
 	/// A bound control's current text wins over the stored text with prefix and postfix.
 	/// </summary>
-	public static explicit operator string(Localized l)
+	public static implicit operator string(Localized l)
 	{
 		if (l == null)
 		{

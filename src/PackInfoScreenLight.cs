@@ -1,4 +1,3 @@
-using Wellelix.Constants;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -18,6 +18,7 @@ public class PlayerCardInfoSetting : MonoBehaviour
     [SerializeField] private GameObject unlockHeroPref;
 
     public PlayerData.PlayerType PlayerTypeCell;
+    public TeamType teamType;
 
     private TeamCarddLoader teamScreen;
 
@@ -51,7 +52,7 @@ public class PlayerCardInfoSetting : MonoBehaviour
             if (TeamData.players.ContainsKey(playerID))
                 return TeamData.players[playerID];
             if (TeamData.enemies.ContainsKey(playerID))
-                return TeamData.enemies[playerID];
+                return ((Dictionary<int, PlayerData>)TeamData.enemies)[playerID];
 
             Debug.LogErrorFormat("Player with ID:'{0}' not found", playerID);
             return null;
@@ -184,16 +185,37 @@ public class PlayerCardInfoSetting : MonoBehaviour
 
     }
 
-    public void SetPlayerData(PlayerData player)
+    /// <summary>
+    /// Draws a hero; null draws an empty card. Heroes of other players (isOwn false) are never
+    /// grayed.
+    /// </summary>
+    public void SetPlayerData(PlayerData player, bool isOwn = true)
     {
         var controller = UIController.GetController();
+
+        if (player == null)
+        {
+            if (Icon != null)
+            {
+                Icon.sprite = controller.GetEmptyIcon();
+                Icon.color = Color.white;
+            }
+            if (TypeIcon != null)
+                TypeIcon.gameObject.SetActive(false);
+            if (BorderColor != null)
+                BorderColor.gameObject.SetActive(false);
+            if (Stars != null)
+                foreach (var star in Stars)
+                    star.gameObject.SetActive(false);
+            return;
+        }
 
         if (Icon != null)
         {
             var playerAvatar = controller.GetPlayerIcon(player.playerIconID, false);
             Icon.sprite = playerAvatar;
             // Enemy heroes are never grayed, even when they are not available.
-            if (!player.IsAvailable && !TeamData.enemies.ContainsKey(player.ID))
+            if (!player.IsAvailable && isOwn && !TeamData.enemies.ContainsKey(player.ID))
                 Icon.color = Color.gray;
             else
                 Icon.color = Color.white;
@@ -282,6 +304,25 @@ public class PlayerCardInfoSetting : MonoBehaviour
         SetParam(null, _playerID, false, _shineMaterial);
     }
 
+    /// <summary>
+    /// A card of the training selection screen: a tap on an available hero hands it to the
+    /// training lobby and goes back there.
+    /// </summary>
+    public void SetParamTrainingSelector(int _playerID)
+    {
+        SetParam(null, _playerID, false, null);
+        var btn = Icon.GetComponent<Button>();
+        if (btn != null)
+            btn.onClick.AddListener(() =>
+            {
+                if (player.IsAvailable)
+                {
+                    TrainingLobby.SelectedPlayer = player;
+                    UIController.GetController().Back();
+                }
+            });
+    }
+
     public void UpdateCheck()
     {
         if(player != null && checkImg != null)
@@ -294,7 +335,7 @@ public class PlayerCardInfoSetting : MonoBehaviour
         {
             // A hero can join only while the team has fewer than five; leaving the team is always
             // allowed.
-            if ((!player.InTeam && TeamData.TeamPlayers.Length < 5) || player.InTeam)
+            if ((!player.InTeam && TeamData.TeamPlayers().Length < 5) || player.InTeam)
             {
                 player.InTeam = !player.InTeam;
                 if (checkImg != null)

@@ -639,17 +639,27 @@ public class PlayerData
 
     public bool CanFindContract { get { return UIController.CanFindMission(ContractItem); } }
 
-    bool inTeam;
+    TeamType inTeam;
     public bool InTeam
     {
         get
         {
-            return inTeam;
+            return IsInTeam(TeamType.Regular);
         }
         set
         {
-            inTeam = value;
+            SetInTeam(TeamType.Regular, value);
         }
+    }
+
+    public bool IsInTeam(TeamType team)
+    {
+        return (inTeam & team) != 0;
+    }
+
+    public void SetInTeam(TeamType team, bool value)
+    {
+        inTeam = value ? inTeam | team : inTeam & ~team;
     }
 
     public bool IsAvailable { get; private set; }

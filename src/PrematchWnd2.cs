@@ -9,6 +9,11 @@ using UnityEngine.UI;
 /// </summary>
 public class PrematchWnd2 : MonoBehaviour
 {
+    /// <summary>
+    /// The team this window lines up; set by the screen that opens it.
+    /// </summary>
+    public static TeamType teamType = TeamType.Regular;
+
     [SerializeField]
     private Transform playersPanel;
 
@@ -102,7 +107,7 @@ public class PrematchWnd2 : MonoBehaviour
         defender2PlayersPlace.SetParams(this, -1);
         forward1PlayersPlace.SetParams(this, -1);
         forward2PlayersPlace.SetParams(this, -1);
-        foreach (PlayerData teamPlayer in TeamData.TeamPlayers)
+        foreach (PlayerData teamPlayer in TeamData.TeamPlayers())
         {
             if (teamPlayer.IsAvailable && teamPlayer.InTeam)
             {
@@ -136,7 +141,7 @@ public class PrematchWnd2 : MonoBehaviour
         }
         // Play needs all five slots filled.
         playMatchBtn.interactable = (goalkeeperPlayersPlace.playerData != null && defender1PlayersPlace.playerData != null && defender2PlayersPlace.playerData != null && forward1PlayersPlace.playerData != null && forward2PlayersPlace.playerData != null);
-        fullPowerText.text = TeamData.TeamPlayersPower.ToString();
+        fullPowerText.text = TeamData.TeamPlayersPower().ToString();
         // These flags are true when that position is full; cards not in the team of a full
         // position get a colour tint transition.
         bool addGK = goalkeeperPlayersPlace.playerData != null;

@@ -12,6 +12,8 @@ public class PremiumLevel
     public string Desc = string.Empty;
     public int Level;
     public int PremiumExp;
+    public int WarFightCount;
+    public int TrainingCount;
 
     public PremiumLevel(XmlParserNode doc)
     {
@@ -20,6 +22,8 @@ public class PremiumLevel
         Desc = doc.GetInnerTextValue<string>("Desc");
         Level = doc.GetValue<int>("Level");
         PremiumExp = doc.GetValue<int>("PremiumExp");
+        WarFightCount = doc.GetValue<int>("WarFightCount");
+        TrainingCount = doc.GetValue<int>("TrainingCount");
     }
 
     public override string ToString ()

@@ -27,7 +27,7 @@ public class RatingsWnd : MonoBehaviour
 		bool first = true;
 		// Leagues, divisiones and the missions list are matched by index, so the arrays need at
 		// least as many entries as there are leagues. Null leagues still use up a slot.
-		foreach (var league in PVP_LeagueData.leagues.missions) {
+		foreach (PVP_LeagueData.LeagueInfo league in PVP_LeagueData.leagues.missions) {
 			if (league != null) {
 				// The first league the player takes part in is switched on; the others can be
 				// toggled only if the player is involved.

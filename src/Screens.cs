@@ -27,5 +27,14 @@ public enum Screens
     PVP_SessionEnd,
     Offers,
     SingleOffer,
-    Chests
+    Chests,
+    TrainigPlayerSelectScreen,
+    WarLobby,
+    WarRating,
+    WarStore,
+    WarStat,
+    WarStatPopUp,
+    WarAftermatch,
+    PVP_Shop,
+    PVP_Rating
 }

@@ -371,7 +371,7 @@ public partial class ServerSide : MonoBehaviour
         Dictionary<string, string> pair = new Dictionary<string, string>();
         pair.Add("id", LevelInfo.Current.ID.ToString());
         string strHeroIds = string.Empty;
-        foreach(PlayerData player in TeamData.TeamPlayers)
+        foreach(PlayerData player in TeamData.TeamPlayers())
         {
             if (!string.IsNullOrEmpty(strHeroIds))
             {
@@ -391,7 +391,7 @@ public partial class ServerSide : MonoBehaviour
         Dictionary<string, string> pair = new Dictionary<string, string>();
         pair.Add("id", LevelInfo.Current.ID.ToString());
         string strHeroIds = string.Empty;
-        foreach (PlayerData player in TeamData.TeamPlayers)
+        foreach (PlayerData player in TeamData.TeamPlayers())
         {
             if (!string.IsNullOrEmpty(strHeroIds))
             {
@@ -583,7 +583,7 @@ public partial class ServerSide : MonoBehaviour
         Dictionary<string, string> pair = new Dictionary<string, string>();
         pair.Add("leagueid", LevelInfo.Current.ID.ToString());
         string strHeroIds = string.Empty;
-        foreach (PlayerData player in TeamData.TeamPlayers)
+        foreach (PlayerData player in TeamData.TeamPlayers())
         {
             if (!string.IsNullOrEmpty(strHeroIds))
             {
@@ -701,6 +701,120 @@ public partial class ServerSide : MonoBehaviour
         list.Add(param);
     }
 
+    static string HeroIds(TeamType team)
+    {
+        string strHeroIds = string.Empty;
+        foreach (PlayerData player in TeamData.TeamPlayers(team))
+        {
+            if (!string.IsNullOrEmpty(strHeroIds))
+            {
+                strHeroIds += ",";
+            }
+            strHeroIds += player.ID;
+        }
+        return strHeroIds;
+    }
+
+    public void MiningLoad(ServerResponce<XMLParser, string> responce)
+    {
+        ServerReqParams param = new ServerReqParams("mining/load", null, responce);
+        list.Add(param);
+    }
+
+    public void MiningStart(int id, ServerResponce<XMLParser, string> responce)
+    {
+        Dictionary<string, string> pair = new Dictionary<string, string>();
+        pair.Add("id", id.ToString());
+        pair.Add("heroIds", HeroIds(TeamType.Mining));
+
+        ServerReqParams param = new ServerReqParams("mining/start", pair, responce);
+        list.Add(param);
+    }
+
+    public void MiningFinish(ServerResponce<XMLParser, string> responce)
+    {
+        ServerReqParams param = new ServerReqParams("mining/finish", null, responce);
+        list.Add(param);
+    }
+
+    public void TrainingLoad(ServerResponce<XMLParser, string> responce)
+    {
+        ServerReqParams param = new ServerReqParams("training/load", null, responce);
+        list.Add(param);
+    }
+
+    public void TrainingStart(int heroId, ServerResponce<XMLParser, string> responce)
+    {
+        ServerReqParams param = new ServerReqParams("training/start", "heroId", heroId.ToString(), responce);
+        list.Add(param);
+    }
+
+    public void TrainingFinish(int heroId, ServerResponce<XMLParser, string> responce)
+    {
+        ServerReqParams param = new ServerReqParams("training/finish", "heroId", heroId.ToString(), responce);
+        list.Add(param);
+    }
+
+    public void WarLoad(ServerResponce<XMLParser, string> responce)
+    {
+        ServerReqParams param = new ServerReqParams("war/load", null, responce);
+        list.Add(param);
+    }
+
+    public void WarSetDefenders(ServerResponce<XMLParser, string> responce)
+    {
+        ServerReqParams param = new ServerReqParams("war/setdefenders", "heroIds", HeroIds(TeamType.WarDefender), responce);
+        list.Add(param);
+    }
+
+    public void WarUpdateDefenders(ServerResponce<XMLParser, string> responce)
+    {
+        ServerReqParams param = new ServerReqParams("war/updatedefenders", "heroIds", HeroIds(TeamType.WarDefender), responce);
+        list.Add(param);
+    }
+
+    public void WarResetMatchDeley(ServerResponce<XMLParser, string> responce)
+    {
+        ServerReqParams param = new ServerReqParams("war/resetmatchdeley", null, responce);
+        list.Add(param);
+    }
+
+    public void WarRefreshEnemies(ServerResponce<XMLParser, string> responce)
+    {
+        ServerReqParams param = new ServerReqParams("war/refreshenemies", null, responce);
+        list.Add(param);
+    }
+
+    public void WarResetFightPurchases(ServerResponce<XMLParser, string> responce)
+    {
+        ServerReqParams param = new ServerReqParams("war/resetfightpurchases", null, responce);
+        list.Add(param);
+    }
+
+    public void WarRating(ServerResponce<XMLParser, string> responce)
+    {
+        ServerReqParams param = new ServerReqParams("war/rating", null, responce);
+        list.Add(param);
+    }
+
+    public void WarRatingTop(ServerResponce<XMLParser, string> responce)
+    {
+        ServerReqParams param = new ServerReqParams("war/ratingtop", null, responce);
+        list.Add(param);
+    }
+
+    public void WarStat(ServerResponce<XMLParser, string> responce)
+    {
+        ServerReqParams param = new ServerReqParams("war/stat", null, responce);
+        list.Add(param);
+    }
+
+    public void WarChange(int exchangerateid, ServerResponce<XMLParser, string> responce)
+    {
+        ServerReqParams param = new ServerReqParams("war/change", "exchangerateid", exchangerateid.ToString(), responce);
+        list.Add(param);
+    }
+
     private partial class ServerReqParams
     {
         private string urlReq;
@@ -721,6 +835,11 @@ public partial class ServerSide : MonoBehaviour
                 attr = new Dictionary<string, string>();
             }
             responce = _responce;
+        }
+
+        public ServerReqParams(string _urlReq, string key, string value, ServerResponce<XMLParser, string> _responce)
+            : this(_urlReq, new Dictionary<string, string>() { { key, value } }, _responce)
+        {
         }
 
         public bool HasInvoked { get; private set; }

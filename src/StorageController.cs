@@ -74,7 +74,7 @@ public class StorageController : MonoBehaviour
 
         if( SelectedItem == null )
         {
-            itemNameText.text = GameLanguage.GetText("item_not_select") as string;
+            itemNameText.text = (string)GameLanguage.GetText("item_not_select");
             DescIconImg.gameObject.SetActive(false);
             itemCost.gameObject.SetActive(false);
             itemSellBtn.gameObject.SetActive(false);

@@ -123,10 +123,10 @@ public class TeamCarddLoader : MonoBehaviour
 
             Image packBtn = pack.transform.Find("Button/Image").GetComponent<Image>();
             packBtn.sprite = Array.Find( packsImgBtns, ( Sprite val ) => { return val.name == ("player_pack_" + packDatos.ID); } );
-            pack.FillPackInfo(packDatos, false);
+            pack.SetParam(this, packDatos, players, packBtn.sprite, playerSpr1);
             lastScreen = pack;
-            pack.OnBtnPackToolTip = handlerTooltipOpen;
-            pack.OnBtnClosePackToolTip = handlerTooltipClose;
+            pack.SetTooltipHandlerOpen(handlerTooltipOpen);
+            pack.SetTooltipHandlerClose(handlerTooltipClose);
         }
         ScrollRect scrollR = scroller.GetComponent<ScrollRect>();
         scrollR.verticalNormalizedPosition = 1f;

@@ -15,6 +15,9 @@ public class TeamData
     public static List<OfferItem> newOfferItems;
     public static Dictionary<int, Chest> chests;
     public static Dictionary<int, PremiumLevel> premiumLevels;
+    public static Dictionary<int, string> completeAdsIds;
+    public static WarModel WarData = new WarModel();
+    public static event Action ItemsUpdated;
     public static SortedDictionary<int, int> expTab { get; private set; }//опыт команды
     public static SortedDictionary<int, int> playersExpTab { get; private set; }//опыт игроков
     public static SortedDictionary<int, float> contractsMultiplicator { get; private set; }//мульплеер контрактов
@@ -84,6 +87,14 @@ public class TeamData
         return result;
     }
 
+    public static PremiumLevel GetPremiumLevel(int id)
+    {
+        PremiumLevel pl;
+        if (premiumLevels.TryGetValue(id, out pl))
+            return pl;
+        return null;
+    }
+
     /// <summary>
     /// Premium level ids are taken to be consecutive, so the previous level is id - 1. Returns null
     /// for the first level or for any gap.
@@ -101,6 +112,7 @@ public class TeamData
     public static Dictionary<string, int> products { get; private set; }
     public static Dictionary<string, LanguageInfo> languages { get; private set; }
     public static int TutorialStep { get; set; }
+    public static int TutorialStepId { get { return TutorialStep; } set { TutorialStep = value; } }
     public static int OpenedMissionCount
     {
         get
@@ -152,6 +164,16 @@ public class TeamData
         }
     }
 
+    public static int CalculateLevel(int exp)
+    {
+        foreach (var a in expTab)
+        {
+            if (a.Value > exp)
+                return a.Key - 1;
+        }
+        return expTab.Keys.Last();
+    }
+
     public static int TeamXP { get; private set; }
     public static int TeamMaxXP { get; private set; }
     public static int TeamMinXP { get; private set; }
@@ -183,14 +205,13 @@ public class TeamData
     public static string UserName { get; private set; }
     public static bool IsInitServerData { get; private set; }
 
-    public static PlayerData[] TeamPlayers
+    public static PlayerData[] TeamPlayers(TeamType team = TeamType.Regular)
     {
-        get
         {
             List<PlayerData> ls = new List<PlayerData>();
             foreach (PlayerData pl in players.Values)
             {
-                if (pl.IsAvailable && pl.InTeam)
+                if (pl.IsAvailable && pl.IsInTeam(team))
                 {
                     ls.Add(pl);
                 }
@@ -202,12 +223,11 @@ public class TeamData
             return ls.ToArray();
         }
     }
-    public static float TeamPlayersPower
+    public static float TeamPlayersPower(PlayerData[] pla = null)
     {
-        get
         {
             float power = 0;
-            PlayerData[] pla = TeamPlayers;
+            pla = pla ?? TeamPlayers();
             for (int i = 0; i < pla.Length; i++)
             {
                 power += pla[i].Power;
@@ -757,7 +777,7 @@ public class TeamData
                 }
                 else
                 {
-                    enemies[enemyId].UpdatePlayerData(a);
+                    ((Dictionary<int, PlayerData>)enemies)[enemyId].UpdatePlayerData(a);
                 }
             }
 
@@ -790,6 +810,8 @@ public class TeamData
                     InformerScreen.AddInformer(InformerScreen.InformerType.SetItem, itemId, items[itemId].Count);
                 }
             }
+            if (ItemsUpdated != null)
+                ItemsUpdated();
         }
 
         if (doc.MainNode["ExchangeRates"] != null)
@@ -1013,7 +1035,7 @@ public class TeamData
     /// full-regeneration time received at the last sync (initServerTime). Id 7 uses the match
     /// energy pool and id 8 uses the skill upgrade pool. Any other id returns 0.
     /// </summary>
-    internal static int GetEnergyTimeCount(int id)
+    internal static int GetEnergyTimeCount(int id = 7)
     {
 		if (id == 7)
         {

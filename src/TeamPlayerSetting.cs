@@ -24,7 +24,7 @@ public class TeamPlayerSetting : MonoBehaviour {
 		{
 			if (this.playerID == -1) return null;
 			if (TeamData.players.ContainsKey(playerID)) return TeamData.players[playerID];
-			else return TeamData.enemies[playerID];
+			else return ((System.Collections.Generic.Dictionary<int, PlayerData>)TeamData.enemies)[playerID];
 		}
 	}
 	public bool HasChecked {get{return checkImg.activeSelf;}}
@@ -73,7 +73,7 @@ public class TeamPlayerSetting : MonoBehaviour {
 		{ 
 			// A player can always be removed, but is only added while fewer than 5 are in the
 			// team.
-			if (this.playerData.InTeam || TeamData.TeamPlayers.Length < 5) 
+			if (this.playerData.InTeam || TeamData.TeamPlayers().Length < 5) 
 			{
                 this.playerData.InTeam = !this.playerData.InTeam;
 				// The check mark shows what prematch returns, not the InTeam flag just set.

@@ -1,5 +1,4 @@
 using System.Linq;
-using AssemblyCSharp;
 using Welradex.Controller;
 using Welradex.Model;
 using Welradex.View;

@@ -93,6 +93,24 @@ public class ToolTip : MonoBehaviour {
         
         
     }
+
+    /// <summary>
+    /// A war opponent: his nickname, his first hero's card and the list of his heroes.
+    /// </summary>
+    public void ShowFootballerToolTip(WarEnemyPlayer enemy)
+    {
+        PlayerNameText.text = enemy.Nickname;
+        if (enemy.heroes.Count > 0)
+            PlayerAvatar.SetPlayerData(enemy.heroes[0].Player, false);
+        string heroes = string.Empty;
+        foreach (var hero in enemy.heroes)
+            heroes += (string)hero.Player.name + " " + hero.Player.CurrentLevel + "\n";
+        if (text != null)
+            text.text = heroes;
+        mustShow = true;
+        currentAnimationPoint = 1f;
+        gameObject.SetActive(true);
+    }
 	
 	/// <summary>
 	/// Finds a sprite by name, falling back to def_unknown_Sprite or else LockedSkillImage, and

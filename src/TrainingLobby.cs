@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Signals;
-using Telritia.Utilities;
 using XControls.Xml;
 using System;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using XControls.Xml;
 using System.Collections.Generic;
-using Wellelix.Constants;
 
 public class TrainingSelectionWindow : MonoBehaviour {
 

@@ -10,13 +10,13 @@ public class TutorialController : MonoBehaviour {
     }
     
 	/// <summary>
-	/// Advances one step; once the step would pass TutorialPassed, nothing is saved.
+	/// Advances one step; once the step would pass Step_End, nothing is saved.
 	/// </summary>
 	public static void CompleteStep() {
 		Debug.Log("CompleteStep called");
 		int step = (int) GetStep();
 		++step;
-		if (step > (int)TutorialStep.TutorialPassed) {
+		if (step > (int)TutorialStep.Step_End) {
 			return;
 		}
 		saveStep (step);
@@ -24,7 +24,7 @@ public class TutorialController : MonoBehaviour {
 
 	public static void EndTutorial() {
 		Debug.Log ("EndTutorial called");
-		saveStep((int)TutorialStep.TutorialPassed);
+		saveStep((int)TutorialStep.Step_End);
 	}
 
 	private static void saveStep(TutorialStep step) {

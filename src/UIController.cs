@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Welradex;
 using Welradex.Controller;
-using Welradex.Match;
-using Welradex.Match.Controllers;
-using WeldeFen;
 using UnityEngine;
 using UnityEngine.UI;
 using XControls.Xml;
@@ -26,6 +23,8 @@ public class UIController : MonoBehaviour
 
     [SerializeField] Sprite crystallIcon;
     [SerializeField] Sprite goldIcon;
+    [SerializeField] Sprite xpIcon;
+    [SerializeField] Sprite warIcon;
     [SerializeField] Sprite[] playerTypeIcons;
     [SerializeField] Sprite emptyIcon;
     [SerializeField] Sprite[] emptyIconsPack;
@@ -49,6 +48,11 @@ public class UIController : MonoBehaviour
     [SerializeField] AudioSource musicSource;
     GameObject menu;
     static List<GameObject> list = new List<GameObject>();
+    public static List<GameObject> sreensList { get { return list; } }
+    /// <summary>
+    /// Raised with the tag of the new top screen whenever the stack changes.
+    /// </summary>
+    public event Action<string> OnWindowChanged;
     bool releaseAll = false;
     Dictionary<PlayerData.PlayerColor, Color> ContractColors;
 
@@ -181,6 +185,7 @@ public class UIController : MonoBehaviour
             // Moving the screen to the end of its parent draws it above its siblings.
             screen.transform.SetAsLastSibling();
             OnPlayClick();
+            WindowChanged();
             // Returns null when the screen has no component of type T.
             return (T)(object)screen.GetComponent(typeof(T));
         }
@@ -223,6 +228,7 @@ public class UIController : MonoBehaviour
 
             screen.transform.SetAsLastSibling();
             OnPlayClick();
+            WindowChanged();
         }
     }
 
@@ -268,6 +274,7 @@ public class UIController : MonoBehaviour
         list.Add(screen);
 
         OnPlayClick();
+        WindowChanged();
     }
 
     public void GotoScreen(Screens screen)
@@ -316,7 +323,7 @@ public class UIController : MonoBehaviour
             }
         }
         
-        GameController.InitMatch(TeamData.TeamPlayers, tmpEnemies);
+        GameController.InitMatch(TeamData.TeamPlayers(), tmpEnemies);
 
         AsyncLoader.LoadLevel(sceneName, true, true);
     }
@@ -345,6 +352,7 @@ public class UIController : MonoBehaviour
                 {
                     CurrentScreen.SetActive(true);
                     CurrentScreen.SendMessage("Activated", false, SendMessageOptions.DontRequireReceiver);
+                    WindowChanged();
                 }
                 else
                 {
@@ -427,7 +435,7 @@ public class UIController : MonoBehaviour
     {
         // An enemy id is mapped to its icon id before the bundle lookup.
         if (TeamData.enemies.ContainsKey(id))
-            id = TeamData.enemies[id].playerIconID;
+            id = ((Dictionary<int, PlayerData>)TeamData.enemies)[id].playerIconID;
 
         Sprite sprite = AssetBundleLoader.GetPlayerIcon(id, bigPortrait);
         if (sprite == null)
@@ -521,6 +529,16 @@ public class UIController : MonoBehaviour
     public Sprite GetGoldIcon()
     {
         return goldIcon;
+    }
+
+    public Sprite GetXpIcon()
+    {
+        return xpIcon;
+    }
+
+    public Sprite GetWarIcon()
+    {
+        return warIcon;
     }
 
     public Color GetColor(PlayerData.PlayerColor type)
@@ -718,6 +736,12 @@ public class UIController : MonoBehaviour
             }
             LoadMatch("Match");
         }
+    }
+
+    void WindowChanged()
+    {
+        if (OnWindowChanged != null)
+            OnWindowChanged(CurrentScreen.tag);
     }
 
     public static void OnPlayClick()

@@ -88,6 +88,7 @@ namespace Welradex.Controller
         public TeamView Team2;
 
         public event Action MatchInitialized;
+        public event Action<Side> GoalHappened;
 
 
         public BallView BallView;
@@ -196,9 +197,9 @@ namespace Welradex.Controller
             // writes to whatever instance is current.
             Instance = this;
 
-			// Area values are taken as 1-based into Enviroments, so Area.NULL falls back to the
+			// Area values are taken as 1-based into Enviroments, so Undefined falls back to the
 			// first entry and any other area uses index Area-1.
-			var env = LevelInfo.Current.Area == Area.NULL ? Enviroments[0]: Enviroments[(int)LevelInfo.Current.Area-1];
+			var env = LevelInfo.Current.Area == LevelInfo.AreaType.Undefined ? Enviroments[0]: Enviroments[(int)LevelInfo.Current.Area-1];
 
             // Only logs; Init still runs afterwards, so null teams still reach the Team
             // constructors.
@@ -874,6 +875,7 @@ namespace Welradex.Controller
                 {
                     case GameStates.Goal:
                         EffectsController.PlayGoalEffect();
+                        if (GoalHappened != null) GoalHappened(Match.LastGoalMaker.Team.Side);
                         var goalTeam1PlayerView = Team1.PlayersView.SingleOrDefault(f => f.FootballerModel == Match.LastGoalMaker);
                         var goalTeam2PlayerView = Team2.PlayersView.SingleOrDefault(f => f.FootballerModel == Match.LastGoalMaker);
 
@@ -927,7 +929,7 @@ namespace Welradex.Controller
                 return;
             }
 
-            if (GameState == GameStates.NULL)
+            if (GameState == GameStates.StartGame)
             {
                 // At kickoff the field regions are flipped vertically at random, and direction
                 // follows whoever has the ball.
@@ -944,7 +946,7 @@ namespace Welradex.Controller
                 }
             }
 
-            if (GameState == GameStates.NULL)
+            if (GameState == GameStates.StartGame)
             {
                 PlaySetupToStartState();
             }

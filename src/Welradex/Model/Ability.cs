@@ -455,7 +455,7 @@ namespace Welradex.Model
 
         public static Ability MakeBirdAbility(Footballer bird, PlayerData.PlayerSkill abilityData, float cd = 0, float deactivateTime = 8)
         {
-            var ability = new OverTimeAbilityDecorator(bird, new ChangeTeamParametersAbility(bird, true, HeroParameters.Endurance, ChangeParameterDirection.Decrease, negativeEffect:true), deactivateTime, true, 1)
+            var ability = new OverTimeAbilityDecorator(bird, new ChangeTeamParametersAbility(bird, true, HeroParameters.Endurance, ChangeParameterDirection.Decrease), deactivateTime, true, 1)
             {
                 AbilityData = abilityData,
                 Cooldown = cd,
@@ -463,6 +463,18 @@ namespace Welradex.Model
             };
             ability.SoundName = BirdAbilitySound;
 
+            return ability;
+        }
+
+        public static Ability MakeBirdPassiveAbility(Footballer bird, PlayerData.PlayerSkill abilityData)
+        {
+            // A teammate who loses a duel gets more might until the next teammate loses one.
+            var ability = new TempChangeLoserMight(bird, false, ChangeParameterDirection.Increase)
+            {
+                AbilityData = abilityData,
+                NeedToBeAppliedManually = true
+            };
+            ability.MightChanged += ability.OnPassiveApplied;
             return ability;
         }
 
@@ -590,8 +602,8 @@ namespace Welradex.Model
                                   Cooldown = cd,
                               };
             ability.Add(new GkHpPercentAbility(acolyte, -0.2f, false));
-            ability.Add(new OverTimeAbilityDecorator(acolyte, new ChangeTeamParametersAbility(acolyte, false, HeroParameters.Endurance, ChangeParameterDirection.Increase, filter: teamFilter, negativeEffect: true), 10, false, 1));
-            ability.Add(new DeactivatingWithTimeAbilityDecorator(acolyte, new ChangeTeamParametersAbility(acolyte, false, HeroParameters.Might, ChangeParameterDirection.Increase, useBalanceSeparation:true,  filter: selfFilter) { ValueMultiplier = 0.1f }, 10));
+            ability.Add(new OverTimeAbilityDecorator(acolyte, new ChangeTeamParametersAbility(acolyte, false, HeroParameters.Endurance, ChangeParameterDirection.Increase, filter: teamFilter), 10, false, 1));
+            ability.Add(new DeactivatingWithTimeAbilityDecorator(acolyte, new ChangeTeamParametersAbility(acolyte, false, HeroParameters.Might, ChangeParameterDirection.Increase, filter: selfFilter) { ValueMultiplier = 0.1f }, 10));
             ability.SoundName = AcolyteAbilitySound;
 
             return ability;
@@ -652,6 +664,18 @@ namespace Welradex.Model
             // Ability must already be built.
             inferno.Ability.Applied += a => ability.Apply();
             inferno.Ability.Disabled += a => ability.Deactivate();
+            return ability;
+        }
+
+        public static Ability MakeBansheeAbility(Footballer banshee, float duration, PlayerData.PlayerSkill abilityData, float cd = 0)
+        {
+            // Blocks the enemy heroes' abilities for the duration.
+            var ability = new DeactivatingWithTimeAbilityDecorator(banshee, new BlockAbility(banshee, true), duration, true)
+            {
+                AbilityData = abilityData,
+                Cooldown = cd
+            };
+            ability.SoundName = BansheeAbilitySound;
             return ability;
         }
 
@@ -742,7 +766,7 @@ namespace Welradex.Model
                               };
             var simpleAbility = new ChangeTeamParametersAbility(frank, true, HeroParameters.Endurance, ChangeParameterDirection.Decrease, filter: filterDef);
             ability.Add(simpleAbility);
-            ability.Add(new DeactivatingWithTimeAbilityDecorator(frank, new ChangeTeamParametersAbility(frank, false, HeroParameters.Regen, ChangeParameterDirection.Increase, useBalanceSeparation:true, filter: filterMid), 3));
+            ability.Add(new DeactivatingWithTimeAbilityDecorator(frank, new ChangeTeamParametersAbility(frank, false, HeroParameters.Regen, ChangeParameterDirection.Increase, filter: filterMid), 3));
             var collectDemageDecorator = new CombatCompleteAbilityDecorator(frank, ability)
             {
                 AbilityData = abilityData
@@ -838,7 +862,7 @@ namespace Welradex.Model
                 }
                 return new[] {f.Team.Footballers.FirstOrDefault(footballer => footballer.Endurance == 0)};
             };
-            var ability = new DeactivatingWithTimeAbilityDecorator(barbarian, new ChangeTeamParametersAbility(barbarian, true, HeroParameters.Regen, ChangeParameterDirection.Decrease, true), time: 10, negativeEffect:true)
+            var ability = new DeactivatingWithTimeAbilityDecorator(barbarian, new ChangeTeamParametersAbility(barbarian, true, HeroParameters.Regen, ChangeParameterDirection.Decrease, true), 10)
                               {
                                   AbilityData = abilityData
                               };

@@ -6,6 +6,7 @@ namespace Welradex.Model
         /// Zero is Increase, so a default value reads as an increase.
         /// </summary>
         Increase = 0,
-        Decrease = 1
+        Decrease = 1,
+        Any = 2
     }
 }

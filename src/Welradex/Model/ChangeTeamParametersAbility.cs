@@ -52,7 +52,7 @@ namespace Welradex.Model
         /// <param name="filter">A condition that all hero conditions must follow.</param>
         /// <param name="deactivateAfterApplied">True for only singletime applying ability.</param>
         public ChangeTeamParametersAbility(Footballer owner, bool isApplyingToEnemy,
-            HeroParameters parameters, ChangeParameterDirection direction, bool restoreAfterDisable,
+            HeroParameters parameters, ChangeParameterDirection direction, bool restoreAfterDisable = false,
             Func<Footballer, Footballer[]> filter = null, bool deactivateAfterApplied = false)
             : base(owner, isApplyingToEnemy, filter, deactivateAfterApplied)
         {

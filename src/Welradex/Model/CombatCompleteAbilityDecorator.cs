@@ -10,11 +10,11 @@ namespace Welradex.Model
     {
         private bool isApplyOnWin;
 
-        public CombatCompleteAbilityDecorator(Footballer owner, Ability ability, bool applyOnWin,
-            bool isApplyingToEnemy, Func<Footballer, Footballer[]> filter = null)
+        public CombatCompleteAbilityDecorator(Footballer owner, Ability ability, bool won = false,
+            bool isApplyingToEnemy = false, Func<Footballer, Footballer[]> filter = null)
             : base(owner, ability, isApplyingToEnemy, filter)
         {
-            isApplyOnWin = applyOnWin;
+            isApplyOnWin = won;
         }
 
         public override bool Apply()

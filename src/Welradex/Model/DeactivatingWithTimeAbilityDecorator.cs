@@ -11,7 +11,7 @@ namespace Welradex.Model
         private float time;
 
         public DeactivatingWithTimeAbilityDecorator(Footballer owner, Ability ability, float deactivateTime, 
-            bool isApplyingToEnemy, bool deactivateWithAbility = false)
+            bool isApplyingToEnemy = false, bool deactivateWithAbility = false)
             : base(owner, ability, isApplyingToEnemy)
         {
             Duration = deactivateTime;

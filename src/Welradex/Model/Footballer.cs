@@ -18,6 +18,7 @@ namespace Welradex.Model
         public event Action<float> HpChanged;
         public event Action<float> ReflectedHpChanged;
         public event Action<bool> CombatComplete;
+        public event CombatDelegate CombatEvent;
         public event Action<Footballer, Footballer> Passed;
         public bool Frozen;
         public bool FrozenAbilityCd;
@@ -532,6 +533,9 @@ namespace Welradex.Model
                     win = false;
                 }
             }
+            // Handlers may change the result and the winner's hp change before they are used.
+            float deltaHp = win ? -enemy.Might : -Might;
+            OnCombatEvent(enemy, ref win, ref deltaHp);
             // The loser of a duel takes damage equal to the winner's Might, and the ball goes to
             // the defender when the attacker loses.
             if (!win)
@@ -539,7 +543,7 @@ namespace Welradex.Model
                 Match.Instance.LastWinner = enemy;
                 HasBall = false;
                 enemy.HasBall = true;
-                enemy.AddHp(-Might);
+                enemy.AddHp(deltaHp);
             }
             else
             {
@@ -548,7 +552,7 @@ namespace Welradex.Model
                 {
                     Match.Instance.LastGoalMaker = this;
                 }
-                AddHp(-enemy.Might);
+                AddHp(deltaHp);
             }
 
             OnCombatComplete(win);
@@ -567,6 +571,12 @@ namespace Welradex.Model
             OnPassed(this, footballer);
             HasBall = false;
             footballer.HasBall = true;
+        }
+
+        public void OnCombatEvent(Footballer enemy, ref bool win, ref float deltaHp)
+        {
+            var handler = CombatEvent;
+            if (handler != null) handler(enemy, ref win, ref deltaHp);
         }
 
         public void OnCombatComplete(bool win)

@@ -21,11 +21,11 @@ namespace Welradex.Model
                 return;
             }
 
-            var debugSide = Abilities[0].IsApplyingToEnemy ? ImpaktSides.Enemy : ImpaktSides.Our;
+            var debugSide = Abilities[0].IsApplyingToEnemy ? ImpaktSides.Enemy : ImpaktSides.Ally;
 
             // Our fires on a save by the author's goalkeeper. Enemy fires on a save by the
             // opposing goalkeeper.
-            if ((debugSide == ImpaktSides.Our && gk.Team == Author.Team) ||
+            if ((debugSide == ImpaktSides.Ally && gk.Team == Author.Team) ||
                 (debugSide == ImpaktSides.Enemy && gk.Team.EnemyTeam == Author.Team))
             {
                 Apply();

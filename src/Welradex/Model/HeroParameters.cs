@@ -12,6 +12,7 @@ namespace Welradex.Model
 		Regen = 2,
 		Might = 4,
 		Magic = 8,
-		MaxEndurance = 16
+		MaxEndurance = 16,
+		GatesHp = 32
 	}
 }

@@ -17,11 +17,11 @@ namespace Welradex.Model
         public Team Team1 { get; private set; }
         public Team Team2 { get; private set; }
 
-        private Footballer CurrentFootballer { get { return CurrentTeam.CurrentFootballer; } }
+        protected Footballer CurrentFootballer { get { return CurrentTeam.CurrentFootballer; } }
         /// <summary>
         /// Team2 counts as current whenever Team1 lacks the ball.
         /// </summary>
-        private Team CurrentTeam { get { return Team1.HasBall ? Team1 : Team2; } }
+        protected Team CurrentTeam { get { return Team1.HasBall ? Team1 : Team2; } }
 
         public Footballer LastWinner { get; set; }
         public Footballer LastGoalMaker = null;
@@ -31,7 +31,7 @@ namespace Welradex.Model
         public event Action GameStateChanged;
 
         private bool isStarted;
-        private Footballer CurrentEnemyFootballer;
+        protected Footballer CurrentEnemyFootballer;
 
         public Match(Team team1, Team team2)
         {
@@ -80,11 +80,11 @@ namespace Welradex.Model
 
         private bool flip = true;
 
-        public void GetNextStep()
+        public virtual void GetNextStep()
         {
-            if(Welradex.Controller.GameController.GameState == GameStatesEnum.GameNewLevel)
+            if(Welradex.Controller.GameController.GameState == GameStates.StartGame)
             {
-                // Swaps attacker and defender slots while the game controller is in GameNewLevel.
+                // Swaps attacker and defender slots at each kickoff (the StartGame state).
                 flip = !flip;
             }
             Footballer footballer;
@@ -144,8 +144,8 @@ namespace Welradex.Model
                         enemyTeam.GetFootballer(defSupport));
                     CurrentEnemyFootballer = enemy;
                     GameState = enemy.Role == PlayerData.PlayerType.Goalkeeper
-                        ? GameStates.S3CA
-                        : GameStates.S3BA;
+                        ? GameStates.S9
+                        : GameStates.S8;
                     break;
                 case GameStates.S4:
                     footballer = CurrentTeam.GetFootballer(defender);

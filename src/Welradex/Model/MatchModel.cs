@@ -28,15 +28,15 @@ namespace Welradex.Model
 
         public override void GetNextStep()
         {
-            if (GameController.GameState == GameState.start)
+            if (GameController.GameState == GameStates.StartGame)
                 flip = !flip;
 
             Footballer fbEnemy;
 
-            PlayersInMatch whoCreatesDefPosition = flip ? PlayersInMatch.LeftMidField : PlayersInMatch.RightMidField;
-            PlayersInMatch whoDefendsPosition = flip ? PlayersInMatch.RightMidField: PlayersInMatch.LeftMidField;
-            PlayersInMatch whoWitGK = flip ? PlayersInMatch.Center : PlayersInMatch.Center2;
-            PlayersInMatch whoWithoutGK = flip ? PlayersInMatch.Center2 : PlayersInMatch.Center;
+            PlayersInMatch whoCreatesDefPosition = flip ? PlayersInMatch.forward_1 : PlayersInMatch.forward_2;
+            PlayersInMatch whoDefendsPosition = flip ? PlayersInMatch.forward_2: PlayersInMatch.forward_1;
+            PlayersInMatch whoWitGK = flip ? PlayersInMatch.defender_1 : PlayersInMatch.defender_2;
+            PlayersInMatch whoWithoutGK = flip ? PlayersInMatch.defender_2 : PlayersInMatch.defender_1;
             switch (GameState)
             {
                 case GameStates.StartGame:
@@ -143,12 +143,12 @@ namespace Welradex.Model
                     // team's share exceeds 0.5 + Threshold. Both values reset to 0 otherwise.
                     // Score is already incremented here, so the denominator is at least 1.
                     // Example: 3–1 gives 0.75 for Team1.
-                    if ((float) Team1.Score/(Team1.Score + Team2.Score) > 0.5f + Match.Threshold)
+                    if ((float) Team1.Score/(Team1.Score + Team2.Score) > 0.5f + Threshold)
                     {
                         Team1.InitiativeKoef -= 0.05f;
                         Team2.InitiativeKoef += 0.05f;
                     }
-                    else if ((float) Team2.Score/(Team1.Score + Team2.Score) > 0.5f + Match.Threshold)
+                    else if ((float) Team2.Score/(Team1.Score + Team2.Score) > 0.5f + Threshold)
                     {
                         Team2.InitiativeKoef -= 0.05f;
                         Team1.InitiativeKoef += 0.05f;

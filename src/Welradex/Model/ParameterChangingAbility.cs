@@ -12,7 +12,7 @@ namespace Welradex.Model
         private ChangeParameterDirection direction;
 
         public ParameterChangingAbility(Footballer owner, HeroParameters parameters, 
-            ChangeParameterDirection dir, bool isApplyingToEnemy, 
+            ChangeParameterDirection dir, bool isApplyingToEnemy = false, 
             Func<Footballer, Footballer[]> filter = null)
             : base(owner, isApplyingToEnemy, filter)
         {

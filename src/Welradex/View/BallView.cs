@@ -170,8 +170,8 @@ namespace Welradex.View
             }
             else
             {
-                // No pass is animated in the None state, and no sound plays.
-                if (GameController.GameState == GameStates.None)
+                // No pass is animated in the StartGame state, and no sound plays.
+                if (GameController.GameState == GameStates.StartGame)
                 {
                     return;
                 }
@@ -189,7 +189,7 @@ namespace Welradex.View
 
             // The ball starts 50 units above the middle of the receiver's goal area and falls
             // toward the receiver.
-            transform.position = player.TeamView.GatesRect.center + Vector3.up * 50;
+            transform.position = new Vector3(player.TeamView.GatesRect.center.x, 0, player.TeamView.GatesRect.center.y) + Vector3.up * 50;
 
             isPlayingAnimation = true;
             int counter = 0;
@@ -323,7 +323,7 @@ namespace Welradex.View
 
 
             Vector3 from = Owner.transform.position;
-            Vector3 to = Owner.TeamView.EnemyTeamView.GatesRect.center + verticalOffset;
+            Vector3 to = new Vector3(Owner.TeamView.EnemyTeamView.GatesRect.center.x, 0, Owner.TeamView.EnemyTeamView.GatesRect.center.y) + verticalOffset;
 
             IsPlayingPass = true;
             StartCoroutine(PlayGoalKickCoroutine(from, to));
@@ -481,9 +481,9 @@ namespace Welradex.View
             {
                 PlayGoalKick();
             }
-            else if (GameController.GameState == GameStates.None || GameController.GameState == GameStates.S1)
+            else if (GameController.GameState == GameStates.StartGame || GameController.GameState == GameStates.S1)
             {
-                // In None and S1 the ball is held at the pitch origin, raised by its radius.
+                // In StartGame and S1 the ball is held at the pitch origin, raised by its radius.
                 transform.position = verticalOffset;
             }
             else if (Owner.Role != PlayerData.PlayerType.Goalkeeper && !isPlayingAnimation)

@@ -1,0 +1,26 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Result picture shown at the end of a match: the victory or the defeat sprite.
+/// </summary>
+public class MatchResultsWnd : MonoBehaviour
+{
+    public Image ResultImage;
+    public Sprite VictorySprite;
+    public Sprite DefeatSprite;
+
+    public bool IsVictory { get; private set; }
+
+    public void SetToVictory()
+    {
+        IsVictory = true;
+        ResultImage.sprite = VictorySprite;
+    }
+
+    public void SetToDefeat()
+    {
+        IsVictory = false;
+        ResultImage.sprite = DefeatSprite;
+    }
+}
