@@ -42,6 +42,18 @@ public class AsyncLoader : MonoBehaviour
         // Low priority favours smooth frames over load speed during background loading.
         Application.backgroundLoadingPriority = ThreadPriority.Low;
 
+        // A loader made by LoadLevel, with no prefab in the scene, gets blank UI in its place.
+        if (transform.Find("Parent") == null)
+        {
+            Transform parent = new GameObject("Parent").transform;
+            parent.SetParent(transform);
+            new GameObject("Image", typeof(Image)).transform.SetParent(parent);
+            new GameObject("Text", typeof(Text)).transform.SetParent(parent);
+            new GameObject("Image").transform.SetParent(transform);
+            ClosedGates = new GameObject("Gates", typeof(GatesOpenClose)).GetComponent<GatesOpenClose>();
+            ClosedGates.transform.SetParent(transform);
+        }
+
         parentLoadingImg = transform.Find("Parent").gameObject;
         screenSaver = transform.Find("Image").gameObject;
         loadingImg = parentLoadingImg.transform.Find("Image").GetComponent<Image>();
