@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
@@ -55,6 +56,37 @@ namespace Game.Tests
         {
             new GameObject("ServerSide").AddComponent<ServerSide>();
             Assert.True(RunUntil(() => EngineHost.RequestedLevel == "Main"), "the game did not ask for Main");
+        }
+
+        /// <summary>
+        /// A component as its prefab would hold it: each empty inspector slot for a component or a
+        /// GameObject gets a blank child (missing art stays null); Awake runs after that.
+        /// </summary>
+        public static T Prefab<T>(Transform parent = null) where T : Component
+        {
+            GameObject go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            go.transform.SetParent(parent);
+            T c = go.AddComponent<T>();
+            for (Type t = typeof(T); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(c) as UnityEngine.Object != null)
+                        continue;
+                    if (f.FieldType == typeof(GameObject))
+                        f.SetValue(c, Child(go, f.Name, null));
+                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
+                        f.SetValue(c, Child(go, f.Name, f.FieldType).GetComponent(f.FieldType));
+                }
+            go.SetActive(true);
+            return c;
+        }
+
+        static GameObject Child(GameObject parent, string name, Type type)
+        {
+            GameObject child = type == null ? new GameObject(name) : new GameObject(name, type);
+            child.transform.SetParent(parent.transform);
+            return child;
         }
 
         public void Dispose()
