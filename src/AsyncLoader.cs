@@ -49,6 +49,7 @@ public class AsyncLoader : MonoBehaviour
             parent.SetParent(transform);
             new GameObject("Image", typeof(Image)).transform.SetParent(parent);
             new GameObject("Text", typeof(Text)).transform.SetParent(parent);
+            new GameObject("Version", typeof(Text)).transform.SetParent(parent);
             new GameObject("Image").transform.SetParent(transform);
             ClosedGates = new GameObject("Gates", typeof(GatesOpenClose)).GetComponent<GatesOpenClose>();
             ClosedGates.transform.SetParent(transform);

@@ -1,4 +1,10 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
 using UnityEngine;
+using XControls.Xml;
 using Xunit;
 
 namespace Game.Tests
@@ -12,6 +18,61 @@ namespace Game.Tests
             {
                 host.Boot();
                 Assert.True(TeamData.IsInitServerData);
+                Assert.Equal((string)host.State.Player.Element("Nickname"), TeamData.UserName);
+                Assert.Equal("Free chests left:", (string)GameLanguage.GetText("chest_free_remain"));
+                var team = host.State.Auth.Element("PlayerHeroes").Elements().Where(h => (bool)h.Element("InTeam")).Select(h => (int)h.Element("Id"));
+                Assert.Equal(team, TeamData.TeamPlayers().Select(p => p.ID));
+                Assert.Equal(host.State.Auth.Element("Missions").Elements().Count(), TeamData.levels.Values.Sum(c => c.missions.Length));
+                foreach (XElement item in host.State.Auth.Element("Items").Elements())
+                    Assert.Equal(host.State.Count((int)item.Element("Id")), TeamData.items[(int)item.Element("Id")].Count);
+            }
+        }
+
+        [Fact]
+        public void SecondStartTakesTheCachedLanguageFile()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                string cached = Path.Combine(host.DataPath, "EN.lang");
+                File.WriteAllText(cached, File.ReadAllText(cached).Replace("Free chests left:", "Cached chests"));
+
+                GameHost.Restart();
+                host.Boot();
+                Assert.Equal("Cached chests", (string)GameLanguage.GetText("chest_free_remain"));
+            }
+        }
+
+        [Fact]
+        public void StaleTokenIsRenewedAndTheRequestSentAgain()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                // The server forgets the tokens it handed out (as after its restart).
+                lock (host.State)
+                    ((HashSet<string>)typeof(GameServer.GameState).GetField("tokens", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.State)).Clear();
+
+                bool answered = false;
+                string error = "none";
+                ServerSide.GetServerSide().RenameNickName("Renamed", (XMLParser resp, string err) => { answered = true; error = err; });
+                Assert.True(GameHost.RunUntil(() => answered));
+                Assert.Null(error);
+                Assert.Equal("Renamed", (string)host.State.Player.Element("Nickname"));
+            }
+        }
+
+        [Fact]
+        public void FailedSignInShowsTheErrorAndQuits()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Server.StopAsync().Wait();
+                new GameObject("ServerSide").AddComponent<ServerSide>();
+                Assert.True(GameHost.RunUntil(() => EngineHost.QuitRequested));
+                Assert.True(ServerSide.IsAutorizedError);
+                Assert.True(Time.time > 5);
+                Assert.Null(EngineHost.RequestedLevel);
             }
         }
     }

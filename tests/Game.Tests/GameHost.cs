@@ -35,7 +35,21 @@ namespace Game.Tests
             State = (GameServer.GameState)Server.Services.GetService(typeof(GameServer.GameState));
             HttpClient.DefaultProxy = new WebProxy(url);
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
+            Restart();
+        }
+
+        /// <summary>
+        /// A new start of the program: a fresh engine, and the boot's static state as a new process
+        /// has it (no language, no loaded files or maps, no level loading).
+        /// </summary>
+        public static void Restart()
+        {
             EngineHost.Reset();
+            typeof(GameLanguage).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            foreach (string name in new[] { "bundles", "xmls" })
+                ((System.Collections.IDictionary)typeof(AssetBundleLoader).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            ((System.Collections.IList)typeof(MapGen).GetField("maps_struct", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            AsyncLoader.isLoading = false;
         }
 
         /// <summary>Runs frames until done() holds; false when it never did.</summary>
@@ -59,26 +73,39 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A component as its prefab would hold it: each empty inspector slot for a component or a
-        /// GameObject gets a blank child (missing art stays null); Awake runs after that.
+        /// A component as its prefab would hold it: setup wires the slots that point elsewhere in
+        /// the prefab, then each other empty inspector slot for a component or a GameObject gets a
+        /// blank child (missing art stays null); Awake runs after that.
         /// </summary>
-        public static T Prefab<T>(Transform parent = null) where T : Component
+        public static T Prefab<T>(Transform parent = null, Action<T> setup = null) where T : Component
         {
             GameObject go = new GameObject(typeof(T).Name);
             go.SetActive(false);
             go.transform.SetParent(parent);
             T c = go.AddComponent<T>();
-            for (Type t = typeof(T); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+            if (setup != null)
+                setup(c);
+            Fill(c);
+            go.SetActive(true);
+            return c;
+        }
+
+        /// <summary>Gives each empty inspector slot of c a blank child, as Prefab does (for a part of a prefab).
+        /// A [HideInInspector] field is no slot: the code sets it.</summary>
+        public static T Fill<T>(T c) where T : Component
+        {
+            for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(c) as UnityEngine.Object != null)
+                    if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetCustomAttribute<HideInInspector>() != null || f.GetValue(c) as UnityEngine.Object != null)
                         continue;
-                    if (f.FieldType == typeof(GameObject))
-                        f.SetValue(c, Child(go, f.Name, null));
+                    if (f.FieldType.IsArray && f.GetValue(c) == null)
+                        f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    else if (f.FieldType == typeof(GameObject))
+                        f.SetValue(c, Child(c.gameObject, f.Name, null));
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
-                        f.SetValue(c, Child(go, f.Name, f.FieldType).GetComponent(f.FieldType));
+                        f.SetValue(c, Child(c.gameObject, f.Name, f.FieldType).GetComponent(f.FieldType));
                 }
-            go.SetActive(true);
             return c;
         }
 
@@ -93,7 +120,8 @@ namespace Game.Tests
         {
             EngineHost.Reset();
             Server.StopAsync().Wait();
-            Directory.Delete(DataPath, true);
+            if (Directory.Exists(DataPath))
+                Directory.Delete(DataPath, true);
         }
     }
 }
