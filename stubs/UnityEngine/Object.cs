@@ -112,18 +112,28 @@ namespace UnityEngine
             return original is GameObject ? clone : map[original];
         }
 
-        // Copies the fields that game code declares, shallowly; references into the cloned tree point at the clones,
-        // and events come without the listeners added at run time.
+        // Copies the serialized fields that game code declares (public or SerializeField), shallowly; references into
+        // the cloned tree, also in arrays, point at the clones, and events come without the listeners added at run time.
         static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
         {
             for (Type type = from.GetType(); type != null && !EngineHost.IsCoreType(type); type = type.BaseType)
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
+                    if (!field.IsPublic && !field.IsDefined(typeof(SerializeField)) || field.IsNotSerialized)
+                        continue;
                     object value = field.GetValue(from);
                     Object target;
                     if (value is Object && map.TryGetValue((Object)value, out target))
                         value = target;
+                    else if (value is Object[])
+                    {
+                        Object[] items = (Object[])((Object[])value).Clone();
+                        for (int i = 0; i < items.Length; i++)
+                            if ((object)items[i] != null && map.TryGetValue(items[i], out target))
+                                items[i] = target;
+                        value = items;
+                    }
                     else if (value is Events.UnityEventBase)
                         value = ((Events.UnityEventBase)value).CloneWithoutListeners();
                     field.SetValue(to, value);

@@ -111,8 +111,10 @@ namespace Game.Tests
 
         static GameObject Child(GameObject parent, string name, Type type)
         {
-            GameObject child = type == null ? new GameObject(name) : new GameObject(name, type);
+            GameObject child = new GameObject(name);
             child.transform.SetParent(parent.transform);
+            if (type != null)
+                child.AddComponent(type);
             return child;
         }
 
