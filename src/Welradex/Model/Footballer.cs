@@ -372,7 +372,7 @@ namespace Welradex.Model
                         PassiveAbility = Ability.MakeReaperPassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.FwSpooPumpkinPassiveSkill:
-                        PassiveAbility = Ability.MakePumpkinAbility(this, pair.Value, 0f);
+                        PassiveAbility = Ability.MakePumpkinPassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.DfSpooSkeletonPassiveSkill:
                         PassiveAbility = Ability.MakeSkeletonPassiveAbility(this, pair.Value);
@@ -402,19 +402,17 @@ namespace Welradex.Model
                         PassiveAbility = Ability.MakeYetiPassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.DfNorthShamanPassiveSkill:
-                        PassiveAbility = Ability.MakePumpkinPassiveAbility(this, pair.Value);
+                        PassiveAbility = Ability.MakeShamanPassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.FwNorthOwlPassiveSkill:
+                        PassiveAbility = Ability.MakeOwlPassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.GkNorthWalrusPassiveSkill:
                         PassiveAbility = Ability.MakeWalrusPassiveAbility(this, pair.Value);
                         break;
                 }
                
-                // Runs after every skill, not only those that set Ability, so a later skill
-                // (including a passive one) rewrites the earlier Ability's AbilityData and
-                // CostInMana.
-                if(Ability != null)
+                if(Ability != null && pair.Value.effect == PlayerSkillEffect.Active)
                 {
                     Ability.AbilityData = pair.Value;
                     Ability.CostInMana = pair.Value.skill.N;

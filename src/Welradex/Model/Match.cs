@@ -132,11 +132,11 @@ namespace Welradex.Model
                     break;
                 case GameStates.S3B:
                     win = CurrentFootballer.Combat(CurrentEnemyFootballer);
-                    GameState = win ? GameStates.Goal : GameStates.S9;
+                    GameState = win ? GameStates.Goal : GameStates.S4;
                     break;
                 case GameStates.S3C:
                     win = CurrentFootballer.Combat(CurrentEnemyFootballer);
-                    GameState = win ? GameStates.Goal : GameStates.S9;
+                    GameState = win ? GameStates.Goal : GameStates.S4;
                     break;
                 case GameStates.S3A:
                     enemyTeam = CurrentFootballer.Team.EnemyTeam;
@@ -183,11 +183,11 @@ namespace Welradex.Model
                     break;
                 case GameStates.S8:
                     win = CurrentFootballer.Combat(CurrentEnemyFootballer);
-                    GameState = win ? GameStates.Goal : GameStates.S9;
+                    GameState = win ? GameStates.Goal : GameStates.S4;
                     break;
                 case GameStates.S9:
                     win = CurrentFootballer.Combat(CurrentEnemyFootballer);
-                    GameState = win ? GameStates.Goal : GameStates.S9;
+                    GameState = win ? GameStates.Goal : GameStates.S4;
                     break;
                 case GameStates.Goal:
                     // The conceding team, found through the winner's LastEnemy, kicks off from the
