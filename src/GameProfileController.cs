@@ -179,7 +179,7 @@ public class GameProfileController : MonoBehaviour
 				// TeamMinXP), e.g. (150 - 100) / (200 - 100) = 0.5.
 				var xp = ((float)TeamData.TeamXP - (float)TeamData.TeamMinXP)/((float)TeamData.TeamMaxXP-(float)TeamData.TeamMinXP);
 				xp_progress.Progress = xp;
-				imgLevelXPText.text = TeamData.TeamXP + "/" + TeamData.TeamMaxXP;
+				imgLevelXPText.text = TeamData.CurrentLevelMinXP + "/" + TeamData.CurrentLevelMaxXP;
 				imgLevelText.text = TeamData.TeamLevel.ToString();
 				userName.text = TeamData.UserName;
 					userID.text = "ID: "+TeamData.UserID;

@@ -230,11 +230,10 @@ public class ItemInfo {
         }
         if (node["Effects"] != null)
         {
-            // The array is created empty of values only on the first update. Later updates keep
-            // the existing array and length.
+            // The array is created empty on the first update; effects not seen before are appended.
             if (effects == null)
-                _effects = new ItemValue<PlayerStatEffect, int>[node["Effects"].ChildNodes.Count];
-            for (int i = 0; i < effects.Length; ++i)
+                _effects = new ItemValue<PlayerStatEffect, int>[0];
+            for (int i = 0; i < node["Effects"].ChildNodes.Count; ++i)
             {
                 XmlParserNode effectNode = node["Effects"][i];
                 if (effectNode.Name != "Effect")
@@ -256,10 +255,10 @@ public class ItemInfo {
                     else
                     {
                         int? c = null;
-                        if (effectNode["Count"] != null)
+                        if (effectNode.Attributes["Count"] != null)
                             c = effectNode.GetValue<int>("Count");
                         int? p = null;
-                        if (effectNode["Price"] != null)
+                        if (effectNode.Attributes["Price"] != null)
                             p = effectNode.GetValue<int>("Price");
 
                         // The effect id stays the same, and only the count and price present in
@@ -277,13 +276,13 @@ public class ItemInfo {
             {
                 XmlParserNode sellPrice = node["SellPrice"];
                 int? itemID = null;
-                if (sellPrice["ItemId"] != null)
+                if (sellPrice.Attributes["ItemId"] != null)
                     itemID = sellPrice.GetValue<int>("ItemId");
                 int? itemCount = null;
-                if (sellPrice["Count"] != null)
+                if (sellPrice.Attributes["Count"] != null)
                     itemCount = sellPrice.GetValue<int>("Count");
                 int? price = null;
-                if (sellPrice["Price"] != null)
+                if (sellPrice.Attributes["Price"] != null)
                     price = sellPrice.GetValue<int>("Price");
 
                 sell_cost.UpdateValue(itemID, itemCount, price);
