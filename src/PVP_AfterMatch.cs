@@ -21,8 +21,8 @@ public class PVP_AfterMatch : MonoBehaviour {
 
 	void Start () {
 		// The round number is the number of games played so far, wins plus losses.
-		roundTitle.text = string.Format(GameLanguage.GetText("round_n").ToString(), (PVP_LeagueData.PvpSession.WinCount + PVP_LeagueData.PvpSession.LossCount));
-	    getRewTextBtn.text = (PVP_LeagueData.PvpRewards.currentItems == null || PVP_LeagueData.PvpRewards.currentItems.Length == 0) ? GameLanguage.GetText("leave").ToString() : GameLanguage.GetText("getreward").ToString();
+		roundTitle.text = string.Format((string)GameLanguage.GetText("round_n"), (PVP_LeagueData.PvpSession.WinCount + PVP_LeagueData.PvpSession.LossCount));
+	    getRewTextBtn.text = (PVP_LeagueData.PvpRewards.currentItems == null || PVP_LeagueData.PvpRewards.currentItems.Length == 0) ? (string)GameLanguage.GetText("leave") : (string)GameLanguage.GetText("getreward");
         
 
 		gerbWinText.text = PVP_LeagueData.PvpSession.WinCount.ToString();

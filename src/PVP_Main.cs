@@ -59,7 +59,8 @@ public class PVP_Main : MonoBehaviour
         {
             ServerSide.GetServerSide().PVP_Load((resp, error) =>
             {
-                if (resp != null)
+                // A network failure comes with an empty reply and "connecterror".
+                if (resp != null && error == null)
                 {
                     PVP_LeagueData.Init(resp);
 

@@ -116,20 +116,32 @@ namespace GameServer
             }
             else
                 PvpSession.SetAttributeValue("LossCount", A(PvpSession, "LossCount") + 1);
-            return Reply(SessionNode(), new XElement("PvpLeagues", league), PlayerNode());
+            var reply = Reply(SessionNode(), new XElement("PvpLeagues", league), PlayerNode());
+            // The third loss ends the session: the client goes to its end screen with no request of its own.
+            if (A(PvpSession, "LossCount") >= 3)
+                reply.Add(EndSession(), ChangedItems());
+            return reply;
         }
 
         /// <summary>
-        /// Gives what the session holds and ends it. The reply leaves PvpSession out: the client's
+        /// Ends the session on the player's request. The reply leaves PvpSession out: the client's
         /// session-end screen still reads the finished session's league and score change.
         /// </summary>
         XElement PvpSessionFinish(Args a)
         {
             var league = RunningLeague();
+            return Reply(EndSession(), ChangedItems(), PlayerNode(), new XElement("PvpLeagues", league));
+        }
+
+        /// <summary>
+        /// Gives what the session holds (as Rewards) and ends it.
+        /// </summary>
+        XElement EndSession()
+        {
             var rewards = Give(PvpSession.Element("CurrentRewards").Elements().Where(r => A(r, "Count") > 0));
             PvpSession.ReplaceAll(new XAttribute("PvpLeagueId", 0), new XAttribute("WinCount", 0), new XAttribute("LossCount", 0), new XAttribute("ScoreDiff", 0));
             pvpMatchRunning = false;
-            return Reply(rewards, ChangedItems(), PlayerNode(), new XElement("PvpLeagues", league));
+            return rewards;
         }
 
         /// <summary>
