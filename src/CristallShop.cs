@@ -231,7 +231,7 @@ public class CristallShop : MonoBehaviour
 		// A product missing from skusList makes sku null, and building the request then throws.
 		var sku = Array.Find(skusList,(GoogleSkuInfo val)=>{return val.productId == purchase.productId;});
 		// The request is the product ID, currency, price and purchase token joined by commas.
-		ServerSide.GetServerSide().AndroidConfirmPayment(sku.productId+","+sku.currencyCode+","+sku.price+","+purchase.purchaseToken,(XMLParser resp, string error)=>
+		ServerSide.GetServerSide().AndroidConfirmPayment(sku.productId+","+sku.currencyCode+","+sku.price.ToString(System.Globalization.CultureInfo.InvariantCulture)+","+purchase.purchaseToken,(XMLParser resp, string error)=>
 		{
 			if(error != null)
 			{

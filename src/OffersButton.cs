@@ -13,6 +13,7 @@ public class OffersButton : MonoBehaviour {
 	        var diffTime = Helper.GetCurrentTimeLeft(TeamData.offersTimeLeft);
 
 	        if (diffTime.TotalSeconds > 0) {
+	            _setActive(true);
 	            timeRemainText.text = Helper.GetShortTimeString3(diffTime);
 	        } else {
                // When the cached time runs out, a later offer may still be live. Its end is taken
@@ -39,8 +40,7 @@ public class OffersButton : MonoBehaviour {
         foreach (var offer in offerItems) {
             var timeEnd = Helper.GetCurrentTimeLeft(offer.activeTimeLeft);
             if (timeEnd.TotalSeconds > 0) { //offer exists 
-                // The value is stored as hours, for example 90 minutes left becomes 1.5.
-                TeamData.offersTimeLeft = (float)(timeEnd.TotalMinutes / 60.0); //renew cached time end
+                TeamData.offersTimeLeft = offer.activeTimeLeft; //renew cached time end
                 return true;
             }
         }

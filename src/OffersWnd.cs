@@ -78,6 +78,7 @@ public class OffersWnd : MonoBehaviour {
             foreach (XControls.Xml.XmlParserNode itemNode in parser.MainNode["Ads"])
             {
                 offerItems.Add(new OfferItem(itemNode));
+                TeamData.completeAdsIds[itemNode.GetInnerTextValue<int>("Id")] = itemNode.GetValue<string>("ProductCode");
             }
         }
         TeamData.newOfferItems = offerItems;
@@ -128,7 +129,7 @@ public class OffersWnd : MonoBehaviour {
             }
             
         } else {
-            connectionText.text = GameLanguage.GetText("failed").ToString();
+            connectionText.text = (string)GameLanguage.GetText("failed");
             if (singleView == true)
             {
                 // On failure the single view removes itself entirely rather than showing an empty
@@ -208,7 +209,7 @@ public class OffersWnd : MonoBehaviour {
     //NOT_SUPPORTED
     void billingNotSupportedEvent(string error) {
         inConnection = false;
-        connectionText.text = GameLanguage.GetText("failed").ToString();
+        connectionText.text = (string)GameLanguage.GetText("failed");
     }
 
     //QUERY INVENTORY
@@ -231,7 +232,7 @@ public class OffersWnd : MonoBehaviour {
 
     void queryInventoryFailedEvent(string error) {
         inConnection = false;
-        connectionText.text = GameLanguage.GetText("failed").ToString();
+        connectionText.text = (string)GameLanguage.GetText("failed");
     }
 
     void purchaseSucceededEvent(GooglePurchase purchase) {
@@ -241,7 +242,7 @@ public class OffersWnd : MonoBehaviour {
         // confirmation.
         var curSkuInfo = Array.Find(skusList, (GoogleSkuInfo val) => { return val.productId == purchase.productId; });
         
-        ServerSide.GetServerSide().AndroidConfirmPayment(curSkuInfo.productId + "," + curSkuInfo.currencyCode + "," + curSkuInfo.price + "," + purchase.purchaseToken,
+        ServerSide.GetServerSide().AndroidConfirmPayment(curSkuInfo.productId + "," + curSkuInfo.currencyCode + "," + curSkuInfo.price.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + purchase.purchaseToken,
             (resp, error) => {
                 if (error != null) {
                     Debug.Log("error in purchase request " + error);

@@ -46,7 +46,7 @@ public class OffersWndOfferRenderer : MonoBehaviour
 
         // offer must be set before Start runs. OffersWnd assigns it right after Instantiate,
         // within the same frame.
-        titleText.text = GameLanguage.GetText(offer.title).ToString();
+        titleText.text = (string)GameLanguage.GetText(offer.title);
 
         if (offer.activeTimeLeft > 0) {
             timeBG.SetActive(true);
@@ -97,7 +97,7 @@ public class OffersWndOfferRenderer : MonoBehaviour
             return string.Empty;
         var diffTime = getDiffTime();        
         
-        return string.Format(GameLanguage.GetText("offer_time_format").ToString(), diffTime.Hours, diffTime.Minutes, diffTime.Seconds);
+        return string.Format((string)GameLanguage.GetText("offer_time_format"), diffTime.Hours, diffTime.Minutes, diffTime.Seconds);
     }
 
     IEnumerator LoadIcon() {     

@@ -473,7 +473,7 @@ public class QuestItemRenderer : MonoBehaviour
     {
 
         // Assumes both tooltip handlers were set by QuestsWnd before any pointer event arrives.
-        tooltipHandlerOpen((string)GameLanguage.GetText("tooltip_quest_0"));
+        tooltipHandlerOpen("tooltip_quest_0");
 
     }
 

@@ -241,7 +241,7 @@ public class StoreManager : MonoBehaviour
 		if (!isAd) {
 			// Payload is "productId,currencyCode,price,purchaseToken".
 			ServerSide.GetServerSide().AndroidConfirmPayment (
-				product.productId + "," + product.currencyCode + "," + product.price + "," + purchase.purchaseToken, 
+				product.productId + "," + product.currencyCode + "," + product.price.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + purchase.purchaseToken, 
 				(resp, error) => {
 					if(error != null) {
 						Debug.Log("StoreManager, ConfirmAdPayment error: " + error);
@@ -271,7 +271,7 @@ public class StoreManager : MonoBehaviour
 			}
 
 			ServerSide.GetServerSide().AndroidConfirmAdPayment (
-				adId+ "," + product.currencyCode + "," + product.price + "," + purchase.purchaseToken, 
+				adId+ "," + product.currencyCode + "," + product.price.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + purchase.purchaseToken, 
 				(resp, error) => {
 					if(error != null) {
 						Debug.Log("StoreManager, AndroidConfirmPayment error: " + error);

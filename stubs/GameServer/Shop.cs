@@ -8,6 +8,11 @@ namespace GameServer
         IEnumerable<XElement> ActiveAds => Ads.Elements().Where(ad => F(ad, "ActiveTimeLeft") > 0);
 
         /// <summary>
+        /// The purchase tokens of the payments received, in order.
+        /// </summary>
+        public readonly List<string> Receipts = new List<string>();
+
+        /// <summary>
         /// Refreshes the counters the auth reply carries: AdsInfo (active offers) and QuestsInfo
         /// (quests, and how many can be claimed).
         /// </summary>
@@ -39,6 +44,7 @@ namespace GameServer
         {
             if (string.IsNullOrEmpty(a.Str("receipt")))
                 throw new ServerError("No receipt");
+            Receipts.Add(a.Str("receipt"));
             var productId = a.Str("productid");
             var product = Auth.Element("Products").Elements().FirstOrDefault(p => p.Element("ItunesProductId").Value == productId);
             if (product != null)
@@ -53,6 +59,7 @@ namespace GameServer
         {
             if (string.IsNullOrEmpty(a.Str("transactionid")))
                 throw new ServerError("No receipt");
+            Receipts.Add(a.Str("transactionid"));
             return BuyAd(ActiveAds.FirstOrDefault(ad => I(ad, "Id") == a.Int("adid")));
         }
 

@@ -39,8 +39,8 @@ public static class GoogleIAB
 	}
 
 	/// <summary>
-	/// Lists a sku info for each requested id (no store here, so the price is 0) and the purchases
-	/// still owned, which only TestCompleteNextPurchase can make.
+	/// Lists a sku info for each requested id (no store here, so the price is 0 unless a test set
+	/// one) and the purchases still owned, which only TestCompleteNextPurchase can make.
 	/// </summary>
 	public static void queryInventory(string[] skus)
 	{
@@ -49,12 +49,14 @@ public static class GoogleIAB
 		List<GoogleSkuInfo> infos = new List<GoogleSkuInfo>();
 		foreach (string sku in skus ?? new string[0])
 		{
+			float price;
+			manager.prices.TryGetValue(sku, out price);
 			infos.Add(new GoogleSkuInfo {
 				productId = sku,
 				title = sku,
 				description = string.Empty,
-				price = 0f,
-				formatedPrice = 0f.ToString("0.00", CultureInfo.InvariantCulture) + " USD",
+				price = price,
+				formatedPrice = price.ToString("0.00", CultureInfo.InvariantCulture) + " USD",
 				currencyCode = "USD"
 			});
 		}
@@ -101,6 +103,14 @@ public static class GoogleIAB
 	{
 		GoogleIABManager.Get().testPurchaseToken = purchaseToken;
 	}
+
+	/// <summary>
+	/// For tests only: the store's price of a sku, as its listing would give it.
+	/// </summary>
+	public static void TestSetPrice(string sku, float price)
+	{
+		GoogleIABManager.Get().prices[sku] = price;
+	}
 }
 
 /// <summary>
@@ -124,6 +134,7 @@ public class GoogleIABManager : MonoBehaviour
 
 	internal List<GooglePurchase> owned = new List<GooglePurchase>();
 	internal string testPurchaseToken;
+	internal Dictionary<string, float> prices = new Dictionary<string, float>();
 	List<Action> pending = new List<Action>();
 
 	internal static GoogleIABManager Get()
