@@ -10,7 +10,7 @@ public class MiningFinish : MonoBehaviour
   public Text Reward_1_text;
   public Text Reward_10_text;
 	
-	void Start () 
+	void OnEnable () 
   {
     SetRewards();
 	}

@@ -88,8 +88,8 @@ public class MiningLobby : LoadingWindow
                     return;
                 }
                 hideLoder();
-                Model.InityFromXML(responce);
                 TeamData.UpdateServerData(responce);
+                Model.InityFromXML(responce);
                 UpdateMe();
             });
         }
@@ -256,8 +256,8 @@ public class MiningLobby : LoadingWindow
                     return;
                 }
                 hideLoder();
-                Model.UpdateFromXML(responce);
                 TeamData.UpdateServerData(responce);
+                Model.UpdateFromXML(responce);
                 UpdateMe();
             });
             // Cleared as soon as the request is sent, not when the response arrives.
@@ -331,8 +331,8 @@ public class MiningLobby : LoadingWindow
                 return;
             }
             hideLoder();
-            Model.UpdateFromXML(responce);
             TeamData.UpdateServerData(responce);
+            Model.UpdateFromXML(responce);
             UpdateMe();
         });
 

@@ -34,9 +34,7 @@ public class MiningModel
                 IterationCount = row.GetValue<int>("IterationCount"),
                 RequiredPremiumLevelId=row.GetValue<int>("RequiredPremiumLevelId")
             };
-            // Add throws on a duplicate Id, including when this runs a second time on the same
-            // model.
-            Caves.Add(mining.Id,mining);
+            Caves[mining.Id] = mining;
         }
 
         if (doc.MainNode["MiningPlayer"] != null)

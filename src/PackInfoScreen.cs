@@ -164,7 +164,7 @@ public class PackInfoScreen : MonoBehaviour
 	}
 
     /// <summary>
-    /// Makes the pack's heroes the whole match team: every owned hero is cleared from the team
+    /// Makes the pack's heroes the whole team being lined up: every owned hero is cleared from it
     /// first, then each card that holds a hero is added back. Does nothing unless the last prematch
     /// setup found the pack full.
     /// </summary>
@@ -174,13 +174,13 @@ public class PackInfoScreen : MonoBehaviour
             return;
         foreach (var player in TeamData.players.Values)
         {
-            player.InTeam = false;
+            player.SetInTeam(PrematchWnd2.teamType, false);
         }
 
         foreach (var card in cards)
         {
             if (card.HasPlayer)
-                card.player.InTeam = true;
+                card.player.SetInTeam(PrematchWnd2.teamType, true);
         }
         prematch.UpdateMatchPlayersIcons(null, false);
     }

@@ -326,7 +326,7 @@ public class PlayerCardInfoSetting : MonoBehaviour
     public void UpdateCheck()
     {
         if(player != null && checkImg != null)
-            checkImg.SetActive(player.InTeam);
+            checkImg.SetActive(player.IsInTeam(PrematchWnd2.teamType));
     }
 
     public void ToggleCheck()
@@ -335,9 +335,9 @@ public class PlayerCardInfoSetting : MonoBehaviour
         {
             // A hero can join only while the team has fewer than five; leaving the team is always
             // allowed.
-            if ((!player.InTeam && TeamData.TeamPlayers().Length < 5) || player.InTeam)
+            if ((!player.IsInTeam(PrematchWnd2.teamType) && TeamData.TeamPlayers(PrematchWnd2.teamType).Length < 5) || player.IsInTeam(PrematchWnd2.teamType))
             {
-                player.InTeam = !player.InTeam;
+                player.SetInTeam(PrematchWnd2.teamType, !player.IsInTeam(PrematchWnd2.teamType));
                 if (checkImg != null)
                 {
                     // The check mark follows what the prematch window reports back after the

@@ -10,7 +10,8 @@ using UnityEngine.UI;
 public class PrematchWnd2 : MonoBehaviour
 {
     /// <summary>
-    /// The team this window lines up; set by the screen that opens it.
+    /// The team this window lines up; set by the screen that opens it, back to the match team when
+    /// the window closes.
     /// </summary>
     public static TeamType teamType = TeamType.Regular;
 
@@ -107,9 +108,9 @@ public class PrematchWnd2 : MonoBehaviour
         defender2PlayersPlace.SetParams(this, -1);
         forward1PlayersPlace.SetParams(this, -1);
         forward2PlayersPlace.SetParams(this, -1);
-        foreach (PlayerData teamPlayer in TeamData.TeamPlayers())
+        foreach (PlayerData teamPlayer in TeamData.TeamPlayers(teamType))
         {
-            if (teamPlayer.IsAvailable && teamPlayer.InTeam)
+            if (teamPlayer.IsAvailable && teamPlayer.IsInTeam(teamType))
             {
 				if (teamPlayer.playerType == PlayerData.PlayerType.Goalkeeper && goalkeeperPlayersPlace.playerData == null)
 				{
@@ -135,13 +136,13 @@ public class PrematchWnd2 : MonoBehaviour
 				{
                     // A player in the team with no free slot for his type is taken out, so the
                     // line-up never holds more than 1 GK, 2 DEF and 2 FW.
-                    teamPlayer.InTeam = false;
+                    teamPlayer.SetInTeam(teamType, false);
                 }
             }
         }
         // Play needs all five slots filled.
         playMatchBtn.interactable = (goalkeeperPlayersPlace.playerData != null && defender1PlayersPlace.playerData != null && defender2PlayersPlace.playerData != null && forward1PlayersPlace.playerData != null && forward2PlayersPlace.playerData != null);
-        fullPowerText.text = TeamData.TeamPlayersPower().ToString();
+        fullPowerText.text = TeamData.TeamPlayersPower(TeamData.TeamPlayers(teamType)).ToString();
         // These flags are true when that position is full; cards not in the team of a full
         // position get a colour tint transition.
         bool addGK = goalkeeperPlayersPlace.playerData != null;
@@ -161,7 +162,7 @@ public class PrematchWnd2 : MonoBehaviour
                         continue;
                     }
                     // Cards already in the team lose their press transition.
-                    if (playerCardInfoSetting.player.InTeam)
+                    if (playerCardInfoSetting.player.IsInTeam(teamType))
                     {
                         playerCardInfoSetting.GetComponentInChildren<Button>().transition = Selectable.Transition.None;
                     }
@@ -185,7 +186,7 @@ public class PrematchWnd2 : MonoBehaviour
                     {
                         continue;
                     }
-                    if (playerCardInfoSetting2.player.InTeam)
+                    if (playerCardInfoSetting2.player.IsInTeam(teamType))
                     {
                         playerCardInfoSetting2.GetComponentInChildren<Button>().transition = Selectable.Transition.None;
                     }
@@ -199,9 +200,14 @@ public class PrematchWnd2 : MonoBehaviour
         }
         if (pd != null)
         {
-            return pd.InTeam;
+            return pd.IsInTeam(teamType);
         }
         return true;
+    }
+
+    private void OnDestroy()
+    {
+        teamType = TeamType.Regular;
     }
 
     /// <summary>

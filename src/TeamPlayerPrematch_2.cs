@@ -37,7 +37,7 @@ public class TeamPlayerPrematch_2 : TeamPlayerSetting {
 		if (this.playerData != null)
 		{
 			print("Reset player: " + playerID);
-			this.playerData.InTeam = false;
+			this.playerData.SetInTeam(PrematchWnd2.teamType, false);
 			prematch.UpdateMatchPlayersIcons(null, true);
 		}
 	}

@@ -64,7 +64,7 @@ public class TeamPlayerSetting : MonoBehaviour {
 	public void UpdateCheck()
 	{
 		if (this.playerData != null && this.checkImg != null) 
-			this.checkImg.SetActive(this.playerData.InTeam);
+			this.checkImg.SetActive(this.playerData.IsInTeam(PrematchWnd2.teamType));
 	}
 	
     public void ToggleCheck()
@@ -73,9 +73,9 @@ public class TeamPlayerSetting : MonoBehaviour {
 		{ 
 			// A player can always be removed, but is only added while fewer than 5 are in the
 			// team.
-			if (this.playerData.InTeam || TeamData.TeamPlayers().Length < 5) 
+			if (this.playerData.IsInTeam(PrematchWnd2.teamType) || TeamData.TeamPlayers(PrematchWnd2.teamType).Length < 5) 
 			{
-                this.playerData.InTeam = !this.playerData.InTeam;
+                this.playerData.SetInTeam(PrematchWnd2.teamType, !this.playerData.IsInTeam(PrematchWnd2.teamType));
 				// The check mark shows what prematch returns, not the InTeam flag just set.
 				if (this.checkImg != null) this.checkImg.SetActive(prematch.UpdateMatchPlayersIcons(this.playerData, false));
 				else           prematch.UpdateMatchPlayersIcons(this.playerData, false);

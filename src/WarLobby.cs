@@ -39,6 +39,11 @@ public class WarLobby : LoadingWindow {
 	public ToolTip PlayersTooltip;
 
 	/// <summary>
+	/// Set when leaving for the defenders' editor, so coming back sends the edited team.
+	/// </summary>
+	bool isPrematchOpen;
+
+	/// <summary>
 	/// The first visit sets defenders and starts the war. Later visits only load state. Either path
 	/// ends in Init.
 	/// </summary>
@@ -69,6 +74,13 @@ public class WarLobby : LoadingWindow {
         }
     }
 	
+	void OnEnable () {
+		if (isPrematchOpen) {
+			isPrematchOpen = false;
+			UpdateDefenders();
+		}
+	}
+
 	/// <summary>
 	/// Counts the cooldown down each frame; when it runs out, fights open again and the reset offer
 	/// is hidden.
@@ -112,6 +124,7 @@ public class WarLobby : LoadingWindow {
         ServerSide.GetServerSide().WarUpdateDefenders((response, error) => {
             if (error != null) {
                 hideLoderWithTimer("error");
+                return;
 			}
             TeamData.UpdateServerData(response);
             TeamData.WarData.UpdateFromXML(response, false);
@@ -259,20 +272,20 @@ public class WarLobby : LoadingWindow {
     }
 
     public void handler_settingsButton() {
+        isPrematchOpen = true;
         PrematchWnd2.teamType = TeamType.WarDefender;
 		UIController.GetController().GotoScreen(Screens.Prematch2);
     }
 
     /// <summary>
-    /// With too few crystals in items[3], it opens the crystal shop instead; the loader shown first
-    /// is not hidden on that path.
+    /// With too few crystals in items[3], it opens the crystal shop instead.
     /// </summary>
     public void handler_resetButton() {
-        showLoader("loading");
         if (TeamData.items[3].Count < GetResetTimerPrice()) {
             UIController.GetController().GotoScreen(Screens.CristalShop);
             return;
         }
+        showLoader("loading");
         ServerSide.GetServerSide().WarResetMatchDeley((responce, error)=> {
             if (error != null) {
                 hideLoderWithTimer(error);

@@ -30,9 +30,12 @@ namespace GameServer
             return node;
         }
 
+        /// <summary>
+        /// The caves and the default miners; the session only while one runs.
+        /// </summary>
         XElement MiningReply()
         {
-            return Reply(Mining.Element("Minings"), Mining.Element("MiningPlayer"), MiningSessionNode(), ChangedItems(), PlayerNode());
+            return Reply(Mining.Element("Minings"), Mining.Element("MiningPlayer"), A(MiningSession, "MiningId") != 0 ? MiningSessionNode() : null, ChangedItems(), PlayerNode());
         }
 
         XElement MiningLoad(Args a)
