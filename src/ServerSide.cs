@@ -48,6 +48,9 @@ public partial class ServerSide : MonoBehaviour
         {
             instance = this;
             DontDestroyOnLoad(this.gameObject);
+            // The loading screen of the first scene: it shows the boot and quits on a failed sign-in.
+            if (AsyncLoader.Instance == null)
+                new GameObject("AsyncLoader", typeof(AsyncLoader));
             StartCoroutine(Autorization());
         }
     }

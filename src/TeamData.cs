@@ -12,10 +12,10 @@ public class TeamData
     public static Dictionary<int, PlayerData> players { get; private set; }
     public static Dictionary<int, HeroPackData> playerPacks { get; private set; }
     public static float offersTimeLeft;
-    public static List<OfferItem> newOfferItems;
+    public static List<OfferItem> newOfferItems = new List<OfferItem>();
     public static Dictionary<int, Chest> chests;
     public static Dictionary<int, PremiumLevel> premiumLevels;
-    public static Dictionary<int, string> completeAdsIds;
+    public static Dictionary<int, string> completeAdsIds = new Dictionary<int, string>();
     public static WarModel WarData = new WarModel();
     public static event Action ItemsUpdated;
     public static SortedDictionary<int, int> expTab { get; private set; }//опыт команды
@@ -305,6 +305,9 @@ public class TeamData
         // The time-left values read below count from this moment. GetEnergyTimeCount measures
         // elapsed time against it, so it must be set in the same pass as those values.
         initServerTime = DateTime.Now;
+        // The first start, from which the rate prompt counts a day.
+        if (FirstTimeLaunch == 0)
+            PlayerPrefs.SetString("FirstTimeLaunch", DateTime.Now.ToBinary().ToString());
 
         Debug.Log("init server data");
         XmlParserNode PlayerNode = doc.MainNode["Player"];
@@ -467,6 +470,7 @@ public class TeamData
             foreach (XmlParserNode a in doc.MainNode["NewAds"])
             {
                 newOfferItems.Add(new OfferItem(a));
+                completeAdsIds[a.GetInnerTextValue<int>("Id")] = a.GetValue<string>("ProductCode");
             }
         }
 
@@ -881,6 +885,7 @@ public class TeamData
                 int ID = a.GetInnerTextValue<int>("Id");
 
                 newOfferItems.Add(new OfferItem(a));
+                completeAdsIds[ID] = a.GetValue<string>("ProductCode");
             }
         }
         if (doc.MainNode["Chests"] != null)

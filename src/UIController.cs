@@ -588,6 +588,8 @@ public class UIController : MonoBehaviour
             {
                 AftermatchWnd.isAutomach = true;
                 LobbyController.LoadedScreenTag = Screens.AftermatchWnd;
+                LevelInfo.lastLevelId = LevelInfo.Current.ID;
+                CampaignInfo.lastCompainghId = CampaignInfo.Current.id;
                 // error is always null here, so resp is always passed.
                 AftermatchWnd.Init(error == null ? resp : null);
 
@@ -627,8 +629,6 @@ public class UIController : MonoBehaviour
             AnalyticsManager.WriteAnalyticData("campaing" + CampaignInfo.Current.id.ToString() + "_match_start","level_id",LevelInfo.Current.Index.ToString());
             ServerSide.GetServerSide().StartMission(LevelInfo.Current.ID, (XMLParser resp, string error) =>
             {
-                // The guard is only reset for campaign matches; the PvP path never sets it back to
-                // false.
                 matchStartPending = false;
 
                 if (error != null)
@@ -662,6 +662,8 @@ public class UIController : MonoBehaviour
                 {
                     if (error != null)
                     {
+                        // Only 1006 goes on to a request of its own; any other error ends the start here.
+                        matchStartPending = error == "1006";
                         if (error == "connecterror")
                         {
                             StandartErrorScreenScript ssss =
@@ -696,6 +698,7 @@ public class UIController : MonoBehaviour
     /// </summary>
     private void _PVP_StartMissionResponce(XMLParser m_resp, string m_error)
     {
+        matchStartPending = false;
         if (m_error != null)
         {
             StandartErrorScreenScript sss = GetController().GotoScreenType<StandartErrorScreenScript>(Screens.StandartErrorScreen.ToString());

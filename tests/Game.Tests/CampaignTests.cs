@@ -1,0 +1,332 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Welradex.Controller;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The campaign's lobby jobs, each from its entry point against the server stand-in.</summary>
+    public class CampaignTests
+    {
+        [Fact]
+        public void MissionStartsTheMatchAndItsReportOpensTheNextMission()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                UIController ui = Lobby();
+                Assert.Equal(3, LevelInfo.Current.ID);
+                Assert.False(UIController.CanFindMission(TeamData.items[27]));
+
+                ui.OnMatchStart();
+                Assert.True(GameHost.RunUntil(() => EngineHost.RequestedLevel == "Match"));
+                Assert.Equal(TeamData.TeamPlayers().Select(p => p.ID), GameController.team1.Select(p => p.ID));
+                Assert.Equal(new[] { 101, 102, 103, 104, 105 }, GameController.team2.Select(p => p.ID));
+                Assert.Equal(94, host.State.Count(7));
+
+                Assert.True(GameHost.RunUntil(() => !AsyncLoader.isLoading));
+                TeamData.MatchEnded(3, 1, false, true, 50);
+                Loads("Main");
+                Assert.Equal(Screens.AftermatchWnd, LobbyController.LoadedScreenTag);
+                Assert.Equal(new[] { 26, 44 }, AftermatchWnd.itemsReward.Keys);
+                Assert.Equal(2, TeamData.items[26].Count);
+                Assert.True(TeamData.GetLevelInfo(1, 3).isPassed);
+                Assert.Equal(3, TeamData.GetLevelInfo(1, 3).openedStars);
+
+                // The reloaded lobby picks the newly opened mission, now a source of its rewards.
+                Lobby().SetCurrentMission();
+                Assert.Equal(4, LevelInfo.Current.ID);
+                KeyValuePair<int, int>[] found = null;
+                UIController.FindMission(TeamData.items[27], ref found);
+                Assert.Equal(new[] { new KeyValuePair<int, int>(1, 4) }, found);
+                Assert.False(UIController.CanFindMission(TeamData.items[24]));
+            }
+        }
+
+        [Fact]
+        public void AutoFightShowsItsRewardsAndReceivedNotices()
+        {
+            using (GameHost host = new GameHost())
+            {
+                Mission(host, 4).SetElementValue("IsAvailable", "true");
+                Mission(host, 4).SetElementValue("IsPassed", "true");
+                host.Boot();
+                UIController ui = Lobby();
+                InformerPlate plate = Informer();
+                Notices(plate);
+                LevelInfo.Current = TeamData.GetLevelInfo(1, 4);
+
+                ui.OnAutoMatchStart();
+                Loads("Main");
+                Assert.Equal(4, LevelInfo.Current.AutoFightsLeft);
+                Assert.Equal(5120, TeamData.items[2].Count);
+                Assert.Equal(200, TeamData.TeamXP);
+                Assert.Equal(92, host.State.Count(7));
+
+                Lobby();
+                AftermatchWnd wnd = GameHost.Prefab<AftermatchWnd>(null, w => Slot(w, "itemPref", RewardItem()));
+                EngineHost.RunFrame();
+                Assert.Equal("+120", Get<Text>(wnd, "goldText").text);
+                Assert.Equal("+50", Get<Text>(wnd, "teamXpText").text);
+                Assert.Equal(new[] { 27, 45 }, AftermatchWnd.itemsReward.Keys);
+                Assert.True(Get<Button>(wnd, "againstButton").interactable);
+
+                string coins = string.Format((string)GameLanguage.GetText("f_coins"), 120);
+                Assert.Equal(new[] { coins, TeamData.items[27].name.Text, TeamData.items[45].name.Text }, Notices(plate));
+            }
+        }
+
+        [Fact]
+        public void TutorialStepsAndRenameReachTheServer()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                Lobby();
+                LobbyTutorial.s_SetStep(0);
+                Assert.True(GameHost.RunUntil(() => Stepped(host, 0)));
+                LobbyTutorial tutorial = GameHost.Prefab<LobbyTutorial>(null, t =>
+                {
+                    t.StepObjects = new[] { new GameObject("Step0"), new GameObject("Step1"), new GameObject("Step2") };
+                    t.elementsInterfaces = new[] { new GameObject("QuestButton") };
+                    t.nameField = new GameObject("Name", typeof(InputField)).GetComponent<InputField>();
+                    t.nameField.transform.SetParent(new GameObject("NamePanel").transform);
+                });
+                Assert.True(tutorial.StepObjects[0].activeSelf && !tutorial.StepObjects[1].activeSelf);
+                Assert.False(tutorial.elementsInterfaces[0].activeSelf);
+                Assert.Equal("Player", tutorial.nameField.text);
+
+                tutorial.CompleteStep();
+                Assert.True(GameHost.RunUntil(() => Stepped(host, 1)));
+                TutorialController.CompleteStep();
+                Assert.True(GameHost.RunUntil(() => Stepped(host, 2)));
+
+                GameObject next = new GameObject("Next");
+                next.SetActive(false);
+                tutorial.nameField.text = "Striker";
+                tutorial.SetName(next);
+                Assert.True(GameHost.RunUntil(() => next.activeSelf));
+                Assert.Equal("Striker", (string)host.State.Player.Element("Nickname"));
+                Assert.Equal("Striker", TeamData.UserName);
+
+                tutorial.EndOfTutorial();
+                Assert.True(GameHost.RunUntil(() => Stepped(host, 10000)));
+                Assert.True(tutorial.elementsInterfaces[0].activeSelf);
+                Assert.True(tutorial == null);
+            }
+        }
+
+        [Fact]
+        public void LanguageButtonsLoadTheTextsAndRetextRegisteredNames()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                Lobby();
+                GameProfileController profile = GameHost.Prefab<GameProfileController>(null, p =>
+                {
+                    ScrollRect list = new GameObject("LangList", typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
+                    list.transform.SetParent(p.transform);
+                    Slot(p, "langButtonParent", list);
+                    Slot(p, "langButtonGrid", list.transform);
+                    GameObject button = new GameObject("LangButton", typeof(LangButton));
+                    new GameObject("Text", typeof(Text)).transform.SetParent(button.transform);
+                    Slot(p, "langButtonPref", button);
+                });
+                EngineHost.RunFrame();
+
+                foreach (var lang in new[] { ("RU", "Опушка леса"), ("EN", "Forest Edge") })
+                {
+                    LangButton button = profile.GetComponentsInChildren<LangButton>().Single(b => b.Code == lang.Item1);
+                    button.OnLoadLang();
+                    Assert.True(GameHost.RunUntil(() => GameLanguage.CurrentLang == lang.Item1));
+                    Assert.Equal(lang.Item2, (string)LevelInfo.Current.levelName);
+                    Assert.Equal(button.transform, Get<RectTransform>(profile, "checkLang").parent);
+                }
+            }
+        }
+
+        [Fact]
+        public void EnergyAndPremiumLevelFollowTheServerAndShortEnergyStaysInTheLobby()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.State.Player.SetElementValue("FullEnergyTimeLeft", 490);
+                host.State.Player.SetElementValue("FullSkillEnergyTimeLeft", 50);
+                host.State.Item(9).SetElementValue("Quantity", 150);
+                host.Boot();
+                Assert.Equal(2, TeamData.items[7].Count);
+                Assert.Equal(10, TeamData.items[8].Count);
+                Assert.Equal(3, TeamData.GetPremiumLevel().Id);
+
+                // Too little energy as the client knows it (the server has refilled meanwhile): the
+                // exchange screen opens at once and nothing is sent.
+                host.State.Player.SetElementValue("FullEnergyTimeLeft", 0);
+                UIController ui = Lobby();
+                ui.OnMatchStart();
+                Assert.Equal("ExchangeEnergyShop", ui.CurrentScreen.tag);
+                ui.Back();
+                LevelInfo.Current = TeamData.GetLevelInfo(1, 1);
+                ui.OnAutoMatchStart();
+                Assert.Equal("ExchangeEnergyShop", ui.CurrentScreen.tag);
+                Assert.False(GameHost.RunUntil(() => AsyncLoader.isLoading, 50));
+                Assert.Equal(100, host.State.Count(7));
+            }
+        }
+
+        [Fact]
+        public void RefusedFightsGoToTheShops()
+        {
+            using (GameHost host = new GameHost())
+            {
+                Mission(host, 1).SetElementValue("AutoFightsLeft", 0);
+                host.Boot();
+                UIController ui = Lobby();
+                LevelInfo.Current = TeamData.GetLevelInfo(1, 1);
+                ui.OnAutoMatchStart();
+                Assert.Equal("CristalShop", ui.CurrentScreen.tag);
+
+                // The energy went elsewhere since the client last heard: the server refuses.
+                host.State.Player.SetElementValue("FullEnergyTimeLeft", 490);
+                LevelInfo.Current = TeamData.GetLevelInfo(1, 3);
+                ui.OnMatchStart();
+                Assert.True(GameHost.RunUntil(() => ui.CurrentScreen.tag == "ExchangeEnergyShop"));
+                ui.Back();
+                LevelInfo.Current = TeamData.GetLevelInfo(1, 2);
+                ui.OnAutoMatchStart();
+                Assert.True(GameHost.RunUntil(() => ui.CurrentScreen.tag == "ExchangeEnergyShop"));
+                Assert.False(AsyncLoader.isLoading);
+                Assert.Equal("Main", EngineHost.RequestedLevel);
+            }
+        }
+
+        [Fact]
+        public void RatePromptWaitsForTheTutorialAndADayAndSocialLinksOpen()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                Assert.True(PlayerPrefs.HasKey("FirstTimeLaunch"));
+                RateSystem rate = GameHost.Prefab<RateSystem>(null, r =>
+                {
+                    r.ui = new GameObject("Prompt");
+                    r.ui.SetActive(false);
+                    r.ui.transform.SetParent(r.transform);
+                });
+                Assert.False(rate.ui.activeSelf);
+
+                PlayerPrefs.SetString("FirstTimeLaunch", DateTime.Now.AddHours(-25).ToBinary().ToString());
+                LobbyTutorial.s_SetStep(5);
+                Reenable(rate);
+                Assert.False(rate.ui.activeSelf);
+                LobbyTutorial.s_SetStep(10000);
+                Reenable(rate);
+                Assert.True(rate.ui.activeSelf);
+
+                rate.SendEmail();
+                Assert.StartsWith("mailto:feedback@game.example?subject=Player%20", EngineHost.OpenedURLs.Single());
+                Reenable(rate);
+                EngineHost.RunFrame();
+                Assert.True(rate == null);
+
+                new GameObject("Social").AddComponent<SocialPopUp>().handler_buttonClick("vk");
+                Assert.Equal("https://vk.com/samplegame", EngineHost.OpenedURLs.Last());
+                Assert.Equal(1, PlayerPrefs.GetInt("socshown"));
+            }
+        }
+
+        /// <summary>The lobby scene's controller and menu once the level has loaded; screens are blank prefabs.</summary>
+        static UIController Lobby()
+        {
+            Assert.True(GameHost.RunUntil(() => !AsyncLoader.isLoading));
+            new GameObject("MenuInterface").tag = "MenuInterface";
+            UIController lobby = GameHost.Prefab<UIController>(null, ui =>
+            {
+                ui.gameObject.tag = "UIController";
+                ui.firstScreenTag = "Lobby";
+                Slot(ui, "screenPrefabs", new[] { "ExchangeEnergyShop", "CristalShop", "Lobby" }.Select(tag =>
+                {
+                    GameObject screen = new GameObject(tag);
+                    screen.tag = tag;
+                    screen.SetActive(false);
+                    return screen;
+                }).ToArray());
+            });
+            EngineHost.RunFrame();
+            return lobby;
+        }
+
+        /// <summary>Waits for a level load to start and end on the given level.</summary>
+        static void Loads(string level)
+        {
+            Assert.True(GameHost.RunUntil(() => AsyncLoader.isLoading));
+            Assert.True(GameHost.RunUntil(() => !AsyncLoader.isLoading));
+            Assert.Equal(level, EngineHost.RequestedLevel);
+        }
+
+        /// <summary>The notice screen kept across levels, with one plate.</summary>
+        static InformerPlate Informer()
+        {
+            InformerScreen screen = GameHost.Prefab<InformerScreen>();
+            InformerPlate plate = GameHost.Prefab<InformerPlate>(screen.transform);
+            plate.gameObject.SetActive(false);
+            Slot(screen, "plates", new[] { plate });
+            return plate;
+        }
+
+        /// <summary>Every queued notice as the plate shows it, each plate animation run to its end.</summary>
+        static List<string> Notices(InformerPlate plate)
+        {
+            List<string> shown = new List<string>();
+            while (GameHost.RunUntil(() => plate.gameObject.activeSelf, 3))
+            {
+                shown.Add(plate.text.text);
+                plate.OnAnimationEnd();
+            }
+            return shown;
+        }
+
+        /// <summary>The storage item prefab that the after-match screen lists rewards with.</summary>
+        static GameObject RewardItem()
+        {
+            GameObject item = new GameObject("Item", typeof(Image));
+            item.SetActive(false);
+            GameObject back = new GameObject("LevelBack");
+            back.transform.SetParent(item.transform);
+            new GameObject("Text", typeof(Text)).transform.SetParent(back.transform);
+            return item;
+        }
+
+        static XElement Mission(GameHost host, int id)
+        {
+            return host.State.Auth.Element("Missions").Elements().Single(m => (int)m.Element("Id") == id);
+        }
+
+        /// <summary>The server holds the step and the client has its reply (replies carry the step too).</summary>
+        static bool Stepped(GameHost host, int step)
+        {
+            return (int)host.State.Player.Element("TutorialStep") == step && TeamData.TutorialStep == step;
+        }
+
+        static void Reenable(Component c)
+        {
+            c.gameObject.SetActive(false);
+            c.gameObject.SetActive(true);
+        }
+
+        static void Slot(object owner, string field, object value)
+        {
+            owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
+        }
+
+        static T Get<T>(object owner, string field)
+        {
+            return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+        }
+    }
+}
