@@ -12,7 +12,7 @@ public class TeamData
     public static Dictionary<int, PlayerData> players { get; private set; }
     public static Dictionary<int, HeroPackData> playerPacks { get; private set; }
     public static float offersTimeLeft;
-    public static List<OfferItem> newOfferItems = new List<OfferItem>();
+    public static List<OfferItem> newOfferItems;
     public static Dictionary<int, Chest> chests;
     public static Dictionary<int, PremiumLevel> premiumLevels;
     public static Dictionary<int, string> completeAdsIds = new Dictionary<int, string>();
