@@ -52,11 +52,6 @@ namespace UnityEngine.UI
         }
     }
 
-    public struct ColorBlock
-    {
-        public Color disabledColor;
-    }
-
     [RequireComponent(typeof(RectTransform))]
     public class Selectable : MonoBehaviour
     {
@@ -68,7 +63,6 @@ namespace UnityEngine.UI
 
         public bool interactable = true;
         public Transition transition;
-        public ColorBlock colors;
         public Graphic targetGraphic;
 
         public Image image
