@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -69,12 +68,12 @@ namespace Game.Tests
                 Assert.Equal(92, host.State.Count(7));
 
                 Lobby();
-                AftermatchWnd wnd = GameHost.Prefab<AftermatchWnd>(null, w => Slot(w, "itemPref", RewardItem()));
+                AftermatchWnd wnd = GameHost.Prefab<AftermatchWnd>(null, w => GameHost.Slot(w, "itemPref", RewardItem()));
                 EngineHost.RunFrame();
-                Assert.Equal("+120", Get<Text>(wnd, "goldText").text);
-                Assert.Equal("+50", Get<Text>(wnd, "teamXpText").text);
+                Assert.Equal("+120", GameHost.Get<Text>(wnd, "goldText").text);
+                Assert.Equal("+50", GameHost.Get<Text>(wnd, "teamXpText").text);
                 Assert.Equal(new[] { 27, 45 }, AftermatchWnd.itemsReward.Keys);
-                Assert.True(Get<Button>(wnd, "againstButton").interactable);
+                Assert.True(GameHost.Get<Button>(wnd, "againstButton").interactable);
 
                 string coins = string.Format((string)GameLanguage.GetText("f_coins"), 120);
                 Assert.Equal(new[] { coins, TeamData.items[27].name.Text, TeamData.items[45].name.Text }, Notices(plate));
@@ -132,11 +131,11 @@ namespace Game.Tests
                 {
                     ScrollRect list = new GameObject("LangList", typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
                     list.transform.SetParent(p.transform);
-                    Slot(p, "langButtonParent", list);
-                    Slot(p, "langButtonGrid", list.transform);
+                    GameHost.Slot(p, "langButtonParent", list);
+                    GameHost.Slot(p, "langButtonGrid", list.transform);
                     GameObject button = new GameObject("LangButton", typeof(LangButton));
                     new GameObject("Text", typeof(Text)).transform.SetParent(button.transform);
-                    Slot(p, "langButtonPref", button);
+                    GameHost.Slot(p, "langButtonPref", button);
                 });
                 EngineHost.RunFrame();
 
@@ -146,7 +145,7 @@ namespace Game.Tests
                     button.OnLoadLang();
                     Assert.True(GameHost.RunUntil(() => GameLanguage.CurrentLang == lang.Item1));
                     Assert.Equal(lang.Item2, (string)LevelInfo.Current.levelName);
-                    Assert.Equal(button.transform, Get<RectTransform>(profile, "checkLang").parent);
+                    Assert.Equal(button.transform, GameHost.Get<RectTransform>(profile, "checkLang").parent);
                 }
             }
         }
@@ -249,7 +248,7 @@ namespace Game.Tests
             {
                 ui.gameObject.tag = "UIController";
                 ui.firstScreenTag = "Lobby";
-                Slot(ui, "screenPrefabs", new[] { "ExchangeEnergyShop", "CristalShop", "Lobby" }.Select(tag =>
+                GameHost.Slot(ui, "screenPrefabs", new[] { "ExchangeEnergyShop", "CristalShop", "Lobby" }.Select(tag =>
                 {
                     GameObject screen = new GameObject(tag);
                     screen.tag = tag;
@@ -275,7 +274,7 @@ namespace Game.Tests
             InformerScreen screen = GameHost.Prefab<InformerScreen>();
             InformerPlate plate = GameHost.Prefab<InformerPlate>(screen.transform);
             plate.gameObject.SetActive(false);
-            Slot(screen, "plates", new[] { plate });
+            GameHost.Slot(screen, "plates", new[] { plate });
             return plate;
         }
 
@@ -317,16 +316,6 @@ namespace Game.Tests
         {
             c.gameObject.SetActive(false);
             c.gameObject.SetActive(true);
-        }
-
-        static void Slot(object owner, string field, object value)
-        {
-            owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
-        }
-
-        static T Get<T>(object owner, string field)
-        {
-            return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
         }
     }
 }

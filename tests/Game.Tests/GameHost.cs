@@ -118,6 +118,48 @@ namespace Game.Tests
             return child;
         }
 
+        /// <summary>Sets an instance field by name, public or not (an inspector slot that Prefab leaves as it is).</summary>
+        public static void Slot(object owner, string field, object value)
+        {
+            owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
+        }
+
+        /// <summary>An instance field's value by name, public or not.</summary>
+        public static T Get<T>(object owner, string field)
+        {
+            return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        /// <summary>The component at path under c (a T added where missing), with blank objects made on the way.</summary>
+        public static T At<T>(Component c, string path) where T : Component
+        {
+            Transform t = c.transform;
+            foreach (string name in path.Split('/'))
+            {
+                Transform next = t.Find(name);
+                if (next == null)
+                {
+                    next = new GameObject(name).transform;
+                    next.SetParent(t);
+                }
+                t = next;
+            }
+            return t.GetComponent<T>() ?? t.gameObject.AddComponent<T>();
+        }
+
+        static Transform assets;
+
+        /// <summary>An inactive holder, one until the engine is reset: the prefabs under it stay assets and wake only when instantiated.</summary>
+        public static Transform Assets()
+        {
+            if (assets == null)
+            {
+                assets = new GameObject("Assets").transform;
+                assets.gameObject.SetActive(false);
+            }
+            return assets;
+        }
+
         public void Dispose()
         {
             EngineHost.Reset();

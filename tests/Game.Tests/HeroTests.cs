@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -20,15 +18,15 @@ namespace Game.Tests
                 host.Boot();
                 Ui();
                 PlayerCardInfoSetting card = GameHost.Prefab<PlayerCardInfoSetting>();
-                Slot(card, "unlockHeroPref", Arrays(GameHost.Prefab<UnlockScreen>(Assets())).gameObject);
+                GameHost.Slot(card, "unlockHeroPref", GameHost.Prefab<UnlockScreen>(GameHost.Assets()).gameObject);
                 card.SetParam(null, 17, false, null);
-                Assert.Equal("10/10", Field<Text>(card, "lockedBlockContractText").text);
+                Assert.Equal("10/10", GameHost.Get<Text>(card, "lockedBlockContractText").text);
 
                 card.SetupSelectedPlayer();
                 Assert.True(GameHost.RunUntil(() => TeamData.players[17].IsAvailable));
                 Assert.Equal(1, TeamData.players[17].ContractLevel);
                 Assert.Equal(0, TeamData.items[47].Count);
-                Assert.False(Field<GameObject>(card, "ContractBlock").activeSelf);
+                Assert.False(GameHost.Get<GameObject>(card, "ContractBlock").activeSelf);
                 Assert.Equal(card, GameObject.Find("UnlockScreen(Clone)").GetComponent<UnlockScreen>().card);
             }
         }
@@ -44,7 +42,7 @@ namespace Game.Tests
                 PlayerProfileController profile = Profile(11);
                 Assert.True(GameHost.RunUntil(() => TeamData.players[11].CurrentColor == PlayerData.PlayerColor.green_1));
                 Assert.Equal("2", host.State.Hero(11).Element("ColourId").Value);
-                Assert.Equal(GameLanguage.GetText("green_1"), Field<Text>(profile, "playerTypeName").text);
+                Assert.Equal(GameLanguage.GetText("green_1"), GameHost.Get<Text>(profile, "playerTypeName").text);
             }
         }
 
@@ -58,7 +56,7 @@ namespace Game.Tests
                 PlayerProfileController profile = Profile(11, PlayerProfileController.CurrentPlayerInfo.Params);
                 profile.UpgradeContracts();
                 Assert.True(GameHost.RunUntil(() => TeamData.players[11].ContractLevel == 2));
-                Assert.True(Field<PlayerProfileContractUp>(profile, "ContractUp").gameObject.activeSelf);
+                Assert.True(GameHost.Get<PlayerProfileContractUp>(profile, "ContractUp").gameObject.activeSelf);
                 Assert.Equal("+1.1", profile.transform.Find("playerInfoLinesGrid/0/Bonus").GetComponent<Text>().text);
             }
         }
@@ -71,14 +69,14 @@ namespace Game.Tests
                 host.Boot();
                 Ui();
                 PlayerProfileController profile = Profile(11, PlayerProfileController.CurrentPlayerInfo.Skills);
-                SkillPlate plate = Field<SkillPlate[]>(profile, "plates")[1];
-                Assert.True(Field<Button>(plate, "upgBtn").interactable);
+                SkillPlate plate = GameHost.Get<SkillPlate[]>(profile, "plates")[1];
+                Assert.True(GameHost.Get<Button>(plate, "upgBtn").interactable);
                 plate.UpgradeSkill();
                 Assert.True(GameHost.RunUntil(() => TeamData.players[11].playerSkills[5].level == 2));
                 Assert.Equal(18, TeamData.items[8].Count);
-                Assert.Equal("2", Field<Text>(plate, "SkillLevelText").text);
-                Assert.Equal("3", Field<Text>(plate, "costText").text);
-                Assert.False(Field<Button>(plate, "upgBtn").interactable);
+                Assert.Equal("2", GameHost.Get<Text>(plate, "SkillLevelText").text);
+                Assert.Equal("3", GameHost.Get<Text>(plate, "costText").text);
+                Assert.False(GameHost.Get<Button>(plate, "upgBtn").interactable);
             }
         }
 
@@ -91,12 +89,12 @@ namespace Game.Tests
                 Ui();
                 PlayerProfileController profile = Profile(12);
                 profile.EquipItem(1);
-                PlayerProfileItemInfoWnd wnd = Field<Transform>(profile, "ItemInfoWnd").GetComponent<PlayerProfileItemInfoWnd>();
+                PlayerProfileItemInfoWnd wnd = GameHost.Get<Transform>(profile, "ItemInfoWnd").GetComponent<PlayerProfileItemInfoWnd>();
                 Assert.True(wnd.transform.Find("Panel_TryEquip/EquipBtn").GetComponent<Button>().interactable);
                 wnd.OnEquipItem();
                 Assert.True(GameHost.RunUntil(() => TeamData.players[12].levelUpgReqItems[PlayerData.PlayerColor.green_1].itemsID[0].equiped));
                 Assert.False(wnd.gameObject.activeSelf);
-                Assert.False(Field<Image[]>(profile, "slots")[0].transform.Find("EmptyImg").gameObject.activeSelf);
+                Assert.False(GameHost.Get<Image[]>(profile, "slots")[0].transform.Find("EmptyImg").gameObject.activeSelf);
             }
         }
 
@@ -108,7 +106,7 @@ namespace Game.Tests
                 host.Boot();
                 Ui();
                 PlayerProfileController profile = Profile(12, PlayerProfileController.CurrentPlayerInfo.XPBooks);
-                PlayerXPBook book = Field<PlayerXPBook[]>(profile, "XPBooks")[1];
+                PlayerXPBook book = GameHost.Get<PlayerXPBook[]>(profile, "XPBooks")[1];
                 book.ApplyXP();
                 Assert.True(GameHost.RunUntil(() => TeamData.items[37].Count == 1));
                 Assert.Equal(190, TeamData.items[3].Count);
@@ -117,7 +115,7 @@ namespace Game.Tests
                 book.ApplyXP();
                 Assert.True(GameHost.RunUntil(() => TeamData.items[37].Count == 0));
                 Assert.Equal(299, TeamData.players[12].XP);
-                Assert.Equal("2", Field<Text>(profile, "level_lbl").text);
+                Assert.Equal("2", GameHost.Get<Text>(profile, "level_lbl").text);
             }
         }
 
@@ -133,7 +131,7 @@ namespace Game.Tests
                 storage.SetSelectedItem(TeamData.items[36]);
                 PlayerCardInfoSetting card = GameHost.Prefab<PlayerCardInfoSetting>();
                 Texts(card, "", "XPText", "ProgressInfo/Text");
-                At<ProgressBarExtension>(card, "ProgressInfo/ProgressBar/Progress").GetComponent<Image>().type = Image.Type.Filled;
+                GameHost.At<ProgressBarExtension>(card, "ProgressInfo/ProgressBar/Progress").GetComponent<Image>().type = Image.Type.Filled;
                 card.SetParam(null, 12, true, null);
                 Assert.Equal("150 / 300", card.transform.Find("XPText").GetComponent<Text>().text);
 
@@ -153,15 +151,15 @@ namespace Game.Tests
                 Ui();
                 StorageController storage = Storage();
                 GameHost.RunUntil(() => StorageController.SelectedItem != null);
-                Transform grid = Field<Transform>(storage, "grid");
+                Transform grid = GameHost.Get<Transform>(storage, "grid");
                 StorageElementButton cell = Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).GetComponent<StorageElementButton>()).First(b => b.ItemID == 28);
                 cell.OnSelect();
-                Assert.Equal("50", Field<Text>(storage, "itemCost").text);
+                Assert.Equal("50", GameHost.Get<Text>(storage, "itemCost").text);
 
                 storage.SellItem();
                 Assert.True(GameHost.RunUntil(() => TeamData.items[28].Count == 1));
                 Assert.Equal(5050, TeamData.items[2].Count);
-                Assert.True(Field<Button>(storage, "itemSellBtn").interactable);
+                Assert.True(GameHost.Get<Button>(storage, "itemSellBtn").interactable);
             }
         }
 
@@ -202,12 +200,12 @@ namespace Game.Tests
                 host.Boot();
                 Ui();
                 GameProfileController profile = GameProfile();
-                Assert.Equal("50/150", Field<Text>(profile, "imgLevelXPText").text);
-                Field<InputField>(profile, "inField").text = "Striker";
+                Assert.Equal("50/150", GameHost.Get<Text>(profile, "imgLevelXPText").text);
+                GameHost.Get<InputField>(profile, "inField").text = "Striker";
                 profile.ChangeNickName();
                 Assert.True(GameHost.RunUntil(() => TeamData.UserName == "Striker"));
-                Assert.Equal("Striker", Field<Text>(profile, "userName").text);
-                Assert.Equal("50/150", Field<Text>(profile, "imgLevelXPText").text);
+                Assert.Equal("Striker", GameHost.Get<Text>(profile, "userName").text);
+                Assert.Equal("50/150", GameHost.Get<Text>(profile, "imgLevelXPText").text);
             }
         }
 
@@ -220,8 +218,8 @@ namespace Game.Tests
                 Ui();
                 GameProfileController profile = GameProfile();
                 ChangeIconController icons = GameHost.Prefab<ChangeIconController>(profile.transform);
-                PlayerIconSelector selector = GameHost.Prefab<PlayerIconSelector>(Assets());
-                selector.playerIcon.Icon = At<Image>(selector.playerIcon, "Icon");
+                PlayerIconSelector selector = GameHost.Prefab<PlayerIconSelector>(GameHost.Assets());
+                selector.playerIcon.Icon = GameHost.At<Image>(selector.playerIcon, "Icon");
                 icons.PlayerIconSelectorPrefab = selector.gameObject;
                 UnityEngine.Object.DestroyImmediate(icons.gpController.gameObject);
                 icons.gpController = profile;
@@ -229,8 +227,8 @@ namespace Game.Tests
                 icons.AvatarsGrid.GetChild(2).GetComponent<PlayerIconSelector>().handler_click();
                 Assert.True(GameHost.RunUntil(() => TeamData.TeamIconID == 3));
                 Assert.Equal("3", host.State.Player.Element("Icon").Value);
-                Assert.True(Field<GameObject[]>(profile, "selectUserIconCheck")[2].activeSelf);
-                Assert.False(Field<GameObject[]>(profile, "selectUserIconCheck")[0].activeSelf);
+                Assert.True(GameHost.Get<GameObject[]>(profile, "selectUserIconCheck")[2].activeSelf);
+                Assert.False(GameHost.Get<GameObject[]>(profile, "selectUserIconCheck")[0].activeSelf);
             }
         }
 
@@ -243,9 +241,9 @@ namespace Game.Tests
                 PlayerPrefs.SetInt("volume", 0);
                 Ui();
                 GameProfileController profile = GameProfile();
-                Assert.False(Field<ToggleButton>(profile, "volBtn").IsOn);
-                Assert.True(Field<ToggleButton>(profile, "musicBtn").IsOn);
-                Field<ToggleButton>(profile, "musicBtn").OnToggle();
+                Assert.False(GameHost.Get<ToggleButton>(profile, "volBtn").IsOn);
+                Assert.True(GameHost.Get<ToggleButton>(profile, "musicBtn").IsOn);
+                GameHost.Get<ToggleButton>(profile, "musicBtn").OnToggle();
                 profile.CheckMusic();
                 Assert.False(UIController.MusicEnabled());
                 Assert.False(UIController.VolumeEnabled());
@@ -266,11 +264,11 @@ namespace Game.Tests
                 host.Boot();
                 Ui();
                 PlayerProfileController profile = Profile(14, PlayerProfileController.CurrentPlayerInfo.Params);
-                Assert.Equal("4", Field<Text>(profile, "level_lbl").text);
+                Assert.Equal("4", GameHost.Get<Text>(profile, "level_lbl").text);
                 // attack 14 + items 1+1+2 + grow 1*(1+0.25)*level 4 = 23; defence 6+2+5; save 4+2+5; power 47
                 Assert.Equal("23", profile.transform.Find("playerInfoLinesGrid/0/Value").GetComponent<Text>().text);
-                Assert.Equal("47", Field<Text>(profile, "playerPowerText").text);
-                Assert.Equal(Mathf.CeilToInt(47 * Mathf.Pow(4, 1f / 3f) * 10).ToString(), Field<Text>(profile, "Endurance").text);
+                Assert.Equal("47", GameHost.Get<Text>(profile, "playerPowerText").text);
+                Assert.Equal(Mathf.CeilToInt(47 * Mathf.Pow(4, 1f / 3f) * 10).ToString(), GameHost.Get<Text>(profile, "Endurance").text);
             }
         }
 
@@ -283,7 +281,7 @@ namespace Game.Tests
                 Ui();
                 PlayerProfileController profile = Profile(12);
                 profile.UpgradeContracts();
-                PlayerProfileItemInfoWnd wnd = Field<Transform>(profile, "ItemInfoWnd").GetComponent<PlayerProfileItemInfoWnd>();
+                PlayerProfileItemInfoWnd wnd = GameHost.Get<Transform>(profile, "ItemInfoWnd").GetComponent<PlayerProfileItemInfoWnd>();
                 Assert.True(wnd.transform.Find("Panel_WhereFind").gameObject.activeSelf);
                 Assert.Equal(TeamData.items[42].name, wnd.transform.Find("Panel_WhereFind/Title/Text").GetComponent<Text>().text);
             }
@@ -301,9 +299,9 @@ namespace Game.Tests
                 PlayerProfileController profile = Profile(12, PlayerProfileController.CurrentPlayerInfo.XPBooks);
                 EngineHost.RunFrame();
                 Assert.True(TeamData.players[12].IsLockedUpgradeLevel);
-                Assert.False(Field<PlayerXPBook[]>(profile, "XPBooks")[0].applyBtn.interactable);
+                Assert.False(GameHost.Get<PlayerXPBook[]>(profile, "XPBooks")[0].applyBtn.interactable);
 
-                Field<PlayerXPBook[]>(profile, "XPBooks")[1].ApplyXP();
+                GameHost.Get<PlayerXPBook[]>(profile, "XPBooks")[1].ApplyXP();
                 Assert.True(GameHost.RunUntil(() => ui.CurrentScreen != null && ui.CurrentScreen.tag == "CristalShop"));
                 Assert.Equal(0, TeamData.items[37].Count);
             }
@@ -356,28 +354,28 @@ namespace Game.Tests
         static PlayerProfileController Profile(int heroId, PlayerProfileController.CurrentPlayerInfo tab = PlayerProfileController.CurrentPlayerInfo.Portrait)
         {
             PlayerCardInfoSetting.selectedPlayer = TeamData.players[heroId];
-            PlayerProfileController p = Arrays(GameHost.Prefab<PlayerProfileController>(Assets()));
+            PlayerProfileController p = GameHost.Prefab<PlayerProfileController>(GameHost.Assets());
             p.curInfo = tab;
             p.gameObject.AddComponent<Animator>();
-            Slot(p, "slots", Enumerable.Range(0, 6).Select(i => { Image slot = At<Image>(p, "Slots/" + i); At<Image>(slot, "EmptyImg"); At<Image>(slot, "PlusImg"); return slot; }).ToArray());
-            Slot(p, "stars", Enumerable.Range(0, 5).Select(i => At<Image>(p, "Stars/" + i)).ToArray());
-            Slot(p, "plates", Enumerable.Range(0, 4).Select(i => Plate(p)).ToArray());
-            Slot(p, "XPBooks", new[] { Book(p, 36), Book(p, 37) });
+            GameHost.Slot(p, "slots", Enumerable.Range(0, 6).Select(i => { Image slot = GameHost.At<Image>(p, "Slots/" + i); GameHost.At<Image>(slot, "EmptyImg"); GameHost.At<Image>(slot, "PlusImg"); return slot; }).ToArray());
+            GameHost.Slot(p, "stars", Enumerable.Range(0, 5).Select(i => GameHost.At<Image>(p, "Stars/" + i)).ToArray());
+            GameHost.Slot(p, "plates", Enumerable.Range(0, 4).Select(i => Plate(p)).ToArray());
+            GameHost.Slot(p, "XPBooks", new[] { Book(p, 36), Book(p, 37) });
             for (int i = 0; i < 3; i++)
                 Texts(p, "playerInfoLinesGrid/" + i + "/", "Desc", "Value", "Bonus");
-            Field<Button>(p, "ContractUpUpgradeBtn").gameObject.AddComponent<Image>();
-            Slot(Field<PlayerProfileContractUp>(p, "ContractUp"), "stars", Field<Image[]>(p, "stars"));
-            Field<PlayerProfileContractUp>(p, "ContractUp").gameObject.SetActive(false);
+            GameHost.Get<Button>(p, "ContractUpUpgradeBtn").gameObject.AddComponent<Image>();
+            GameHost.Slot(GameHost.Get<PlayerProfileContractUp>(p, "ContractUp"), "stars", GameHost.Get<Image[]>(p, "stars"));
+            GameHost.Get<PlayerProfileContractUp>(p, "ContractUp").gameObject.SetActive(false);
             PlayerProfileItemInfoWnd wnd = GameHost.Prefab<PlayerProfileItemInfoWnd>(p.transform);
             foreach (string panel in new[] { "Panel_TryEquip/", "Panel_WhereFind/" })
             {
                 Texts(wnd, panel, "Title/Text", "ItemPlate/Desc", "ItemPlate/Icon/Count_Back/Text", "ItemPlate/LevelReq", "ItemPlate/State_text", "EquipBtn/Text", "FindBtn/Text");
-                At<Image>(wnd, panel + "ItemPlate/Icon");
-                At<Button>(wnd, panel + "EquipBtn");
-                At<Button>(wnd, panel + "FindBtn");
+                GameHost.At<Image>(wnd, panel + "ItemPlate/Icon");
+                GameHost.At<Button>(wnd, panel + "EquipBtn");
+                GameHost.At<Button>(wnd, panel + "FindBtn");
             }
             wnd.gameObject.SetActive(false);
-            Slot(p, "ItemInfoWnd", wnd.transform);
+            GameHost.Slot(p, "ItemInfoWnd", wnd.transform);
             p.transform.SetParent(null);
             return p;
         }
@@ -385,7 +383,7 @@ namespace Game.Tests
         static SkillPlate Plate(PlayerProfileController p)
         {
             SkillPlate plate = GameHost.Prefab<SkillPlate>(p.transform);
-            Field<Text>(plate, "costText").gameObject.AddComponent<TeamDataTextViewer>();
+            GameHost.Get<Text>(plate, "costText").gameObject.AddComponent<TeamDataTextViewer>();
             UnityEngine.Object.DestroyImmediate(plate.controller.gameObject);
             plate.controller = p;
             return plate;
@@ -397,24 +395,25 @@ namespace Game.Tests
             UnityEngine.Object.DestroyImmediate(book.controller.gameObject);
             book.controller = p;
             book.icon.itemID = itemId;
-            Slot(Arrays(book.costPanel), "parentElement", book.costPanel.transform);
+            GameHost.Slot(book.costPanel, "itemsIcons", new Sprite[0]);
+            GameHost.Slot(book.costPanel, "parentElement", book.costPanel.transform);
             return book;
         }
 
         // The storage screen, shown: its Start lists the items.
         static StorageController Storage()
         {
-            StorageController storage = GameHost.Prefab<StorageController>(Assets());
-            StorageElementButton cell = GameHost.Prefab<StorageElementButton>(Assets());
+            StorageController storage = GameHost.Prefab<StorageController>(GameHost.Assets());
+            StorageElementButton cell = GameHost.Prefab<StorageElementButton>(GameHost.Assets());
             cell.gameObject.AddComponent<Image>();
-            At<RectTransform>(cell, "LevelBack");
-            At<Text>(cell, "LevelBack/Text");
+            GameHost.At<RectTransform>(cell, "LevelBack");
+            GameHost.At<Text>(cell, "LevelBack/Text");
             storage.itemBtnPref = cell.gameObject;
             storage.gameObject.AddComponent<ScrollRect>();
             foreach (string toggle in new[] { "toggle_contracts", "toggle_exp", "toggle_equip", "toggle_ticket" })
-                Field<Toggle>(storage, toggle).isOn = true;
-            Slot(storage, "DescIconImg", At<RectTransform>(storage, "DescIcon"));
-            At<Text>(Field<Button>(storage, "WhereFind_Btn"), "Text");
+                GameHost.Get<Toggle>(storage, toggle).isOn = true;
+            GameHost.Slot(storage, "DescIconImg", GameHost.At<RectTransform>(storage, "DescIcon"));
+            GameHost.At<Text>(GameHost.Get<Button>(storage, "WhereFind_Btn"), "Text");
             storage.transform.SetParent(null);
             return storage;
         }
@@ -422,17 +421,17 @@ namespace Game.Tests
         // An exchange screen's prefab: the preset rows that its Start fills.
         static GameObject Shop<T>() where T : ExchangeShop
         {
-            T shop = Arrays(GameHost.Prefab<T>(Assets()));
+            T shop = GameHost.Prefab<T>(GameHost.Assets());
             for (int i = 3; i < 7; i++)
             {
                 Texts(shop, "Back/Mask/RectScroll/Grid/preset" + i + "/", "CristallCount", "GoldCount");
-                At<Image>(shop, "Back/Mask/RectScroll/Grid/preset" + i + "/Icon");
-                At<Image>(shop, "Back/Mask/RectScroll/Grid/preset" + i + "/goldIcon");
+                GameHost.At<Image>(shop, "Back/Mask/RectScroll/Grid/preset" + i + "/Icon");
+                GameHost.At<Image>(shop, "Back/Mask/RectScroll/Grid/preset" + i + "/goldIcon");
             }
             Texts(shop, "BackBackgroundBtn/preset1/Button/", "Text");
-            At<Image>(shop, "BackBackgroundBtn/preset1/Button/Image");
-            At<Image>(shop, "BackBackgroundBtn/preset1/Button/Image 1");
-            At<Button>(shop, "BackBackgroundBtn/preset1/Button");
+            GameHost.At<Image>(shop, "BackBackgroundBtn/preset1/Button/Image");
+            GameHost.At<Image>(shop, "BackBackgroundBtn/preset1/Button/Image 1");
+            GameHost.At<Button>(shop, "BackBackgroundBtn/preset1/Button");
             shop.gameObject.tag = typeof(T).Name;
             return shop.gameObject;
         }
@@ -440,17 +439,17 @@ namespace Game.Tests
         // The player's profile screen, shown.
         static GameProfileController GameProfile()
         {
-            GameProfileController profile = Arrays(GameHost.Prefab<GameProfileController>(Assets()));
-            Slot(profile, "selectUserIconCheck", Enumerable.Range(0, 4).Select(i => new GameObject("check" + i)).ToArray());
-            LangButton lang = GameHost.Prefab<LangButton>(Assets());
-            At<Text>(lang, "Text");
-            Slot(profile, "langButtonPref", lang.gameObject);
+            GameProfileController profile = GameHost.Prefab<GameProfileController>(GameHost.Assets());
+            GameHost.Slot(profile, "selectUserIconCheck", Enumerable.Range(0, 4).Select(i => new GameObject("check" + i)).ToArray());
+            LangButton lang = GameHost.Prefab<LangButton>(GameHost.Assets());
+            GameHost.At<Text>(lang, "Text");
+            GameHost.Slot(profile, "langButtonPref", lang.gameObject);
             foreach (string toggle in new[] { "volBtn", "musicBtn" })
             {
-                At<Image>(Field<ToggleButton>(profile, toggle), "toggleLeft");
-                At<Image>(Field<ToggleButton>(profile, toggle), "toggleRight");
+                GameHost.At<Image>(GameHost.Get<ToggleButton>(profile, toggle), "toggleLeft");
+                GameHost.At<Image>(GameHost.Get<ToggleButton>(profile, toggle), "toggleRight");
             }
-            Field<ToggleButton>(profile, "musicBtn").playerPrefsKey = "music";
+            GameHost.Get<ToggleButton>(profile, "musicBtn").playerPrefsKey = "music";
             profile.transform.SetParent(null);
             EngineHost.RunFrame();
             return profile;
@@ -459,9 +458,9 @@ namespace Game.Tests
         // The lobby's controller, tagged as in the scene, with these screen prefabs (a tag stands for a blank screen).
         static UIController Ui(params object[] screens)
         {
-            UIController ui = Arrays(GameHost.Prefab<UIController>());
+            UIController ui = GameHost.Prefab<UIController>();
             ui.gameObject.tag = "UIController";
-            Slot(ui, "screenPrefabs", screens.Select(s => s as GameObject ?? Screen((string)s)).ToArray());
+            GameHost.Slot(ui, "screenPrefabs", screens.Select(s => s as GameObject ?? Screen((string)s)).ToArray());
             EngineHost.RunFrame();
             return ui;
         }
@@ -470,63 +469,14 @@ namespace Game.Tests
         {
             GameObject go = new GameObject(tag);
             go.tag = tag;
-            go.transform.SetParent(Assets());
+            go.transform.SetParent(GameHost.Assets());
             return go;
-        }
-
-        static Transform assets;
-
-        // Prefabs live under an inactive root: they wake only when instantiated.
-        static Transform Assets()
-        {
-            if (assets == null)
-            {
-                assets = new GameObject("Assets").transform;
-                assets.gameObject.SetActive(false);
-            }
-            return assets;
-        }
-
-        // Unity gives serialized arrays that the inspector leaves empty as empty arrays.
-        static T Arrays<T>(T c) where T : Component
-        {
-            foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                if (f.FieldType.IsArray && f.GetValue(c) == null)
-                    f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
-            return c;
-        }
-
-        // The child at this path under c (made where missing) with a T.
-        static T At<T>(Component c, string path) where T : Component
-        {
-            Transform t = c.transform;
-            foreach (string name in path.Split('/'))
-            {
-                Transform next = t.Find(name);
-                if (next == null)
-                {
-                    next = new GameObject(name).transform;
-                    next.SetParent(t);
-                }
-                t = next;
-            }
-            return t.GetComponent<T>() ?? t.gameObject.AddComponent<T>();
         }
 
         static void Texts(Component c, string prefix, params string[] paths)
         {
             foreach (string path in paths)
-                At<Text>(c, prefix + path);
-        }
-
-        static void Slot(object c, string name, object value)
-        {
-            c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(c, value);
-        }
-
-        static T Field<T>(object c, string name)
-        {
-            return (T)c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(c);
+                GameHost.At<Text>(c, prefix + path);
         }
     }
 }

@@ -13,31 +13,20 @@ namespace Game.Tests
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        // Inspector slots that GameHost.Prefab leaves empty (arrays, nested prefabs) are set by name.
-        static void Slot(object owner, string field, object value)
-        {
-            owner.GetType().GetField(field, Fields).SetValue(owner, value);
-        }
-
-        static T Get<T>(object owner, string field)
-        {
-            return (T)owner.GetType().GetField(field, Fields).GetValue(owner);
-        }
-
         /// <summary>The prefab, its CostPanels nested prefabs with no icons.</summary>
         static T Screen<T>(Transform parent = null) where T : Component
         {
             T c = GameHost.Prefab<T>(parent);
             foreach (FieldInfo f in typeof(T).GetFields(Fields).Where(f => f.FieldType == typeof(CostPanel)))
-                Slot(Nested<CostPanel>(c, f.Name), "itemsIcons", new Sprite[0]);
+                GameHost.Slot(Nested<CostPanel>(c, f.Name), "itemsIcons", new Sprite[0]);
             return c;
         }
 
         static T Nested<T>(Component owner, string field) where T : Component
         {
-            Object.DestroyImmediate(Get<T>(owner, field).gameObject);
+            Object.DestroyImmediate(GameHost.Get<T>(owner, field).gameObject);
             T c = Screen<T>(owner.transform);
-            Slot(owner, field, c);
+            GameHost.Slot(owner, field, c);
             return c;
         }
 
@@ -58,24 +47,24 @@ namespace Game.Tests
         {
             PVP_Main main = Screen<PVP_Main>();
             Nested<DragController>(main, "LeaguesRect").gameObject.AddComponent<RectTransform>();
-            Get<RatingsWnd>(main, "RatingWndPrefab").gameObject.SetActive(false);
-            Slot(main, "divisionFlags", new Sprite[3]);
-            Slot(main, "divisionChevrones", new Sprite[4]);
+            GameHost.Get<RatingsWnd>(main, "RatingWndPrefab").gameObject.SetActive(false);
+            GameHost.Slot(main, "divisionFlags", new Sprite[3]);
+            GameHost.Slot(main, "divisionChevrones", new Sprite[4]);
             main.requiredTeamLevels = requiredTeamLevels;
             PVP_AfterMatch afterMatch = Screen<PVP_AfterMatch>();
-            Slot(afterMatch, "hearts", new Image[0]);
+            GameHost.Slot(afterMatch, "hearts", new Image[0]);
             PVP_SessionEnd sessionEnd = Screen<PVP_SessionEnd>();
             foreach (string f in new[] { "divisionChevroneImg", "divisionFlagImg" })
-                Slot(sessionEnd, f, new Image[0]);
+                GameHost.Slot(sessionEnd, f, new Image[0]);
             foreach (string f in new[] { "divisionFlags", "full_divisionFlags", "divisionChevrones" })
-                Slot(sessionEnd, f, new Sprite[4]);
+                GameHost.Slot(sessionEnd, f, new Sprite[4]);
 
             UIController ui = GameHost.Prefab<UIController>();
             ui.gameObject.tag = "UIController";
             new GameObject("Text", typeof(Text)).transform.SetParent(ui.RequiredLevelPrefab.transform);
             ui.RequiredLevelPrefab.SetActive(false);
-            Slot(ui, "buttonClicks", new AudioClip[0]);
-            Slot(ui, "screenPrefabs", new[] { Asset(main, "PVP_Main"), Asset(afterMatch, "PVP_AfterMatch"), Asset(sessionEnd, "PVP_SessionEnd"),
+            GameHost.Slot(ui, "buttonClicks", new AudioClip[0]);
+            GameHost.Slot(ui, "screenPrefabs", new[] { Asset(main, "PVP_Main"), Asset(afterMatch, "PVP_AfterMatch"), Asset(sessionEnd, "PVP_SessionEnd"),
                 Asset(GameHost.Prefab<StandartErrorScreenScript>(), "StandartErrorScreen"), Asset(new GameObject("Exchange").transform, "ExchangeEnergyShop") });
             EngineHost.RunFrame();
             return ui;
@@ -96,7 +85,7 @@ namespace Game.Tests
             UIController ui = Lobby(host, requiredTeamLevels);
             ui.GotoScreen(Screens.PVP_Main);
             PVP_Main main = ui.CurrentScreen.GetComponent<PVP_Main>();
-            GameHost.RunUntil(() => !Get<GameObject>(main, "loadedBlock").activeSelf, 500);
+            GameHost.RunUntil(() => !GameHost.Get<GameObject>(main, "loadedBlock").activeSelf, 500);
             return main;
         }
 
@@ -137,7 +126,7 @@ namespace Game.Tests
                 Assert.Equal(4, PVP_LeagueData.shopItems.Length);
                 Assert.Equal(new[] { 2, 1, 1 }, new[] { PVP_LeagueData.PvpSession.PvpLeagueId, PVP_LeagueData.PvpSession.WinCount, PVP_LeagueData.PvpSession.LossCount });
                 Assert.Equal(new[] { 40, 200 }, PVP_LeagueData.PvpRewards.winItems.Select(r => r.Count));
-                Assert.Equal("Next", Get<Text>(main, "StartSessionBtnText").text);
+                Assert.Equal("Next", GameHost.Get<Text>(main, "StartSessionBtnText").text);
                 Assert.Same(PVP_LeagueData.leagues.missions[1], LevelInfo.Current);
             }
         }
@@ -172,12 +161,12 @@ namespace Game.Tests
                 Assert.True(GameHost.RunUntil(() => Screen() == "PVP_AfterMatch"));
                 PVP_AfterMatch afterMatch = ui.CurrentScreen.GetComponent<PVP_AfterMatch>();
                 EngineHost.RunFrame();
-                Assert.Equal(new[] { "Round 1", "1", "Get reward" }, new[] { "roundTitle", "gerbWinText", "getRewTextBtn" }.Select(f => Get<Text>(afterMatch, f).text));
+                Assert.Equal(new[] { "Round 1", "1", "Get reward" }, new[] { "roundTitle", "gerbWinText", "getRewTextBtn" }.Select(f => GameHost.Get<Text>(afterMatch, f).text));
 
                 afterMatch.OnFinish();
                 Assert.True(GameHost.RunUntil(() => Screen() == "PVP_SessionEnd"));
                 EngineHost.RunFrame();
-                Transform rewards = Get<CostPanel>(ui.CurrentScreen.GetComponent<PVP_SessionEnd>(), "rewards").transform.GetChild(0);
+                Transform rewards = GameHost.Get<CostPanel>(ui.CurrentScreen.GetComponent<PVP_SessionEnd>(), "rewards").transform.GetChild(0);
                 Assert.Equal("10", rewards.Find("1_count").GetComponent<Text>().text);
                 Assert.Equal(0, PVP_LeagueData.PvpSession.PvpLeagueId);
                 Assert.Equal(110, TeamData.items[1].Count);
@@ -197,7 +186,7 @@ namespace Game.Tests
                 RatingsWnd ratings = GameHost.Prefab<RatingsWnd>();
                 RatingWndItem row = Nested<RatingWndItem>(ratings, "RatingItemPrefab");
                 row.gameObject.AddComponent<LayoutElement>();
-                Slot(row, "Divisions", new Sprite[4]);
+                GameHost.Slot(row, "Divisions", new Sprite[4]);
                 ratings.Leagues = Enumerable.Range(0, 3).Select(i => new GameObject("League" + i, typeof(Toggle)).GetComponent<Toggle>()).ToArray();
                 ratings.divisiones = Images(3);
                 foreach (Image flag in ratings.divisiones)
@@ -209,8 +198,8 @@ namespace Game.Tests
                 ratings.LeagueSelected(1);
                 Assert.True(GameHost.RunUntil(() => ratings.Container.transform.childCount == 4));
                 RatingWndItem[] rows = ratings.Container.GetComponentsInChildren<RatingWndItem>();
-                Assert.Equal(new[] { "Rival 1", "Player", "Rival 2", "Rival 3" }, rows.Select(r => Get<Text>(r, "PlayerNickname").text));
-                Assert.Equal(new[] { false, true, false, false }, rows.Select(r => Get<Image>(r, "CurrentPlayerSign").enabled));
+                Assert.Equal(new[] { "Rival 1", "Player", "Rival 2", "Rival 3" }, rows.Select(r => GameHost.Get<Text>(r, "PlayerNickname").text));
+                Assert.Equal(new[] { false, true, false, false }, rows.Select(r => GameHost.Get<Image>(r, "CurrentPlayerSign").enabled));
             }
         }
 
@@ -253,7 +242,7 @@ namespace Game.Tests
             using (GameHost host = new GameHost())
             {
                 PVP_Main main = OpenPvpMain(host, 1, 5, 10);
-                Button play = Get<Button>(main, "PlayBtn");
+                Button play = GameHost.Get<Button>(main, "PlayBtn");
                 Assert.True(play.interactable);
                 Assert.Equal(1, play.GetComponent<RequiredLevel>().Level);
 
@@ -296,7 +285,7 @@ namespace Game.Tests
                 host.Server.StopAsync().Wait();
                 ui.GotoScreen(Screens.PVP_Main);
                 Assert.False(GameHost.RunUntil(() => PVP_LeagueData.IsInit, 300));
-                Assert.True(Get<GameObject>(ui.CurrentScreen.GetComponent<PVP_Main>(), "loadedBlock").activeSelf);
+                Assert.True(GameHost.Get<GameObject>(ui.CurrentScreen.GetComponent<PVP_Main>(), "loadedBlock").activeSelf);
             }
         }
 

@@ -23,12 +23,12 @@ namespace Game.Tests
                 host.Boot();
                 CristallShop shop = Shop(out GameObject plate);
                 Assert.True(GameHost.RunUntil(() => plate.activeSelf));
-                Assert.Equal("Button 0.00 USD", Child<Text>(plate, "Button/Text").text);
-                Assert.Equal("+550", Child<Text>(plate, "CountText").text);
+                Assert.Equal("Button 0.00 USD", GameHost.At<Text>(plate.transform, "Button/Text").text);
+                Assert.Equal("+550", GameHost.At<Text>(plate.transform, "CountText").text);
 
                 int crystals = TeamData.items[3].Count;
                 shop.Buy(plate);
-                Assert.True(GameHost.RunUntil(() => Child<Text>(shop.gameObject, "loadingText").text.Contains("not paid")));
+                Assert.True(GameHost.RunUntil(() => GameHost.At<Text>(shop, "loadingText").text.Contains("not paid")));
                 Assert.Empty(host.State.Receipts);
 
                 GoogleIAB.TestCompleteNextPurchase("token-1");
@@ -270,9 +270,9 @@ namespace Game.Tests
         {
             CristallShop shop = GameHost.Prefab<CristallShop>();
             plate = new GameObject("preset3");
-            plate.transform.SetParent(Child<Transform>(shop.gameObject, "Back/Mask/RectScroll/Grid"));
+            plate.transform.SetParent(GameHost.At<Transform>(shop, "Back/Mask/RectScroll/Grid"));
             foreach (string path in new[] { "Name", "Desc", "Button/Text", "CountText" })
-                Child<Text>(plate, path).text = path.Split('/')[0];
+                GameHost.At<Text>(plate.transform, path).text = path.Split('/')[0];
             plate.SetActive(false);
             return shop;
         }
@@ -283,13 +283,13 @@ namespace Game.Tests
             ToolTip shown = tip = new GameObject("ToolTip", typeof(RectTransform), typeof(Animator)).AddComponent<ToolTip>();
             tip.text = new GameObject("Text", typeof(Text)).GetComponent<Text>();
             QuestsWnd wnd = GameHost.Prefab<QuestsWnd>(null, w => w.ToolTip = shown);
-            QuestItemRenderer card = GameHost.Prefab<QuestItemRenderer>(Assets(), c => c.questWind = wnd);
+            QuestItemRenderer card = GameHost.Prefab<QuestItemRenderer>(GameHost.Assets(), c => c.questWind = wnd);
             wnd.QuestPrefab = card.gameObject;
             card.gameObject.AddComponent<Animator>().enabled = false;
             new GameObject("Text", typeof(Text)).transform.SetParent(card.GetButton.transform);
             GameHost.Fill(card.CostPanelView);
             GameHost.Fill(card.leftBottomCostPanel);
-            card.HeroRendererPrefab = GameHost.Prefab<QuestHeroRenderer>(Assets()).gameObject;
+            card.HeroRendererPrefab = GameHost.Prefab<QuestHeroRenderer>(GameHost.Assets()).gameObject;
             card.HeroRendererPrefab.AddComponent<Image>();
             card.ItemRendererPrefab = new GameObject("Item", typeof(RectTransform), typeof(Image));
             Assert.True(GameHost.RunUntil(() => wnd.QuestListGO.transform.childCount == 5));
@@ -299,17 +299,17 @@ namespace Game.Tests
 
         static GameObject OfferPrefab()
         {
-            OffersWndRewardRenderer reward = GameHost.Prefab<OffersWndRewardRenderer>(Assets());
+            OffersWndRewardRenderer reward = GameHost.Prefab<OffersWndRewardRenderer>(GameHost.Assets());
             reward.gameObject.AddComponent<Image>();
-            return GameHost.Prefab<OffersWndOfferRenderer>(Assets(), o => o.rewardRendererPrefab = reward.gameObject).gameObject;
+            return GameHost.Prefab<OffersWndOfferRenderer>(GameHost.Assets(), o => o.rewardRendererPrefab = reward.gameObject).gameObject;
         }
 
         static ChestsWnd Chests(out UIController ui)
         {
             ui = Ui("CristalShop", "ExchangeShop");
-            OffersWndRewardRenderer reward = GameHost.Prefab<OffersWndRewardRenderer>(Assets());
+            OffersWndRewardRenderer reward = GameHost.Prefab<OffersWndRewardRenderer>(GameHost.Assets());
             reward.gameObject.AddComponent<Image>();
-            GameObject unlock = GameHost.Prefab<UnlockScreen>(Assets()).gameObject;
+            GameObject unlock = GameHost.Prefab<UnlockScreen>(GameHost.Assets()).gameObject;
             ChestsWnd wnd = GameHost.Prefab<ChestsWnd>(null, w =>
             {
                 w.RewardRenderer = reward.gameObject;
@@ -331,31 +331,6 @@ namespace Game.Tests
                 .SetValue(ui, screens.Select(tag => new GameObject(tag) { tag = tag }).ToArray());
             GameHost.RunUntil(() => false, 1);
             return ui;
-        }
-
-        /// <summary>An inactive holder: the prefabs under it stay assets, and only their clones run.</summary>
-        static Transform Assets()
-        {
-            GameObject assets = new GameObject("Assets");
-            assets.SetActive(false);
-            return assets.transform;
-        }
-
-        /// <summary>The component at path under go, with the blank objects on the way.</summary>
-        static T Child<T>(GameObject go, string path) where T : Component
-        {
-            Transform t = go.transform;
-            foreach (string name in path.Split('/'))
-            {
-                Transform next = t.Find(name);
-                if (next == null)
-                {
-                    next = new GameObject(name).transform;
-                    next.SetParent(t);
-                }
-                t = next;
-            }
-            return t.GetComponent<T>() ?? t.gameObject.AddComponent<T>();
         }
 
         /// <summary>The purchases the billing stand-in holds unconsumed.</summary>
