@@ -70,9 +70,9 @@ public class ExchangeShop : MonoBehaviour {
 		// The server reply arrives later; true here only means the request was sent, not that it
 		// succeeded.
 		ServerSide.GetServerSide().Change(rateId.ToString(), delegate(XMLParser resp, string error) {
-			if(resp != null)
+			if(resp != null && error == null)
 			{
-				// A failed request (null response) leaves local data unchanged and shows no offer.
+				// A failed request (an error) leaves local data unchanged and shows no offer.
 				TeamData.UpdateServerData (resp);
 
 				if(TeamData.showOffers)

@@ -149,7 +149,7 @@ public class GameProfileController : MonoBehaviour
 		// The icon changes only after the server answers; on error the view keeps the old icon.
 		ServerSide.GetServerSide().ChangeUserIcon(id.ToString(),(resp,error)=>
 			{
-			if(resp != null)
+			if(resp != null && error == null)
 			{
 				TeamData.UpdateServerData(resp);
 				userIcon.sprite = UIController.GetController().GetUserIcon(TeamData.TeamIconID);
@@ -171,7 +171,7 @@ public class GameProfileController : MonoBehaviour
 	{
 		ServerSide.GetServerSide().RenameNickName(inField.text,(resp,error)=>
 			{
-			if(resp != null)
+			if(resp != null && error == null)
 			{
 				TeamData.UpdateServerData(resp);
 

@@ -53,7 +53,7 @@ public class PVP_Shop : MonoBehaviour
                 sendRequest = true;
                 ServerSide.GetServerSide().PVP_GetShopItems((resp, error) =>
                 {
-                    if (resp != null)
+                    if (resp != null && error == null)
                     {
                         PVP_LeagueData.UpdateInfo(resp);
                         time_span = (float)TimeSpan.FromMinutes(TeamData.PvpShopRefreshTimeLeft).TotalMinutes;
@@ -120,7 +120,7 @@ public class PVP_Shop : MonoBehaviour
     {
         ServerSide.GetServerSide().PVP_Change(rateId.ToString(), (resp, error) =>
         {
-            if (resp != null)
+            if (resp != null && error == null)
                 PVP_LeagueData.UpdateInfo(resp);
         });
     }

@@ -80,7 +80,7 @@ public class PlayerCardInfoSetting : MonoBehaviour
             // shows the unlocked hero. A failed reply falls back to the contract search.
             ServerSide.GetServerSide().HeroUnlock(playerID.ToString(), (XMLParser resp, string error) =>
             {
-                if (resp != null)
+                if (resp != null && error == null)
                 {
                     TeamData.UpdateServerData(resp);
                     SetPlayerData(player);
@@ -277,7 +277,7 @@ public class PlayerCardInfoSetting : MonoBehaviour
         // only after the server replies.
         ServerSide.GetServerSide().SetXP(StorageController.SelectedItem.id, player.ID, (XMLParser resp, string error) =>
         {
-            if (resp != null)
+            if (resp != null && error == null)
             {
                 TeamData.UpdateServerData(resp);
                 ProgressBarExtension prevXP;

@@ -73,7 +73,7 @@ public class PlayerXPBook : MonoBehaviour
             ServerSide.GetServerSide().SetXP(icon.itemID, PlayerCardInfoSetting.selectedPlayer.ID, delegate (XMLParser resp, string error)
             {
                 applyBtn.interactable = true;
-                if (resp != null)
+                if (resp != null && error == null)
                 {
                     TeamData.UpdateServerData(resp);
                     controller.FillInfo();
@@ -90,7 +90,7 @@ public class PlayerXPBook : MonoBehaviour
             ServerSide.GetServerSide().ItemBuy(Item.id, 1, delegate (XMLParser resp, string error)
             {
                 applyBtn.interactable = true;
-                if (resp != null)
+                if (resp != null && error == null)
                 {
                     TeamData.UpdateServerData(resp);
                     controller.FillInfo();

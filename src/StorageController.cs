@@ -151,8 +151,8 @@ public class StorageController : MonoBehaviour
             1,
             (resp, error) =>
              {
-                // A null response leaves the list and the panel unchanged.
-                if (resp != null)
+                // A failed request leaves the list and the panel unchanged.
+                if (resp != null && error == null)
                 {
                     TeamData.UpdateServerData(resp);
                     UpdateItems();

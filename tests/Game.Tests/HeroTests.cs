@@ -350,6 +350,44 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void NetworkFailureIsNoSuccess()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.State.Player.SetElementValue("FullEnergyTimeLeft", 250);
+                host.Boot();
+                UIController ui = Ui(Shop<ExchangeShop>());
+                PlayerCardInfoSetting card = GameHost.Prefab<PlayerCardInfoSetting>();
+                GameHost.Slot(card, "unlockHeroPref", GameHost.Prefab<UnlockScreen>(GameHost.Assets()).gameObject);
+                Texts(card, "", "XPText", "ProgressInfo/Text");
+                GameHost.At<ProgressBarExtension>(card, "ProgressInfo/ProgressBar/Progress").GetComponent<Image>().type = Image.Type.Filled;
+                card.SetParam(null, 17, false, null);
+                StorageController storage = Storage();
+                GameHost.RunUntil(() => StorageController.SelectedItem != null);
+                GameProfileController profile = GameProfile();
+                PlayerXPBook[] books = GameHost.Get<PlayerXPBook[]>(Profile(12, PlayerProfileController.CurrentPlayerInfo.XPBooks), "XPBooks");
+                ui.GotoScreen(Screens.ExchangeShop);
+                EngineHost.RunFrame();
+                host.Server.StopAsync().Wait();
+                // Energy came back in the 30 minutes since the last reply; a failed request keeps it.
+                TeamData.initServerTime = System.DateTime.Now.AddMinutes(-30);
+                int energy = TeamData.items[7].Count;
+
+                card.SetupSelectedPlayer();
+                card.ApplyXP();
+                ui.CurrentScreen.GetComponent<ExchangeShop>().Exchange(3);
+                profile.ChangeNickName();
+                profile.ChooseIcon(3);
+                storage.SellItem();
+                books[0].ApplyXP();
+                books[1].ApplyXP();
+                Assert.True(GameHost.RunUntil(() => books[1].applyBtn.interactable));
+                Assert.Null(GameObject.Find("UnlockScreen(Clone)"));
+                Assert.Equal(energy, TeamData.items[7].Count);
+            }
+        }
+
         // The hero profile screen as its prefab holds it, shown for this hero on this tab.
         static PlayerProfileController Profile(int heroId, PlayerProfileController.CurrentPlayerInfo tab = PlayerProfileController.CurrentPlayerInfo.Portrait)
         {

@@ -233,6 +233,14 @@ namespace Game.Tests
                 Assert.Equal("StandartErrorScreen", Screen());
                 Assert.Equal("Not enough PvP coins", UIController.GetController().CurrentScreen.GetComponent<StandartErrorScreenScript>().connectionLostText.text);
                 Assert.Equal(50, host.State.Count(1));
+
+                // A failed refresh or purchase restarts no clock: the refresh stays due.
+                host.Server.StopAsync().Wait();
+                System.DateTime due = TeamData.initServerTime = System.DateTime.Now.AddMinutes(-1441);
+                shop.items[0].OnSelect();
+                shop.BuySelected();
+                GameHost.RunUntil(() => false, 100);
+                Assert.Equal(due, TeamData.initServerTime);
             }
         }
 
