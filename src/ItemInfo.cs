@@ -243,7 +243,6 @@ public class ItemInfo {
                 else
                 {
                     PlayerStatEffect ef_id = (PlayerStatEffect)effectNode.GetValue<int>("EffectId");
-                    // A null slot left by a non-"Effect" child makes this lambda throw.
                     ItemValue<PlayerStatEffect, int> existEF = Array.Find(effects, val=>val.ItemID == ef_id);
                     if (existEF == null)
                     {

@@ -10,17 +10,13 @@ public class MatchResultsWnd : MonoBehaviour
     public Sprite VictorySprite;
     public Sprite DefeatSprite;
 
-    public bool IsVictory { get; private set; }
-
     public void SetToVictory()
     {
-        IsVictory = true;
         ResultImage.sprite = VictorySprite;
     }
 
     public void SetToDefeat()
     {
-        IsVictory = false;
         ResultImage.sprite = DefeatSprite;
     }
 }

@@ -782,7 +782,7 @@ public class PlayerData
         this.description = playerData.description;
         this.playerIconID = playerData.playerIconID;
         this.IsAvailable = playerData.IsAvailable;
-        this.InTeam = playerData.InTeam;
+        this.inTeam = playerData.inTeam;
 
         // A copy starts at the base quality, so any raised CurrentColor on the source is dropped.
         this.CurrentColor = this.playerQuality;

@@ -19,14 +19,12 @@ namespace ru.lorroto
             {
                 level = value;
                 bool locked = TeamData.TeamLevel < level;
-                Button button = GetComponent<Button>();
-                if (locked && button != null)
-                    button.interactable = false;
+                if (locked)
+                    GetComponent<Button>().interactable = false;
 
-                UIController controller = UIController.GetController();
-                if (locked && lockView == null && controller != null && controller.RequiredLevelPrefab != null)
+                if (locked && lockView == null)
                 {
-                    lockView = Instantiate(controller.RequiredLevelPrefab);
+                    lockView = Instantiate(UIController.GetController().RequiredLevelPrefab);
                     lockView.transform.SetParent(transform, false);
                 }
                 if (lockView != null)

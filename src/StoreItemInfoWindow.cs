@@ -28,9 +28,4 @@ public class StoreItemInfoWindow : MonoBehaviour
         if (handlerBuy != null)
             handlerBuy();
     }
-
-    public void handler_closeClick()
-    {
-        gameObject.SetActive(false);
-    }
 }

@@ -112,7 +112,6 @@ public class TeamData
     public static Dictionary<string, int> products { get; private set; }
     public static Dictionary<string, LanguageInfo> languages { get; private set; }
     public static int TutorialStep { get; set; }
-    public static int TutorialStepId { get { return TutorialStep; } set { TutorialStep = value; } }
     public static int OpenedMissionCount
     {
         get
@@ -223,11 +222,10 @@ public class TeamData
             return ls.ToArray();
         }
     }
-    public static float TeamPlayersPower(PlayerData[] pla = null)
+    public static float TeamPlayersPower(PlayerData[] pla)
     {
         {
             float power = 0;
-            pla = pla ?? TeamPlayers();
             for (int i = 0; i < pla.Length; i++)
             {
                 power += pla[i].Power;

@@ -1,12 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Static access to the tutorial step, which is stored in TeamData.TutorialStepId.
+/// Static access to the tutorial step, which is stored in TeamData.TutorialStep.
 /// </summary>
 public class TutorialController : MonoBehaviour {
 
     public static TutorialStep GetStep() {
-        return (TutorialStep)TeamData.TutorialStepId;
+        return (TutorialStep)TeamData.TutorialStep;
     }
     
 	/// <summary>
@@ -42,7 +42,7 @@ public class TutorialController : MonoBehaviour {
 				TeamData.UpdateServerData(response);
 			} 
 		});
-		TeamData.TutorialStepId = step;
+		TeamData.TutorialStep = step;
 	}
 
 }

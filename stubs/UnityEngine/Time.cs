@@ -8,8 +8,6 @@ namespace UnityEngine
         public static float time;
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
-        public static float realtimeSinceStartup;
-        public static int frameCount;
 
         public static float deltaTime
         {
@@ -19,16 +17,12 @@ namespace UnityEngine
         internal static void Advance()
         {
             time += deltaTime;
-            realtimeSinceStartup += FrameSeconds;
-            frameCount++;
         }
 
         internal static void ResetTime()
         {
             time = 0f;
             timeScale = 1f;
-            realtimeSinceStartup = 0f;
-            frameCount = 0;
         }
     }
 }

@@ -188,7 +188,7 @@ namespace Game.Tests
                 // the views bound to the teams, the countdown that Start begins.
                 GameController gc = GameHost.Prefab<GameController>(setup: c => c.enabled = false);
                 GameHost.Fill(gc.UI);
-                gc.MatchResultImage = GameHost.Prefab<MatchResultsWnd>();
+                gc.MatchResultImage = GameHost.Prefab<MatchResultsWnd>(setup: w => w.VictorySprite = Sprite.Create(null, new Rect(), Vector2.zero));
                 gc.BallView.gameObject.AddComponent<MeshRenderer>();
                 Match match = NewMatch(gc, LevelInfo.Current);
                 gc.Team1.TeamModel = match.Team1;
@@ -206,7 +206,7 @@ namespace Game.Tests
 
                 // The player's shields beat none: won; the whole clock (MatchTime never ran) gives one star.
                 XElement mission = host.State.Auth.Element("Missions").Elements().Single(m => (int)m.Element("Id") == LevelInfo.Current.ID);
-                Assert.True(gc.MatchResultImage.IsVictory);
+                Assert.Same(gc.MatchResultImage.VictorySprite, gc.MatchResultImage.ResultImage.sprite);
                 Assert.True((bool)mission.Element("IsPassed"));
                 Assert.Equal(1, (int)mission.Element("Stars"));
             }
