@@ -41,7 +41,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The player wins when the score says so: more goals than the enemy.
+        /// A fallen keeper decides: the enemy's fallen is a win, the player's a loss; when neither
+        /// fell, the player wins with more shields left than the enemy.
         /// </summary>
         XElement MissionFinish(Args a)
         {
@@ -49,7 +50,7 @@ namespace GameServer
             if (startedMission != I(mission, "Id"))
                 throw new ServerError("Mission not started");
             var heroes = TeamHeroes(a.Ids("heroIds"));
-            var win = a.Int("playerscore") > a.Int("enemyscore");
+            var win = a.Int("isenemygkdead") == 1 || a.Int("isplayergkdead") != 1 && a.Int("playerscore") > a.Int("enemyscore");
             var seconds = a.Int("secondsplayed");
             startedMission = 0;
             return MissionResult(mission, win, seconds <= 60 ? 3 : seconds <= 120 ? 2 : 1, heroes);

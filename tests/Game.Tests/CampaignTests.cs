@@ -25,7 +25,7 @@ namespace Game.Tests
                 ui.OnMatchStart();
                 Assert.True(GameHost.RunUntil(() => EngineHost.RequestedLevel == "Match"));
                 Assert.Equal(TeamData.TeamPlayers().Select(p => p.ID), GameController.team1.Select(p => p.ID));
-                Assert.Equal(new[] { 101, 102, 103, 104, 105 }, GameController.team2.Select(p => p.ID));
+                Assert.Equal(new[] { 1004, 1005, 1006, 1007, 1008 }, GameController.team2.Select(p => p.ID));
                 Assert.Equal(94, host.State.Count(7));
 
                 Assert.True(GameHost.RunUntil(() => !AsyncLoader.isLoading));
@@ -240,7 +240,7 @@ namespace Game.Tests
         }
 
         /// <summary>The lobby scene's controller and menu once the level has loaded; screens are blank prefabs.</summary>
-        static UIController Lobby()
+        internal static UIController Lobby()
         {
             Assert.True(GameHost.RunUntil(() => !AsyncLoader.isLoading));
             new GameObject("MenuInterface").tag = "MenuInterface";

@@ -3,8 +3,10 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Welradex.Controller;
 using Welradex.Model;
+using Welradex.View;
 using Xunit;
 
 namespace Game.Tests
@@ -174,41 +176,104 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// The Match scene as it holds GameController: a UIController for the portraits, the field
+        /// with its two teams of five player views, a blank prefab for each hero and area, blank UI.
+        /// </summary>
+        static GameController MatchScene()
+        {
+            GameHost.Prefab<UIController>().gameObject.tag = "UIController";
+            GameObject[] Blanks(int n) => Enumerable.Range(0, n).Select(i => new GameObject("prefab " + i)).ToArray();
+            DamageEffect number = GameHost.At<DamageEffect>(GameHost.Assets(), "DamageNumber");
+            GameHost.At<Text>(number, "Text");
+            // The controller's Start runs first, as the scene orders it: its object comes first.
+            return GameHost.Prefab<GameController>(setup: gc =>
+            {
+                gc.Field = GameHost.Prefab<FieldView>(setup: f =>
+                {
+                    foreach (Side side in new[] { Side.Left, Side.Right })
+                    {
+                        GameHost.At<TeamView>(f, side.ToString()).Side = side;
+                        foreach (PlayersInMatch position in System.Enum.GetValues(typeof(PlayersInMatch)))
+                        {
+                            PlayerView view = position == PlayersInMatch.goalkeeper ? GameHost.At<GoalkeeperView>(f, side + "/" + position) : GameHost.At<PlayerView>(f, side + "/" + position);
+                            view.PositionOnField = position;
+                            view.Role = position == PlayersInMatch.goalkeeper ? PlayerData.PlayerType.Goalkeeper : PlayerData.PlayerType.Forward;
+                            view.TeamView = view.transform.parent.GetComponent<TeamView>();
+                            view.DamageValueNumPrefab = number;
+                            GameHost.Fill(view);
+                        }
+                    }
+                });
+                foreach (System.Type part in new[] { typeof(AudioSource), typeof(MeshRenderer), typeof(Animator) })
+                    GameHost.At<Transform>(gc, "Ball").gameObject.AddComponent(part);
+                gc.BallView = GameHost.Fill(GameHost.At<BallView>(gc, "Ball"));
+                gc.Team1 = gc.Field.TeamViews[0];
+                gc.Team2 = gc.Field.TeamViews[1];
+                gc.AlliesPrefabs = Blanks(8);
+                gc.EnemiesPrefabs = Blanks(8);
+                gc.Enviroments = Blanks(9);
+                foreach (FieldInfo slot in typeof(GameController).GetFields().Where(f => f.FieldType == typeof(AbilityButton) || f.FieldType == typeof(GkStats)))
+                    slot.SetValue(gc, GameHost.Fill((MonoBehaviour)GameHost.At<Transform>(gc, slot.Name).gameObject.AddComponent(slot.FieldType)));
+                gc.UI = GameHost.Fill(GameHost.At<UI>(gc, "UI"));
+                gc.MatchResultImage = GameHost.Fill(GameHost.At<MatchResultsWnd>(gc, "Result"));
+                gc.MatchResultImage.VictorySprite = Sprite.Create(null, new Rect(), Vector2.zero);
+            });
+        }
+
         [Fact]
-        public void FinishedMatchIsReportedToTheServer()
+        public void MissionStartedFromTheLobbyIsPlayedToItsEndAndReported()
         {
             using (GameHost host = new GameHost())
             {
                 host.Boot();
-                // UIController.OnMatchStart: mission/start, then the match.
-                bool started = false;
-                ServerSide.GetServerSide().StartMission(LevelInfo.Current.ID, (resp, error) => started = error == null);
-                Assert.True(GameHost.RunUntil(() => started));
-                // The controller without its scene (Start can't run): blank UI, the ball with its mesh,
-                // the views bound to the teams, the countdown that Start begins.
-                GameController gc = GameHost.Prefab<GameController>(setup: c => c.enabled = false);
-                GameHost.Fill(gc.UI);
-                gc.MatchResultImage = GameHost.Prefab<MatchResultsWnd>(setup: w => w.VictorySprite = Sprite.Create(null, new Rect(), Vector2.zero));
-                gc.BallView.gameObject.AddComponent<MeshRenderer>();
-                Match match = NewMatch(gc, LevelInfo.Current);
-                gc.Team1.TeamModel = match.Team1;
-                gc.Team2.TeamModel = match.Team2;
-                typeof(GameController).GetMethod("StartMatch", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gc, null);
+                CampaignTests.Lobby().OnMatchStart();
+                Assert.True(GameHost.RunUntil(() => EngineHost.RequestedLevel == "Match" && !AsyncLoader.isLoading));
+                GameController gc = MatchScene();
+                Assert.True(GameHost.RunUntil(() => gc.MatchInfoText.text == "3"));
+                // One goal takes the enemy's gates; neither team keeps a whole shield (100 gates hp).
+                GoalKeeper ourGk = gc.Match.Team1.GetGoalKeeper(), enemyGk = gc.Match.Team2.GetGoalKeeper();
+                ourGk.AddGatesHp(99 - ourGk.GatesHp);
+                enemyGk.AddGatesHp(1 - enemyGk.GatesHp);
                 Assert.True(GameHost.RunUntil(() => gc.MatchInfoText.text == string.Empty));
-
-                // GameController.UpdateStats: the enemy's gates are down.
-                GoalKeeper gk2 = match.Team2.GetGoalKeeper();
-                gk2.AddGatesHp(-gk2.GatesHp);
-                gk2.Die();
-                EngineHost.RequestedLevel = null;
-                gc.FinishMatch(false, false);
+                float start = Time.time;
+                Assert.True(GameHost.RunUntil(() => enemyGk.GatesHp <= 0 || ourGk.GatesHp <= 0));
+                float end = Time.time;
                 Assert.True(GameHost.RunUntil(() => EngineHost.RequestedLevel == "Main"));
 
-                // The player's shields beat none: won; the whole clock (MatchTime never ran) gives one star.
+                // The enemy's gates fell: reported as its keeper's death, a won mission; the clock ran only while the match was played.
                 XElement mission = host.State.Auth.Element("Missions").Elements().Single(m => (int)m.Element("Id") == LevelInfo.Current.ID);
                 Assert.Same(gc.MatchResultImage.VictorySprite, gc.MatchResultImage.ResultImage.sprite);
                 Assert.True((bool)mission.Element("IsPassed"));
-                Assert.Equal(1, (int)mission.Element("Stars"));
+                Assert.InRange(GameController.MaxMatchTime - gc.MatchTime, end - start - 0.1f, end - start + 0.1f);
+            }
+        }
+        [Fact]
+        public void EnemyCastsWhenItsKeeperIsBackAndItsAbilityIsOver()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                CampaignTests.Lobby().OnMatchStart();
+                Assert.True(GameHost.RunUntil(() => EngineHost.RequestedLevel == "Match" && !AsyncLoader.isLoading));
+                GameController gc = MatchScene();
+                EngineHost.RunFrame();
+
+                // The keeper is dead when its cooldown ends: it casts once it is back.
+                GoalKeeper gk = gc.Match.Team2.GetGoalKeeper();
+                gk.Die();
+                gk.Ability.CooldownProgress = 0;
+                Assert.True(GameHost.RunUntil(() => gk.IsAlive || gk.Ability.IsCoolingDown));
+                Assert.False(gk.Ability.IsCoolingDown);
+                Assert.True(GameHost.RunUntil(() => gk.Ability.IsCoolingDown, 300));
+
+                // A cooldown that ends while the ability still acts (the Owl's passive resets it): cast once it is over.
+                Ability overTime = gc.Match.Team2.GetFootballer(PlayersInMatch.forward_2).Ability;
+                overTime.CooldownProgress = 0;
+                Assert.True(GameHost.RunUntil(() => overTime.IsActive));
+                overTime.CooldownProgress = 0;
+                Assert.True(GameHost.RunUntil(() => !overTime.IsActive, 400));
+                Assert.True(GameHost.RunUntil(() => overTime.IsCoolingDown && overTime.IsActive));
             }
         }
     }

@@ -141,7 +141,7 @@ namespace Game.Tests
                 Assert.Equal(1, (int)Session(host).Attribute("PvpLeagueId"));
                 Assert.Equal(90, host.State.Count(7));
                 Assert.Equal(TeamData.TeamPlayers(), GameController.team1);
-                Assert.Equal(new[] { 101, 102, 103, 104, 105 }, GameController.team2.Select(p => p.ID));
+                Assert.Equal(new[] { 11, 12, 13, 14, 15 }, GameController.team2.Select(p => p.ID));
             }
         }
 

@@ -605,11 +605,9 @@ namespace Welradex.Controller
                     break;
             }
             var gk = ability.Owner as GoalKeeper;
-            // gkIsDead is computed once, before the loop, so a goalkeeper that dies later does not
-            // stop the wait, and a dead one keeps it waiting forever.
-            var gkIsDead = gk != null && gk.IsAlive == false;
-            // Polls once per second until the ability is unblocked and usable.
-            while (ability.IsBlocked || ability.CanBeUsed == false || gkIsDead)
+            // Polls once per second until the ability is unblocked, usable, no longer active, and
+            // its keeper (if the owner is one) alive.
+            while (ability.IsBlocked || ability.CanBeUsed == false || ability.IsActive || (gk != null && gk.IsAlive == false))
             {
                 yield return new WaitForSeconds(1);
             }
@@ -653,19 +651,20 @@ namespace Welradex.Controller
                 return;
             }
             // Both gates are checked every frame; if both are down in one frame FinishMatch runs
-            // twice, but its gameStarted guard lets only the first call proceed.
+            // twice, but its gameStarted guard lets only the first call proceed. The keeper whose
+            // gates fell is reported dead.
             if (teamView2Gk.GatesHp <= 0)
             {
                 EnemyGatesDestroyEffect.SetActive(true);
                 teamView2Gk.Die();
-                FinishMatch(false, false);
+                FinishMatch(false, true);
             }
 
             if (teamView1Gk.GatesHp <= 0)
             {
                 OurGatesDestroyEffect.SetActive(true);
                 teamView1Gk.Die();
-                FinishMatch(false, false);
+                FinishMatch(true, false);
             }
 
             // These formatted strings are built but not used.
@@ -835,11 +834,13 @@ namespace Welradex.Controller
             {
                 gk1.Die();
                 gk1.DestroyGates();
-                FinishMatch(false, false);
+                FinishMatch(true, false);
                 MatchTime = 0;
             }
-            else
+            else if (gameStarted)
             {
+                // The clock runs only while the match is played: not during the countdown nor
+                // the finish.
                 if (isX4)
                 {
                     // In X4 the frame delta is scaled by 4; dividing by timeScale keeps the match
