@@ -1,3 +1,4 @@
+using System.Linq;
 using Welradex;
 using UnityEngine;
 using UnityEngine.UI;
@@ -182,24 +183,11 @@ public class LobbyController : MonoBehaviour
 		if(TeamData.chests != null && TeamData.mustUpdateChest)
 		{
 			TeamData.mustUpdateChest = false;
-			// Each chest overwrites the flag, so the last chest in the enumeration decides whether
-			// the animation shows.
-			foreach(var c in TeamData.chests.Values)
+			// The animation shows while any chest is ready.
+			bool ready = TeamData.chests.Values.Any(c => c.TimeToNextLeft == 0);
+			if(chestAnimation.activeSelf != ready)
 			{
-				if(c.TimeToNextLeft == 0)
-				{
-					if(!chestAnimation.activeSelf)
-					{
-						chestAnimation.SetActive(true);
-					}
-				}
-				else
-				{
-					if(chestAnimation.activeSelf)
-					{
-						chestAnimation.SetActive(false);
-					}
-				}
+				chestAnimation.SetActive(ready);
 			}
 		}
 	}

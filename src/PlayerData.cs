@@ -540,16 +540,16 @@ public class PlayerData
     {
         get
         {
-            // Walks the thresholds in the table's enumeration order and stops at the first one
-            // above XP; the level is that key minus 1. Example: thresholds {1:0, 2:100, 3:250}
-            // with XP 120 stop at key 3, giving level 2. An empty table leaves int.MinValue.
-            // LevelAddition is added after the lookup.
+            // Walks the thresholds in the table's enumeration order up to the first one above XP;
+            // the level is the last key whose threshold XP reached. Example: thresholds
+            // {1:0, 2:100, 3:250} with XP 120 give level 2, with XP 300 level 3. An empty table
+            // leaves int.MinValue. LevelAddition is added after the lookup.
             var level = int.MinValue;
             foreach (var item in TeamData.playersExpTab)
             {
-                level = item.Key - 1;
                 if (item.Value > XP)
                     break;
+                level = item.Key;
             }
             return level + LevelAddition;
         }
@@ -559,8 +559,9 @@ public class PlayerData
     {
         get
         {
-            // The next threshold must exist; at the maximum level the lookup of CurrentLevel + 1
-            // throws.
+            // At the maximum level there is no next threshold: the bar is full, as NextXP shows it.
+            if (IsMaxLevel)
+                return 1;
             if (CurrentLevel > 0)
             {
                 var f_1 = (float)TeamData.playersExpTab[CurrentLevel + 1];

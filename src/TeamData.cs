@@ -159,7 +159,8 @@ public class TeamData
                 TeamMinXP = TeamMaxXP;
             }
 
-            return 0;
+            // Past the last row the level is the last row's key.
+            return expTab.Keys.Last();
         }
     }
 
@@ -605,7 +606,7 @@ public class TeamData
         // key is missing.
         if (TeamLevel == 1)
         {
-            TeamMinXP = 1;
+            TeamMinXP = 0;
             TeamMaxXP = expTab[2];
         }
         else

@@ -27,6 +27,8 @@ namespace Welradex
         {
             //Custom analytic systems
             registredAnalyticSystems.Add(new AppsFlyerManager());
+            registredAnalyticSystems.Add(new FlurryController());
+            registredAnalyticSystems.Add(new MobileAppTracking());
             // Each system is initialised once, when the single instance is built.
             foreach (var item in registredAnalyticSystems)
             {

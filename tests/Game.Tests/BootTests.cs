@@ -29,6 +29,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LevelsPastTheTopOfTheirTablesAreTheLastLevel()
+        {
+            using (GameHost host = new GameHost())
+            {
+                // The team past the top of its table (11000), heroes at, past and just below the top of theirs (4500).
+                host.State.Player.SetElementValue("Experience", 12000);
+                XElement[] heroes = host.State.Auth.Element("PlayerHeroes").Elements().ToArray();
+                heroes[0].SetElementValue("Experience", 4500);
+                heroes[1].SetElementValue("Experience", 5000);
+                heroes[2].SetElementValue("Experience", 4499);
+                host.Boot();
+                Assert.Equal(10, TeamData.TeamLevel);
+                foreach (XElement hero in heroes.Take(2))
+                {
+                    PlayerData player = TeamData.players[(int)hero.Element("Id")];
+                    Assert.Equal(10, player.CurrentLevel);
+                    Assert.True(player.IsMaxLevel);
+                    Assert.Equal(1, player.XP_Progress);
+                }
+                PlayerData below = TeamData.players[(int)heroes[2].Element("Id")];
+                Assert.Equal(9, below.CurrentLevel);
+                Assert.False(below.IsMaxLevel);
+            }
+        }
+
+        [Fact]
         public void SecondStartTakesTheCachedLanguageFile()
         {
             using (GameHost host = new GameHost())

@@ -22,7 +22,8 @@ namespace Game.Tests
                 Assert.Equal(3, LevelInfo.Current.ID);
                 Assert.False(UIController.CanFindMission(TeamData.items[27]));
 
-                ui.OnMatchStart();
+                // The event reaches each registered analytics system.
+                Assert.Contains("NerdFlurry.LogEvent: campaing1_match_start", GameHost.ConsoleOf(ui.OnMatchStart));
                 Assert.True(GameHost.RunUntil(() => EngineHost.RequestedLevel == "Match"));
                 Assert.Equal(TeamData.TeamPlayers().Select(p => p.ID), GameController.team1.Select(p => p.ID));
                 Assert.Equal(new[] { 1004, 1005, 1006, 1007, 1008 }, GameController.team2.Select(p => p.ID));

@@ -118,6 +118,23 @@ namespace Game.Tests
             return child;
         }
 
+        /// <summary>What action writes to the console, where the SDK stand-ins log what they receive.</summary>
+        public static string ConsoleOf(Action action)
+        {
+            TextWriter console = Console.Out;
+            StringWriter log = new StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return log.ToString();
+        }
+
         /// <summary>Sets an instance field by name, public or not (an inspector slot that Prefab leaves as it is).</summary>
         public static void Slot(object owner, string field, object value)
         {

@@ -32,8 +32,11 @@ namespace Game.Tests
                 Assert.Empty(host.State.Receipts);
 
                 GoogleIAB.TestCompleteNextPurchase("token-1");
-                shop.Buy(plate);
-                Assert.True(GameHost.RunUntil(() => TeamData.items[3].Count == crystals + 550));
+                Assert.Contains("MATBinding.MeasureEvent: purchase", GameHost.ConsoleOf(() =>
+                {
+                    shop.Buy(plate);
+                    Assert.True(GameHost.RunUntil(() => TeamData.items[3].Count == crystals + 550));
+                }));
                 Assert.Equal(new[] { "token-1" }, host.State.Receipts);
                 Assert.True(GameHost.RunUntil(() => Owned().Count == 0));
             }
