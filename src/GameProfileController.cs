@@ -154,6 +154,9 @@ public class GameProfileController : MonoBehaviour
 				TeamData.UpdateServerData(resp);
 				userIcon.sprite = UIController.GetController().GetUserIcon(TeamData.TeamIconID);
 					SetIconSelection ();
+				// The icon grid marks the new icon too.
+				foreach (ChangeIconController grid in GetComponentsInChildren<ChangeIconController>())
+					grid.Refresh();
 			}
 		});
 	}

@@ -546,12 +546,15 @@ public class PlayerProfileController : MonoBehaviour {
 					if (resp != null)
 	                {
 						// Level and stat copies are taken before UpdateServerData, which
-						// overwrites the player's live values.
+						// overwrites the player's live values; the stats read a copy of the player
+						// as it was.
 						int ctrLvl1 = player.ContractLevel;
+						PlayerData old = player.Copy();
+						old.CurrentColor = player.CurrentColor;
 						Dictionary<PlayerStatEffect, PlayerData.PlayerStat> stats = new Dictionary<PlayerStatEffect, PlayerData.PlayerStat>();
 
 						foreach (var item in player.playerStats) {
-							stats.Add(item.Key, item.Value.Copy(player));
+							stats.Add(item.Key, item.Value.Copy(old));
 						}
 
 						TeamData.UpdateServerData(resp);

@@ -58,33 +58,26 @@ public class SkillPlate : MonoBehaviour {
 		costText.text = skill.CurrentCost.ToString();
 		var TDTV = costText.GetComponent<TeamDataTextViewer>();
 		TDTV.TeamItem = skill.cost_itemID;
-		// Handlers are set only once per viewer, so they keep the skill captured on the first call
-		// even after later refreshes.
-		if (TDTV.OnError == null)
+		// Handlers are set on every refresh, so they read the current skill object.
+		// Reports an error when the cost item is missing or its count is below the current
+		// cost.
+		TDTV.OnError = () =>
 		{
-			// Reports an error when the cost item is missing or its count is below the current
-			// cost.
-			TDTV.OnError = () =>
+			if (TeamData.items.ContainsKey(skill.cost_itemID))
 			{
-				if (TeamData.items.ContainsKey(skill.cost_itemID))
-				{
-					bool RetVal = TeamData.items[skill.cost_itemID].Count < skill.CurrentCost; 
-					return RetVal;
-				}
-				else
-				{
-					return true;
-				}				
-			};
-		}
+				bool RetVal = TeamData.items[skill.cost_itemID].Count < skill.CurrentCost; 
+				return RetVal;
+			}
+			else
+			{
+				return true;
+			}				
+		};
 
-		if (TDTV.OnGetValue == null)
+		TDTV.OnGetValue = () =>
 		{
-			TDTV.OnGetValue = () =>
-			{
-                return skill.CurrentCost;
-			};
-		}
+            return skill.CurrentCost;
+		};
         
 		// Without the required colour status the whole cost block and button are hidden and the
 		// colour requirement is shown instead.

@@ -78,6 +78,12 @@ public class TeamCarddLoader : MonoBehaviour
     }
     private IEnumerator _LoadPlayers()
     {
+        // The blocks of an earlier showing go first.
+        while (parentBlocks.childCount > 0)
+        {
+            DestroyImmediate(parentBlocks.GetChild(0).gameObject);
+        }
+
         PlayerData[] players = new PlayerData[TeamData.players.Count];
         TeamData.players.Values.CopyTo(players, 0);
 

@@ -34,7 +34,7 @@ namespace GameServer
                 throw new ServerError("Mission not passed");
             if (I(mission, "AutoFightsLeft") <= 0)
                 throw new ServerError("No auto fights left");
-            var heroes = TeamHeroes(a.Ids("heroIds"));
+            var heroes = MatchTeam(a);
             Pay(Costs(mission.Element("Costs")));
             Set(mission, "AutoFightsLeft", I(mission, "AutoFightsLeft") - 1);
             return MissionResult(mission, true, 0, heroes);
@@ -49,7 +49,7 @@ namespace GameServer
             var mission = Mission(a.Int("id"));
             if (startedMission != I(mission, "Id"))
                 throw new ServerError("Mission not started");
-            var heroes = TeamHeroes(a.Ids("heroIds"));
+            var heroes = MatchTeam(a);
             var win = a.Int("isenemygkdead") == 1 || a.Int("isplayergkdead") != 1 && a.Int("playerscore") > a.Int("enemyscore");
             var seconds = a.Int("secondsplayed");
             startedMission = 0;
@@ -100,6 +100,18 @@ namespace GameServer
             }
             return Reply(new XElement("Win", Bool(win)), rewards, PlayerNode(), ChangedItems(),
                 new XElement("Missions", changedMissions), new XElement("PlayerHeroes", heroes));
+        }
+
+        /// <summary>
+        /// The heroes a match is played with (heroIds) become the team, which the client reads at
+        /// sign-in.
+        /// </summary>
+        List<XElement> MatchTeam(Args a)
+        {
+            var heroes = TeamHeroes(a.Ids("heroIds"));
+            foreach (var hero in Auth.Element("PlayerHeroes").Elements())
+                Set(hero, "InTeam", Bool(heroes.Contains(hero)));
+            return heroes;
         }
 
         /// <summary>

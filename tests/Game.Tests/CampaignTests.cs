@@ -60,9 +60,13 @@ namespace Game.Tests
                 InformerPlate plate = Informer();
                 Notices(plate);
                 LevelInfo.Current = TeamData.GetLevelInfo(1, 4);
+                // Another forward plays: the server keeps that line-up.
+                TeamData.players[15].InTeam = false;
+                TeamData.players[16].InTeam = true;
 
                 ui.OnAutoMatchStart();
                 Loads("Main");
+                Assert.Equal(new[] { 11, 12, 13, 14, 16 }, host.State.Auth.Element("PlayerHeroes").Elements().Where(h => (bool)h.Element("InTeam")).Select(h => (int)h.Element("Id")));
                 Assert.Equal(4, LevelInfo.Current.AutoFightsLeft);
                 Assert.Equal(5120, TeamData.items[2].Count);
                 Assert.Equal(200, TeamData.TeamXP);

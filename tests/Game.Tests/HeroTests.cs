@@ -54,10 +54,17 @@ namespace Game.Tests
                 host.Boot();
                 Ui();
                 PlayerProfileController profile = Profile(11, PlayerProfileController.CurrentPlayerInfo.Params);
+                PlayerProfileContractUp window = GameHost.Get<PlayerProfileContractUp>(profile, "ContractUp");
+                GameHost.Slot(window, "playerInfoLines", Enumerable.Range(0, 8).Select(i => { Texts(window, "Lines/" + i + "/", "Desc", "Value", "Bonus"); return window.transform.Find("Lines/" + i); }).ToArray());
                 profile.UpgradeContracts();
                 Assert.True(GameHost.RunUntil(() => TeamData.players[11].ContractLevel == 2));
-                Assert.True(GameHost.Get<PlayerProfileContractUp>(profile, "ContractUp").gameObject.activeSelf);
+                Assert.True(window.gameObject.activeSelf);
                 Assert.Equal("+1.1", profile.transform.Find("playerInfoLinesGrid/0/Bonus").GetComponent<Text>().text);
+                // The window's animation shows the bonus before the contract, then after it.
+                window.ShowOldParams();
+                Assert.Equal("+1", window.transform.Find("Lines/0/Bonus").GetComponent<Text>().text);
+                window.ShowNewParams();
+                Assert.Equal("+1.1", window.transform.Find("Lines/0/Bonus").GetComponent<Text>().text);
             }
         }
 
@@ -66,6 +73,8 @@ namespace Game.Tests
         {
             using (GameHost host = new GameHost())
             {
+                // 3 skill energy: the upgrade for 2 leaves less than the next cost.
+                host.State.Player.SetElementValue("FullSkillEnergyTimeLeft", 85);
                 host.Boot();
                 Ui();
                 PlayerProfileController profile = Profile(11, PlayerProfileController.CurrentPlayerInfo.Skills);
@@ -73,10 +82,37 @@ namespace Game.Tests
                 Assert.True(GameHost.Get<Button>(plate, "upgBtn").interactable);
                 plate.UpgradeSkill();
                 Assert.True(GameHost.RunUntil(() => TeamData.players[11].playerSkills[5].level == 2));
-                Assert.Equal(18, TeamData.items[8].Count);
+                Assert.Equal(1, TeamData.items[8].Count);
                 Assert.Equal("2", GameHost.Get<Text>(plate, "SkillLevelText").text);
+                // The cost viewer redraws the short cost from the current skill.
+                EngineHost.RunFrame();
                 Assert.Equal("3", GameHost.Get<Text>(plate, "costText").text);
+                Assert.Equal(Color.red, GameHost.Get<Text>(plate, "costText").color);
                 Assert.False(GameHost.Get<Button>(plate, "upgBtn").interactable);
+            }
+        }
+
+        [Fact]
+        public void TeamScreenShowsEachPackOnceWithTheStartingHeroes()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                Ui();
+                PackInfoScreen block = GameHost.Prefab<PackInfoScreen>(GameHost.Assets());
+                foreach (string image in new[] { "Left_Part/CharacterCard_def_plr1", "Left_Part/CharacterCard_def_plr2", "Button/Image" })
+                    GameHost.At<Image>(block, image);
+                TeamCarddLoader team = GameHost.Prefab<TeamCarddLoader>(null, t =>
+                {
+                    GameHost.Slot(t, "PlayerPacksPrefab", block);
+                    GameHost.Slot(t, "scroller", GameHost.At<DragController>(t, "scroller"));
+                });
+                // Shown again on the way back from a hero's profile.
+                team.gameObject.SetActive(false);
+                team.gameObject.SetActive(true);
+                int[] shown = GameHost.Get<Transform>(team, "parentBlocks").GetComponentsInChildren<PackInfoScreen>().Select(b => b.PackID).ToArray();
+                Assert.Equal(new[] { 2, 3 }, shown);
+                Assert.All(TeamData.TeamPlayers(), p => Assert.Contains(p.packID, shown));
             }
         }
 
@@ -229,6 +265,8 @@ namespace Game.Tests
                 Assert.Equal("3", host.State.Player.Element("Icon").Value);
                 Assert.True(GameHost.Get<GameObject[]>(profile, "selectUserIconCheck")[2].activeSelf);
                 Assert.False(GameHost.Get<GameObject[]>(profile, "selectUserIconCheck")[0].activeSelf);
+                // The grid marks the new icon only.
+                Assert.Equal(new[] { false, false, true }, Enumerable.Range(0, 3).Select(i => icons.AvatarsGrid.GetChild(i).GetComponent<PlayerIconSelector>().CheckBox.activeSelf));
             }
         }
 
