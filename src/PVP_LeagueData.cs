@@ -343,39 +343,39 @@ public class PVP_LeagueData
 
     /// <summary>
     /// Divisions must be sorted by rising MinScore. With minimums 0, 100, 300 a score of 150 gives
-    /// index 1. A score at or above the last minimum returns 0, as does an empty array; a null
-    /// array throws.
+    /// index 1. A score at or above the last minimum is in the last division; an empty array
+    /// returns 0 and a null array throws.
     /// </summary>
     public static int GetDivision(int score)
     {
         for (int i = 0; i < divisiones.Length; i++)
             if (divisiones[i].MinScore > score)
                 return Mathf.Max(i - 1, 0);
-        return 0;
+        return Mathf.Max(divisiones.Length - 1, 0);
     }
 
     /// <summary>
     /// Lower bound of the division for this score, e.g. 100 for score 150 with minimums 0, 100,
-    /// 300; returns 0 when no minimum exceeds the score.
+    /// 300; the last minimum when no minimum exceeds the score.
     /// </summary>
     public static int GetMinScoreDivision(int score)
     {
         for (int i = 0; i < divisiones.Length; i++)
             if (divisiones[i].MinScore > score)
                 return divisiones[Mathf.Max(i - 1, 0)].MinScore;
-        return 0;
+        return divisiones[divisiones.Length - 1].MinScore;
     }
 
     /// <summary>
-    /// Upper bound: the first MinScore above the score, e.g. 300 for score 150; returns 0 when the
-    /// score is in the top division.
+    /// Upper bound: the first MinScore above the score, e.g. 300 for score 150; the score itself
+    /// (a full bar) when the score is in the top division.
     /// </summary>
     public static int GetMaxScoreDivision(int score)
     {
         for (int i = 0; i < divisiones.Length; i++)
             if (divisiones[i].MinScore > score)
                 return divisiones[Mathf.Max(i, 0)].MinScore;
-        return 0;
+        return score;
     }
 
     /// <summary>

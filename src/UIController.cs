@@ -707,7 +707,8 @@ public class UIController : MonoBehaviour
         }
         else
         {
-            TeamData.UpdateServerData(m_resp);
+            // The reply's league (the session's heroes) and session; it ends in UpdateServerData.
+            PVP_LeagueData.UpdateInfo(m_resp);
 
             // Without enemy data the match is not loaded and no screen is shown.
             if (m_resp["PvpEnemies"] == null)

@@ -33,7 +33,7 @@ namespace GameServer
 
         /// <summary>
         /// The session as the client reads it: what the player holds now, what a win adds, and what
-        /// a loss keeps.
+        /// a loss keeps. Only rewards won are held.
         /// </summary>
         XElement SessionNode()
         {
@@ -42,14 +42,15 @@ namespace GameServer
                 return node;
             var current = Costs(PvpSession.Element("CurrentRewards"), "Count").ToList();
             var perWin = Costs(League(SessionLeague).Element("RewardPerWin"), "Count").ToList();
+            var won = current.Where(c => c.count > 0).ToList();
             node.Add(RewardList("WinRewards", current.Select(c => (c.id, c.count + perWin.First(w => w.id == c.id).count))),
-                RewardList("CurrentRewards", current), RewardList("LossRewards", current));
+                RewardList("CurrentRewards", won), RewardList("LossRewards", won));
             return node;
         }
 
         /// <summary>
         /// The next opponent of the running session: the league's rated players in turn, their heroes
-        /// at the league's enemy experience.
+        /// with their own colour and contract at the league's enemy experience.
         /// </summary>
         XElement PvpEnemies()
         {
@@ -57,9 +58,8 @@ namespace GameServer
             var rivals = Pvp.Element("PvpRates").Elements().Where(r => A(r, "LeagueId") == SessionLeague).ToList();
             var rival = rivals[(A(PvpSession, "WinCount") + A(PvpSession, "LossCount")) % rivals.Count];
             pvpMatchRunning = true;
-            return new XElement("PvpEnemies", Enumerable.Range(1, 5).Select(i => new XElement("PvpEnemy",
-                new XElement("EnemyId", A(rival, "Hero" + i + "Id")), new XElement("Experience", I(league, "EnemyExperience")),
-                new XElement("ColourId", 1), new XElement("ContractLevel", 1))));
+            return new XElement("PvpEnemies", Enumerable.Range(1, 5).Select(i => Hero(A(rival, "Hero" + i + "Id"))).Select(h => new XElement("PvpEnemy",
+                new XElement("EnemyId", I(h, "Id")), new XElement("Experience", I(league, "EnemyExperience")), h.Element("ColourId"), h.Element("ContractLevel"))));
         }
 
         XElement PvpLoad(Args a)

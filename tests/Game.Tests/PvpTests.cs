@@ -54,6 +54,7 @@ namespace Game.Tests
             PVP_AfterMatch afterMatch = Screen<PVP_AfterMatch>();
             GameHost.Slot(afterMatch, "hearts", new Image[0]);
             PVP_SessionEnd sessionEnd = Screen<PVP_SessionEnd>();
+            GameHost.At<Text>(GameHost.Get<ProgressBarExtension>(sessionEnd, "scoreProgressBar"), "Text");
             foreach (string f in new[] { "divisionChevroneImg", "divisionFlagImg" })
                 GameHost.Slot(sessionEnd, f, new Image[0]);
             foreach (string f in new[] { "divisionFlags", "full_divisionFlags", "divisionChevrones" })
@@ -136,11 +137,13 @@ namespace Game.Tests
         {
             using (GameHost host = new GameHost())
             {
+                // The league's last session was played with hero 16 for 15; the new one with the team.
+                host.State.Pvp.Element("PvpLeagues").Elements().First().Add(Enumerable.Range(1, 5).Select(i => new XElement("Hero" + i + "Id", i == 5 ? 16 : 10 + i)));
                 OpenPvpMain(host);
                 Assert.True(PlayMatch());
                 Assert.Equal(1, (int)Session(host).Attribute("PvpLeagueId"));
                 Assert.Equal(90, host.State.Count(7));
-                Assert.Equal(TeamData.TeamPlayers(), GameController.team1);
+                Assert.Equal(new[] { 11, 12, 13, 14, 15 }, GameController.team1.Select(p => p.ID));
                 Assert.Equal(new[] { 11, 12, 13, 14, 15 }, GameController.team2.Select(p => p.ID));
             }
         }
@@ -150,11 +153,13 @@ namespace Game.Tests
         {
             using (GameHost host = new GameHost())
             {
+                // In the top division (600 and up).
+                host.State.Pvp.Element("PvpLeagues").Elements().First().Add(new XElement("Score", 630));
                 OpenPvpMain(host);
                 Assert.True(PlayMatch());
                 TeamData.PVP_MatchEnded(3, 1, 90f);
                 Assert.True(GameHost.RunUntil(() => PVP_LeagueData.PvpSession.WinCount == 1 && !AsyncLoader.isLoading));
-                Assert.Equal(10, ((PVP_LeagueData.LeagueInfo)PVP_LeagueData.leagues.missions[0]).Score);
+                Assert.Equal(640, ((PVP_LeagueData.LeagueInfo)PVP_LeagueData.leagues.missions[0]).Score);
 
                 // Back in the lobby scene, the PvP screen goes on to the running session.
                 UIController ui = BackToLobby();
@@ -168,6 +173,8 @@ namespace Game.Tests
                 EngineHost.RunFrame();
                 Transform rewards = GameHost.Get<CostPanel>(ui.CurrentScreen.GetComponent<PVP_SessionEnd>(), "rewards").transform.GetChild(0);
                 Assert.Equal("10", rewards.Find("1_count").GetComponent<Text>().text);
+                // The score's bar is full at the top division.
+                Assert.Equal("630/630", GameHost.Get<ProgressBarExtension>(ui.CurrentScreen.GetComponent<PVP_SessionEnd>(), "scoreProgressBar").GetComponentInChildren<Text>().text);
                 Assert.Equal(0, PVP_LeagueData.PvpSession.PvpLeagueId);
                 Assert.Equal(110, TeamData.items[1].Count);
                 Assert.Equal(10, PVP_LeagueData.PvpRewards.endSessionRewards.Single(r => r.ItemID == 1).Count);
