@@ -22,8 +22,8 @@ public class MiningPremiumToolTip : MonoBehaviour
 
     private string GetIntervalTime(int value)
     {
-        // Only the Hours component is shown, so 90 minutes reads as 1 hour and 30 minutes as 0;
-        // days are dropped.
-        return new TimeSpan(0,value,0).Hours + " " + GameLanguage.GetText("hour");
+        // Whole hours are shown, so 90 minutes reads as 1 hour, 30 minutes as 0 and 25 hours as
+        // 25.
+        return (int)new TimeSpan(0,value,0).TotalHours + " " + GameLanguage.GetText("hour");
     }
 }

@@ -44,14 +44,14 @@ public class MiningStartButton : MonoBehaviour
                 }
             }
             // The label shows whole hours only (see GetIntervalTime), e.g. 6 iterations × 10 min =
-            // 60 min shows "1".
+            // 60 min shows "1", and 25 hours show "25".
             ButtonText.text = GetIntervalTime(caveMining.IterationCount * MLobby.Model.IterationTime);
         }
     }
 
     private string GetIntervalTime(int value)
     {
-        return new System.TimeSpan(0, value, 0).Hours + " " + GameLanguage.GetText("hour");
+        return (int)new System.TimeSpan(0, value, 0).TotalHours + " " + GameLanguage.GetText("hour");
     }
 
     public void handlerClick()

@@ -97,7 +97,7 @@ public class OffersWndOfferRenderer : MonoBehaviour
             return string.Empty;
         var diffTime = getDiffTime();        
         
-        return string.Format((string)GameLanguage.GetText("offer_time_format"), diffTime.Hours, diffTime.Minutes, diffTime.Seconds);
+        return string.Format((string)GameLanguage.GetText("offer_time_format"), (int)diffTime.TotalHours, diffTime.Minutes, diffTime.Seconds);
     }
 
     IEnumerator LoadIcon() {     

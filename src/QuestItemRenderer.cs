@@ -88,14 +88,14 @@ public class QuestItemRenderer : MonoBehaviour
             if (quest.QType == Quest.QuestType.AtTime) {
 				
                 // FromTime and ToTime are minutes since midnight UTC; adding the local UTC offset
-                // turns them into local clock hours and minutes for the description's format
-                // slots.
+                // (the zone's, taken once) turns them into local clock hours and minutes for the
+                // description's format slots.
                 TimeSpan fromTime = TimeSpan.FromMinutes( quest.FromTime);
-                var timezoneFrom = DateTime.Now - DateTime.UtcNow;
+                var timezoneFrom = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
 				System.TimeSpan fromLocal = fromTime + timezoneFrom;
 
                 TimeSpan toTime = TimeSpan.FromMinutes(quest.ToTime);
-                var timezoneTo = DateTime.Now - DateTime.UtcNow;
+                var timezoneTo = timezoneFrom;
 				System.TimeSpan toLocal = toTime + timezoneTo;
 
                 DescriptionText.text = string.Format((string)GameLanguage.GetText(quest.Description),fromLocal.Hours,fromLocal.Minutes, toLocal.Hours,toLocal.Minutes);
@@ -158,7 +158,7 @@ public class QuestItemRenderer : MonoBehaviour
 
                 float timeSec = Mathf.Clamp(  (float) ( t1.TotalMinutes- timezone.TotalMinutes), 0f, float.MaxValue );
                 TimeSpan t2 = TimeSpan.FromMinutes(t1.TotalMinutes - timezone.TotalMinutes);
-                TimerText.text= string.Format((string)GameLanguage.GetText("quest_time_format"),t2.Hours, t2.Minutes, t2.Seconds);
+                TimerText.text= string.Format((string)GameLanguage.GetText("quest_time_format"),(int)t2.TotalHours, t2.Minutes, t2.Seconds);
             }
             else
             {
@@ -448,7 +448,7 @@ public class QuestItemRenderer : MonoBehaviour
 			TimeSpan t2 = TimeSpan.FromMinutes(t1.TotalMinutes - timezone.TotalMinutes);
             // Once the countdown reaches zero the card closes itself.
             if (t2.TotalSeconds > 0)
-                TimerText.text = string.Format((string)GameLanguage.GetText("quest_time_format"), t2.Hours, t2.Minutes, t2.Seconds);
+                TimerText.text = string.Format((string)GameLanguage.GetText("quest_time_format"), (int)t2.TotalHours, t2.Minutes, t2.Seconds);
             else
             {
                 closeMe();

@@ -188,11 +188,12 @@ public class TrainingRenderer : MonoBehaviour {
 		ProgressBar.Progress = progress;
 		ProgressBar.ProgressText.text = Mathf.Floor(TrainigInstance.TimeSpent / 60).ToString() + " " + GameLanguage.GetText("hour");
 		// Local advance between server refreshes, applied once per timer tick.
+		var hour = Mathf.Floor(TrainigInstance.TimeSpent / 60);
 		TrainigInstance.TimeSpent += 0.0166f;
 
-		// A completed cycle asks the server for fresh data; the 5 s cooldown keeps repeated ticks
+		// A new whole hour asks the server for fresh data; the 5 s cooldown keeps repeated ticks
 		// from flooding it.
-		if ((float)System.Math.Round(progress, 4) == 1)
+		if (Mathf.Floor(TrainigInstance.TimeSpent / 60) != hour)
 			Lobby.LoadData(true);
 	}
 }

@@ -150,8 +150,8 @@ public class WarLobby : LoadingWindow {
     private void UpdateMe() {
 		var premiumLevel = TeamData.GetPremiumLevel ();
 
-		// The limit of 5 is fixed here in the text.
-		WarsRemain.text = (string)GameLanguage.GetText("war_lobby_battle_remain") + " <color=#F7941EFF>" + TeamData.WarData.TodayFightsLeft + "/5 </color>";
+		// The limit is the premium level's fights a day.
+		WarsRemain.text = (string)GameLanguage.GetText("war_lobby_battle_remain") + " <color=#F7941EFF>" + TeamData.WarData.TodayFightsLeft + "/" + premiumLevel.WarFightCount + " </color>";
 
 		// Destroying at once keeps childCount falling, so the loop ends. A deferred Destroy would
 		// leave the count unchanged.

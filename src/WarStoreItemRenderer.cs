@@ -100,7 +100,7 @@ public class WarStoreItemRenderer : MonoBehaviour
         Icon.sprite = UIController.GetController().GetItemIcon(storeItem.dest.ItemID);
         Quantity.text = storeItem.dest.Count.ToString();
         QuantityBg.SetActive(true);
-        button.interactable = true;
+        button.interactable = storeItem.IsAvailable;
 
         Price.text = storeItem.source.Count.ToString();
 

@@ -183,8 +183,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Moves every countdown (names ending in TimeLeft) and every count-up (TimeSpent) by the
-        /// minutes passed since the last request.
+        /// Moves every countdown (names ending in TimeLeft or starting with TimeToNext) and every
+        /// count-up (TimeSpent) by the minutes passed since the last request.
         /// </summary>
         void Tick()
         {
@@ -203,7 +203,7 @@ namespace GameServer
         static void Advance(string name, Func<string> get, Action<string> set, float minutes)
         {
             float v;
-            if (!(name.EndsWith("TimeLeft") || name == "TimeSpent") || !float.TryParse(get(), NumberStyles.Float, CultureInfo.InvariantCulture, out v))
+            if (!(name.EndsWith("TimeLeft") || name.StartsWith("TimeToNext") || name == "TimeSpent") || !float.TryParse(get(), NumberStyles.Float, CultureInfo.InvariantCulture, out v))
                 return;
             set(Num(name == "TimeSpent" ? v + minutes : Math.Max(0, v - minutes)));
         }

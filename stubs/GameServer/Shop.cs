@@ -178,7 +178,7 @@ namespace GameServer
                     Add(id, count);
                 got.Add(new XElement(r));
             }
-            return Reply(heroes.HasElements ? heroes : null, got, ChangedItems(), PlayerNode(), new XElement("Chests", chest));
+            return Reply(heroes.HasElements ? heroes : null, got, ChangedItems(), PlayerNode(), Auth.Element("Chests"));
         }
 
         #endregion

@@ -135,6 +135,15 @@ namespace Game.Tests
             return log.ToString();
         }
 
+        /// <summary>Minutes pass for the client's clock (its last reply's time) and the server's alike.</summary>
+        public void Pass(int minutes)
+        {
+            TeamData.initServerTime = TeamData.initServerTime.AddMinutes(-minutes);
+            FieldInfo stamp = typeof(GameServer.GameState).GetField("stamp", BindingFlags.NonPublic | BindingFlags.Instance);
+            lock (State)
+                stamp.SetValue(State, ((DateTime)stamp.GetValue(State)).AddMinutes(-minutes));
+        }
+
         /// <summary>Sets an instance field by name, public or not (an inspector slot that Prefab leaves as it is).</summary>
         public static void Slot(object owner, string field, object value)
         {

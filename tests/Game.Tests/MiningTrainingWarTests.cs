@@ -224,6 +224,7 @@ namespace Game.Tests
         {
             using (GameHost host = new GameHost())
             {
+                host.State.Add(9, 500); // premium level 2: 7 fights a day
                 host.Boot();
                 Ui();
                 TeamData.WarData = new WarModel(); // a new run of the game: the first visit
@@ -259,7 +260,8 @@ namespace Game.Tests
                 lobby.handler_refreshEnemyesButton();
                 Assert.True(GameHost.RunUntil(() => lobby.BuyAttemptsButton.activeSelf));
                 lobby.handler_buyAttemptsButton();
-                Assert.True(GameHost.RunUntil(() => TeamData.WarData.TodayFightsLeft == 5));
+                Assert.True(GameHost.RunUntil(() => TeamData.WarData.TodayFightsLeft == 7));
+                Assert.EndsWith("7/7 </color>", lobby.WarsRemain.text);
                 Assert.Equal(crystals - 30, Count(3));
                 Assert.Equal(2, TeamData.WarData.FightPurchasesLeft);
             }
@@ -392,6 +394,8 @@ namespace Game.Tests
                 store.ItemInfoWindow.handler_buyClick();
                 Assert.True(GameHost.RunUntil(() => Count(10) == coins - 30));
                 Assert.Equal(shirts + 1, Count(33));
+                // Sold: no longer buyable.
+                Assert.False(store.Items[0].GetComponent<Button>().interactable);
             }
         }
 

@@ -239,10 +239,19 @@ namespace Game.Tests
                 Assert.True(GameHost.RunUntil(() => TeamData.items[2].Count == gold + 200 - 500 + 200));
                 Assert.Equal(2, TeamData.chests[1].CountLeft);
 
+                // 20 minutes on, the other chest: the first one's countdown goes on (240 - 20).
+                host.Pass(20);
                 wnd.RightChest.handler_button_get();
                 Assert.True(GameHost.RunUntil(() => TeamData.players[18].IsAvailable));
                 Assert.True(GameHost.RunUntil(() => GameObject.Find("UnlockScreen(Clone)") != null));
                 Assert.Equal(TeamData.players[18], GameObject.Find("UnlockScreen(Clone)").GetComponent<UnlockScreen>().player);
+                Assert.InRange(Helper.GetCurrentTimeLeft(TeamData.chests[1].TimeToNextLeft).TotalMinutes, 219, 220);
+
+                // Its cooldown over, the first chest is free again.
+                host.Pass(220);
+                wnd.LeftChest.handler_button_get();
+                Assert.True(GameHost.RunUntil(() => TeamData.chests[1].CountLeft == 1));
+                Assert.Equal(gold + 200 - 500 + 200 + 200, TeamData.items[2].Count);
             }
         }
 
