@@ -177,11 +177,15 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The Match scene as it holds GameController: a UIController for the portraits, the field
-        /// with its two teams of five player views, a blank prefab for each hero and area, blank UI.
+        /// The mission started from the lobby (UIController.OnMatchStart), then the Match scene as it
+        /// holds GameController: a UIController for the portraits, the field with its two teams of
+        /// five player views, a blank prefab for each hero and area, blank UI.
         /// </summary>
-        static GameController MatchScene()
+        static GameController MatchScene(GameHost host)
         {
+            host.Boot();
+            CampaignTests.Lobby().OnMatchStart();
+            Assert.True(GameHost.RunUntil(() => EngineHost.RequestedLevel == "Match" && !AsyncLoader.isLoading));
             GameHost.Prefab<UIController>().gameObject.tag = "UIController";
             GameObject[] Blanks(int n) => Enumerable.Range(0, n).Select(i => new GameObject("prefab " + i)).ToArray();
             DamageEffect number = GameHost.At<DamageEffect>(GameHost.Assets(), "DamageNumber");
@@ -226,10 +230,7 @@ namespace Game.Tests
         {
             using (GameHost host = new GameHost())
             {
-                host.Boot();
-                CampaignTests.Lobby().OnMatchStart();
-                Assert.True(GameHost.RunUntil(() => EngineHost.RequestedLevel == "Match" && !AsyncLoader.isLoading));
-                GameController gc = MatchScene();
+                GameController gc = MatchScene(host);
                 Assert.True(GameHost.RunUntil(() => gc.MatchInfoText.text == "3"));
                 // One goal takes the enemy's gates; neither team keeps a whole shield (100 gates hp).
                 GoalKeeper ourGk = gc.Match.Team1.GetGoalKeeper(), enemyGk = gc.Match.Team2.GetGoalKeeper();
@@ -248,15 +249,13 @@ namespace Game.Tests
                 Assert.InRange(GameController.MaxMatchTime - gc.MatchTime, end - start - 0.1f, end - start + 0.1f);
             }
         }
+
         [Fact]
         public void EnemyCastsWhenItsKeeperIsBackAndItsAbilityIsOver()
         {
             using (GameHost host = new GameHost())
             {
-                host.Boot();
-                CampaignTests.Lobby().OnMatchStart();
-                Assert.True(GameHost.RunUntil(() => EngineHost.RequestedLevel == "Match" && !AsyncLoader.isLoading));
-                GameController gc = MatchScene();
+                GameController gc = MatchScene(host);
                 EngineHost.RunFrame();
 
                 // The keeper is dead when its cooldown ends: it casts once it is back.
