@@ -111,11 +111,11 @@ public partial class ServerSide : MonoBehaviour
                 Debug.Log("Load language XML ( new file version ), language: " + currentLangName + ", file version: " + langNode.Attributes["Version"].Value);
                 GetLanguage(currentLangName, () =>
                 {
+                    PlayerPrefs.SetString("langVer", langNode.Attributes["Version"].Value);
                     initTeamData(doc); }, () =>
                 {
                     showError("connectionTimeout");
                 });
-                PlayerPrefs.SetString("langVer", langNode.Attributes["Version"].Value);
             }
             else
             {
@@ -869,7 +869,10 @@ public partial class ServerSide : MonoBehaviour
         {
             WWW www = string.IsNullOrEmpty(SpecificUrl) ? server.GET_Request(urlReq, attr) : server.GET_Request(SpecificUrl, urlReq, attr);
 
-            if (Time.time - time < timeout)
+            // The reply is awaited until the timeout has passed since Invoke.
+            while (!www.isDone && Time.time - time < timeout)
+                yield return null;
+            if (www.isDone)
             {
                 yield return www;
 

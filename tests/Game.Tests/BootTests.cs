@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Xml.Linq;
 using UnityEngine;
@@ -99,6 +102,31 @@ namespace Game.Tests
                 Assert.True(ServerSide.IsAutorizedError);
                 Assert.True(Time.time > 5);
                 Assert.Null(EngineHost.RequestedLevel);
+            }
+        }
+
+        [Fact]
+        public void StalledRequestTimesOutAndTheNextOneIsSent()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                // A server that takes the request and never answers.
+                TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+                silent.Start();
+                IWebProxy proxy = HttpClient.DefaultProxy;
+                HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port);
+                string error = null;
+                ServerSide.GetServerSide().RenameNickName("Stalled", (XMLParser resp, string err) => { error = err; });
+                Assert.True(GameHost.RunUntil(() => error != null));
+                Assert.Equal("timeout", error);
+
+                HttpClient.DefaultProxy = proxy;
+                silent.Stop();
+                bool answered = false;
+                ServerSide.GetServerSide().RenameNickName("Renamed", (XMLParser resp, string err) => { answered = err == null; });
+                Assert.True(GameHost.RunUntil(() => answered));
+                Assert.Equal("Renamed", (string)host.State.Player.Element("Nickname"));
             }
         }
     }
