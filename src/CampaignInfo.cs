@@ -14,6 +14,14 @@ public class CampaignInfo
         IsEpic = node.GetInnerTextValue<bool>("IsEpic");
     }
 
+    /// <summary>
+    /// A campaign known only by its id, from one of its missions.
+    /// </summary>
+    public CampaignInfo(int id)
+    {
+        this.id = id;
+    }
+
     static CampaignInfo _current;
     public static int lastCompainghId;
 

@@ -257,7 +257,7 @@ public class LevelInfo
 		{
 			// Last keeps the previous distinct level; reassigning the same level again leaves Last
 			// unchanged.
-			if (Last == null || (_current != null && Last.ID != _current.ID))
+			if (_current != null && (value == null || value.ID != _current.ID))
 			{
 				Last = _current;
 			}

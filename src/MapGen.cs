@@ -79,7 +79,7 @@ public class MapGen
 			RowNum = node.GetValue<int>("gridRow");
 			ColumnNum = node.GetValue<int>("gridColumn");
 			ContractID = node.GetValue<int>("ContractID");
-			// Sized to all children, so untyped children leave trailing null slots.
+			// Sized to all children; the slots of untyped children are dropped at the end.
 			Elements = new MapElement[node.ChildNodes.Count];
 			int cnt = 0;
 			List<MissionInfo> tmpMisslist = new List<MissionInfo>();
@@ -96,9 +96,10 @@ public class MapGen
 				return a.MissionID.CompareTo(b.MissionID);
 			});
 			// Missions follow the plain elements, ordered by MissionID.
-			for(int i = cnt;i < Elements.Length;i ++) {
+			for(int i = cnt;i < cnt + tmpMisslist.Count;i ++) {
 				Elements[i] = tmpMisslist[i - cnt];
 			}
+			Elements = Array.FindAll(Elements, el => el != null);
 		}
 		public MapElement[] Elements{get;private set;} 
 		public int MapID {get;private set;}

@@ -135,7 +135,8 @@ public class TeamData
     /// Walks expTab in ascending level order. It returns the key before the first threshold that
     /// TeamXP has not yet reached, and as a side effect sets TeamMinXP and TeamMaxXP to that
     /// level's bounds. Example: table {1:0, 2:100, 3:250} with TeamXP 120 returns 2, Min 100, Max
-    /// 250. If TeamXP is at or above every threshold, it returns 0.
+    /// 250. If TeamXP is at or above every threshold, it returns the last level, with Min and Max
+    /// both its threshold.
     /// </summary>
     public static int TeamLevel
     {
@@ -656,8 +657,8 @@ public class TeamData
 
         }
 
-        // levels must already exist, because this block never creates it. When the campaign id is
-        // not in levels, the indexer call throws.
+        // levels must already exist, because this block never creates it. A mission of a campaign
+        // not in levels gets that campaign, known by its id.
         if (doc.MainNode["Missions"] != null)
         {
 
@@ -669,6 +670,7 @@ public class TeamData
                 if (!levels.ContainsKey(CampaignId))
                 {
                     mission = new LevelInfo(a);
+                    levels[CampaignId] = new CampaignInfo(CampaignId);
                     levels[CampaignId].AddMission(mission);
                 }
                 else

@@ -322,5 +322,43 @@ namespace Game.Tests
             c.gameObject.SetActive(false);
             c.gameObject.SetActive(true);
         }
+
+        [Fact]
+        public void MissionOfACampaignNotYetKnownIsAddedWithItsMapPage()
+        {
+            using (GameHost host = new GameHost())
+            {
+                Mission(host, 6).SetElementValue("IsAvailable", "true");
+                host.Boot();
+                // The server has opened a third campaign since the sign-in: passing mission 6 opens its first mission.
+                XElement next = new XElement(Mission(host, 6));
+                next.SetElementValue("Id", 7);
+                next.SetElementValue("CampaignId", 3);
+                next.SetElementValue("IsAvailable", "false");
+                Mission(host, 6).AddAfterSelf(next);
+                UIController ui = Lobby();
+                LevelInfo.Current = TeamData.GetLevelInfo(2, 6);
+                ui.OnMatchStart();
+                Assert.True(GameHost.RunUntil(() => EngineHost.RequestedLevel == "Match"));
+                Assert.True(GameHost.RunUntil(() => !AsyncLoader.isLoading));
+                TeamData.MatchEnded(3, 1, false, true, 50);
+                Loads("Main");
+                Assert.True(TeamData.GetLevelInfo(2, 6).isPassed);
+                Assert.True(TeamData.GetLevelInfo(3, 7).available);
+
+                // The new mission chosen twice: the last level stays the one before it.
+                LevelInfo.Current = TeamData.GetLevelInfo(3, 7);
+                LevelInfo.Current = TeamData.GetLevelInfo(3, 7);
+                Assert.Equal(6, LevelInfo.Last.ID);
+
+                // Its map page holds a child that is neither element nor mission.
+                MapGen.Init("<maps><map id=\"3\" imageId=\"map_3\" gridRow=\"0\" gridColumn=\"2\" ContractID=\"44\">"
+                    + "<element type=\"element\"><coord>0;0</coord><size>1024;768</size><iconId>map_3_back</iconId></element><note />"
+                    + "<element type=\"mission\" id=\"7\" order=\"1\"><coord>150;300</coord><size>96;96</size><iconId>mission_icon</iconId></element></map></maps>");
+                MapGen.MapElement[] elements = MapGen.GetMap(3, 7).Elements;
+                Assert.Equal(2, elements.Length);
+                Assert.Equal(7, ((MapGen.MissionInfo)elements[1]).MissionID);
+            }
+        }
     }
 }
