@@ -304,7 +304,7 @@ public class GameLanguage
 
 	static TextBlock TryGetHardcodedText(string text_id)
 	{
-		TextBlock block = TextBlock.Empty;
+		TextBlock block = new TextBlock() { fullText = new GUIContent(), textsWithoutTitles = new GUIContent(), titles = new GUIContent() };
 
 		var lang = ServerSide.GetLangName ();
 		switch(text_id)
