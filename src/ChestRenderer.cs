@@ -81,12 +81,12 @@ public class ChestRenderer : MonoBehaviour
     }
 
     /// <summary>
-    /// While the countdown is running the chest is bought with its first cost; otherwise a free
-    /// pickup is requested. The loading screen is shown first and hidden again on every error path.
+    /// While the countdown is running a chest with a cost is bought with its first cost; otherwise a
+    /// free pickup is requested, as the free label shows. The loading screen is shown first and hidden again on every error path.
     /// </summary>
     public void handler_button_get() {
         chestWind.ShowLodingScreen();
-        if (getDiffTime().TotalSeconds > 0)
+        if (getDiffTime().TotalSeconds > 0 && chest.costs != null && chest.costs.Count > 0)
         {
             //buy chest logic
 
