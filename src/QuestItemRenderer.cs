@@ -88,10 +88,10 @@ public class QuestItemRenderer : MonoBehaviour
             if (quest.QType == Quest.QuestType.AtTime) {
 				
                 // FromTime and ToTime are minutes since midnight UTC; adding the local UTC offset
-                // (the zone's, taken once) turns them into local clock hours and minutes for the
-                // description's format slots.
+                // (the zone's, taken once, plus a day so a zone west of UTC stays in the day) turns
+                // them into local clock hours and minutes for the description's format slots.
                 TimeSpan fromTime = TimeSpan.FromMinutes( quest.FromTime);
-                var timezoneFrom = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
+                var timezoneFrom = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now) + TimeSpan.FromDays(1);
 				System.TimeSpan fromLocal = fromTime + timezoneFrom;
 
                 TimeSpan toTime = TimeSpan.FromMinutes(quest.ToTime);
