@@ -351,5 +351,50 @@ namespace Game.Tests
             object manager = typeof(GoogleIABManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             return (List<GooglePurchase>)typeof(GoogleIABManager).GetField("owned", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
         }
+
+        [Fact]
+        public void ChestWithNoCostAsksForAFreeChestWhileItsCountdownRuns()
+        {
+            using (GameHost host = new GameHost())
+            {
+                foreach (var chest in host.State.Auth.Element("Chests").Elements())
+                    chest.SetAttributeValue("TimeToNextLeft", "60");
+                host.State.Auth.Element("Chests").Elements().First().Element("Costs").Remove();
+                host.State.Auth.Element("Chests").Elements().Last().Element("Costs").RemoveNodes();
+                host.Boot();
+                ChestsWnd wnd = Chests(out UIController ui);
+                foreach (ChestRenderer chest in new[] { wnd.LeftChest, wnd.RightChest })
+                {
+                    chest.handler_button_get();
+                    Assert.True(GameHost.RunUntil(() => !wnd.LoadingScreen.activeSelf));
+                }
+                Assert.Equal(3, TeamData.chests[1].CountLeft);
+            }
+        }
+
+        [Fact]
+        public void QuestHoursShowInTheLocalDayWestOfUtc()
+        {
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT+5");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                using (GameHost host = new GameHost())
+                {
+                    var quest = host.State.Quests.Elements().Single(q => q.Element("Id").Value == "5");
+                    quest.SetElementValue("FromTime", 90);
+                    quest.SetElementValue("ToTime", 600);
+                    host.Boot();
+                    Ui();
+                    Assert.Equal("Play a match between 20:30 and 05:00", Quests(out ToolTip tip).Single(c => c.quest.Id == 5).DescriptionText.text);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
     }
 }
