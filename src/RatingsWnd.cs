@@ -20,6 +20,7 @@ public class RatingsWnd : MonoBehaviour
 	public Image[] divisiones;
 
 	int currentLeagueId;
+	int ratingsPending;
 	List<RatingWndItem> ratingWndItems = new List<RatingWndItem>();
 
 	void Start() {
@@ -54,9 +55,16 @@ public class RatingsWnd : MonoBehaviour
 
 		currentLeagueId = leagueId;
 
-		// Subscribes for one reply only; RatingsReceived unsubscribes itself.
-		PVP_LeagueData.PvpRatings.RatingsReceived += RatingsReceived;
+		// One subscription serves every request still out; RatingsReceived unsubscribes itself at
+		// the last reply, so a quick second choice still gets its own list.
+		if (ratingsPending++ == 0)
+			PVP_LeagueData.PvpRatings.RatingsReceived += RatingsReceived;
 		PVP_LeagueData.PvpRatings.GetRatings (leagueId);
+	}
+
+	// A failed request gets no reply, so the subscription may still stand when the window goes.
+	void OnDestroy() {
+		PVP_LeagueData.PvpRatings.RatingsReceived -= RatingsReceived;
 	}
 
 	void RatingsReceived (List<PVP_LeagueData.PvpRatings.PvpRatingItem> ratingItems)
@@ -67,7 +75,8 @@ public class RatingsWnd : MonoBehaviour
 			DestroyImmediate (Container.transform.GetChild (0).gameObject);
 		}
 
-		PVP_LeagueData.PvpRatings.RatingsReceived -= RatingsReceived;
+		if (--ratingsPending == 0)
+			PVP_LeagueData.PvpRatings.RatingsReceived -= RatingsReceived;
 
 		int image = 0;
 		foreach (var item in ratingItems) {

@@ -207,6 +207,11 @@ namespace Game.Tests
                 RatingWndItem[] rows = ratings.Container.GetComponentsInChildren<RatingWndItem>();
                 Assert.Equal(new[] { "Rival 1", "Player", "Rival 2", "Rival 3" }, rows.Select(r => GameHost.Get<Text>(r, "PlayerNickname").text));
                 Assert.Equal(new[] { false, true, false, false }, rows.Select(r => GameHost.Get<Image>(r, "CurrentPlayerSign").enabled));
+
+                // Another league chosen before the first one's reply: the later league's list comes too.
+                ratings.LeagueSelected(2);
+                ratings.LeagueSelected(3);
+                Assert.True(GameHost.RunUntil(() => ratings.Container.GetComponentsInChildren<RatingWndItem>().Select(r => GameHost.Get<Text>(r, "PlayerNickname").text).SequenceEqual(new[] { "Rival 7", "Rival 8", "Rival 9" })));
             }
         }
 
