@@ -45,7 +45,7 @@ public class WarLobby : LoadingWindow {
 
 	/// <summary>
 	/// The first visit sets defenders and starts the war. Later visits only load state. Either path
-	/// ends in Init.
+	/// ends in Init, or on an error in the loader showing it for a while.
 	/// </summary>
 	void Start () {
         showLoader("loading");
@@ -53,6 +53,7 @@ public class WarLobby : LoadingWindow {
             ServerSide.GetServerSide().WarLoad((response, error) => { 
 			if (error != null) {
                     Debug.LogError("error while loading");
+                    hideLoderWithTimer(error);
                     return;
                 }
                 // set new data
@@ -63,6 +64,7 @@ public class WarLobby : LoadingWindow {
             ServerSide.GetServerSide().WarSetDefenders((response, error) => { 
 			if (error != null) {
                     Debug.LogError("error while set defenders");
+                    hideLoderWithTimer(error);
                     return;
                 }
                 Debug.Log("war started");
