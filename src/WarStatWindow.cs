@@ -52,11 +52,12 @@ public class WarStatWindow : LoadingWindow
     }
 
     /// <summary>
-    /// Rows are appended without clearing the grid, so reopening the window adds to rows already
-    /// there.
+    /// The grid is cleared first, so reopening the window shows each match once.
     /// </summary>
     private void UpdateRenderers(List<WarLogMatch> list)
     {
+        while (ScrollGrid.childCount > 0)
+            DestroyImmediate(ScrollGrid.GetChild(0).gameObject);
         bool even = true;
         foreach (var item in list)
         {
