@@ -75,6 +75,7 @@ public class MiningLobby : LoadingWindow
                     UpdateMe();
                 }
             }
+            mineId = -1; // the remembered mine waits for this return only
         }
         else
         {
