@@ -375,6 +375,10 @@ namespace Game.Tests
                 WarStatRenderer[] rows = log.ScrollGrid.GetComponentsInChildren<WarStatRenderer>();
                 Assert.Equal(new[] { "Juliet", "India" }, rows.Select(r => r.PlayerName.text));
                 Assert.True(rows[1].DownArrow.activeSelf); // a lost defence
+                log.gameObject.SetActive(false);
+                log.gameObject.SetActive(true); // shown again: each match once
+                Assert.True(GameHost.RunUntil(() => !log.LoadingCanvas.activeSelf));
+                Assert.Equal(2, log.ScrollGrid.childCount);
 
                 // the shop (its items come with the lobby): item 33 for 30 of the 50 war coins
                 TeamData.WarData = new WarModel();
@@ -400,5 +404,55 @@ namespace Game.Tests
         }
 
         #endregion
+
+        [Fact]
+        public void WarLobbyThatCannotReachTheServerShowsTheErrorAndHidesItsLoader()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                Ui();
+                host.Server.StopAsync().Wait();
+                foreach (bool started in new[] { false, true })
+                {
+                    TeamData.WarData = new WarModel { WarStarted = started };
+                    WarLobby lobby = War();
+                    Assert.True(GameHost.RunUntil(() => lobby.loadingText.text == "connecterror"));
+                    Assert.True(GameHost.RunUntil(() => !lobby.LoadingCanvas.activeSelf));
+                }
+            }
+        }
+
+        [Fact]
+        public void MiningStartsNoMineLeftFromAnEarlierTripToTheEditor()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.State.Mining.Element("MiningPlayer").SetElementValue("DefaultMiningHeroIds", "0"); // no miners yet
+                host.Boot();
+                Ui(Screen(Prematch(), "Prematch2"));
+                MiningLobby lobby = Mining();
+                UIController.sreensList.Add(lobby.gameObject); // the mining screen is open
+                Assert.True(GameHost.RunUntil(() => !lobby.LoadingCanvas.activeSelf && lobby.Model.Caves.Count == 3));
+
+                // a mine chosen with no team: the editor, left with one hero
+                lobby.StartButtonClicked(1);
+                Assert.True(GameHost.RunUntil(() => UIController.GetController().CurrentScreen.GetComponentsInChildren<PlayerCardInfoSetting>().Any(c => c.name == "11")));
+                Toggle(11);
+                UIController.GetController().Back();
+                GameHost.RunUntil(() => false, 30);
+
+                // later the team is filled through the edit button: no mine starts
+                lobby.handler_editButton();
+                Assert.True(GameHost.RunUntil(() => UIController.GetController().CurrentScreen.GetComponentsInChildren<PlayerCardInfoSetting>().Any(c => c.name == "15")));
+                foreach (int hero in new[] { 12, 13, 14, 15 })
+                    Toggle(hero);
+                UIController.GetController().Back();
+                GameHost.RunUntil(() => false, 30);
+                Assert.Equal(5, TeamData.TeamPlayers(TeamType.Mining).Length);
+                Assert.Equal("0", (string)MiningSession(host).Attribute("MiningId"));
+                Assert.True(lobby.StartButtonPanel.activeSelf);
+            }
+        }
     }
 }
