@@ -42,8 +42,8 @@ public class QuestsWnd : MonoBehaviour {
             }
             else
             {
-                parceXML(response);
                 LoaderBG.SetActive(false);
+                parceXML(response);
                 loadingDone = true;
                 Refresh();
             }

@@ -24,6 +24,7 @@ public class WarRatingWindow : LoadingWindow
     void OnEnable()
     {
         sRect = ScrollerObject.GetComponent<ScrollRect>();
+        TopState = false;
         ToggleButtonText.text = GameLanguage.GetText("war_rate_top");
         LoadRates();
     }
