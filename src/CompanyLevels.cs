@@ -39,8 +39,8 @@ public class CompanyLevels : MonoBehaviour
             if (lvl == null)
             {
                 Debug.LogErrorFormat("levelinfo is null::\nCompanyID:{0}\nlevelID:{1}", CompanyID, levels[i].ID);
-                // Nodes without server data are destroyed so they can't be tapped.
-                DestroyImmediate(li.gameObject);
+                // Nodes without server data are hidden so they can't be tapped.
+                li.gameObject.SetActive(false);
                 continue;
             }
             Image img = levels[i].GetComponent<Image>();
@@ -71,13 +71,13 @@ public class CompanyLevels : MonoBehaviour
                 img.sprite = levels[i].highlightSprite;
                 if (lvl.isPassed)
                 {
-                    // Passed small levels lose their button so they can't be replayed; passed big
-                    // levels stay clickable and get a plain flag.
+                    // Passed small levels have their button turned off so they can't be replayed;
+                    // passed big levels stay clickable and get a plain flag.
                     if (!lvl.IsBig)
                     {
                         var btn = levels[i].GetComponent<Button>();
                         if (btn != null && !lvl.IsBig)
-                            DestroyImmediate(btn);
+                            btn.enabled = false;
                     }
                     else
                     {
@@ -87,11 +87,11 @@ public class CompanyLevels : MonoBehaviour
             }
             else
             {
-                // Locked levels show the normal sprite and lose their button.
+                // Locked levels show the normal sprite and have their button turned off.
                 img.sprite = levels[i].normalSprite;
                 var btn = levels[i].GetComponent<Button>();
                 if (btn != null)
-                    DestroyImmediate(btn);
+                    btn.enabled = false;
             }
         }
         Debug.LogWarning("=========OnEnable End============");
@@ -146,7 +146,7 @@ public class CompanyLevels : MonoBehaviour
             if (lvl == null)
             {
                 Debug.LogError("levelinfo is null::\nCompanyID:" + CompanyID, levels[i]);
-                DestroyImmediate(lvlInf.gameObject);
+                lvlInf.gameObject.SetActive(false);
                 continue;
             }
             if (!lvl.available && !lvl.isPassed)
@@ -154,6 +154,11 @@ public class CompanyLevels : MonoBehaviour
                 levels[i].gameObject.SetActive(false);
                 continue;
             }
+            // A node hidden or turned off by an earlier pass is shown and clickable again.
+            levels[i].gameObject.SetActive(true);
+            var button = levels[i].GetComponent<Button>();
+            if (button != null)
+                button.enabled = true;
             Image img = levels[i].GetComponent<Image>();
             if (CampaignInfo.Current != null && LevelInfo.Current != null && CampaignInfo.Current.id == CompanyID && LevelInfo.Current.ID == lvl.ID)
             {
@@ -184,7 +189,7 @@ public class CompanyLevels : MonoBehaviour
                     {
                         var btn = levels[i].GetComponent<Button>();
                         if (btn != null && !lvl.IsBig)
-                            DestroyImmediate(btn);
+                            btn.enabled = false;
                     }
                     else
                     {
@@ -197,7 +202,7 @@ public class CompanyLevels : MonoBehaviour
                 img.sprite = levels[i].normalSprite;
                 var btn = levels[i].GetComponent<Button>();
                 if (btn != null)
-                    DestroyImmediate(btn);
+                    btn.enabled = false;
             }
             // Repeated runs add another flag or swords marker on top of any existing one.
             yield return lvlInf;

@@ -142,9 +142,9 @@ public class LobbyController : MonoBehaviour
 			PlayerNamePanel.text = TeamData.UserName;
 		}
 
-		// Recomputes only when the bar differs from the cached ratio, so the bar is not reset
-		// every frame.
-		if(xp != xp_progressBar.Progress)
+		// Sets the bar only when the team's ratio differs from the cached one, so the bar is not
+		// reset every frame.
+		if(xp != (float)TeamData.CurrentLevelMinXP/(float)TeamData.CurrentLevelMaxXP)
 		{
 			xp = (float)TeamData.CurrentLevelMinXP/(float)TeamData.CurrentLevelMaxXP;
 			xp_progressBar.SetProgress(xp,TeamData.CurrentLevelMinXP,TeamData.CurrentLevelMaxXP);

@@ -130,7 +130,7 @@ public class LobbyTutorial : MonoBehaviour {
 
     private IEnumerator _GetActiveMission(GetUIPos tutorial)
     {
-        if (MapGenController.CurrentCompanyMap == null)
+        while (MapGenController.CurrentCompanyMap == null)
         {
             yield return null;
         }

@@ -34,6 +34,13 @@ public class LootsCanvas : MonoBehaviour
         checkFoTutorButtons();
 	}
 
+	void OnDestroy()
+	{
+		UIController ui = UIController.GetController();
+		if (ui != null)
+			ui.OnWindowChanged -= OnWindowChangedHndler;
+	}
+
     #endregion MONO
 
     //Event Handler

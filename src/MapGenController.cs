@@ -124,6 +124,8 @@ public class MapGenController : MonoBehaviour
                     p = p - dir * compRect.localScale.x,
                 });
             }
+            else
+                mp = null;
         }
         
 
@@ -191,6 +193,8 @@ public class MapGenController : MonoBehaviour
                 else
                     mn = null;
             }
+            else
+                mn = null;
         }
 
         // Smooth sets each point's control handles from its neighbours, so the borrowed points
@@ -203,8 +207,7 @@ public class MapGenController : MonoBehaviour
         if (mn != null)
             points.RemoveAt(points.Count - 1);
 
-        // mp stays non-null even when the previous page had fewer than two missions, in which case
-        // no points were prepended and this removes a real mission point.
+        // mp and mn are cleared above where a neighbouring page lent no points.
         if (mp != null)
             points.RemoveAt(0);
         

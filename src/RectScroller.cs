@@ -52,16 +52,12 @@ public class RectScroller : MonoBehaviour
         // gives count 3.
         float max = parentRect.sizeDelta.x/2 ;
         int count = (int) (max / space);
-        // This local hides the field, so the computed index is thrown away and the activeIndx
-        // field is left as it was.
-        int activeIndx = 0;
+        activeIndx = 0;
 
         switch (typeActivation)
         {
             case ActivityType.Center:
-                // Center mode adds the offset to the existing center, so each call moves it by the
-                // offset once more.
-                center += offset;
+                center = offset;
                 activeIndx = count;
                 break;
             case ActivityType.Left:

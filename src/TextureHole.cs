@@ -25,7 +25,7 @@ public class TextureHole : MonoBehaviour {
 			else 
 			{ 
 				var img = holeObj.GetComponent<Image>();
-				if (img != null) holeTex = img.sprite.texture;
+				if (img != null && img.sprite != null) holeTex = img.sprite.texture;
 			}
 		}
 		if (holeTex == null)

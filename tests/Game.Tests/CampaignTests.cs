@@ -360,5 +360,125 @@ namespace Game.Tests
                 Assert.Equal(7, ((MapGen.MissionInfo)elements[1]).MissionID);
             }
         }
+
+        [Fact]
+        public void MapPageShowsLevelsOpenedLaterAndTheTutorialWaitsForIt()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                Lobby();
+                LobbyTutorial.s_SetStep(1);
+                LobbyTutorial tutorial = GameHost.Prefab<LobbyTutorial>(null, t => t.StepObjects = new[] { new GameObject("Step0"), new GameObject("Step1") });
+                GetUIPos pointer = GameHost.Prefab<GetUIPos>();
+                MapGenController.CurrentCompanyMap = null;
+                tutorial.GetActiveMission(pointer);
+                GameHost.RunUntil(() => false, 3);
+
+                // The page starts with mission 4 locked and a seventh mission not yet known.
+                CompanyLevels page = GameHost.Prefab<CompanyLevels>(null, p => p.levels = new[] { 3, 4, 7 }.Select(id => Node(p, id)).ToArray());
+                MapGenController.CurrentCompanyMap = page;
+                EngineHost.RunFrame();
+                Assert.Equal(page.levels[0].transform, pointer.source_ui);
+                page.UpdateMissionsInfo();
+                Assert.True(GameHost.RunUntil(() => !page.levels[1].gameObject.activeSelf, 10));
+
+                XElement fourth = Mission(host, 4);
+                fourth.SetElementValue("IsAvailable", "true");
+                XElement seventh = new XElement(fourth);
+                seventh.SetElementValue("Id", 7);
+                TeamData.UpdateServerData(new XControls.Xml.XMLParser("<Response><Missions>" + fourth.ToString(SaveOptions.DisableFormatting) + seventh.ToString(SaveOptions.DisableFormatting) + "</Missions></Response>"));
+                page.UpdateMissionsInfo();
+                Assert.True(GameHost.RunUntil(() => page.levels.All(l => l.gameObject.activeInHierarchy), 10));
+                Assert.All(page.levels, l => Assert.True(l.GetComponent<Button>().enabled));
+            }
+        }
+
+        [Fact]
+        public void LobbyHeaderFollowsTeamExperienceAndAClosedLootCanvasHearsNoMore()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                UIController ui = Lobby();
+                LobbyController header = GameHost.Prefab<LobbyController>(null, l =>
+                {
+                    foreach (string bar in new[] { "xp_progressBar", "premiumProgressBar" })
+                    {
+                        GameHost.At<ProgressBarExtension>(l, bar).GetComponent<Image>().type = Image.Type.Filled;
+                        GameHost.Slot(l, bar, GameHost.At<ProgressBarExtension>(l, bar));
+                    }
+                });
+                ProgressBarExtension xp = GameHost.Get<ProgressBarExtension>(header, "xp_progressBar");
+                EngineHost.RunFrame();
+                Assert.True(GameHost.RunUntil(() => xp.Progress == 50f / 150f));
+                TeamData.UpdateServerData(new XControls.Xml.XMLParser("<Response><Player><Experience>200</Experience></Player></Response>"));
+                Assert.True(GameHost.RunUntil(() => xp.Progress == 100f / 150f, 100));
+
+                // A loot canvas closed while the controller lives on: a later window change leaves it alone.
+                LootsCanvas loots = GameHost.Prefab<LootsCanvas>();
+                EngineHost.RunFrame();
+                UnityEngine.Object.DestroyImmediate(loots.gameObject);
+                GameObject pvp = new GameObject("PVP_Main") { tag = "PVP_Main" };
+                pvp.SetActive(false);
+                GameHost.Slot(ui, "screenPrefabs", new[] { pvp });
+                ui.GotoScreen(Screens.PVP_Main);
+                Assert.Equal("PVP_Main", ui.CurrentScreen.tag);
+            }
+        }
+
+        [Fact]
+        public void ContractStripStartsOnItsModesIconAndKeepsItsCentre()
+        {
+            using (GameHost host = new GameHost())
+            {
+                // Half of 400 holds three icons of 62 on each side of the centre.
+                RectScroller strip = GameHost.Prefab<RectScroller>(null, s =>
+                {
+                    s.typeActivation = RectScroller.ActivityType.Right;
+                    s.parentRect = new GameObject("Icons", typeof(RectTransform)).GetComponent<RectTransform>();
+                    s.parentRect.sizeDelta = new Vector2(400, 80);
+                    for (int i = 0; i < 7; i++)
+                        new GameObject(i.ToString(), typeof(RectTransform)).transform.SetParent(s.parentRect);
+                });
+                GameHost.RunUntil(() => false, 40);
+                Assert.Equal(6, strip.activeIndx);
+                Assert.Equal(new Vector2(186, 0), strip.rects[6].anchoredPosition);
+
+                // Each map page built sets the strip up again.
+                strip.typeActivation = RectScroller.ActivityType.Center;
+                strip.offset = new Vector2(0, 10);
+                for (int page = 0; page < 2; page++)
+                {
+                    strip.CreateActivePos();
+                    strip.SetActive(2);
+                }
+                GameHost.RunUntil(() => false, 40);
+                Assert.Equal(new Vector2(0, 10), strip.rects[2].anchoredPosition);
+            }
+        }
+
+        [Fact]
+        public void TutorialHoleWithoutSpriteStillGetsItsMaterial()
+        {
+            using (GameHost host = new GameHost())
+            {
+                TextureHole hole = GameHost.Prefab<TextureHole>(null, h => new GameObject("Hole", typeof(Image)).transform.SetParent(h.transform));
+                // The panel names its child "Hole" instead of setting holeObj.
+                hole.holeObj = null;
+                EngineHost.RunFrame();
+                Assert.Equal("Hole", hole.holeObj.name);
+                Assert.NotNull(hole.GetComponent<Image>().material);
+            }
+        }
+
+        /// <summary>A level node as the map builds it: named by its mission, with an image and a button.</summary>
+        static CompanyLevelInfo Node(CompanyLevels page, int id)
+        {
+            CompanyLevelInfo node = new GameObject(id.ToString(), typeof(Image), typeof(Button)).AddComponent<CompanyLevelInfo>();
+            node.transform.SetParent(page.transform);
+            node.SetID(id, 1, "map_gui_level", page);
+            return node;
+        }
     }
 }
