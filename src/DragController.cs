@@ -113,12 +113,12 @@ public class DragController : MonoBehaviour
 		leftButtonActive = leftButton.gameObject.activeSelf;
 		rightButtonActive = rightButton.gameObject.activeSelf;
 
-		// Number of cells that fit in the viewport, rounded up; for example a 500 wide view with
-		// 200 wide cells gives 3.
+		// Number of cells that fit wholly in the viewport; for example a 500 wide view with 200
+		// wide cells gives 2, so a half shown last cell is one more step.
 		if(orientation == Orientation.Horizontal)
-			viewedItemsCount = Mathf.Ceil(_ourScroller.GetComponent<RectTransform>().rect.width / cellSize.x);
+			viewedItemsCount = Mathf.Floor(_ourScroller.GetComponent<RectTransform>().rect.width / cellSize.x);
 		else
-			viewedItemsCount = Mathf.Ceil(_ourScroller.GetComponent<RectTransform>().rect.height / cellSize.y);
+			viewedItemsCount = Mathf.Floor(_ourScroller.GetComponent<RectTransform>().rect.height / cellSize.y);
 
 		scrolledContainnerTransform = scrolledContainner.transform;
 
@@ -140,9 +140,9 @@ public class DragController : MonoBehaviour
 		if(snapping)
 		{
 			oldValue = target;
-			// Snap back one whole step from the current target and clamp at 0, so a partial
-			// position still lands on a step boundary.
-			int step = Mathf.FloorToInt(target/Step);
+			// Snap back one whole step from the step nearest the current target and clamp at 0, so
+			// a position a rounding error short of a step still goes back one page only.
+			int step = Mathf.RoundToInt(target/Step);
 
 			// This divides by Step; with Step 0 the division is not finite, which is why the
 			// non-snapping branches check Step for 0 first.
@@ -165,7 +165,7 @@ public class DragController : MonoBehaviour
 			if(Step == 0)
 				target = 0;
 			else
-				target = Mathf.Min(1, target-Step);
+				target = Mathf.Max(0, target-Step);
 		}
 
 		next = false;
@@ -184,7 +184,7 @@ public class DragController : MonoBehaviour
 		if(snapping)
 		{
 			oldValue = target;
-			int step = Mathf.FloorToInt(target/Step);
+			int step = Mathf.RoundToInt(target/Step);
 
 			target = Mathf.Min(1, (step+1)*Step);
 
@@ -308,9 +308,9 @@ public class DragController : MonoBehaviour
 		childCount = scrolledContainner.transform.childCount;
 
 		if(orientation == Orientation.Horizontal)
-			viewedItemsCount = Mathf.Ceil(_ourScroller.GetComponent<RectTransform>().rect.width / cellSize.x);
+			viewedItemsCount = Mathf.Floor(_ourScroller.GetComponent<RectTransform>().rect.width / cellSize.x);
 		else
-			viewedItemsCount = Mathf.Ceil(_ourScroller.GetComponent<RectTransform>().rect.height / cellSize.y);
+			viewedItemsCount = Mathf.Floor(_ourScroller.GetComponent<RectTransform>().rect.height / cellSize.y);
 		
 		// Step is the normalized distance per extra row or column. For example 10 children in 2
 		// lines with 3 visible gives 5 - 3 = 2 pages, a Step of 0.5.

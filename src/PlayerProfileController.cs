@@ -131,10 +131,17 @@ public class PlayerProfileController : MonoBehaviour {
 
 	private Vector3 startPos;
 	private bool isRotating;
+	private bool isUpgradingColor;
 
 	void OnEnable()
 	{
 		this.FillInfo((int)curInfo);
+	}
+
+	void OnDisable()
+	{
+		// Hiding the screen stops a waiting colour upgrade, so showing it again may start one.
+		this.isUpgradingColor = false;
 	}
 
 	void Awake ()
@@ -268,9 +275,10 @@ public class PlayerProfileController : MonoBehaviour {
 			}
 		}
 
-		// Six equipped items trigger the colour upgrade automatically. Because FillInfo reruns
-		// after the server reply, the count must drop below 6 by then or the upgrade starts again.
-		if(slotsFull == 6)
+		// Six equipped items trigger the colour upgrade automatically, once until the server
+		// replies. Because FillInfo reruns after the reply, the count must drop below 6 by then or
+		// the upgrade starts again.
+		if(slotsFull == 6 && !this.isUpgradingColor)
 		{
 			StartCoroutine(SetUpgradeColor());
 		}
@@ -478,11 +486,13 @@ public class PlayerProfileController : MonoBehaviour {
 	/// </summary>
 	IEnumerator SetUpgradeColor()
 	{
+		this.isUpgradingColor = true;
 		this.PlayColorUpAnimation();
 
 		yield return new WaitForSeconds(2f);
 		ServerSide.GetServerSide().UpgradeColor(PlayerCardInfoSetting.selectedPlayer.ID.ToString(), 
   	delegate(XMLParser resp, string error) {
+			this.isUpgradingColor = false;
 			if (resp != null)
 			{
 				TeamData.UpdateServerData(resp);
@@ -659,6 +669,8 @@ public class PlayerProfileController : MonoBehaviour {
 
 	public void RotatePersonage()
 	{
+		if (this.previewPlayer == null)
+			return;
 		// Dragging left turns the model positively around the world Y axis, one degree per pixel.
 		this.previewPlayer.transform.Rotate(0, this.startPos.x - Input.mousePosition.x, 0, Space.World);
 		this.startPos = Input.mousePosition;
@@ -679,6 +691,8 @@ public class PlayerProfileController : MonoBehaviour {
 			this.isRotating = false;
 			return;
 		}
+		if (this.previewPlayer == null)
+			return;
 
 		this.previewPlayer.GetComponent<Animator>().SetBool("Spell", true);
 		StartCoroutine(WaitAndStopSpellAnimation());

@@ -54,9 +54,11 @@ public class TeamCarddLoader : MonoBehaviour
     #region Start/Destroy
 
     /// <summary>
-    /// Last count shown, so Update refreshes the cell only when the selected item's count changes.
+    /// Last item and count shown, so Update refreshes the cell only when the selected item or its
+    /// count changes.
     /// </summary>
     private int countSelectedItem;
+    private int idSelectedItem;
     private void OnEnable()
     {
         StartCoroutine(_LoadPlayers());
@@ -161,10 +163,11 @@ public class TeamCarddLoader : MonoBehaviour
     {
         // Polls the static selection. Reassigning ItemID re-runs FillInfo to redraw the count.
         if (isApplyXP
-            && StorageController.SelectedItem != null && countSelectedItem != StorageController.SelectedItem.Count)
+            && StorageController.SelectedItem != null && (countSelectedItem != StorageController.SelectedItem.Count || idSelectedItem != StorageController.SelectedItem.id))
         {
             transform.Find("bottom/ItemBtn").GetComponent<StorageElementButton>().ItemID = StorageController.SelectedItem.id;
             countSelectedItem = StorageController.SelectedItem.Count;
+            idSelectedItem = StorageController.SelectedItem.id;
         }
     }
     #endregion

@@ -554,5 +554,117 @@ namespace Game.Tests
             foreach (string path in paths)
                 GameHost.At<Text>(c, prefix + path);
         }
+
+        [Fact]
+        public void ProfileAsksForTheColourOnceAndLeavesAMissingPreviewAlone()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.State.Hero(11).Element("Sets").Elements().First().Value = "24,1;25,1;26,1;27,1;28,1;29,1";
+                host.Boot();
+                Ui();
+                PlayerProfileController profile = Profile(11);
+                string log = GameHost.ConsoleOf(() =>
+                {
+                    // Another tab within the two seconds before the request.
+                    profile.FillInfo((int)PlayerProfileController.CurrentPlayerInfo.Params);
+                    Assert.True(GameHost.RunUntil(() => TeamData.players[11].CurrentColor == PlayerData.PlayerColor.green_1));
+                    Assert.True(GameHost.RunUntil(() => GameHost.Get<System.Collections.IList>(ServerSide.GetServerSide(), "list").Count == 0));
+                });
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "hero/colourup"));
+
+                // No model prefab for this hero: dragging and tapping the preview do nothing.
+                profile.BeginRotatePersonage();
+                profile.RotatePersonage();
+                profile.EndRotate();
+                profile.PlayerPreviewClick();
+            }
+        }
+
+        [Fact]
+        public void TeamScreenCellShowsEachPickedItem()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                Ui();
+                StorageController storage = Storage();
+                GameHost.RunUntil(() => StorageController.SelectedItem != null);
+                storage.SetSelectedItem(TeamData.items[37]);
+                PackInfoScreen block = GameHost.Prefab<PackInfoScreen>(GameHost.Assets());
+                foreach (string image in new[] { "Left_Part/CharacterCard_def_plr1", "Left_Part/CharacterCard_def_plr2", "Button/Image" })
+                    GameHost.At<Image>(block, image);
+                StorageElementButton cell = null;
+                GameHost.Prefab<TeamCarddLoader>(null, t =>
+                {
+                    t.isApplyXP = true;
+                    GameHost.Slot(t, "PlayerPacksPrefab", block);
+                    GameHost.Slot(t, "scroller", GameHost.At<DragController>(t, "scroller"));
+                    cell = GameHost.At<StorageElementButton>(t, "bottom/ItemBtn");
+                    cell.gameObject.AddComponent<Image>();
+                    GameHost.At<Text>(cell, "LevelBack/Text");
+                });
+                // None of either book or fine helmet: the same count each time.
+                EngineHost.RunFrame();
+                Assert.Equal(37, cell.ItemID);
+                storage.SetSelectedItem(TeamData.items[30]);
+                EngineHost.RunFrame();
+                Assert.Equal(30, cell.ItemID);
+            }
+        }
+
+        [Fact]
+        public void TeamScrollerArrowsMoveOnePageWithinTheList()
+        {
+            using (GameHost host = new GameHost())
+            {
+                // Cells of 200 in a 500 wide view: the half shown third cell is one page on.
+                DragController half = Scroller(true, 500, 3);
+                Assert.Equal(1, Click(half, "rightButton"));
+                Assert.Equal(1f, half.GetComponent<ScrollRect>().horizontalNormalizedPosition);
+
+                // Seventeen cells, three shown: fourteen pages, one a click.
+                DragController pages = Scroller(true, 600, 17);
+                pages.SetScrollOnChild(7);
+                GameHost.RunUntil(() => false, 10);
+                Assert.Equal(8, Click(pages, "rightButton"));
+                pages.SetScrollOnChild(14);
+                GameHost.RunUntil(() => false, 10);
+                Assert.Equal(13, Click(pages, "leftButton"));
+
+                // Dragged less than a page from the start.
+                DragController free = Scroller(false, 600, 5);
+                free.GetComponent<ScrollRect>().horizontalNormalizedPosition = 0.2f;
+                Assert.Equal(0, Click(free, "leftButton"));
+                Assert.Equal(0f, free.GetComponent<ScrollRect>().horizontalNormalizedPosition);
+            }
+        }
+
+        // A horizontal scroller of cells 200 wide, started.
+        static DragController Scroller(bool snapping, float view, int cells)
+        {
+            DragController d = GameHost.Prefab<DragController>(null, c =>
+            {
+                c.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(view, 100);
+                c.snapping = snapping;
+                c.cellSize = new Vector2(200, 100);
+            });
+            RectTransform list = GameHost.Get<LayoutGroup>(d, "scrolledContainner").GetComponent<RectTransform>();
+            list.sizeDelta = new Vector2(cells * 200, 100);
+            for (int i = 0; i < cells; i++)
+                new GameObject("cell" + i).transform.SetParent(list);
+            EngineHost.RunFrame();
+            return d;
+        }
+
+        // The page index that the move started by this arrow ends on.
+        static float Click(DragController d, string arrow)
+        {
+            float? end = null;
+            d.OnScrollEnd.AddListener(v => end = v.x);
+            GameHost.Get<Button>(d, arrow).onClick.Invoke();
+            Assert.True(GameHost.RunUntil(() => end != null, 30));
+            return end.Value;
+        }
     }
 }
