@@ -399,6 +399,8 @@ namespace Game.Tests
         {
             using (GameHost host = new GameHost())
             {
+                // The first chest is ready, the last still counts down.
+                host.State.Auth.Element("Chests").Elements().Last().SetAttributeValue("TimeToNextLeft", 100);
                 host.Boot();
                 UIController ui = Lobby();
                 LobbyController header = GameHost.Prefab<LobbyController>(null, l =>
@@ -411,6 +413,7 @@ namespace Game.Tests
                 });
                 ProgressBarExtension xp = GameHost.Get<ProgressBarExtension>(header, "xp_progressBar");
                 EngineHost.RunFrame();
+                Assert.True(GameHost.Get<GameObject>(header, "chestAnimation").activeSelf);
                 Assert.True(GameHost.RunUntil(() => xp.Progress == 50f / 150f));
                 TeamData.UpdateServerData(new XControls.Xml.XMLParser("<Response><Player><Experience>200</Experience></Player></Response>"));
                 Assert.True(GameHost.RunUntil(() => xp.Progress == 100f / 150f, 100));
