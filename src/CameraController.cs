@@ -125,11 +125,12 @@ public class CameraController : MonoBehaviour
     }
 
     /// <summary>
-    /// Static shortcut; needs both Instance and GameController.Instance already set.
+    /// Static shortcut; needs both Instance and GameController.Instance already set. It resets, so
+    /// the camera starts from the IPAD base pose and rotation.
     /// </summary>
     public static void SetCameraMode()
     {
-        Instance.SetCameraMode(CameraMode.IPAD, false, GameController.Instance.BallView.gameObject);
+        Instance.SetCameraMode(CameraMode.IPAD, true, GameController.Instance.BallView.gameObject);
     }
 
     /// <summary>

@@ -134,7 +134,7 @@ public class MatchTutorial : MonoBehaviour
         Step3.SetActive(true);
         Time.timeScale = 0f;
     }
-    void HideStep3()
+    public void HideStep3()
     {
         Time.timeScale = 1f;
         Step3.SetActive(false);

@@ -275,5 +275,132 @@ namespace Game.Tests
                 Assert.True(GameHost.RunUntil(() => overTime.IsCoolingDown && overTime.IsActive));
             }
         }
+
+        [Fact]
+        public void GoalShowsItsEffectsAndEmotionsAndTheCameraFollowsFromItsShortcut()
+        {
+            using (GameHost host = new GameHost())
+            {
+                GameController gc = MatchScene(host);
+                gc.Camera3D.gameObject.tag = "MainCamera";
+                GameHost.Prefab<EffectsController>(setup: ec =>
+                {
+                    ec.Blam2EffectPerfab = GameHost.At<Effect>(GameHost.Assets(), "Blam2");
+                    GameHost.At<Transform>(ec.Blam2EffectPerfab, "Picture");
+                });
+                CameraController camera = gc.Camera3D.gameObject.AddComponent<CameraController>();
+                EngineHost.RunFrame();
+
+                // The static shortcut starts IPAD from its base pose: looking from (0, 45, -75) at the ground.
+                CameraController.SetCameraMode();
+                EngineHost.RunFrame();
+                Assert.Equal(Quaternion.LookRotation(new Vector3(0, -45, 75)), camera.transform.rotation);
+                Assert.Equal(45, camera.transform.position.y, 3);
+
+                // A goal: its effect shows its picture, the scorer's field players are happy, the others angry.
+                Assert.True(GameHost.RunUntil(() => GameObject.Find("Blam2(Clone)") != null));
+                EngineHost.RunFrame();
+                EngineHost.RunFrame();
+                Assert.True(GameObject.Find("Blam2(Clone)").transform.GetChild(0).gameObject.activeSelf);
+                Team scorer = gc.Match.LastGoalMaker.Team;
+                foreach (PlayerView view in gc.Team1.PlayersView.Concat(gc.Team2.PlayersView).Where(v => v.Role != PlayerData.PlayerType.Goalkeeper))
+                    Assert.Equal(view.FootballerModel.Team == scorer ? Emotions.Happy : Emotions.Angry, view.Emotion);
+            }
+        }
+
+        [Fact]
+        public void CobraAndDruidSpellEffectsPlayOncePerCastForTheirTime()
+        {
+            using (GameHost host = new GameHost())
+            {
+                GameController gc = MatchScene(host);
+                EngineHost.RunFrame();
+                PlayerView keeper = gc.Team1.GetGoalkeeper(), forward = gc.Team1.GetPlayer(PlayersInMatch.forward_1);
+                FootballerCobraView cobra = new GameObject("Cobra").AddComponent<FootballerCobraView>();
+                cobra.transform.SetParent(keeper.transform);
+                cobra.SpellEffect = GameHost.At<Transform>(GameHost.Assets(), "Spell").gameObject;
+                FootballerDruidView druid = new GameObject("Druid").AddComponent<FootballerDruidView>();
+                druid.transform.SetParent(forward.transform);
+                druid.GkEffect = GameHost.At<Transform>(GameHost.Assets(), "GkEffect").gameObject;
+                druid.OurOwlPrefab = GameHost.At<MoveToTargetObject>(GameHost.Assets(), "OurOwl");
+                druid.EnemyOwlPrefab = GameHost.At<MoveToTargetObject>(GameHost.Assets(), "EnemyOwl");
+                EngineHost.RunFrame();
+
+                // Cobra: two casts two seconds apart; each effect goes four seconds after its own cast.
+                keeper.PlaySpellCastEffect(keeper.FootballerModel.Ability);
+                GameObject first = GameHost.Get<GameObject>(cobra, "effectInstance");
+                Assert.False(GameHost.RunUntil(() => first == null, 60));
+                keeper.PlaySpellCastEffect(keeper.FootballerModel.Ability);
+                GameObject second = GameHost.Get<GameObject>(cobra, "effectInstance");
+                Assert.True(GameHost.RunUntil(() => first == null, 65));
+                Assert.True(second != null);
+                Assert.True(GameHost.RunUntil(() => second == null, 65));
+
+                // Druid: each play sends the two owls again, and each landing plays one keeper effect.
+                int Landed()
+                {
+                    int n = 0;
+                    for (GameObject effect; (effect = GameObject.Find("GkEffect(Clone)")) != null; n++)
+                        effect.name = "counted";
+                    return n;
+                }
+                for (int play = 0; play < 2; play++)
+                {
+                    forward.PlaySpellCastEffect(forward.FootballerModel.Ability);
+                    EngineHost.RunFrame();
+                    Assert.Equal(2, Landed());
+                }
+            }
+        }
+
+        [Fact]
+        public void PlayerIsOnTheEnemySideNearerTheOtherTeamsGates()
+        {
+            using (GameHost host = new GameHost())
+            {
+                GameController gc = MatchScene(host);
+                EngineHost.RunFrame();
+                gc.Team1.GatesRect = new Rect(-110, -10, 20, 20);
+                gc.Team2.GatesRect = new Rect(90, -10, 20, 20);
+                PlayerView ours = gc.Team1.GetPlayer(PlayersInMatch.forward_1), theirs = gc.Team2.GetPlayer(PlayersInMatch.forward_1);
+                foreach (float x in new[] { -80f, 80f })
+                {
+                    ours.transform.position = theirs.transform.position = new Vector3(x, 0, 0);
+                    Assert.Equal(x > 0, ours.IsOnEnemySide);
+                    Assert.Equal(x < 0, theirs.IsOnEnemySide);
+                }
+            }
+        }
+
+        [Fact]
+        public void FirstMatchTutorialStepsEachCloseAndLetTimeRunAgain()
+        {
+            using (GameHost host = new GameHost())
+            {
+                GameController gc = MatchScene(host);
+                LevelInfo.Current = TeamData.GetLevelInfo(1, 1);
+                TeamData.TutorialStep = 0;
+                EngineHost.RunFrame();
+                MatchTutorial tutorial = GameHost.Prefab<MatchTutorial>();
+                string[] steps = { "Step0", "Step1", "Step2", "Step3" };
+                foreach (string step in steps)
+                    GameHost.Get<GameObject>(tutorial, step).SetActive(false);
+                foreach (string step in steps)
+                {
+                    // Step1 waits for our keeper's ability, Step3 for a hit on the enemy's gates.
+                    if (step == "Step1")
+                        gc.Match.Team1.GetGoalKeeper().Ability.CooldownProgress = 0;
+                    if (step == "Step3")
+                        gc.Match.Team2.GetGoalKeeper().AddGatesHp(-1);
+                    GameObject shown = GameHost.Get<GameObject>(tutorial, step);
+                    Assert.True(GameHost.RunUntil(() => shown.activeSelf, 200));
+                    Assert.True(Time.timeScale < 0.001f);
+                    // The step's button calls its public closer, as the prefab wires it.
+                    typeof(MatchTutorial).GetMethod("Hide" + step).Invoke(tutorial, null);
+                    Assert.False(shown.activeSelf);
+                    Assert.Equal(1f, Time.timeScale);
+                }
+            }
+        }
     }
 }

@@ -26,9 +26,10 @@ namespace Welradex.Controller
 
             Effect goalEffect = Instantiate(instance.Blam2EffectPerfab);
             goalEffect.transform.position = GameController.Instance.CurrentTeamView.EnemyTeamView.GatesRect.center;
-            // Pulled 5 units toward the camera so the effect draws in front of the gates. Goal and
-            // tackle effects never call Init, so their child stays hidden.
+            // Pulled 5 units toward the camera so the effect draws in front of the gates. Init shows
+            // its hidden child after the prefab's Delay.
             goalEffect.transform.localPosition += (Camera.main.transform.position - goalEffect.transform.position).normalized * 5f;
+            goalEffect.Init();
         }
 
         public static void PlayForwardVsDefenderEffect()
@@ -41,6 +42,7 @@ namespace Welradex.Controller
             Effect effect = Instantiate(instance.BlamEffectPerfab);
             effect.transform.position = GameController.Instance.CurrentTeamView.CurrentPlayerView.transform.position;
             effect.transform.localPosition += (Camera.main.transform.position - effect.transform.position).normalized * 5f;
+            effect.Init();
         }
 
         public static void PlayPassEffect(Transform from, Transform to)

@@ -70,6 +70,13 @@ namespace Welradex.View
             audioSource.clip = AssetBundleLoader.Get<AudioClip>(BundleNames.Audio, "BallPassSound");
         }
 
+        // The ball model outlives the scene: the next match's ball must not call this destroyed view.
+        void OnDestroy()
+        {
+            BallModel.BallBuffAdded -= BallModelOnBallBuffAdded;
+            BallModel.BallBuffRemoved -= BallModelOnBallBuffRemoved;
+        }
+
         void BallModelOnBallBuffRemoved(BallBuff ballBuff)
         {
             // The index only moves on when nothing was removed, because Remove shifts the next

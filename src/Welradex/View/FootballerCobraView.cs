@@ -24,12 +24,12 @@ namespace Welradex.View
 
             pv.SpellCastEffectPlayed += delegate
             {
-                // A second cast within four seconds replaces the reference, so the first coroutine
-                // destroys the newer instance and the older one is left behind.
+                // Each coroutine removes the instance of its own cast, so a second cast within four
+                // seconds does not cut the newer one short.
                 effectInstance = Instantiate(SpellEffect);
                 effectInstance.SetActive(true);
 
-                StartCoroutine(WaitAndDisableEffect());
+                StartCoroutine(WaitAndDisableEffect(effectInstance));
 
                 // Right-side players turn the effect 180° so it faces the other way.
                 if (pv.FootballerModel.Team.Side == Side.Right)
@@ -40,10 +40,10 @@ namespace Welradex.View
 
         }
 
-        IEnumerator WaitAndDisableEffect()
+        IEnumerator WaitAndDisableEffect(GameObject effect)
         {
             yield return new WaitForSeconds(4f);
-            Destroy(effectInstance.gameObject);
+            Destroy(effect);
         }
 
         void Update()

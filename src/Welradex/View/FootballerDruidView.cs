@@ -45,6 +45,7 @@ namespace Welradex.View
 
             ourOwlEnabled = true;
             enemyOwlEnabled = true;
+            bool newOwls = ourOwlInstance == null;
 
             if (ourOwlInstance == null)
                 ourOwlInstance = Instantiate(OurOwlPrefab);
@@ -58,9 +59,8 @@ namespace Welradex.View
             enemyOwlInstance.Init(transform.position, GameController.Instance.Team2.GetGoalkeeper().transform.position);
             enemyOwlInstance.gameObject.SetActive(true);
 
-            // Handlers are added on every play, so after several plays a single arrival fires
-            // several times.
-            ourOwlInstance.TargetReached += delegate(object sender, EventArgs efentArgs)
+            // Handlers are added only when the owls are made, so each arrival fires once.
+            if (newOwls) ourOwlInstance.TargetReached += delegate(object sender, EventArgs efentArgs)
             {
                 GameObject gkEffect = Instantiate(GkEffect);
                 gkEffect.transform.position = ourOwlInstance.transform.position;
@@ -71,7 +71,7 @@ namespace Welradex.View
                 ourOwlEnabled = false;
             };
 
-            enemyOwlInstance.TargetReached += delegate(object sender, EventArgs efentArgs)
+            if (newOwls) enemyOwlInstance.TargetReached += delegate(object sender, EventArgs efentArgs)
             {
                 GameObject gkEffect = Instantiate(GkEffect);
                 gkEffect.transform.position = enemyOwlInstance.transform.position;

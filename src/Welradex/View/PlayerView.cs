@@ -73,11 +73,11 @@ namespace Welradex.View {
 			{
 				yield break;
 			}
-			isPlayingEmotion = true;
 			Emotion = Emotions.Happy;
+			isPlayingEmotion = true;
 			yield return new WaitForSeconds(5);
-			Emotion = Emotions.Calm;
 			isPlayingEmotion = false;
+			Emotion = Emotions.Calm;
 		}
 
 		IEnumerator PlayAngryEmotion()
@@ -86,11 +86,11 @@ namespace Welradex.View {
 			{
 				yield break;
 			}
-			isPlayingEmotion = true;
 			Emotion = Emotions.Angry;
+			isPlayingEmotion = true;
 			yield return new WaitForSeconds(5);
-			Emotion = Emotions.Calm;
 			isPlayingEmotion = false;
+			Emotion = Emotions.Calm;
 		}
 
 		/// <summary>
@@ -420,12 +420,12 @@ namespace Welradex.View {
 		{
 			get
 			{
-				var myGatePosition = new Vector3(GameController.Instance.Team1.GatesRect.center.x, 0,
-					GameController.Instance.Team1.GatesRect.center.y);
-				var enemyGatePosition = new Vector3(GameController.Instance.Team2.GatesRect.center.x, 0,
-					GameController.Instance.Team2.GatesRect.center.y);
+				var myGatePosition = new Vector3(TeamView.GatesRect.center.x, 0,
+					TeamView.GatesRect.center.y);
+				var enemyGatePosition = new Vector3(TeamView.EnemyTeamView.GatesRect.center.x, 0,
+					TeamView.EnemyTeamView.GatesRect.center.y);
 
-				return Vector3.Distance(enemyGatePosition, transform.position) >
+				return Vector3.Distance(enemyGatePosition, transform.position) <
 				       Vector3.Distance(myGatePosition, transform.position);
 			}
 		}
