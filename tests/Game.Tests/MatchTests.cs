@@ -402,5 +402,66 @@ namespace Game.Tests
                 }
             }
         }
+
+        [Fact]
+        public void AbilitiesLetGoOfTheirHandlersWhenTheyEnd()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                Match match = NewMatch(Controller(), CampaignInfo.Current.GetLevelByID(4));
+                Footballer shaman = match.Team2.Footballers.Single(f => f.Data.playerSkills.ContainsKey((int)AbilityType.DfNorthShaman));
+                Footballer pumpkin = match.Team2.Footballers.Single(f => f.Data.playerSkills.ContainsKey((int)AbilityType.FwSpooPumpkinSkill));
+                Footballer forward = match.Team1.GetFootballer(PlayersInMatch.forward_1);
+                PlayerData.PlayerSkill skill = forward.Ability.AbilityData;
+
+                // Shaman: its shield decorator ends once as its shields run out, and once more after it shields again at 15 s.
+                int ended = 0;
+                ((AbilityDecorator)shaman.PassiveAbility).Ability.Disabled += a => ended++;
+                for (int s = 0; s < 26; s++)
+                    Tick(match);
+                Assert.Equal(2, ended);
+
+                // Pumpkin: its passive, once off, no longer raises its might when our keeper loses a duel.
+                GoalKeeper keeper = match.Team1.GetGoalKeeper();
+                pumpkin.PassiveAbility.Deactivate();
+                keeper.AddHp(1 - keeper.Hp);
+                float might = pumpkin.Might;
+                Assert.True(pumpkin.Combat(keeper));
+                Assert.Equal(might, pumpkin.Might);
+
+                // Frank's damage collector: off, it collects nothing; applied again, it counts a loss once.
+                CollectDamageAbility collector = new CollectDamageAbility(forward) { AbilityData = skill };
+                collector.Apply();
+                collector.Deactivate();
+                forward.AddHp(-10);
+                collector.Apply();
+                forward.AddHp(-10);
+                Assert.Equal(-10, collector.CollectedDamage);
+
+                // Bird's passive applied again: a teammate's lost duel changes its might once.
+                TempChangeLoserMight bird = (TempChangeLoserMight)Ability.MakeBirdPassiveAbility(forward, skill);
+                int changes = 0;
+                bird.MightChanged += () => changes++;
+                bird.Apply();
+                bird.Deactivate();
+                bird.Apply();
+                Footballer loser = match.Team1.GetFootballer(PlayersInMatch.defender_1);
+                loser.AddHp(1 - loser.Endurance);
+                Assert.False(loser.Combat(shaman));
+                Assert.Equal(1, changes);
+
+                // An action after a combat runs once: its ability ends with it and follows no later combat.
+                int runs = 0;
+                CombatCompleteActionAbility action = new CombatCompleteActionAbility(forward, false, win => runs++) { AbilityData = skill };
+                action.Apply();
+                for (int duel = 0; duel < 2; duel++)
+                {
+                    forward.Combat(shaman);
+                    action.Update(1f);
+                }
+                Assert.Equal(1, runs);
+            }
+        }
     }
 }

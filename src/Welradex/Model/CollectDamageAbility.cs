@@ -46,19 +46,32 @@ namespace Welradex.Model
             // Every hero in both teams is watched, so damage taken by either side is collected.
             foreach (var footballer in team1Footballers.Concat(team2Footballers))
             {
-                // A new handler is added on each successful apply and is never removed, so
-                // repeated applies add more handlers.
-                footballer.HpChanged += deltaHp =>
-                {
-                    // Only losses are summed, so CollectedDamage is zero or negative.
-                    if (deltaHp < 0)
-                    {
-                        CollectedDamage += deltaHp;
-                    }
-                };
+                // The handler is removed on Deactivate, so nothing is collected while inactive.
+                footballer.HpChanged += FootballerOnHpChanged;
             }
 
             return true;
+        }
+
+        private void FootballerOnHpChanged(float deltaHp)
+        {
+            // Only losses are summed, so CollectedDamage is zero or negative.
+            if (deltaHp < 0)
+            {
+                CollectedDamage += deltaHp;
+            }
+        }
+
+        /// <summary>
+        /// Deactivates ability.
+        /// </summary>
+        public override void Deactivate()
+        {
+            base.Deactivate();
+            foreach (var footballer in GameController.Instance.Match.Team1.Footballers.Concat(GameController.Instance.Match.Team2.Footballers))
+            {
+                footballer.HpChanged -= FootballerOnHpChanged;
+            }
         }
 
         /// <summary>

@@ -24,14 +24,22 @@ namespace Welradex.Model
                 return false;
             }
 
-            // A handler is added on each apply and never removed, so repeated applies make the
-            // wrapped ability fire several times.
+            // A handler is added on each apply and removed on Deactivate.
             foreach (var hero in this.FilteredTeam)
             {
                 hero.CombatComplete += this.FootballerOnCombatComplete;
             }
 
             return true;
+        }
+
+        public override void Deactivate()
+        {
+            base.Deactivate();
+            foreach (var hero in this.FilteredTeam)
+            {
+                hero.CombatComplete -= this.FootballerOnCombatComplete;
+            }
         }
 
         private void FootballerOnCombatComplete(bool win)

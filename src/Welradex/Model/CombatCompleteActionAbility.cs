@@ -42,6 +42,13 @@ namespace Welradex.Model
             waitAndApplyAction = true;
         }
 
+        public override void Deactivate()
+        {
+            base.Deactivate();
+            foreach (var footballer in FilteredTeam)
+                footballer.CombatComplete -= FootballerOnCombatComplete;
+        }
+
         public override void Update(float deltaTime)
         {
             base.Update(deltaTime);
@@ -53,7 +60,7 @@ namespace Welradex.Model
             {
                 afterAction.Invoke(win);
                 waitAndApplyAction = false;
-                // This class adds no unsubscribe for CombatComplete.
+                // Deactivate removes the CombatComplete handlers.
                 Deactivate();
             }
         }

@@ -45,6 +45,11 @@ namespace Welradex.Model
         public override void Deactivate()
         {
             base.Deactivate();
+            foreach (var hero in FilteredTeam)
+            {
+                hero.Shield.DamageReflected -= this.ShieldDamageReflected;
+                hero.Shield.Deactivated -= this.Deactivate;
+            }
 
             // Shields are turned off early here only when Endurance is among the shielded
             // parameters.

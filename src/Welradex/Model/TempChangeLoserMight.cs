@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Welradex.Model
 {
@@ -23,6 +24,11 @@ namespace Welradex.Model
         /// It's instant might.
         /// </summary>
         private float lastHeroMight;
+
+        /// <summary>
+        /// The CombatComplete handler added to each hero, removed before the next apply adds another.
+        /// </summary>
+        private readonly Dictionary<Footballer, Action<bool>> handlers = new Dictionary<Footballer, Action<bool>>();
 
         /// <summary>
         /// Initializes new instance <see cref="ChangeParameterAbility" />.
@@ -67,12 +73,17 @@ namespace Welradex.Model
 
             var team = ImpactTarget.Team;
 
+            foreach (var pair in handlers)
+            {
+                pair.Key.CombatComplete -= pair.Value;
+            }
+
             for (int i = 0; i < team.Footballers.Length; i++)
             {
                 var footballer = ImpactTarget.Team.Footballers[i];
-                // A CombatComplete handler is added for every hero on each apply, and none is ever
-                // removed.
-                footballer.CombatComplete += win =>
+                // A CombatComplete handler is added for every hero on each apply, in place of the
+                // one the previous apply added.
+                footballer.CombatComplete += handlers[footballer] = win =>
                 {
                     if (!win)
                     {
