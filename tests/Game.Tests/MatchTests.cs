@@ -463,5 +463,52 @@ namespace Game.Tests
                 Assert.Equal(1, runs);
             }
         }
+
+        [Fact]
+        public void ShieldsAndBallBuffsActOnlyWhileTheirAbilityDoes()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                Match match = NewMatch(Controller(), CampaignInfo.Current.GetLevelByID(4));
+                Footballer shaman = match.Team2.Footballers.Single(f => f.Data.playerSkills.ContainsKey((int)AbilityType.DfNorthShaman));
+                Footballer pumpkin = match.Team2.Footballers.Single(f => f.Data.playerSkills.ContainsKey((int)AbilityType.FwSpooPumpkinSkill));
+
+                // Shaman: its passive, turned off and on again, shields with its whole strength.
+                float strength = shaman.Shield.Strength;
+                shaman.PassiveAbility.Deactivate();
+                Assert.False(shaman.Shield.IsActive);
+                shaman.PassiveAbility.Apply();
+                Assert.Equal(strength, shaman.Shield.Strength);
+
+                // The shield takes hits, not heals: a heal lands whole and leaves it on.
+                shaman.Endurance = shaman.MaxEndurance / 2;
+                float hp = shaman.Endurance;
+                shaman.AddHp(strength);
+                Assert.Equal(hp + strength, shaman.Endurance, 3);
+                Assert.True(shaman.Shield.IsActive);
+
+                // Pumpkin: its ball buff, once over, does nothing when our keeper saves.
+                GoalKeeper keeper = match.Team1.GetGoalKeeper();
+                Cast(pumpkin.Ability);
+                pumpkin.Ability.Deactivate();
+                hp = keeper.Hp;
+                Ball.Instance.OnGoalkeeperSavedGates(keeper);
+                Assert.Equal(hp, keeper.Hp);
+
+                // Its goal buff hits our gates once per goal, also when cast again while the goal lasts.
+                match.LastGoalMaker = pumpkin;
+                match.GameState = GameStates.Goal;
+                int gates = keeper.GatesHp;
+                Cast(pumpkin.Ability);
+                pumpkin.Ability.Update(0.1f);
+                Assert.True(keeper.GatesHp < gates);
+                gates = keeper.GatesHp;
+                Cast(pumpkin.Ability);
+                pumpkin.Ability.Update(0.1f);
+                pumpkin.Ability.Update(0.1f);
+                Assert.Equal(gates, keeper.GatesHp);
+            }
+        }
     }
 }

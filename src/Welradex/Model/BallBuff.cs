@@ -76,7 +76,7 @@ namespace Welradex.Model
 
         public virtual void Deactivate()
         {
-            IsBuffApplied = true;
+            IsBuffApplied = false;
         }
 
         /// <summary>

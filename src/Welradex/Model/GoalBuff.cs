@@ -42,7 +42,7 @@ namespace Welradex.Model
                 isGoalState = true;
                 Apply();
             }
-            else
+            else if (!isGoal)
             {
                 isGoalState = false;
             }

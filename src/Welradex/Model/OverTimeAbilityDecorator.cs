@@ -27,6 +27,10 @@ namespace Welradex.Model
             // interval seconds.
             if (!base.Apply())
             {
+                if (Duration != 0)
+                {
+                    Ability.ValueMultiplier *= Duration;
+                }
                 return false;
             }
             return true;
@@ -54,7 +58,10 @@ namespace Welradex.Model
         public override void Deactivate()
         {
             base.Deactivate();
-            Ability.ValueMultiplier *= Duration;
+            if (Duration != 0)
+            {
+                Ability.ValueMultiplier *= Duration;
+            }
         }
     }
 }

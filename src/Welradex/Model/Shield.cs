@@ -5,7 +5,7 @@ namespace Welradex.Model
 {
     /// <summary>
     /// Timed, one-shot shield for a footballer. While active with the Endurance flag it absorbs up
-    /// to Strength of each incoming hp change and switches itself off after Lifetime seconds or
+    /// to Strength of each incoming hp loss and switches itself off after Lifetime seconds or
     /// after a hit at least as large as Strength.
     /// </summary>
     public class Shield
@@ -48,7 +48,7 @@ namespace Welradex.Model
 
         private void OwnerEnduranceChanging(ref float deltaHp)
         {
-            if((ShieldedParameters & HeroParameters.Endurance) == HeroParameters.Endurance)
+            if((ShieldedParameters & HeroParameters.Endurance) == HeroParameters.Endurance && deltaHp < 0)
             {
                 var prevDeltaHp = deltaHp;
                 // Moves deltaHp toward zero by at most Strength. Example: deltaHp -10 with
