@@ -510,5 +510,60 @@ namespace Game.Tests
                 Assert.Equal(gates, keeper.GatesHp);
             }
         }
+
+        [Fact]
+        public void AbilitiesOverTimeGiveBackWhatTheyChanged()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                Match match = NewMatch(Controller(), LevelInfo.Current);
+                GoalKeeper keeper = match.Team1.GetGoalKeeper(), enemyGk = match.Team2.GetGoalKeeper();
+
+                // Fw2 strikes the enemy keeper over 10 s; a cast while it acts is refused and leaves each second's strike as it was.
+                Footballer witch = match.Team1.Footballers.Single(f => f.Data.playerSkills.ContainsKey((int)AbilityType.Fw2Skill));
+                enemyGk.AddHp(-enemyGk.Hp / 2);
+                Cast(witch.Ability);
+                float hp = enemyGk.Hp;
+                Tick(match);
+                float perSecond = hp - enemyGk.Hp;
+                Assert.False(witch.Ability.Apply());
+                hp = enemyGk.Hp;
+                Tick(match);
+                Assert.Equal(perSecond, hp - enemyGk.Hp, 3);
+
+                // Skeleton's passive: our keeper's regen rises while the owner's active is ready and falls back once it is cast.
+                Footballer skeleton = match.Team1.GetFootballer(PlayersInMatch.forward_1);
+                skeleton.PassiveAbility = Ability.MakeSkeletonPassiveAbility(skeleton, skeleton.Ability.AbilityData);
+                skeleton.PassiveAbility.Apply();
+                float regen = keeper.EnduranceRegenPerSecond;
+                skeleton.Ability.CooldownProgress = 0;
+                Tick(match);
+                Assert.True(keeper.EnduranceRegenPerSecond > regen);
+                Cast(skeleton.Ability);
+                Tick(match);
+                Assert.Equal(regen, keeper.EnduranceRegenPerSecond, 3);
+
+                // Imp's active borrows that last cast (an instant strike) for one use and gives it back: our next strike is paid by us.
+                Footballer imp = match.Team2.GetFootballer(PlayersInMatch.forward_2);
+                imp.Ability = Ability.MakeImpAbility(imp, skeleton.Ability.AbilityData, 7);
+                imp.Ability.AbilityData = skeleton.Ability.AbilityData;
+                Assert.True(imp.Ability.Apply());
+                match.Team1.Mana = 10;
+                Cast(skeleton.Ability);
+                Assert.Equal(10 - skeleton.Ability.CostInMana, match.Team1.Mana);
+
+                // Barbarian's passive, as its active ends, lowers the regen of the enemy with no endurance left, and no other's.
+                Footballer barbarian = match.Team1.GetFootballer(PlayersInMatch.defender_2);
+                barbarian.Ability = Ability.MakeBarbarianAbility(barbarian, skeleton.Ability.AbilityData);
+                barbarian.PassiveAbility = Ability.MakeBarbarianPassiveAbility(barbarian, skeleton.Ability.AbilityData);
+                Footballer spent = match.Team2.GetFootballer(PlayersInMatch.forward_1);
+                spent.AddHp(-spent.Endurance);
+                float[] regens = match.Team2.Footballers.Select(f => f.EnduranceRegenPerSecond).ToArray();
+                Cast(barbarian.Ability);
+                barbarian.Ability.Deactivate();
+                Assert.Equal(new[] { spent }, match.Team2.Footballers.Where((f, i) => f.EnduranceRegenPerSecond != regens[i]));
+            }
+        }
     }
 }

@@ -862,7 +862,7 @@ namespace Welradex.Model
                 }
                 return new[] {f.Team.Footballers.FirstOrDefault(footballer => footballer.Endurance == 0)};
             };
-            var ability = new DeactivatingWithTimeAbilityDecorator(barbarian, new ChangeTeamParametersAbility(barbarian, true, HeroParameters.Regen, ChangeParameterDirection.Decrease, true), 10)
+            var ability = new DeactivatingWithTimeAbilityDecorator(barbarian, new ChangeTeamParametersAbility(barbarian, true, HeroParameters.Regen, ChangeParameterDirection.Decrease, true, filter), 10)
                               {
                                   AbilityData = abilityData
                               };

@@ -71,15 +71,16 @@ namespace Welradex.Model
             this.lastAppliedAbility.N = this.N;
 
             // The base apply comes after the borrowing, so if it refuses, the borrowed ability
-            // keeps this owner's settings.
+            // gets its own settings back.
             if (!base.Apply())
             {
+                LastUsedAbilityDisabled(this.lastAppliedAbility);
                 return false;
             }
 
-            // The handler is hooked after Apply, so it only catches a disable that happens later.
-            this.lastAppliedAbility.Apply();
+            // The handler is hooked before Apply, so it also catches a disable within Apply.
             this.lastAppliedAbility.Disabled += LastUsedAbilityDisabled;
+            this.lastAppliedAbility.Apply();
             // This wrapper ends straight away while the borrowed ability keeps running.
             this.Deactivate();
 

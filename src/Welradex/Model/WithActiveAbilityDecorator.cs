@@ -29,8 +29,8 @@ namespace Welradex.Model
                 {
                     this.isOn = true;
                     this.Ability.Apply();
-                    // The goalkeeper's regen is raised on each switch-on, and nothing shown lowers
-                    // it again.
+                    // The goalkeeper's regen is raised on each switch-on and lowered again on
+                    // switch-off.
                     this.Owner.Team.GetGoalKeeper().EnduranceRegenPerSecond += this.Value;
                     this.OnPassiveApplied();
                 }
@@ -39,6 +39,7 @@ namespace Welradex.Model
             {
                 this.isOn = false;
                 this.OnPassiveDisabled();
+                this.Owner.Team.GetGoalKeeper().EnduranceRegenPerSecond -= this.Value;
                 this.Ability.Deactivate();
             }
         }
