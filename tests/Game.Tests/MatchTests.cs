@@ -565,5 +565,37 @@ namespace Game.Tests
                 Assert.Equal(new[] { spent }, match.Team2.Footballers.Where((f, i) => f.EnduranceRegenPerSecond != regens[i]));
             }
         }
+
+        [Fact]
+        public void KeeperDeathsAndTimedAbilitiesShiftInitiativeInPairs()
+        {
+            using (GameHost host = new GameHost())
+            {
+                host.Boot();
+                Match match = NewMatch(Controller(), LevelInfo.Current);
+                Team team = match.Team1;
+                GoalKeeper keeper = team.GetGoalKeeper(), enemyGk = match.Team2.GetGoalKeeper();
+
+                // Df1 raises our initiative for 6 s; the enemy keeper dies meanwhile and is back 5 s later.
+                Footballer doctor = team.Footballers.Single(f => f.Data.playerSkills.ContainsKey((int)AbilityType.Df1Skill));
+                float koef = team.InitiativeKoef;
+                Cast(doctor.Ability);
+                Assert.True(team.InitiativeKoef > koef);
+                for (int s = 0; s < 3; s++)
+                    Tick(match);
+                enemyGk.Die();
+                for (int s = 0; s < 6; s++)
+                    Tick(match);
+                Assert.True(enemyGk.IsAlive);
+                Assert.Equal(koef, team.InitiativeKoef, 3);
+
+                // Our keeper's first death comes silently (as a reflected hit deals it): back 5 s later, initiative is as it was.
+                keeper.AddHp(-keeper.Hp, true);
+                for (int s = 0; s < 5; s++)
+                    Tick(match);
+                Assert.True(keeper.IsAlive);
+                Assert.Equal(koef, team.InitiativeKoef, 3);
+            }
+        }
     }
 }

@@ -278,7 +278,8 @@ namespace Welradex.Model
 
         public void OnResurrected()
         {
-            if (resurrected)
+            // Only a death that OnDied counted is undone, so a silent death gives no shift back.
+            if (resurrected || !died)
             {
                 return;
             }

@@ -8,6 +8,8 @@ namespace Welradex.Model
 
         private float ourInitiativeKoefBackup;
         private float enemyInitiativeKoefBackup;
+        private float ourInitiativeShift;
+        private float enemyInitiativeShift;
 
         public TemporaryIncreaseInitiaiveAbility(Footballer owner, float deactivateTime, bool isApplyingToEnemy)
             : base(owner, deactivateTime, isApplyingToEnemy)
@@ -26,8 +28,8 @@ namespace Welradex.Model
                 return false;
             }
 
-            // Deactivate restores these exact values. Changes made meanwhile by others, such as
-            // the ±0.3 in GoalKeeper.OnDied, are overwritten.
+            // Deactivate takes back only the shifts made here. Changes made meanwhile by others,
+            // such as the ±0.3 in GoalKeeper.OnDied, stay.
             ourInitiativeKoefBackup = impactedTeam.InitiativeKoef;
             enemyInitiativeKoefBackup = impactedTeam.EnemyTeam.InitiativeKoef;
 
@@ -35,14 +37,16 @@ namespace Welradex.Model
             // Initiative 10 gives +3 and -3.
             impactedTeam.InitiativeKoef += impactedTeam.Initiative * 0.3f;
             impactedTeam.EnemyTeam.InitiativeKoef -= impactedTeam.Initiative * 0.3f;
+            ourInitiativeShift = impactedTeam.InitiativeKoef - ourInitiativeKoefBackup;
+            enemyInitiativeShift = impactedTeam.EnemyTeam.InitiativeKoef - enemyInitiativeKoefBackup;
             return true;
         }
 
         public override void Deactivate()
         {
             base.Deactivate();
-            impactedTeam.InitiativeKoef = ourInitiativeKoefBackup;
-            impactedTeam.EnemyTeam.InitiativeKoef = enemyInitiativeKoefBackup;
+            impactedTeam.InitiativeKoef -= ourInitiativeShift;
+            impactedTeam.EnemyTeam.InitiativeKoef -= enemyInitiativeShift;
         }
     }
 }
