@@ -20,7 +20,10 @@ namespace Welradex.Model
         /// </summary>
         public override bool Apply()
         {
-            base.Apply();
+            if (!base.Apply())
+            {
+                return false;
+            }
 
             // Deactivating right after the base apply keeps this a single-shot ability with no
             // lasting state.

@@ -534,8 +534,8 @@ namespace Welradex.Model
             // Handlers may change the result and the winner's hp change before they are used.
             float deltaHp = win ? -enemy.Might : -Might;
             OnCombatEvent(enemy, ref win, ref deltaHp);
-            // The loser of a duel takes damage equal to the winner's Might, and the ball goes to
-            // the defender when the attacker loses.
+            // The winner of a duel takes damage equal to the loser's Might (so a keeper at full hp
+            // is worn down), and the ball goes to the defender when the attacker loses.
             if (!win)
             {
                 Match.Instance.LastWinner = enemy;

@@ -60,25 +60,26 @@ namespace Welradex.Model
             // Regen is saved before any change so Deactivate can put it back.
             weakestHeroRegenBakup = weakestHero.EnduranceRegenPerSecond;
 
-            // Each flag is checked alone, so several parameters may be raised by the same Value.
+            // Each flag is checked alone, so several parameters may be changed by the same Value.
+            var value = ChangingDirection == ChangeParameterDirection.Decrease ? -Value : Value;
             if ((parametrersFlags & HeroParameters.Endurance) == HeroParameters.Endurance)
             {
-                weakestHero.Endurance += Value;
+                weakestHero.Endurance += value;
             }
 
             if ((parametrersFlags & HeroParameters.Regen) == HeroParameters.Regen)
             {
-                weakestHero.EnduranceRegenPerSecond += Value;
+                weakestHero.EnduranceRegenPerSecond += value;
             }
 
             if ((parametrersFlags & HeroParameters.Might) == HeroParameters.Might)
             {
-                weakestHero.AddMight(Value);
+                weakestHero.AddMight(value);
             }
 
             if ((parametrersFlags & HeroParameters.Magic) == HeroParameters.Magic)
             {
-                weakestHero.Magic += Value;
+                weakestHero.Magic += value;
             }
 
             return true;
