@@ -144,9 +144,10 @@ public class LobbyController : MonoBehaviour
 
 		// Sets the bar only when the team's ratio differs from the cached one, so the bar is not
 		// reset every frame.
-		if(xp != (float)TeamData.CurrentLevelMinXP/(float)TeamData.CurrentLevelMaxXP)
+		float teamXp = (float)TeamData.CurrentLevelMinXP/(float)TeamData.CurrentLevelMaxXP;
+		if(xp != teamXp)
 		{
-			xp = (float)TeamData.CurrentLevelMinXP/(float)TeamData.CurrentLevelMaxXP;
+			xp = teamXp;
 			xp_progressBar.SetProgress(xp,TeamData.CurrentLevelMinXP,TeamData.CurrentLevelMaxXP);
 		}
 
