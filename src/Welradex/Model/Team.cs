@@ -23,35 +23,34 @@ namespace Welradex.Model
       Side = side;
       Mana = 0f;
       Id = id;
-      var source = new List<Footballer>();
-      foreach (var data2 in playersData)
+      var footballers = new List<Footballer>();
+      foreach (var playerData in playersData)
       {
-        var item = data2.playerType == PlayerData.PlayerType.Goalkeeper
-          ? new GoalKeeper(this, data2)
-          : new Footballer(this, data2);
-        source.Add(item);
+        var footballer = playerData.playerType == PlayerData.PlayerType.Goalkeeper
+          ? new GoalKeeper(this, playerData)
+          : new Footballer(this, playerData);
+        footballers.Add(footballer);
       }
 
       // Defenders take PlayersInMatch values 1 and up in list order and forwards take 3 and up.
       // The goalkeeper is set by name below.
-      var num = 1;
-      foreach (var footballer in source.Where(f => f.Role == PlayerData.PlayerType.Defender))
+      var position = PlayersInMatch.defender_1;
+      foreach (var footballer in footballers.Where(f => f.Role == PlayerData.PlayerType.Defender))
       {
-        footballer.Position = (PlayersInMatch) num;
-        num++;
+        footballer.Position = position;
+        position++;
       }
 
-      num = 3;
-      foreach (var footballer2 in source.Where(f => f.Role == PlayerData.PlayerType.Forward))
+      position = PlayersInMatch.forward_1;
+      foreach (var footballer in footballers.Where(f => f.Role == PlayerData.PlayerType.Forward))
       {
-        footballer2.Position = (PlayersInMatch) num;
-        num++;
+        footballer.Position = position;
+        position++;
       }
 
-      source.ToArray();
       // Single throws unless there is exactly one goalkeeper in playersData.
-      source.Single(f => f.Role == PlayerData.PlayerType.Goalkeeper).Position = PlayersInMatch.goalkeeper;
-      Footballers = source.ToArray();
+      footballers.Single(f => f.Role == PlayerData.PlayerType.Goalkeeper).Position = PlayersInMatch.goalkeeper;
+      Footballers = footballers.ToArray();
       var goalKeeper = GetGoalKeeper();
       // The sum also bumps a contract level of 0 up to 1 before Power is read, so any Power that
       // depends on the contract level sees at least 1.
