@@ -111,8 +111,7 @@ namespace Welradex.Model
 
         public static void CollectDamageFromAbility(Team team, float damage)
         {
-            var time = 0f;
-            time = UnityEngine.Time.time;
+            var time = UnityEngine.Time.time;
             // Any team id other than "team1" is recorded under team 2.
             var collection = team.Id == "team1" ? DamageFromTeam1Abilities : DamageFromTeam2Abilities;
             collection.Add(new KeyValuePair<float, float>(time, damage));
@@ -767,11 +766,11 @@ namespace Welradex.Model
             var simpleAbility = new ChangeTeamParametersAbility(frank, true, HeroParameters.Endurance, ChangeParameterDirection.Decrease, filter: filterDef);
             ability.Add(simpleAbility);
             ability.Add(new DeactivatingWithTimeAbilityDecorator(frank, new ChangeTeamParametersAbility(frank, false, HeroParameters.Regen, ChangeParameterDirection.Increase, filter: filterMid), 3));
-            var collectDemageDecorator = new CombatCompleteAbilityDecorator(frank, ability)
+            var combatCompleteDecorator = new CombatCompleteAbilityDecorator(frank, ability)
             {
                 AbilityData = abilityData
             };
-            return collectDemageDecorator;
+            return combatCompleteDecorator;
         }
 
         public static Ability MakePumpkinAbility(Footballer pumpkin, PlayerData.PlayerSkill abilityData, float cd = 0)
@@ -855,8 +854,8 @@ namespace Welradex.Model
             Func<Footballer, Footballer[]> filter = f =>
             {
                 // Returns an empty target list when nobody has zero endurance.
-                var zero = f.Team.Footballers.FirstOrDefault(footballer => footballer.Endurance == 0);
-                if (zero == null)
+                var exhausted = f.Team.Footballers.FirstOrDefault(footballer => footballer.Endurance == 0);
+                if (exhausted == null)
                 {
                     return new Footballer[0];
                 }
