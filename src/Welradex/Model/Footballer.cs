@@ -144,9 +144,8 @@ namespace Welradex.Model
             {
                 Level = 0;
             }
-            foreach (var item in data.playerSkills)
+            foreach (var pair in data.playerSkills)
             {
-                var pair = item;
                 int level = pair.Value.level;
                 
                 // Skills at level zero give no ability.
@@ -164,7 +163,7 @@ namespace Welradex.Model
 
                 // Every cooldown below is scaled by this shared factor. Example: with cd_factor
                 // 0.8 the Fw1Skill cooldown is 0.8 * 10 = 8.
-                float k = TeamData.settings["cd_factor"].Value;
+                float cdFactor = TeamData.settings["cd_factor"].Value;
                 // Each active case overwrites Ability and each passive case overwrites
                 // PassiveAbility, so with several skills of one kind the last in iteration order
                 // wins.
@@ -173,7 +172,7 @@ namespace Welradex.Model
                     case AbilityType.Gk1Skill:
                         break;
                     case AbilityType.Gk2Skill:
-                        var combined = new AbilityCombiner(this, false) {Cooldown = k * 7f};
+                        var combined = new AbilityCombiner(this, false) {Cooldown = cdFactor * 7f};
                         combined.Add(new GkHpAbility(this, false, false)
                         {
                             AbilityData = pair.Value
@@ -185,7 +184,7 @@ namespace Welradex.Model
                     case AbilityType.Fw1Skill:
                         Ability = new GkHpAbility(this, true, true)
                         {
-                            Delay = 1.5f, Cooldown = k*10f, 
+                            Delay = 1.5f, Cooldown = cdFactor*10f, 
                             AbilityData = pair.Value
                         };
                         Ability.SoundName = "DragonAbilitySound";
@@ -195,7 +194,7 @@ namespace Welradex.Model
                         {
                             AbilityData = pair.Value
                         }, 4f, false, 1f);
-                        df3.Cooldown = k*8f;
+                        df3.Cooldown = cdFactor*8f;
                         Ability = df3;
                         Ability.SoundName = "WispAbilitySound";
                         break;
@@ -203,14 +202,14 @@ namespace Welradex.Model
                         Ability = new OverTimeAbilityDecorator(this, new GkHpAbility(this, true, true), 10f, true, 1f)
                         {
                             AbilityData = pair.Value,
-                            Cooldown = k*10f
+                            Cooldown = cdFactor*10f
                         };
                         Ability.SoundName = "WitchAbilitySound";
                         break;
                     case AbilityType.Fw3Skill:
-                        var ba = new BallBuffAbility(this, true)
+                        var ballBuffAbility = new BallBuffAbility(this, true)
                         {
-                            Cooldown = k*10,
+                            Cooldown = cdFactor*10,
                             Buffs = new System.Collections.Generic.List<BallBuff>()
                             {
                                 new GoalBuff(this, ImpaktSides.Enemy)
@@ -232,13 +231,13 @@ namespace Welradex.Model
                                 }
                             }
                         };
-                        Ability = ba;
+                        Ability = ballBuffAbility;
                         Ability.SoundName = "AthenaAbilitySound";
                         break;
                     case AbilityType.Df1Skill:
                         Ability = new AbilityCombiner(this, false)
                         {
-                             Cooldown = k*15f
+                             Cooldown = cdFactor*15f
                         };
                         ((AbilityCombiner) Ability).Add(new OverTimeAbilityDecorator(this, new GkHpAbility(this, false, false)
                         {
@@ -248,7 +247,7 @@ namespace Welradex.Model
                         Ability.SoundName = "DoctorAbilitySound";
                         break;
                     case AbilityType.Df2Skill:
-                        Ability = new AbilityCombiner(this, true) {Cooldown = k*10f, AbilityData = pair.Value};
+                        Ability = new AbilityCombiner(this, true) {Cooldown = cdFactor*10f, AbilityData = pair.Value};
                         ((AbilityCombiner)Ability).Add(new GkHpAbility(this, true, true)
                         {
                              AbilityData = pair.Value
@@ -284,86 +283,86 @@ namespace Welradex.Model
                                     }                 
                                 }
                             },
-                            Cooldown = k*10f
+                            Cooldown = cdFactor*10f
                         };
                         Ability.SoundName = "PirateAbilitySound";
                         break;
                     case AbilityType.FwWildArcherSkill:
-                        Ability = Ability.MakeArcherAbility(this, pair.Value, k*8f);
+                        Ability = Ability.MakeArcherAbility(this, pair.Value, cdFactor*8f);
                         break;
                     case AbilityType.FwWildArcherPassiveSkill:
                         PassiveAbility = Ability.MakeArcherPassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.DfWildBirdSkill:
-                        Ability = Ability.MakeBirdAbility(this, pair.Value, k*13f, 8);
+                        Ability = Ability.MakeBirdAbility(this, pair.Value, cdFactor*13f, 8);
                         break;
                     case AbilityType.DfWildBirdPassiveSkill:
                         PassiveAbility = Ability.MakeBirdPassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.GkWildCobraSkill:
-                        Ability = Ability.MakeCobraAbility(this, pair.Value, k*24);
+                        Ability = Ability.MakeCobraAbility(this, pair.Value, cdFactor*24);
                         break;
                     case AbilityType.GkWildCobraPassiveSkill:
                         PassiveAbility = Ability.MakeCobraPassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.FwWildDruidSkill:
-                        const int dr = 6;
-                        Ability = Ability.MakeDruidAbility(this, dr, pair.Value, k*13f);
+                        const int druidDuration = 6;
+                        Ability = Ability.MakeDruidAbility(this, druidDuration, pair.Value, cdFactor*13f);
                         break;
                     case AbilityType.FwWildDruidPassiveSkill:
                         PassiveAbility = Ability.MakeDruidPassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.DfWildFloweressSkill:
-                        const int fl= 6;
-                        Ability = Ability.MakeFloweressAbility(this, fl, pair.Value, k*20f);
+                        const int floweressDuration = 6;
+                        Ability = Ability.MakeFloweressAbility(this, floweressDuration, pair.Value, cdFactor*20f);
                         break;
                     case AbilityType.DfWildFloweressPassiveSkill:
                         PassiveAbility = Ability.MakeFloweressPassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.FwInfernoImpSkill:
-                        Ability = Ability.MakeImpAbility(this, pair.Value, 7*k);
+                        Ability = Ability.MakeImpAbility(this, pair.Value, 7*cdFactor);
                         break;
                     case AbilityType.FwInfernoImpPassiveSkill:
                         PassiveAbility = Ability.MakeImpPassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.FwInfernoKnightSkill:
-                        Ability = Ability.MakeKnightAbility(this, pair.Value, 20f*k);
+                        Ability = Ability.MakeKnightAbility(this, pair.Value, 20f*cdFactor);
                         break;
                     case AbilityType.FwInfernoKnightPassiveSkill:
                         PassiveAbility = Ability.MakeKnightPassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.DfInfernoAcolyteSkill:
-                        Ability = Ability.MakeAcolyteAbility(this, 10, pair.Value, 13*k);
+                        Ability = Ability.MakeAcolyteAbility(this, 10, pair.Value, 13*cdFactor);
                         break;
                     case AbilityType.DfInfernoAcolytePassiveSkill:
                         PassiveAbility = Ability.MakeAcolytePassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.DfInfernoSuccubusSkill:
-                        Ability = Ability.MakeSuccubussAbility(this, 10, pair.Value,   20*k);
+                        Ability = Ability.MakeSuccubussAbility(this, 10, pair.Value,   20*cdFactor);
                         break;
                     case AbilityType.DfInfernoSuccubusPassiveSkill:
                         PassiveAbility = Ability.MakeSuccubussPassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.GkInfernoInfernoSkill:
-                        Ability = Ability.MakeInfernoAbility(this, 10, pair.Value, 12*k);
+                        Ability = Ability.MakeInfernoAbility(this, 10, pair.Value, 12*cdFactor);
                         break;
                     case AbilityType.GkInfernoInfernoPassiveSkill:
                         PassiveAbility = Ability.MakeInfernoPassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.GkSpooPudgeSkill:
-                        Ability = Ability.MakeFrankAbility(this, pair.Value, 20f*k);
+                        Ability = Ability.MakeFrankAbility(this, pair.Value, 20f*cdFactor);
                         break;
                     case AbilityType.DfSpooReaperSkill:
-                        Ability = Ability.MakeReaperAbility(this, pair.Value, 13f*k);
+                        Ability = Ability.MakeReaperAbility(this, pair.Value, 13f*cdFactor);
                         break;
                     case AbilityType.FwSpooPumpkinSkill:
-                        Ability = Ability.MakePumpkinAbility(this, pair.Value, 10*k);
+                        Ability = Ability.MakePumpkinAbility(this, pair.Value, 10*cdFactor);
                         break;
                     case AbilityType.DfSpooSkeletonSkill:
-                        Ability = Ability.MakeSkeletonAbility(this, pair.Value, 20*k);
+                        Ability = Ability.MakeSkeletonAbility(this, pair.Value, 20*cdFactor);
                         break;
                     case AbilityType.FwSpooBansheeSkill:
-                        Ability = Ability.MakeBansheeAbility(this, 5, pair.Value, 15*k);
+                        Ability = Ability.MakeBansheeAbility(this, 5, pair.Value, 15*cdFactor);
                         break;
                     case AbilityType.GkSpooPudgePassiveSkill:
                         PassiveAbility = Ability.MakeFrankPassiveAbility(this, pair.Value);
@@ -381,19 +380,19 @@ namespace Welradex.Model
                         PassiveAbility = Ability.MakeBansheePassiveAbility(this, pair.Value);
                         break;
                     case AbilityType.FwNorthBarbarian:
-                        Ability = Ability.MakeBarbarianAbility(this, pair.Value, 14*k);
+                        Ability = Ability.MakeBarbarianAbility(this, pair.Value, 14*cdFactor);
                         break;
                     case AbilityType.DfNorthYeti:
-                        Ability = Ability.MakeYetiAbility(this, pair.Value, 10*k);
+                        Ability = Ability.MakeYetiAbility(this, pair.Value, 10*cdFactor);
                         break;
                     case AbilityType.DfNorthShaman:
-                        Ability = Ability.MakeShamanAbility(this, pair.Value, 15*k);
+                        Ability = Ability.MakeShamanAbility(this, pair.Value, 15*cdFactor);
                         break;
                     case AbilityType.FwNorthOwl:
-                        Ability = Ability.MakeOwlAbility(this, pair.Value, 20*k);
+                        Ability = Ability.MakeOwlAbility(this, pair.Value, 20*cdFactor);
                         break;
                     case AbilityType.GkNorthWalrus:
-                        Ability = Ability.MakeWalrusAbility(this, pair.Value, 24 * k);
+                        Ability = Ability.MakeWalrusAbility(this, pair.Value, 24 * cdFactor);
                         break;
                     case AbilityType.FwNorthBarbarianPassiveSkill:
                         PassiveAbility = Ability.MakeBarbarianPassiveAbility(this, pair.Value);
@@ -425,8 +424,6 @@ namespace Welradex.Model
         private void ChangeHp(ref float deltaHp)
         {
             Endurance += deltaHp;
-            // The return value is dropped; clamping already happens in the Endurance setter.
-            UnityEngine.Mathf.Clamp(Endurance, 0f, MaxEndurance);
         }
 
         public virtual void AddReflectedHp(float deltaHp)
