@@ -178,7 +178,7 @@ namespace Welradex.Model
                             AbilityData = pair.Value
                         });
                         combined.Add(new TemporarySaveGatesAbility(this, 5, false));
-                        combined.SoundName = "CrystalAbilitySound";
+                        combined.SoundName = Ability.CrystalAbilitySound;
                         Ability = combined;
                         break;
                     case AbilityType.Fw1Skill:
@@ -187,7 +187,7 @@ namespace Welradex.Model
                             Delay = 1.5f, Cooldown = cdFactor*10f, 
                             AbilityData = pair.Value
                         };
-                        Ability.SoundName = "DragonAbilitySound";
+                        Ability.SoundName = Ability.DragonAbilitySound;
                         break;
                     case AbilityType.Df3Skill:
                         var df3 = new OverTimeAbilityDecorator(this, new GkHpAbility(this, false, false)
@@ -196,7 +196,7 @@ namespace Welradex.Model
                         }, 4f, false, 1f);
                         df3.Cooldown = cdFactor*8f;
                         Ability = df3;
-                        Ability.SoundName = "WispAbilitySound";
+                        Ability.SoundName = Ability.WispAbilitySound;
                         break;
                     case AbilityType.Fw2Skill:
                         Ability = new OverTimeAbilityDecorator(this, new GkHpAbility(this, true, true), 10f, true, 1f)
@@ -204,7 +204,7 @@ namespace Welradex.Model
                             AbilityData = pair.Value,
                             Cooldown = cdFactor*10f
                         };
-                        Ability.SoundName = "WitchAbilitySound";
+                        Ability.SoundName = Ability.WitchAbilitySound;
                         break;
                     case AbilityType.Fw3Skill:
                         var ballBuffAbility = new BallBuffAbility(this, true)
@@ -232,7 +232,7 @@ namespace Welradex.Model
                             }
                         };
                         Ability = ballBuffAbility;
-                        Ability.SoundName = "AthenaAbilitySound";
+                        Ability.SoundName = Ability.AthenaAbilitySound;
                         break;
                     case AbilityType.Df1Skill:
                         Ability = new AbilityCombiner(this, false)
@@ -244,7 +244,7 @@ namespace Welradex.Model
                             AbilityData = pair.Value
                         }, 6f, false, 1f));
                         ((AbilityCombiner) Ability).Add(new TemporaryIncreaseInitiaiveAbility(this, 6, false));
-                        Ability.SoundName = "DoctorAbilitySound";
+                        Ability.SoundName = Ability.DoctorAbilitySound;
                         break;
                     case AbilityType.Df2Skill:
                         Ability = new AbilityCombiner(this, true) {Cooldown = cdFactor*10f, AbilityData = pair.Value};
@@ -253,7 +253,7 @@ namespace Welradex.Model
                              AbilityData = pair.Value
                         });
                         ((AbilityCombiner)Ability).Add(new StunAbility(this, 3f, true));
-                        Ability.SoundName = "CtulhuAbilitySound";
+                        Ability.SoundName = Ability.CtulhuAbilitySound;
                         break;
                     case AbilityType.Df4Skill:
                         Ability = new BallBuffAbility(this, true)
@@ -285,7 +285,7 @@ namespace Welradex.Model
                             },
                             Cooldown = cdFactor*10f
                         };
-                        Ability.SoundName = "PirateAbilitySound";
+                        Ability.SoundName = Ability.PirateAbilitySound;
                         break;
                     case AbilityType.FwWildArcherSkill:
                         Ability = Ability.MakeArcherAbility(this, pair.Value, cdFactor*8f);
