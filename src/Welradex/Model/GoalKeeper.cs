@@ -90,12 +90,12 @@ namespace Welradex.Model
                 }
                 gkDeathCd = TeamData.settings["gk_death_cd"].Value;
 
-                var mod1 = (value * mult);
+                var scaledGatesHp = (value * mult);
                 // Rounds up to the next multiple of factor, and an exact multiple still gains a
                 // full factor. Example with factor 100: 230 gives 300 and 300 gives 400.
-                var mod2 = (mod1 + (factor - mod1 % factor));
+                var roundedGatesHp = (scaledGatesHp + (factor - scaledGatesHp % factor));
 
-                maxGatesHp = mod2;
+                maxGatesHp = roundedGatesHp;
 
                 // The bonus is added after rounding, so the maximum may not be a multiple of
                 // factor.
@@ -235,11 +235,10 @@ namespace Welradex.Model
                 var gatesFactor = TeamData.settings["gates_hp_factor"].Value;
                 var gatesMult = TeamData.settings["power_mult"].Value;
 
-                var delta = deltaHp;
                 // The event carries the requested delta before clamping. Example: GatesHp 50 with
                 // -80 reports -80 and ends at 0.
-                OnGatesHpChanged(delta);
-                var newGatesHp = GatesHp + delta;
+                OnGatesHpChanged(deltaHp);
+                var newGatesHp = GatesHp + deltaHp;
                 newGatesHp = UnityEngine.Mathf.Clamp(newGatesHp, 0, MaxGatesHp);
                 GatesHp = (int) newGatesHp;
             }
@@ -299,8 +298,7 @@ namespace Welradex.Model
             {
                 // Example with gk_save_mod 0.5: full hp gives (1 + 0.5)² = 2.25, and 0 hp gives
                 // 0.25.
-                var temp = UnityEngine.Mathf.Pow(Hp/MaxHp + statsMultiplierValue, 2);
-                return temp;
+                return UnityEngine.Mathf.Pow(Hp/MaxHp + statsMultiplierValue, 2);
             }
         }
 
@@ -314,7 +312,7 @@ namespace Welradex.Model
         }
 
         private float timeCounter = 0;
-        private float timeCounter2 = 0;
+        private float deltaHpStatisticTimer = 0;
 
         public override void Update(float deltaTime)
         {
@@ -334,13 +332,13 @@ namespace Welradex.Model
             }
 
             timeCounter += deltaTime;
-            timeCounter2 += deltaTime;
+            deltaHpStatisticTimer += deltaTime;
 
             // Once per second, AverageDeltaHp becomes the sum of the deltas gathered since the
             // last reset.
-            if (timeCounter2 >= 1)
+            if (deltaHpStatisticTimer >= 1)
             {
-                timeCounter2 = 0;
+                deltaHpStatisticTimer = 0;
                 AverageDeltaHp = deltaHpStatistic.Sum();
                 deltaHpStatistic.Clear();
             }
