@@ -88,10 +88,10 @@ namespace Welradex.Model
                 flip = !flip;
             }
             Footballer footballer;
-            var attacker = (PlayersInMatch)(flip ? 4 : 3);
-            var support = (PlayersInMatch)(flip ? 3 : 4);
-            var defender = (PlayersInMatch)(flip ? 2 : 1);
-            var defSupport = (PlayersInMatch)(flip ? 1 : 2);
+            var attacker = flip ? PlayersInMatch.forward_2 : PlayersInMatch.forward_1;
+            var support = flip ? PlayersInMatch.forward_1 : PlayersInMatch.forward_2;
+            var defender = flip ? PlayersInMatch.defender_2 : PlayersInMatch.defender_1;
+            var defSupport = flip ? PlayersInMatch.defender_1 : PlayersInMatch.defender_2;
             switch (GameState)
             {
                 case GameStates.StartGame:
