@@ -8,12 +8,12 @@ namespace Welradex.Model
     /// </summary>
     public class ChangeMaxParameterHeroAbility : Ability
     {
-        private HeroParameters par;
+        private HeroParameters parameters;
 
         public ChangeMaxParameterHeroAbility(Footballer owner, bool isApplyingToEnemy, HeroParameters parameters)
             : base(owner, isApplyingToEnemy)
         {
-            par = parameters;
+            this.parameters = parameters;
         }
 
         public override bool Apply()
@@ -23,7 +23,7 @@ namespace Welradex.Model
                 return false;
             }
 
-            switch (this.par)
+            switch (this.parameters)
             {
                 case HeroParameters.Endurance:
                     var maxEnd = ImpactTarget.Team.Footballers.Max(f => f.Endurance);

@@ -17,7 +17,7 @@ namespace Welradex.Model
         /// <summary>
         /// Parameters that will be affected
         /// </summary>
-        private HeroParameters par;
+        private HeroParameters parameters;
 
         /// <summary>
         /// Instant enduranse value backups.
@@ -57,7 +57,7 @@ namespace Welradex.Model
             : base(owner, isApplyingToEnemy, filter, deactivateAfterApplied)
         {
             ChangingDirection = direction;
-            this.par = parameters;
+            this.parameters = parameters;
             restore = restoreAfterDisable;
         }
 
@@ -94,9 +94,9 @@ namespace Welradex.Model
                 this.endBackups.Add(footballer, footballer.Endurance);
 
                 // Listeners are told about the change before it is made.
-                footballer.OnParameterChangedByAbility(this.par, ChangingDirection, value);
+                footballer.OnParameterChangedByAbility(this.parameters, ChangingDirection, value);
 
-                if ((this.par & HeroParameters.Endurance) == HeroParameters.Endurance)
+                if ((this.parameters & HeroParameters.Endurance) == HeroParameters.Endurance)
                 {
                     // An endurance drop is also counted as ability damage for the owner's team.
                     footballer.AddHp(value);
@@ -106,22 +106,22 @@ namespace Welradex.Model
                     }
                 }
 
-                if ((this.par & HeroParameters.Magic) == HeroParameters.Magic)
+                if ((this.parameters & HeroParameters.Magic) == HeroParameters.Magic)
                 {
                     footballer.Magic += value;
                 }
 
-                if ((this.par & HeroParameters.Might) == HeroParameters.Might)
+                if ((this.parameters & HeroParameters.Might) == HeroParameters.Might)
                 {
                     footballer.AddMight(value);
                 }
 
-                if ((this.par & HeroParameters.Regen) == HeroParameters.Regen)
+                if ((this.parameters & HeroParameters.Regen) == HeroParameters.Regen)
                 {
                     footballer.EnduranceRegenPerSecond += value;
                 }
 
-                if ((this.par & HeroParameters.MaxEndurance) == HeroParameters.MaxEndurance)
+                if ((this.parameters & HeroParameters.MaxEndurance) == HeroParameters.MaxEndurance)
                 {
                     footballer.MaxEndurance += value;
                 }
@@ -167,27 +167,27 @@ namespace Welradex.Model
                 foreach (Footballer footballer in FilteredTeam)
                 {
                     //restore all that affected
-                    if ((this.par & HeroParameters.Might) > 0)
+                    if ((this.parameters & HeroParameters.Might) > 0)
                     {
                         footballer.AddMight(-restoreValue);
                     }
 
-                    if ((this.par & HeroParameters.Endurance) > 0)
+                    if ((this.parameters & HeroParameters.Endurance) > 0)
                     {
                         footballer.AddHp(-restoreValue);
                     }
 
-                    if ((this.par & HeroParameters.Regen) > 0)
+                    if ((this.parameters & HeroParameters.Regen) > 0)
                     {
                         footballer.EnduranceRegenPerSecond -= restoreValue;
                     }
 
-                    if ((this.par & HeroParameters.Magic) > 0)
+                    if ((this.parameters & HeroParameters.Magic) > 0)
                     {
                         footballer.Magic -= restoreValue;
                     }
 
-                    if ((this.par & HeroParameters.MaxEndurance) > 0)
+                    if ((this.parameters & HeroParameters.MaxEndurance) > 0)
                     {
                         footballer.MaxEndurance -= restoreValue;
                     }

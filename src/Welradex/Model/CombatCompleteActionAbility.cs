@@ -35,9 +35,9 @@ namespace Welradex.Model
         /// <summary>
         /// A later completion before the action runs overwrites the stored result.
         /// </summary>
-        private void FootballerOnCombatComplete(bool b)
+        private void FootballerOnCombatComplete(bool won)
         {
-            win = b;
+            win = won;
             // The action is not run here but in Update, so the delay can be measured.
             waitAndApplyAction = true;
         }

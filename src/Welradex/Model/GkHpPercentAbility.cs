@@ -8,7 +8,7 @@ namespace Welradex.Model
         /// <summary>
         /// Represents HP multiplier.
         /// </summary>
-        private float mul;
+        private float multiplier;
 
         /// <summary>
         /// Initializes new instance of the <see cref="GkHpPercentAbility"/>.
@@ -21,7 +21,7 @@ namespace Welradex.Model
         public GkHpPercentAbility(Footballer owner, float multiplier, bool isApplyingToEnemy)
             : base(owner, isApplyingToEnemy, null)
         {
-            this.mul = multiplier;
+            this.multiplier = multiplier;
         }
 
         public override bool Apply()
@@ -31,9 +31,9 @@ namespace Welradex.Model
                 return false;
             }
 
-            // The change is a share of the current hp, not of max hp: mul -0.2 at 150 hp takes
-            // away 30.
-            var value = this.ImpactTarget.Hp * this.mul;
+            // The change is a share of the current hp, not of max hp: multiplier -0.2 at 150 hp
+            // takes away 30.
+            var value = this.ImpactTarget.Hp * this.multiplier;
             this.ImpactTarget.AddHp(value);
 
             // Only a loss is counted as ability damage for the owner's team.

@@ -41,8 +41,8 @@ namespace Welradex.Model
         /// </summary>
         /// <param name="par">Healed hero parameter.</param>
         /// <param name="dir">Changing direction.</param>
-        /// <param name="obj">Changing parameter value.</param>
-        private void OwlHealedByAbility(HeroParameters par, ChangeParameterDirection dir, float obj)
+        /// <param name="deltaValue">Changing parameter value.</param>
+        private void OwlHealedByAbility(HeroParameters par, ChangeParameterDirection dir, float deltaValue)
         {
             // Triggers only when the owner's endurance is raised by an ability while the owner's
             // own main ability is running.

@@ -6,14 +6,14 @@ namespace Welradex.Model
     /// </summary>
     public class ShieldDecorator : AbilityDecorator
     {
-        private HeroParameters par;
+        private HeroParameters parameters;
 
         private float shieldStrength;
 
         public ShieldDecorator(Footballer owner, Ability ability, HeroParameters parameters, bool isApplyingToEnemy)
             : base(owner, ability, isApplyingToEnemy, null)
         {
-            par = parameters;
+            this.parameters = parameters;
 
             // Strength is read from Value when the decorator is built.
             shieldStrength = Value;
@@ -28,7 +28,7 @@ namespace Welradex.Model
 
             foreach (var hero in FilteredTeam)
             {
-                hero.Shield.Activate(hero, par, Value, 10f);
+                hero.Shield.Activate(hero, parameters, Value, 10f);
                 hero.Shield.DamageReflected += this.ShieldDamageReflected;
                 // When any hero's shield ends, this whole decorator is deactivated.
                 hero.Shield.Deactivated += this.Deactivate;
@@ -37,7 +37,7 @@ namespace Welradex.Model
             return true;
         }
 
-        private void ShieldDamageReflected(float obj)
+        private void ShieldDamageReflected(float reflectedDamage)
         {
             Ability.Apply();
         }
@@ -53,7 +53,7 @@ namespace Welradex.Model
 
             // Shields are turned off early here only when Endurance is among the shielded
             // parameters.
-            if ((par & HeroParameters.Endurance) == HeroParameters.Endurance)
+            if ((parameters & HeroParameters.Endurance) == HeroParameters.Endurance)
             {
                 foreach (var hero in FilteredTeam)
                 {

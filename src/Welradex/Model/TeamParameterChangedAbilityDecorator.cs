@@ -8,13 +8,13 @@ namespace Welradex.Model
     /// </summary>
     public class TeamParameterChangedAbilityDecorator : AbilityDecorator
     {
-        private readonly HeroParameters par;
+        private readonly HeroParameters parameters;
         private readonly ChangeParameterDirection dir;
 
         public TeamParameterChangedAbilityDecorator(Footballer owner, Ability ability, bool isApplyingToEnemy, HeroParameters parameters, ChangeParameterDirection direction, Func<Footballer, Footballer[]> filter = null)
             : base(owner, ability, isApplyingToEnemy, filter)
         {
-            par = parameters;
+            this.parameters = parameters;
             dir = direction;
         }
 
@@ -23,7 +23,7 @@ namespace Welradex.Model
             if (!base.Apply())
                 return false;
             // HeroParameters is a flag set; only the GatesHp flag causes a subscription.
-            if ((par & HeroParameters.GatesHp) > 0)
+            if ((parameters & HeroParameters.GatesHp) > 0)
             {
                 foreach (var footballer in FilteredTeam)
                 {
@@ -38,7 +38,7 @@ namespace Welradex.Model
         {
             base.Deactivate();
             // Unsubscribes the same goalkeepers so a deactivated decorator no longer fires.
-            if ((par & HeroParameters.GatesHp) > 0)
+            if ((parameters & HeroParameters.GatesHp) > 0)
             {
                 foreach (var footballer in FilteredTeam)
                 {
@@ -48,13 +48,13 @@ namespace Welradex.Model
             }
         }
 
-        private void GkOnGatesHpChanged(float f)
+        private void GkOnGatesHpChanged(float deltaHp)
         {
-            // f is the signed change: positive means an increase and negative a decrease. A change
-            // of zero only matches Any.
+            // deltaHp is the signed change: positive means an increase and negative a decrease. A
+            // change of zero only matches Any.
             if (dir == ChangeParameterDirection.Any
-                || (dir == ChangeParameterDirection.Increase && f > 0)
-                || (dir == ChangeParameterDirection.Decrease && f < 0))
+                || (dir == ChangeParameterDirection.Increase && deltaHp > 0)
+                || (dir == ChangeParameterDirection.Decrease && deltaHp < 0))
             {
                 Ability.Apply();
                 // Deactivating removes the handlers, so the trigger fires at most once per Apply.
