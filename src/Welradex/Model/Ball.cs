@@ -51,7 +51,6 @@ namespace Welradex.Model
                 case GameStates.Goal:
                     // The conceding team is the goal maker's enemy team.
                     var goalTeam = GameController.Instance.Match.LastGoalMaker.Team.EnemyTeam;
-                    var goalMaker = GameController.Instance.Match.LastGoalMaker.Data;
                     var notSavedEnemy = false;
                     if (Buffs.Count > 0)
                     {

@@ -25,8 +25,8 @@ namespace Welradex.Model
             get
             {
                 // The setting is in milliseconds, so 5000 gives 5 s.
-                var val = TeamData.settings["ball_buff_duration"].Value;
-                return val / 1000;
+                var milliseconds = TeamData.settings["ball_buff_duration"].Value;
+                return milliseconds / 1000;
             }
         }
 

@@ -35,11 +35,11 @@ namespace Welradex.Model
                 // their Cooldown.
                 if (footballer.Ability != null && footballer.Ability.IsCoolingDown)
                 {
-                    var diff = footballer.Ability.TimeSinceApplied;
+                    var elapsed = footballer.Ability.TimeSinceApplied;
                     // Value adds seconds of elapsed time. For example, 3 s elapsed of a 10 s
                     // cooldown with Value 4 gives 7 s; with Value 9 it is capped at 10.
-                    diff += Value;
-                    footballer.Ability.TimeSinceApplied = Mathf.Min(diff, footballer.Ability.Cooldown);
+                    elapsed += Value;
+                    footballer.Ability.TimeSinceApplied = Mathf.Min(elapsed, footballer.Ability.Cooldown);
                 }
             }
 

@@ -23,14 +23,14 @@ namespace Welradex.Model
 
             // Both fractions are read before either hp is written; otherwise the second write
             // would use the new value.
-            var ownerHp = this.ImpactTarget.HpNormalized;
+            var targetHp = this.ImpactTarget.HpNormalized;
             var gkHp = this.ImpactTarget.Team.EnemyTeam.GetGoalKeeper().HpNormalized;
 
             var gk = this.ImpactTarget.Team.EnemyTeam.GetGoalKeeper();
             // For example, target at 0.8 of 100 and keeper at 0.25 of 200: the target gets 25 hp
             // and the keeper gets 160.
             this.ImpactTarget.Hp = gkHp * this.ImpactTarget.MaxHp;
-            gk.Hp = ownerHp * gk.MaxHp;
+            gk.Hp = targetHp * gk.MaxHp;
 
             this.Deactivate();
 

@@ -60,8 +60,8 @@ namespace Welradex.Model
         {
             // Value's own sign is dropped; only isDamage decides the direction. For example, Value
             // -7 with isDamage false heals 7.
-            var val = Mathf.Abs(this.Value);
-            var resultValue = this.isDamage ? -val : val;
+            var amount = Mathf.Abs(this.Value);
+            var resultValue = this.isDamage ? -amount : amount;
             this.ImpactTarget.AddHp(resultValue, true);
         }
     }

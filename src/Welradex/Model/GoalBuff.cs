@@ -28,13 +28,13 @@ namespace Welradex.Model
                 }
 
                 // The side comes from the first ability's IsApplyingToEnemy, not from ImpaktSide.
-                var debugSide = Abilities[0].IsApplyingToEnemy ? ImpaktSides.Enemy : ImpaktSides.Ally;
+                var side = Abilities[0].IsApplyingToEnemy ? ImpaktSides.Enemy : ImpaktSides.Ally;
                 var goalMaker = GameController.Instance.Match.LastGoalMaker;
 
                 // An Our-side buff fires only when the author's team concedes. An Enemy-side buff
                 // fires only when the author's team scores.
-                if ((debugSide == ImpaktSides.Ally && goalMaker.Team == Author.Team) ||
-                    (debugSide == ImpaktSides.Enemy && goalMaker.Team.EnemyTeam == Author.Team))
+                if ((side == ImpaktSides.Ally && goalMaker.Team == Author.Team) ||
+                    (side == ImpaktSides.Enemy && goalMaker.Team.EnemyTeam == Author.Team))
                 {
                     return;
                 }

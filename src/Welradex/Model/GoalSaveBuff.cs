@@ -21,12 +21,12 @@ namespace Welradex.Model
                 return;
             }
 
-            var debugSide = Abilities[0].IsApplyingToEnemy ? ImpaktSides.Enemy : ImpaktSides.Ally;
+            var side = Abilities[0].IsApplyingToEnemy ? ImpaktSides.Enemy : ImpaktSides.Ally;
 
             // Our fires on a save by the author's goalkeeper. Enemy fires on a save by the
             // opposing goalkeeper.
-            if ((debugSide == ImpaktSides.Ally && gk.Team == Author.Team) ||
-                (debugSide == ImpaktSides.Enemy && gk.Team.EnemyTeam == Author.Team))
+            if ((side == ImpaktSides.Ally && gk.Team == Author.Team) ||
+                (side == ImpaktSides.Enemy && gk.Team.EnemyTeam == Author.Team))
             {
                 Apply();
             }

@@ -11,7 +11,7 @@ namespace Welradex.Model
     {
         private float time;
 
-        private float time2;
+        private float healWindowTime;
 
         private Footballer weakestHero;
 
@@ -51,10 +51,10 @@ namespace Welradex.Model
 
                 // This is the second half of the cycle, 2 seconds after the first heal. It heals
                 // the same hero again and resets both timers.
-                if (time2 >= 2)
+                if (healWindowTime >= 2)
                 {
                     time = 0;
-                    time2 = 0;
+                    healWindowTime = 0;
 
                     // The hero stored in the first half is healed again only if still below max
                     // endurance.
@@ -73,13 +73,13 @@ namespace Welradex.Model
                 {
                     // While the window is still running, time is only counted. This keeps the
                     // first heal from repeating each frame.
-                    if (this.time2 > 0 && this.time2 < 2)
+                    if (this.healWindowTime > 0 && this.healWindowTime < 2)
                     {
-                        this.time2 += deltaTime;
+                        this.healWindowTime += deltaTime;
                         return;
                     }
 
-                    this.time2 += deltaTime;
+                    this.healWindowTime += deltaTime;
 
                     // First half of the cycle: the weakest hero is picked now and kept for the
                     // second heal.

@@ -7,8 +7,8 @@ namespace Welradex.Model
     {
         private HeroParameters parameters;
 
-        public TeamShieldAbility(Footballer owmer, bool isApplyingToEnemy, HeroParameters shieldedParameters)
-            : base(owmer, isApplyingToEnemy)
+        public TeamShieldAbility(Footballer owner, bool isApplyingToEnemy, HeroParameters shieldedParameters)
+            : base(owner, isApplyingToEnemy)
         {
             this.parameters = shieldedParameters;
         }
@@ -21,11 +21,11 @@ namespace Welradex.Model
             }
 
             // Handlers are hooked only when the Might flag is set.
-            foreach (var footballersInImpactTarget in this.ImpactTarget.Team.Footballers)
+            foreach (var footballer in this.ImpactTarget.Team.Footballers)
             {
                 if ((this.parameters & HeroParameters.Might) == HeroParameters.Might)
                 {
-                    footballersInImpactTarget.MightChanging += this.FootballerOnMightChanging;
+                    footballer.MightChanging += this.FootballerOnMightChanging;
                 }
             }
 
@@ -43,9 +43,9 @@ namespace Welradex.Model
             base.Deactivate();
             // Every hero is unhooked whatever the flags are; removing a handler that was never
             // added does nothing.
-            foreach (var footballersInImpactTarget in this.ImpactTarget.Team.Footballers)
+            foreach (var footballer in this.ImpactTarget.Team.Footballers)
             {
-                footballersInImpactTarget.MightChanging -= this.FootballerOnMightChanging;
+                footballer.MightChanging -= this.FootballerOnMightChanging;
             }
         }
     }
