@@ -19,17 +19,17 @@ namespace Welradex.Model
             }
 
             // Stays subscribed until Deactivate removes the handler.
-            ImpactTarget.HpChanged += ImpactTargetOnDamageApplied;
+            ImpactTarget.HpChanged += ImpactTargetOnHpChanged;
             return true;
         }
 
         public override void Deactivate()
         {
             base.Deactivate();
-            ImpactTarget.HpChanged -= ImpactTargetOnDamageApplied;
+            ImpactTarget.HpChanged -= ImpactTargetOnHpChanged;
         }
 
-        private void ImpactTargetOnDamageApplied(float deltaHp)
+        private void ImpactTargetOnHpChanged(float deltaHp)
         {
             if (deltaHp < 0)
             {
@@ -72,7 +72,7 @@ namespace Welradex.Model
             }
             
             ImpactTarget.HpChanged += ImpactTargetOnHpChanged;
-            ImpactTarget.ReflectedHpChanged += ImpactTargetOnReflectedDamageReceived;
+            ImpactTarget.ReflectedHpChanged += ImpactTargetOnReflectedHpChanged;
             // Set to false on Deactivate, whatever it was before Apply.
             ImpactTarget.IsSupressDisplayDeltaHp = true;
 
@@ -83,7 +83,7 @@ namespace Welradex.Model
         {
             base.Deactivate();
             ImpactTarget.HpChanged -= ImpactTargetOnHpChanged;
-            ImpactTarget.ReflectedHpChanged -= ImpactTargetOnReflectedDamageReceived;
+            ImpactTarget.ReflectedHpChanged -= ImpactTargetOnReflectedHpChanged;
             ImpactTarget.IsSupressDisplayDeltaHp = false;
         }
 
@@ -91,7 +91,7 @@ namespace Welradex.Model
         /// Handles reflected damage arriving at the target. It goes out through AddHp, not
         /// AddReflectedHp, unlike the HpChanged handler.
         /// </summary>
-        private void ImpactTargetOnReflectedDamageReceived(float deltaHp)
+        private void ImpactTargetOnReflectedHpChanged(float deltaHp)
         {
             ImpactTarget.Team.EnemyTeam.GetGoalKeeper().IsSupressDisplayDeltaHp = false;
             ImpactTarget.AddHp(-deltaHp, true);

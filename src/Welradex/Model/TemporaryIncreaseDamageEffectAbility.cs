@@ -5,7 +5,7 @@ namespace Welradex.Model
     /// </summary>
     public class TemporaryIncreaseDamageEffectAbility : DeactivatingWithTimeAbility
     {
-        private float chanceMultiplier = 2;
+        private float damageMultiplier = 2;
 
         public TemporaryIncreaseDamageEffectAbility(Footballer owner, float deactivateTime, bool isApplyingToEnemy)
             : base(owner, deactivateTime, isApplyingToEnemy)
@@ -21,7 +21,7 @@ namespace Welradex.Model
 
             // The multiplier is set, not added, so it does not stack, and Deactivate sets it back
             // to the default of 1.
-            this.ImpactTarget.DamageEffectMultiplier = 2;
+            this.ImpactTarget.DamageEffectMultiplier = damageMultiplier;
 
             return true;
         }
