@@ -199,12 +199,12 @@ namespace Welradex.Model
                     // Only reached after a score increment, so the denominator is at least 1.
                     // Example: 3 to 1 gives 0.75 > 0.6, so Team1's koef drops 0.05 and Team2's
                     // rises by the same.
-                    if ((float) Team1.Score/(float) (Team1.Score + Team2.Score) > 0.5f + Threshold)
+                    if ((float) Team1.Score/(Team1.Score + Team2.Score) > 0.5f + Threshold)
                     {
                         Team1.InitiativeKoef -= 0.05f;
                         Team2.InitiativeKoef += 0.05f;
                     }
-                    else if ((float)Team2.Score/(float)(Team1.Score + Team2.Score) > 0.5f + Threshold)
+                    else if ((float)Team2.Score/(Team1.Score + Team2.Score) > 0.5f + Threshold)
                     {
                         Team2.InitiativeKoef -= 0.05f;
                         Team1.InitiativeKoef += 0.05f;
