@@ -161,10 +161,10 @@ public class CameraController : MonoBehaviour
         CurMode = newCameraMode;
         CurPrefs = CameraPrefs[CurMode];
 
-        float FreedomE = 0f;
+        float kd = 0f;
         
-        float FreedomP = .7f;
-        float FreedomI = 0f;
+        float kp = .7f;
+        float ki = 0f;
 
         switch (newCameraMode)
         {
@@ -178,19 +178,19 @@ public class CameraController : MonoBehaviour
                 // clears them and snaps to its target each frame.
                 if (resetPID || Pos_PIDctrl == null)
                 {
-                    Pos_PIDctrl = new PID_Vector3(FreedomE, FreedomP, FreedomI, CurPrefs.posFreedomP, CurPrefs.posFreedomN, CurPrefs.posFreedomP, CurPrefs.posFreedomN);
+                    Pos_PIDctrl = new PID_Vector3(kd, kp, ki, CurPrefs.posFreedomP, CurPrefs.posFreedomN, CurPrefs.posFreedomP, CurPrefs.posFreedomN);
                 }
                 else
                 {
-                    Pos_PIDctrl.Modify(FreedomE, FreedomP, FreedomI, CurPrefs.posFreedomP, CurPrefs.posFreedomN, CurPrefs.posFreedomP, CurPrefs.posFreedomN);
+                    Pos_PIDctrl.Modify(kd, kp, ki, CurPrefs.posFreedomP, CurPrefs.posFreedomN, CurPrefs.posFreedomP, CurPrefs.posFreedomN);
                 }
                 if (resetPID || TarPos_PIDctrl == null)
                 {
-                    TarPos_PIDctrl = new PID_Vector3(FreedomE, FreedomP, FreedomI, CurPrefs.tarPosFreedomP, CurPrefs.tarPosFreedomN, CurPrefs.tarPosFreedomP, CurPrefs.tarPosFreedomN);
+                    TarPos_PIDctrl = new PID_Vector3(kd, kp, ki, CurPrefs.tarPosFreedomP, CurPrefs.tarPosFreedomN, CurPrefs.tarPosFreedomP, CurPrefs.tarPosFreedomN);
                 }
                 else
                 {
-                    TarPos_PIDctrl.Modify(FreedomE, FreedomP, FreedomI, CurPrefs.tarPosFreedomP, CurPrefs.tarPosFreedomN, CurPrefs.tarPosFreedomP, CurPrefs.tarPosFreedomN);
+                    TarPos_PIDctrl.Modify(kd, kp, ki, CurPrefs.tarPosFreedomP, CurPrefs.tarPosFreedomN, CurPrefs.tarPosFreedomP, CurPrefs.tarPosFreedomN);
                 }
                 break;
             default:
@@ -216,16 +216,17 @@ public class CameraController : MonoBehaviour
         }
     }
 
-    /// <returns>Brake distance assuming that v1 >= v2.</returns>
-    private float GetBrakeDistance(float v1, float v2, float accel)
+    /// <returns>Brake distance assuming that speed >= targetSpeed.</returns>
+    private float GetBrakeDistance(float speed, float targetSpeed, float accel)
     {
-        if (v1 < v2)
+        if (speed < targetSpeed)
         {
             return 0;
         }
 
-        // From v2² = v1² - 2·a·d. Example: v1 = 10, v2 = 0, accel = 5 gives (0 - 100) / -10 = 10.
-        float brakeDist = (v2 * v2 - v1 * v1) / (-2 * accel);
+        // From targetSpeed² = speed² - 2·a·d. Example: speed = 10, targetSpeed = 0, accel = 5 gives
+        // (0 - 100) / -10 = 10.
+        float brakeDist = (targetSpeed * targetSpeed - speed * speed) / (-2 * accel);
 
         // Unexpected conditions
         if (brakeDist < 0)
