@@ -164,19 +164,19 @@ namespace Welradex.Controller
             }
         }
 
-        private float Get2DCameraSize(float ar)
+        private float Get2DCameraSize(float aspect)
         {
             // Linear fit on the aspect ratio, anchored at 4:3 (1.3333334) where the size is 7.5;
             // each further 0.44444442 of aspect shrinks it by 2. At 16:9 (1.7777778) the size is
             // 5.5.
-            return (ar - 1.3333334f)*-2f/(0.44444442f) + 7.5f;
+            return (aspect - 1.3333334f)*-2f/(0.44444442f) + 7.5f;
         }
 
-        private float Get3DCameraFov(float ar)
+        private float Get3DCameraFov(float aspect)
         {
             // Same linear fit as the 2D camera: 40 degrees at 4:3, dropping by 10 per 0.44444442
             // of aspect, so 16:9 gives 30 degrees.
-            return (ar - 1.3333334f)*-10f/(0.44444442f) + 40f;
+            return (aspect - 1.3333334f)*-10f/(0.44444442f) + 40f;
         }
 
         void Start()
@@ -263,17 +263,17 @@ namespace Welradex.Controller
             StartCoroutine(WaitAndReleaseAbilityButton());
 
 
-            string name = sender.name;
+            string buttonName = sender.name;
             var button = sender.GetComponent<AbilityButton>();
             Ability ability = null; 
             // Buttons are matched by their GameObject name, so renaming a button in the scene
             // silently disables its ability (ability stays null).
-            switch (name)
+            switch (buttonName)
             {
                 case ("ButtonGkAbility"):
                     {
-                        var fwd = Team1.TeamModel.GetFootballer(PlayersInMatch.goalkeeper);
-                        ability = fwd.Ability;
+                        var gk = Team1.TeamModel.GetFootballer(PlayersInMatch.goalkeeper);
+                        ability = gk.Ability;
                         Sounds.clip = Team1.GetGoalkeeper().FootballerView.SpellSound;
                         break;
                     }
@@ -318,13 +318,13 @@ namespace Welradex.Controller
             buttonCd.PlayCoolDown();
             PlaySound(AbilityButtonClickSound);
             // Single throws if no player view or more than one view holds the ability owner.
-            var pw = Team1.PlayersView.Single(p => p.FootballerModel == ability.Owner);
+            var casterView = Team1.PlayersView.Single(p => p.FootballerModel == ability.Owner);
             // The impact target is always a goalkeeper: the enemy's when the ability targets the
             // enemy, otherwise our own.
             ability.ImpactTarget = ability.IsApplyingToEnemy
                                        ? ability.Owner.Team.EnemyTeam.GetGoalKeeper()
                                        : ability.Owner.Team.GetGoalKeeper();
-            pw.PlaySpellCastEffect(ability);
+            casterView.PlaySpellCastEffect(ability);
             yield return new WaitForSeconds(ability.Delay);
             // Apply can refuse; the applied event and the ability sound happen only when it
             // returns true, though the cooldown animation has already played.
@@ -390,18 +390,18 @@ namespace Welradex.Controller
         /// <summary>
         /// Must be called before the scene loads; Start reads these static arrays.
         /// </summary>
-        public static void InitMatch(PlayerData[] t1, PlayerData[] t2)
+        public static void InitMatch(PlayerData[] team1Players, PlayerData[] team2Players)
         {
-            team1 = t1;
-            team2 = t2;
+            team1 = team1Players;
+            team2 = team2Players;
         }
 
         private void Init(PlayerData[] team1, PlayerData[] team2)
         {
-            var t1 = new Team("team1", team1, Side.Left, false);
-            var t2 = new Team("team2", team2, Side.Right, false);
+            var team1Model = new Team("team1", team1, Side.Left, false);
+            var team2Model = new Team("team2", team2, Side.Right, false);
 
-            Match = new Match(t1, t2);
+            Match = new Match(team1Model, team2Model);
 
             var availableFootballers = new List<Footballer>();
             availableFootballers.AddRange(Match.Team1.Footballers);
@@ -411,58 +411,56 @@ namespace Welradex.Controller
                 // Each view position is matched to the first unused footballer with that position,
                 // and the match is removed afterwards so duplicates map one to one. If no
                 // footballer has the position, Find returns null and the next line throws.
-                var p = availableFootballers.Find(tp => tp.Position == playerView.PositionOnField);
-
-                GameObject obj = null;
+                var footballer = availableFootballers.Find(tp => tp.Position == playerView.PositionOnField);
 
                 // Ally prefabs are indexed by player data ID offset by 11, so ID 11 maps to
                 // AlliesPrefabs[0].
-                GameObject prefab = AlliesPrefabs[p.Data.ID - 11];
+                GameObject prefab = AlliesPrefabs[footballer.Data.ID - 11];
 
-                obj = Instantiate(prefab);
+                GameObject heroObject = Instantiate(prefab);
 
                 switch (playerView.PositionOnField)
                 {
                     case (PlayersInMatch.goalkeeper):
-                        GkAbility.Init(p.Ability);
-                        GkAbility.SetPortrait(UIController.GetController().GetPlayerIcon(p.TemplateId, false));
+                        GkAbility.Init(footballer.Ability);
+                        GkAbility.SetPortrait(UIController.GetController().GetPlayerIcon(footballer.TemplateId, false));
                         break;
 
                     case (PlayersInMatch.forward_1):
-                        Fwd1Ability.Init(p.Ability);
-                        Fwd1Ability.SetPortrait(UIController.GetController().GetPlayerIcon(p.TemplateId, false));
+                        Fwd1Ability.Init(footballer.Ability);
+                        Fwd1Ability.SetPortrait(UIController.GetController().GetPlayerIcon(footballer.TemplateId, false));
                         break;
 
                     case (PlayersInMatch.forward_2):
-                        Fwd2Ability.Init(p.Ability);
-                        Fwd2Ability.SetPortrait(UIController.GetController().GetPlayerIcon(p.TemplateId, false));
+                        Fwd2Ability.Init(footballer.Ability);
+                        Fwd2Ability.SetPortrait(UIController.GetController().GetPlayerIcon(footballer.TemplateId, false));
                         break;
 
                     case (PlayersInMatch.defender_1):
-                        Def1Ability.Init(p.Ability);
-                        Def1Ability.SetPortrait(UIController.GetController().GetPlayerIcon(p.TemplateId, false));
+                        Def1Ability.Init(footballer.Ability);
+                        Def1Ability.SetPortrait(UIController.GetController().GetPlayerIcon(footballer.TemplateId, false));
                         break;
 
                     case (PlayersInMatch.defender_2):
-                        Def2Ability.Init(p.Ability);
-                        Def2Ability.SetPortrait(UIController.GetController().GetPlayerIcon(p.TemplateId, false));
+                        Def2Ability.Init(footballer.Ability);
+                        Def2Ability.SetPortrait(UIController.GetController().GetPlayerIcon(footballer.TemplateId, false));
                         break;
                 }
 
-                obj.transform.parent = playerView.transform;
-                obj.transform.localPosition = Vector3.zero;
+                heroObject.transform.parent = playerView.transform;
+                heroObject.transform.localPosition = Vector3.zero;
 
                 // GetComponentInParent searches from the new object upward, so it finds the
                 // PlayerView it was just parented under if the prefab has none itself.
-                instantiatedPlayers.Add(obj.GetComponentInParent<PlayerView>());
+                instantiatedPlayers.Add(heroObject.GetComponentInParent<PlayerView>());
 
-                p.Passed += FootballerModelOnPassed;
+                footballer.Passed += FootballerModelOnPassed;
 
-                playerView.FootballerModel = p;
+                playerView.FootballerModel = footballer;
                 // Overwritten on every iteration with the same team; it is only meaningful after
                 // at least one player is placed.
-                Team1.TeamModel = p.Team;
-                availableFootballers.Remove(p);
+                Team1.TeamModel = footballer.Team;
+                availableFootballers.Remove(footballer);
             }
 
             availableFootballers = new List<Footballer>();
@@ -470,104 +468,103 @@ namespace Welradex.Controller
 
             foreach (var playerView in Team2.PlayersView)
             {
-                GameObject obj = null;
-                var p = availableFootballers.Find(tp => tp.Position == playerView.PositionOnField);
-                if (p.Ability != null)
+                var footballer = availableFootballers.Find(tp => tp.Position == playerView.PositionOnField);
+                if (footballer.Ability != null)
                 {
                     // Enemy abilities fire by themselves whenever their cooldown expires; there is
                     // no button input for Team2.
-                    p.Ability.CooldownExpired += a => { StartCoroutine(WaitAndApplyEnemyAbility(a)); };
+                    footballer.Ability.CooldownExpired += a => { StartCoroutine(WaitAndApplyEnemyAbility(a)); };
                 }
 
                 // In league matches the opponent is another player's team, so it uses ally prefabs
                 // (ID offset 11); otherwise enemy prefabs with IDs offset by 1004.
                 GameObject prefab = LevelInfo.Current is PVP_LeagueData.LeagueInfo ?
-                    AlliesPrefabs[p.Data.ID - 11] :
-                    EnemiesPrefabs[p.Data.ID - 1004];
+                    AlliesPrefabs[footballer.Data.ID - 11] :
+                    EnemiesPrefabs[footballer.Data.ID - 1004];
 
-                obj = Instantiate(prefab);
+                GameObject heroObject = Instantiate(prefab);
 
-                obj.transform.parent = playerView.transform;
-                obj.transform.localPosition = Vector3.zero;
+                heroObject.transform.parent = playerView.transform;
+                heroObject.transform.localPosition = Vector3.zero;
 
                 switch (playerView.PositionOnField)
                 {
                     case (PlayersInMatch.goalkeeper):
-                        if (p.Ability != null)
+                        if (footballer.Ability != null)
                         {
-                            EnemyGkAbility.Init(p.Ability);
+                            EnemyGkAbility.Init(footballer.Ability);
                         }
                         else
                         {
                             // Enemies without an active ability still get their button set up from
                             // the footballer.
-                            EnemyGkAbility.Init(p);
+                            EnemyGkAbility.Init(footballer);
                         }
-                        EnemyGkAbility.SetPortrait(UIController.GetController().GetPlayerIcon(p.TemplateId, false));
+                        EnemyGkAbility.SetPortrait(UIController.GetController().GetPlayerIcon(footballer.TemplateId, false));
                         break;
 
                     case (PlayersInMatch.forward_1):
-                        if (p.Ability != null)
+                        if (footballer.Ability != null)
                         {
-                            EnemyFwd1Ability.Init(p.Ability);
+                            EnemyFwd1Ability.Init(footballer.Ability);
                         }
                         else
                         {
-                            EnemyFwd1Ability.Init(p);
+                            EnemyFwd1Ability.Init(footballer);
                         }
-                        EnemyFwd1Ability.SetPortrait(UIController.GetController().GetPlayerIcon(p.TemplateId, false));
+                        EnemyFwd1Ability.SetPortrait(UIController.GetController().GetPlayerIcon(footballer.TemplateId, false));
                         break;
 
                     case (PlayersInMatch.forward_2):
-                        if (p.Ability != null)
+                        if (footballer.Ability != null)
                         {
-                            EnemyFwd2Ability.Init(p.Ability);
+                            EnemyFwd2Ability.Init(footballer.Ability);
                         }
                         else
                         {
-                            EnemyFwd2Ability.Init(p);
+                            EnemyFwd2Ability.Init(footballer);
                         }
-                        EnemyFwd2Ability.SetPortrait(UIController.GetController().GetPlayerIcon(p.TemplateId, false));
+                        EnemyFwd2Ability.SetPortrait(UIController.GetController().GetPlayerIcon(footballer.TemplateId, false));
                         break;
 
                     case (PlayersInMatch.defender_1):
-                        if (p.Ability != null)
+                        if (footballer.Ability != null)
                         {
-                            EnemyDef1Ability.Init(p.Ability);
+                            EnemyDef1Ability.Init(footballer.Ability);
                         }
                         else
                         {
-                            EnemyDef1Ability.Init(p);
+                            EnemyDef1Ability.Init(footballer);
                         }
-                        EnemyDef1Ability.SetPortrait(UIController.GetController().GetPlayerIcon(p.TemplateId, false));
+                        EnemyDef1Ability.SetPortrait(UIController.GetController().GetPlayerIcon(footballer.TemplateId, false));
                         break;
 
                     case (PlayersInMatch.defender_2):
-                        if (p.Ability != null)
+                        if (footballer.Ability != null)
                         {
-                            EnemyDef2Ability.Init(p.Ability);
+                            EnemyDef2Ability.Init(footballer.Ability);
                         }
                         else
                         {
-                            EnemyDef2Ability.Init(p);
+                            EnemyDef2Ability.Init(footballer);
                         }
-                        EnemyDef2Ability.SetPortrait(UIController.GetController().GetPlayerIcon(p.TemplateId, false));
+                        EnemyDef2Ability.SetPortrait(UIController.GetController().GetPlayerIcon(footballer.TemplateId, false));
                         break;
 
 
                 }
 
-                p.Passed += FootballerModelOnPassed;
+                footballer.Passed += FootballerModelOnPassed;
 
-                Team2.TeamModel = p.Team;
-                playerView.FootballerModel = p;
+                Team2.TeamModel = footballer.Team;
+                playerView.FootballerModel = footballer;
 
-                availableFootballers.Remove(p);
+                availableFootballers.Remove(footballer);
             }
 
             // Passive abilities flagged for manual application are applied once here, after both
             // teams are bound to their views, and before the match starts.
-            foreach (var footballer in t1.Footballers.Concat(t2.Footballers))
+            foreach (var footballer in team1Model.Footballers.Concat(team2Model.Footballers))
             {
                 if (footballer.PassiveAbility != null && footballer.PassiveAbility.NeedToBeAppliedManually)
                 {
@@ -632,14 +629,14 @@ namespace Welradex.Controller
         {
             // The pass handler is shared by both teams; if the sender is not in Team1 both ends
             // are looked up in Team2.
-            var tySource = Team1.FindPlayer(from);
-            var tyTarget = Team1.FindPlayer(to);
-            if (tySource == null)
+            var sourceView = Team1.FindPlayer(from);
+            var targetView = Team1.FindPlayer(to);
+            if (sourceView == null)
             {
-                tySource = Team2.FindPlayer(from);
-                tyTarget = Team2.FindPlayer(to);
+                sourceView = Team2.FindPlayer(from);
+                targetView = Team2.FindPlayer(to);
             }
-            EffectsController.PlayPassEffect(tySource.transform, tyTarget.transform);
+            EffectsController.PlayPassEffect(sourceView.transform, targetView.transform);
         }
 
         private void UpdateStats()
@@ -992,27 +989,27 @@ namespace Welradex.Controller
         public bool IsMovintToGoalAbility1 { get; private set; }
 
         public bool IsMovintToGoalAbility2 { get; private set; }
-        private bool boolValue;
+        private bool isWaitOver;
         private bool justWaiting;
 
         /// <summary>
         /// Returns false on the first calls and true once, 1 s after the first call, then rearms.
-        /// It shares boolValue with PassToForward, so running both at once mixes their timers.
+        /// It shares isWaitOver with PassToForward, so running both at once mixes their timers.
         /// </summary>
         private bool JustWait()
         {
             if (!justWaiting)
             {
-                boolValue = false;
+                isWaitOver = false;
                 justWaiting = true;
                 StartCoroutine(WaitAndSetBool(true, 1));
             }
 
-            if (boolValue)
+            if (isWaitOver)
             {
                 justWaiting = false;
             }
-            return boolValue;
+            return isWaitOver;
         }
 
         private bool isPlayingPassToForward;
@@ -1027,19 +1024,19 @@ namespace Welradex.Controller
                 isPlayingPassToForward = true;
                 StartCoroutine(WaitAndSetBool(true, 0.5f));
             }
-            if (boolValue)
+            if (isWaitOver)
             {
                 CurrentTeamView.CurrentPlayerView.FootballerModel.PassTo(CurrentTeamView.TeamModel.GetFootballer(PlayersInMatch.forward_2));
             }
-            return boolValue;
+            return isWaitOver;
         }
 
         private IEnumerator WaitAndSetBool(bool value, float time)
         {
             print("WaitAndSetBool");
-            boolValue = false;
+            isWaitOver = false;
             yield return new WaitForSeconds(time);
-            boolValue = value;
+            isWaitOver = value;
         }
 
         private bool isPlayingAttack;
@@ -1197,18 +1194,18 @@ namespace Welradex.Controller
             // throws.
             CurrentTeamView.CurrentPlayerView.maxSpeed = 30f;
 
-            var time = CurrentTeamView.CurrentPlayerView.MinTimeToMoveToNextState;
+            var minTime = CurrentTeamView.CurrentPlayerView.MinTimeToMoveToNextState;
 
 
             // Other players get the current carrier's minimum time so no one moves on to the next
             // state before it.
-            if (time > 0)
+            if (minTime > 0)
             {
                 foreach (var playerView in Team1.PlayersView.Concat(Team2.PlayersView))
                 {
                     if (playerView != CurrentTeamView.CurrentPlayerView)
                     {
-                        playerView.MinTimeToMoveToNextState = time;
+                        playerView.MinTimeToMoveToNextState = minTime;
                     }
                 }
             }
