@@ -664,10 +664,6 @@ namespace Welradex.Controller
                 FinishMatch(true, false);
             }
 
-            // These formatted strings are built but not used.
-            var ourGkStats = string.Format("Hp : {0:000.00} ({2:0.0})\nWin : {1:000.00}%", teamView1Gk.Hp, teamView1Gk.WinChance * 100, teamView1Gk.AverageDeltaHp);
-            var enemyGkStats = string.Format("Hp : {0:000.00} ({2:0.0})\nWin : {1:000.00}%", teamView2Gk.Hp, teamView2Gk.WinChance * 100, teamView2Gk.AverageDeltaHp);
-
             OurStates.Hp = teamView1Gk.Hp;
             EnemyStates.Hp = teamView2Gk.Hp;
         }
@@ -818,9 +814,6 @@ namespace Welradex.Controller
 
             UI.Team1Score = Match.Team1.Score;
             UI.Team2Score = Match.Team2.Score;
-
-            var teamView1Gk = Team1.TeamModel.GetGoalKeeper();
-            var teamView2Gk = Team2.TeamModel.GetGoalKeeper();
 
             var gk1 = Team1.TeamModel.GetGoalKeeper();
             var gk2 = Team2.TeamModel.GetGoalKeeper();

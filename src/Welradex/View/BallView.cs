@@ -252,13 +252,10 @@ namespace Welradex.View
             }
 
             var startTime = Time.time;
-            Vector3 startPos = transform.position;
 
             Vector3 vel = Vector3.zero;
 
             pos = transform.position;
-            float dist1 = dist / 2;
-            float dist2 = dist / 2;
             while (Vector3.Distance(transform.position, to.TargetPosition) > 0)
             {
                 if(++iterationsCounter > 50)

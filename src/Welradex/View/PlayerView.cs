@@ -375,13 +375,9 @@ namespace Welradex.View {
 
 			var rect = FieldView.Instance.Regions[regionIndex];
 
-			// In state S1 the ball carrier is sent to the world origin. The computed startOffset
-			// is not used.
+			// In state S1 the ball carrier is sent to the world origin.
 			if (GameController.Instance.Match.GameState == GameStates.S1 && footballerModel.HasBall)
 			{
-				float regionWidth = Math.Abs(rect.width);
-				float regionHeight = Mathf.Abs(rect.height);
-				Vector3 startOffset = new Vector3(offset.x * regionWidth / 2, 0, offset.y * regionHeight / 2);
 				TargetPosition = Vector3.zero;
 			}
 			else if (offset == Vector2.zero)
