@@ -1143,7 +1143,7 @@ namespace Welradex.Controller
             var teamGoalMaker = goalMakerTeam1 ?? goalMakerTeam2;
             foreach (var playerView in teamGoalMaker.TeamView.PlayersView)
             {
-                playerView.maxSpeed = 30f;
+                playerView.maxSpeed = PlayerView.MaxVelocity;
                 playerView.Selebrate();
             }
 
@@ -1185,7 +1185,7 @@ namespace Welradex.Controller
 
             // After GetNextStep the ball must be held, otherwise CurrentTeamView is null and this
             // throws.
-            CurrentTeamView.CurrentPlayerView.maxSpeed = 30f;
+            CurrentTeamView.CurrentPlayerView.maxSpeed = PlayerView.MaxVelocity;
 
             var minTime = CurrentTeamView.CurrentPlayerView.MinTimeToMoveToNextState;
 

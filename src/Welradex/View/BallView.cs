@@ -158,22 +158,22 @@ namespace Welradex.View
         public void PlayPass(PlayerView from, PlayerView to)
         {
             // A goalkeeper's pass drops the ball from above onto the receiver, with no kick sound.
-            var footballerFrom = from as GoalkeeperView;
+            var fromGoalkeeper = from as GoalkeeperView;
 
-            if (footballerFrom != null)
+            if (fromGoalkeeper != null)
             {
                 StartCoroutine(PlayGiveBallToPlayerFromTheSky(to));
                 return;
             }
 
-            var footballerTo = to as GoalkeeperView;
+            var toGoalkeeper = to as GoalkeeperView;
             
-            if (footballerTo != null)
+            if (toGoalkeeper != null)
             {
                 // A pass that ends at a goalkeeper counts as a save and is shown as a blocked
                 // shot.
-                BallModel.OnGoalkeeperSavedGates(footballerTo.FootballerModel as GoalKeeper);
-                StartCoroutine(PlayFailedGoalAttempt(from.transform.position, footballerTo.BallStrikeObject.transform.position));
+                BallModel.OnGoalkeeperSavedGates(toGoalkeeper.FootballerModel as GoalKeeper);
+                StartCoroutine(PlayFailedGoalAttempt(from.transform.position, toGoalkeeper.BallStrikeObject.transform.position));
             }
             else
             {

@@ -21,7 +21,7 @@ namespace Welradex.View {
 
 		public ParticleSystem PackSign;
 
-		private FootballerView fv;
+		private FootballerView footballerView;
 
 		public EmotionParameter[] EmotionsParameters;
 		private Emotions emotion;
@@ -42,7 +42,7 @@ namespace Welradex.View {
 		{
 			get
 			{
-				return fv ?? (fv = gameObject.GetComponentInChildren<FootballerView>());
+				return footballerView ?? (footballerView = gameObject.GetComponentInChildren<FootballerView>());
 			}
 		}
 
@@ -116,7 +116,7 @@ namespace Welradex.View {
 			// Font size grows with the share of MaxEndurance changed: 30 at 0%, 135 at 100%. A 10%
 			// change gives about 40. The fraction is clamped by Lerp, so changes above
 			// MaxEndurance stay at 135.
-			var fontSize = (int) Mathf.Lerp(MaxVelocity, 135, fraction);
+			var fontSize = (int) Mathf.Lerp(30, 135, fraction);
 			text.fontSize = fontSize;
 			dmgEffect.transform.position = transform.position + Vector3.up * 20 - Vector3.forward*20;
 
@@ -495,9 +495,9 @@ namespace Welradex.View {
 					ballEffect.transform.parent = GameController.Instance.BallView.transform;
 					ballEffect.transform.localPosition = Vector3.zero;
 					ballEffect.AddComponent(typeof(BallEffect));
-					var bf = ballEffect.GetComponent<BallEffect>();
-					bf.Ability = FootballerModel.Ability;
-					GameController.Instance.BallView.Effects.Add(bf);
+					var ballEffectMarker = ballEffect.GetComponent<BallEffect>();
+					ballEffectMarker.Ability = FootballerModel.Ability;
+					GameController.Instance.BallView.Effects.Add(ballEffectMarker);
 				}
 
 				// Effects go on the impact target's team goalkeeper, this team's or the enemy's.
@@ -505,20 +505,20 @@ namespace Welradex.View {
 				// BallBuffAbility to be applied.
 				if (FootballerView.AbilityEffectPrefabForGk != null && FootballerModel.Ability.ImpactTarget != null)
 				{
-					var pos = FootballerModel.Ability.ImpactTarget.Team == footballerModel.Team
+					var gkTransform = FootballerModel.Ability.ImpactTarget.Team == footballerModel.Team
 						? TeamView.GetGoalkeeper().transform
 						: TeamView.EnemyTeamView.GetGoalkeeper().transform;
 
 					if (FootballerView.IsDelayedGkEffect)
 					{
-						var bufAbility = FootballerModel.Ability as BallBuffAbility;
-						if (bufAbility != null)
+						var buffAbility = FootballerModel.Ability as BallBuffAbility;
+						if (buffAbility != null)
 						{
-							bufAbility.Buffs[0].BuffApplied += OnBuffApplied;	
+							buffAbility.Buffs[0].BuffApplied += OnBuffApplied;	
 						}
 					}
 					else
-						CreateGkEffect(pos);
+						CreateGkEffect(gkTransform);
 				}
 
 				// display effect on all teammates
@@ -581,10 +581,10 @@ namespace Welradex.View {
 		private void OnBuffApplied(BallBuff ballBuff)
 		{
 			ballBuff.BuffApplied -= OnBuffApplied;
-			Transform pos = FootballerModel.Ability.ImpactTarget.Team == footballerModel.Team
+			Transform gkTransform = FootballerModel.Ability.ImpactTarget.Team == footballerModel.Team
 					? TeamView.GetGoalkeeper().transform
 					: TeamView.EnemyTeamView.GetGoalkeeper().transform;
-				CreateGkEffect(pos);
+				CreateGkEffect(gkTransform);
 		}
 
 		public void OnSpellCastEffectPlayed()
@@ -593,7 +593,7 @@ namespace Welradex.View {
 			if (handler != null) handler();
 		}
 		
-		public void CreateGkEffect(Transform pos)
+		public void CreateGkEffect(Transform goalkeeper)
 		{
 			if (FootballerView.AbilityEffectPrefabForGk == null)
 			{
@@ -610,7 +610,7 @@ namespace Welradex.View {
 			var effectForGkInstance = EffectForGkInstance;
 			var gkSideSpellEffect = effectForGkInstance.GetComponent<GkSideSpellEffect>();
 			effectForGkInstance.SetActive(false);
-			effectForGkInstance.transform.position = pos.transform.position;
+			effectForGkInstance.transform.position = goalkeeper.transform.position;
 			effectForGkInstance.SetActive(true);
 			effectForGkInstance.transform.localRotation = Quaternion.Euler(0, 0, 0);
 
