@@ -60,7 +60,7 @@ namespace Welradex.View
             enemyOwlInstance.gameObject.SetActive(true);
 
             // Handlers are added only when the owls are made, so each arrival fires once.
-            if (newOwls) ourOwlInstance.TargetReached += delegate(object sender, EventArgs efentArgs)
+            if (newOwls) ourOwlInstance.TargetReached += delegate(object sender, EventArgs eventArgs)
             {
                 GameObject gkEffect = Instantiate(GkEffect);
                 gkEffect.transform.position = ourOwlInstance.transform.position;
@@ -71,7 +71,7 @@ namespace Welradex.View
                 ourOwlEnabled = false;
             };
 
-            if (newOwls) enemyOwlInstance.TargetReached += delegate(object sender, EventArgs efentArgs)
+            if (newOwls) enemyOwlInstance.TargetReached += delegate(object sender, EventArgs eventArgs)
             {
                 GameObject gkEffect = Instantiate(GkEffect);
                 gkEffect.transform.position = enemyOwlInstance.transform.position;

@@ -24,14 +24,14 @@ namespace Welradex.View
             if (playerView == null)
                 return;
 
-            // Assumes the ability is an AbilityDecorator; any other type makes abilityDec null,
+            // Assumes the ability is an AbilityDecorator; any other type makes decorator null,
             // and reading its Ability throws.
-            AbilityDecorator abilityDec = playerView.FootballerModel.Ability as AbilityDecorator;
-            ReflectDamageOntoEnemyTeam dec = abilityDec.Ability as ReflectDamageOntoEnemyTeam;
+            AbilityDecorator decorator = playerView.FootballerModel.Ability as AbilityDecorator;
+            ReflectDamageOntoEnemyTeam reflectDamage = decorator.Ability as ReflectDamageOntoEnemyTeam;
             
-            if (dec != null)
+            if (reflectDamage != null)
             {
-                dec.DamageReflected += delegate
+                reflectDamage.DamageReflected += delegate
                 {
                     if (spikes == null)
                         spikes = Instantiate(SpikesEffectPrefab);

@@ -53,13 +53,13 @@ namespace Welradex.View
                 GameObject fromEffect = Instantiate(FromEffectPrefab);
                 fromEffect.transform.position = lastUsedPlayerView.transform.position;
 
-                Footballer playHaveAbilityFootballer = lastUsedPlayerView.FootballerModel;
+                Footballer caster = lastUsedPlayerView.FootballerModel;
                 // Effect goes to this player's own goalkeeper when the caster's side and the
                 // impact side match relative to this team; otherwise it goes to the enemy
                 // goalkeeper.
                 Transform targetTransform = 
-                    ((pv.FootballerModel.Team == playHaveAbilityFootballer.Team) && (lastUsedAbility.ImpactTarget.Team == pv.FootballerModel.Team) ||
-                      (pv.FootballerModel.Team == playHaveAbilityFootballer.Team.EnemyTeam) && (lastUsedAbility.ImpactTarget.Team == pv.FootballerModel.Team.EnemyTeam)) ?
+                    ((pv.FootballerModel.Team == caster.Team) && (lastUsedAbility.ImpactTarget.Team == pv.FootballerModel.Team) ||
+                      (pv.FootballerModel.Team == caster.Team.EnemyTeam) && (lastUsedAbility.ImpactTarget.Team == pv.FootballerModel.Team.EnemyTeam)) ?
                         pv.TeamView.GetGoalkeeper().transform : 
                         pv.TeamView.EnemyTeamView.GetGoalkeeper().transform;
 
@@ -67,7 +67,7 @@ namespace Welradex.View
                 // effect is shown.
                 if (lastUsedPlayerView.FootballerView.IsDelayedGkEffect)
                 {
-                    BallBuffAbility buffAbility = playHaveAbilityFootballer.Ability as BallBuffAbility;
+                    BallBuffAbility buffAbility = caster.Ability as BallBuffAbility;
                     if (buffAbility != null)
                     {
                         buffAbility.Buffs[0].BuffApplied += OnBuffApplied;
@@ -80,16 +80,16 @@ namespace Welradex.View
 
                 if (lastUsedPlayerView.FootballerView.AbilityEffectPrefabForEnemies != null)
                 {
-                    foreach (PlayerView footballerView in lastUsedPlayerView.TeamView.EnemyTeamView.PlayersView)
+                    foreach (PlayerView enemyView in lastUsedPlayerView.TeamView.EnemyTeamView.PlayersView)
                     {
                         // Goalkeepers are left out here and get their own effect below.
-                        if (footballerView.Role == PlayerData.PlayerType.Goalkeeper)
+                        if (enemyView.Role == PlayerData.PlayerType.Goalkeeper)
                             continue;
 
                         GameObject effect
                         = Instantiate(lastUsedPlayerView.FootballerView.AbilityEffectPrefabForEnemies);
 
-                        effect.transform.parent = footballerView.transform;
+                        effect.transform.parent = enemyView.transform;
                         effect.transform.localPosition = Vector3.zero;
 
                         StartCoroutine(lastUsedPlayerView.WaitAndDestroyEffect(effect));
@@ -111,8 +111,8 @@ namespace Welradex.View
         {
             // Unsubscribes first so that each subscription fires only once.
             buff.BuffApplied -= OnBuffApplied;
-            Footballer football = lastUsedPlayerView.FootballerModel;
-            Transform targetTransform = football.Ability.IsApplyingToEnemy ?
+            Footballer caster = lastUsedPlayerView.FootballerModel;
+            Transform targetTransform = caster.Ability.IsApplyingToEnemy ?
                         lastUsedPlayerView.TeamView.GetGoalkeeper().transform :
                         lastUsedPlayerView.TeamView.EnemyTeamView.GetGoalkeeper().transform;
 
