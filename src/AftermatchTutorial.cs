@@ -7,9 +7,9 @@ public class AftermatchTutorial : MonoBehaviour {
     void Awake () {
         // Advances one step after a match when the tutorial is running past step 0, or at step 0
         // on the level with Index 3.
-        if (TeamData.TutorialStep != (int)TutorialStep.Step_End && TeamData.TutorialStep != 0
+        if (TeamData.TutorialStep != (int)TutorialStep.Step_End && TeamData.TutorialStep != (int)TutorialStep.Step_0
           || TeamData.TutorialStep != (int)TutorialStep.Step_End 
-            && (TeamData.TutorialStep == 0 && LevelInfo.Current.Index == 3))
+            && (TeamData.TutorialStep == (int)TutorialStep.Step_0 && LevelInfo.Current.Index == 3))
         {
             LobbyTutorial.s_SetStep(TeamData.TutorialStep + 1);
         }
@@ -24,11 +24,11 @@ public class AftermatchTutorial : MonoBehaviour {
     {
         // Points the tutorial at the first contract item among the rewards; the grid children are
         // named by item id.
-        foreach (int item in AftermatchWnd.itemsReward.Keys)
+        foreach (int itemId in AftermatchWnd.itemsReward.Keys)
         {
-            if (TeamData.items[item].type == ItemInfo.ItemType.Contract)
+            if (TeamData.items[itemId].type == ItemInfo.ItemType.Contract)
             {
-                uiPos.source_ui = rewardsGrid.Find(item.ToString()).GetComponent<RectTransform>();
+                uiPos.source_ui = rewardsGrid.Find(itemId.ToString()).GetComponent<RectTransform>();
                 break;
             }
         } 

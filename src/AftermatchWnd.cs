@@ -72,13 +72,13 @@ public class AftermatchWnd : MonoBehaviour
         imgLevelText.text = TeamData.TeamLevel.ToString();
         userNameText.text = TeamData.UserName;
 
-        float leftValue = (float)TeamData.CurrentLevelMinXP;
-        float devideValue = (float)TeamData.CurrentLevelMaxXP;
+        float currentXp = TeamData.CurrentLevelMinXP;
+        float levelXp = TeamData.CurrentLevelMaxXP;
 
         // Fraction of the team bar to fill, e.g. 150 of 600 gives 0.25. Because this is float
         // division, a zero max gives infinity or NaN rather than an exception.
-        float percentes = leftValue / devideValue;
-        xp_progress.Progress =  percentes;
+        float progress = currentXp / levelXp;
+        xp_progress.Progress =  progress;
         progressBarText.text = TeamData.CurrentLevelMinXP + "/" + TeamData.CurrentLevelMaxXP;
 
 
@@ -102,18 +102,18 @@ public class AftermatchWnd : MonoBehaviour
             {
                 foreach (var item in itemsReward)
                 {
-                    GameObject obj = Instantiate(itemPref);
-                    obj.name = item.Key.ToString();
+                    GameObject rewardItem = Instantiate(itemPref);
+                    rewardItem.name = item.Key.ToString();
                     // Reward entries are display only, so the click components from the shared
                     // prefab are removed. Unity destroys them at the end of the frame.
-                    Destroy(obj.GetComponent<StorageElementButton>());
-                    Destroy(obj.GetComponent<Button>());
+                    Destroy(rewardItem.GetComponent<StorageElementButton>());
+                    Destroy(rewardItem.GetComponent<Button>());
                     // The parent keeps the world position, so the scale is reset afterwards to
                     // keep the grid's scale from resizing the icon.
-                    obj.transform.SetParent(rewardgrid, true);
-                    obj.transform.localScale = Vector3.one;
-                    obj.GetComponent<Image>().sprite = GetRewardIcon(item.Key);
-                    var levelBack = obj.transform.Find("LevelBack");
+                    rewardItem.transform.SetParent(rewardgrid, true);
+                    rewardItem.transform.localScale = Vector3.one;
+                    rewardItem.GetComponent<Image>().sprite = GetRewardIcon(item.Key);
+                    var levelBack = rewardItem.transform.Find("LevelBack");
                     // A count badge shows only for stacks above one. A single item shows its icon
                     // alone.
                     if (item.Value > 1)

@@ -31,7 +31,7 @@ public class MatchTutorial : MonoBehaviour
         def1 = GameController.Instance.Team1.TeamModel.GetFootballer(PlayersInMatch.defender_1);
         def2 = GameController.Instance.Team1.TeamModel.GetFootballer(PlayersInMatch.defender_2);
         // Hints run only while the saved lobby step is 0, and only in levels 1 and 2.
-        if ((int)LobbyTutorial.s_GetStep() == 0 && LevelInfo.Current.Index == 1)
+        if (LobbyTutorial.s_GetStep() == TutorialStep.Step_0 && LevelInfo.Current.Index == 1)
         {
             gk = GameController.Instance.Team1.GetGoalkeeper().FootballerModel as GoalKeeper;
             enemyGk = GameController.Instance.Team2.GetGoalkeeper().FootballerModel as GoalKeeper;
@@ -44,13 +44,13 @@ public class MatchTutorial : MonoBehaviour
 
             StartCoroutine(ShowStep0());
         }
-        else if ((int)LobbyTutorial.s_GetStep() == 0 && LevelInfo.Current.Index == 2)
+        else if (LobbyTutorial.s_GetStep() == TutorialStep.Step_0 && LevelInfo.Current.Index == 2)
         {
             def1.Ability.CooldownExpired += Def1CdExpired;
         }
     }
 
-    private void Def1CdExpired(Ability obj)
+    private void Def1CdExpired(Ability ability)
     {
         // Detached so the match-two hint sequence starts only on the first cooldown expiry of
         // defender one.
@@ -61,7 +61,7 @@ public class MatchTutorial : MonoBehaviour
 
     }
 
-    private void CobraCooldownExpired(Ability obj)
+    private void CobraCooldownExpired(Ability ability)
     {
         gk.Ability.CooldownExpired -= CobraCooldownExpired;
         StartCoroutine(ShowStep1());
@@ -140,7 +140,7 @@ public class MatchTutorial : MonoBehaviour
         Step3.SetActive(false);
         Tutorial.SetActive(false);
     }
-    private void EnemyGk_GatesHpChanged(float obj)
+    private void EnemyGk_GatesHpChanged(float deltaHp)
     {
         // Detaching before showing keeps further HP changes from reopening Step3.
         enemyGk.GatesHpChanged -= EnemyGk_GatesHpChanged;
@@ -206,7 +206,7 @@ public class MatchTutorial : MonoBehaviour
         Time.timeScale = 0f;
     }
 
-    private void Def2CdExpired(Ability obj)
+    private void Def2CdExpired(Ability ability)
     {
         StartCoroutine(ShowMathch2Step2());
     }
