@@ -11,16 +11,16 @@ public class ArenaEnviroment : Evniroment {
 
 	public GameObject AllyFans;
 	public GameObject EnemyFans;
-	private Animator[] t1Fans;
-	private Animator[] t2Fans;
+	private Animator[] allyFanAnimators;
+	private Animator[] enemyFanAnimators;
 
 	void Start() {
-		t1Fans = AllyFans.GetComponentsInChildren<Animator> ();
-		t2Fans = EnemyFans.GetComponentsInChildren<Animator> ();
-		foreach(var anim in t1Fans) {
+		allyFanAnimators = AllyFans.GetComponentsInChildren<Animator> ();
+		enemyFanAnimators = EnemyFans.GetComponentsInChildren<Animator> ();
+		foreach(var anim in allyFanAnimators) {
 			anim.SetBool("IsSitting", true);
 		}
-		foreach(var anim in t2Fans) {
+		foreach(var anim in enemyFanAnimators) {
 			anim.SetBool("IsSitting", true);
 		}
 		// Fans start seated, and the init coroutine briefly pauses random animators so the crowd
@@ -32,7 +32,7 @@ public class ArenaEnviroment : Evniroment {
 	}
 
 	void PlayHappy(Side side) {
-		var anims = side == Side.Left ? t1Fans : t2Fans;
+		var anims = side == Side.Left ? allyFanAnimators : enemyFanAnimators;
 		StartCoroutine (PlayHappyCoroutine (anims));
 	}
 
@@ -53,14 +53,14 @@ public class ArenaEnviroment : Evniroment {
 	/// </summary>
 	IEnumerator InitFansCoroutine()
 	{
-		for(int i = 0; i < t1Fans.Length; ++i) {
-			var a1 = t1Fans[Random.Range(0, t1Fans.Length)];
-			var a2 = t2Fans[Random.Range(0, t2Fans.Length)];
-			a1.enabled = false;
-			a2.enabled = false;
+		for(int i = 0; i < allyFanAnimators.Length; ++i) {
+			var allyFan = allyFanAnimators[Random.Range(0, allyFanAnimators.Length)];
+			var enemyFan = enemyFanAnimators[Random.Range(0, enemyFanAnimators.Length)];
+			allyFan.enabled = false;
+			enemyFan.enabled = false;
 			yield return new WaitForSeconds(Random.Range(0.0f, 0.5f));
-			a1.enabled = true;
-			a2.enabled = true;
+			allyFan.enabled = true;
+			enemyFan.enabled = true;
 		}
 	}
 }

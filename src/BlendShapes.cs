@@ -6,28 +6,28 @@ using UnityEngine;
 /// </summary>
 public class BlendShapes : MonoBehaviour {
 
-	private SkinnedMeshRenderer mr;
+	private SkinnedMeshRenderer skinnedMesh;
 
 	// Use this for initialization
 	void Start () {
-		mr = GetComponentInChildren<SkinnedMeshRenderer> ();
+		skinnedMesh = GetComponentInChildren<SkinnedMeshRenderer> ();
 	}
 	
 	// Update is called once per frame
 	void Update () {
 	}
 
-	float a, b, c;
+	float weight0, weight1, weight2;
 
 	void OnGUI()
 	{
 		// Sliders range from 0 to 100, the range SetBlendShapeWeight takes.
-		a = GUI.HorizontalSlider (new Rect (0, 0, 100, 20), a, 0, 100);
-		b = GUI.HorizontalSlider (new Rect (0, 20, 100, 20), b, 0, 100);
-		c = GUI.HorizontalSlider (new Rect (0, 40, 100, 20), c, 0, 100);
+		weight0 = GUI.HorizontalSlider (new Rect (0, 0, 100, 20), weight0, 0, 100);
+		weight1 = GUI.HorizontalSlider (new Rect (0, 20, 100, 20), weight1, 0, 100);
+		weight2 = GUI.HorizontalSlider (new Rect (0, 40, 100, 20), weight2, 0, 100);
 
-		mr.SetBlendShapeWeight (0, a);
-		mr.SetBlendShapeWeight (1, b);
-		mr.SetBlendShapeWeight (2, c);
+		skinnedMesh.SetBlendShapeWeight (0, weight0);
+		skinnedMesh.SetBlendShapeWeight (1, weight1);
+		skinnedMesh.SetBlendShapeWeight (2, weight2);
 	}
 }

@@ -36,9 +36,9 @@ public class TeamView : MonoBehaviour
 		}
 	}
 
-	public PlayerView FindPlayer(Footballer f)
+	public PlayerView FindPlayer(Footballer footballer)
 	{
-		return PlayersView.FirstOrDefault(pv => pv.FootballerModel == f);
+		return PlayersView.FirstOrDefault(pv => pv.FootballerModel == footballer);
 	}
 
 	/// <summary>
@@ -56,9 +56,9 @@ public class TeamView : MonoBehaviour
 
 	public void InitNextStep()
 	{
-		foreach (var PlayerView in PlayersView)
+		foreach (var playerView in PlayersView)
 		{
-			PlayerView.InitNextStep();
+			playerView.InitNextStep();
 		}
 	}
 

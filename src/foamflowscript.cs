@@ -15,9 +15,8 @@ public class foamflowscript : MonoBehaviour {
 	/// follows verticalScrollSpeed and V is held at 0.3.
 	/// </summary>
 	void FixedUpdate () {
-		float y = Time.time * verticalScrollSpeed;
-		float x = Time.time * horizontalScrollSpeed;
-		uvOffset = new Vector2(y,0.3f);
+		float u = Time.time * verticalScrollSpeed;
+		uvOffset = new Vector2(u,0.3f);
 		// Only the material at materialIndex is offset, and only while the renderer is shown.
 		if(GetComponent<Renderer>().enabled)
 		{
