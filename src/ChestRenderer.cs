@@ -95,11 +95,11 @@ public class ChestRenderer : MonoBehaviour
             {
                 // When the player can't afford it, item ID 2 goes to the exchange shop and item ID
                 // 3 to the crystal shop; any other ID only closes the loader.
-                if (chest.costs[0].ItemID == 2)
+                if (chest.costs[0].ItemID == (int)Currency.Gold)
                 {
                     UIController.GetController().GotoScreen(Screens.ExchangeShop);
                 }
-                else if (chest.costs[0].ItemID == 3)
+                else if (chest.costs[0].ItemID == (int)Currency.Crystalls)
                 {
                     UIController.GetController().GotoScreen(Screens.CristalShop);
                 }
