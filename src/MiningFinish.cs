@@ -22,9 +22,9 @@ public class MiningFinish : MonoBehaviour
   {
     if (mLobby == null) 
       return;
-    Reward_2_text.text = mLobby.Model.rewards[2].ToString();
-    Reward_3_text.text = mLobby.Model.rewards[3].ToString();
-    Reward_1_text.text = mLobby.Model.rewards[1].ToString();
-    Reward_10_text.text = mLobby.Model.rewards[10].ToString();
+    Reward_2_text.text = mLobby.Model.rewards[(int)Currency.Gold].ToString();
+    Reward_3_text.text = mLobby.Model.rewards[(int)Currency.Crystalls].ToString();
+    Reward_1_text.text = mLobby.Model.rewards[(int)Currency.PvP].ToString();
+    Reward_10_text.text = mLobby.Model.rewards[(int)Currency.War].ToString();
   }
 }

@@ -207,8 +207,8 @@ public class MiningLobby : LoadingWindow
         /// </summary>
         public void StartButtonClicked(int id)
         {
-            PlayerData[] tqroom = TeamData.TeamPlayers(TeamType.Mining);
-            if (tqroom.Length == 0)
+            PlayerData[] miningTeam = TeamData.TeamPlayers(TeamType.Mining);
+            if (miningTeam.Length == 0)
             {
                 isPrematchOpen = true;
                 mineId = id;
@@ -246,10 +246,10 @@ public class MiningLobby : LoadingWindow
             });
         }
     
-        void startMining(int mId)
+        void startMining(int caveId)
         {
             showLoader(GameLanguage.GetText("loading"));
-            ServerSide.GetServerSide().MiningStart(mId, (responce, error) =>
+            ServerSide.GetServerSide().MiningStart(caveId, (responce, error) =>
             {
                 if (error != null)
                 {
@@ -270,10 +270,10 @@ public class MiningLobby : LoadingWindow
         void SetRewards()
         {
             
-            Reward_2_text.text = Model.rewards[2].ToString();
-            Reward_3_text.text = Model.rewards[3].ToString();
-            Reward_1_text.text = Model.rewards[1].ToString();
-            Reward_10_text.text = Model.rewards[10].ToString();
+            Reward_2_text.text = Model.rewards[(int)Currency.Gold].ToString();
+            Reward_3_text.text = Model.rewards[(int)Currency.Crystalls].ToString();
+            Reward_1_text.text = Model.rewards[(int)Currency.PvP].ToString();
+            Reward_10_text.text = Model.rewards[(int)Currency.War].ToString();
         }
 
         IEnumerator TimerCoroutine()

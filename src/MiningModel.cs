@@ -54,9 +54,9 @@ public class MiningModel
                 var sIds = ids.Split(',');
                 foreach (var sid in sIds)
                 {
-                    PlayerData pd;
-                    if (TeamData.players.TryGetValue(Convert.ToInt32(sid), out pd))
-                        pd.SetInTeam(TeamType.Mining, true);
+                    PlayerData player;
+                    if (TeamData.players.TryGetValue(Convert.ToInt32(sid), out player))
+                        player.SetInTeam(TeamType.Mining, true);
                 }
             }
         }
@@ -67,9 +67,9 @@ public class MiningModel
            
             // Minutes since initServerTime are added to the server value. For example, TimeLeft 30
             // read 5 minutes after init gives 35.
-            var timeSpan = (DateTime.Now - TeamData.initServerTime).TotalMinutes;
+            var minutesSinceInit = (DateTime.Now - TeamData.initServerTime).TotalMinutes;
 
-            TimeLeft = miningSession.GetValue<float>("TimeLeft")+ (float)timeSpan;
+            TimeLeft = miningSession.GetValue<float>("TimeLeft")+ (float)minutesSinceInit;
             if (miningSession["Hero1Id"] != null)
             {
                 var players = TeamData.TeamPlayers(TeamType.Mining);
@@ -79,9 +79,9 @@ public class MiningModel
                 for (var i = 0; i < 5; i++)
                 {
                     var pId = miningSession.GetInnerTextValue<int>("Hero" + (i + 1) + "Id");
-                    PlayerData pd;
-                    if (TeamData.players.TryGetValue(pId, out pd))
-                        pd.SetInTeam(TeamType.Mining, true);
+                    PlayerData player;
+                    if (TeamData.players.TryGetValue(pId, out player))
+                        player.SetInTeam(TeamType.Mining, true);
                 }
             }
             if (miningSession["Results"] != null)
@@ -96,10 +96,10 @@ public class MiningModel
             }
         }
 
-        Setting s;
-        if (TeamData.settings.TryGetValue("mining_iteration_min", out s))
+        Setting iterationSetting;
+        if (TeamData.settings.TryGetValue("mining_iteration_min", out iterationSetting))
         {
-            IterationTime = (int) s.Value;
+            IterationTime = (int) iterationSetting.Value;
         }
     }
 
@@ -149,9 +149,9 @@ public class MiningModel
                 var sIds = ids.Split(',');
                 foreach (var sid in sIds)
                 {
-                    PlayerData pd;
-                    if (TeamData.players.TryGetValue(Convert.ToInt32(sid), out pd))
-                        pd.SetInTeam(TeamType.Mining, true);
+                    PlayerData player;
+                    if (TeamData.players.TryGetValue(Convert.ToInt32(sid), out player))
+                        player.SetInTeam(TeamType.Mining, true);
                 }
             }
         }
@@ -160,9 +160,9 @@ public class MiningModel
         {
             XmlParserNode miningSession = doc.MainNode["MiningSession"];
 
-            var timeSpan = (DateTime.Now - TeamData.initServerTime).TotalMinutes;
+            var minutesSinceInit = (DateTime.Now - TeamData.initServerTime).TotalMinutes;
 
-            TimeLeft = miningSession.GetValue<float>("TimeLeft") + (float)timeSpan;
+            TimeLeft = miningSession.GetValue<float>("TimeLeft") + (float)minutesSinceInit;
 
             if (miningSession["Hero1Id"] != null)
             {
@@ -172,9 +172,9 @@ public class MiningModel
                 for (var i = 0; i < 5; i++)
                 {
                     var pId = miningSession.GetInnerTextValue<int>("Hero" + (i + 1) + "Id");
-                    PlayerData pd;
-                    if (TeamData.players.TryGetValue(pId, out pd))
-                        pd.SetInTeam(TeamType.Mining, true);
+                    PlayerData player;
+                    if (TeamData.players.TryGetValue(pId, out player))
+                        player.SetInTeam(TeamType.Mining, true);
                 }
             }
             if (miningSession["Results"] != null)

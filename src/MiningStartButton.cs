@@ -21,21 +21,21 @@ public class MiningStartButton : MonoBehaviour
         Mining caveMining;
         if (MLobby.Model.Caves.TryGetValue(MId, out caveMining))
         {
-            PremiumLevel pl;
-            if (TeamData.premiumLevels.TryGetValue(caveMining.RequiredPremiumLevelId, out pl))
+            PremiumLevel requiredLevel;
+            if (TeamData.premiumLevels.TryGetValue(caveMining.RequiredPremiumLevelId, out requiredLevel))
             {
                 // Level 0 means the cave has no premium requirement.
-                if (pl.Level == 0)
+                if (requiredLevel.Level == 0)
                 {
                     PremiumObject.SetActive(false);
                 }
                 else
                 {
-                    if (TeamData.GetPremiumLevel().Level < pl.Level)
+                    if (TeamData.GetPremiumLevel().Level < requiredLevel.Level)
                     {
                         selfButton.interactable = false;
                         PremiumObject.SetActive(true);
-                        PremiumText.text = pl.Level.ToString();
+                        PremiumText.text = requiredLevel.Level.ToString();
                     }
                     else
                     {
