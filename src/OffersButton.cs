@@ -28,10 +28,10 @@ public class OffersButton : MonoBehaviour {
 	    }
 	}
 
-    private void _setActive(bool val) {
-        timeRemainText.enabled = val;
-        iconImage.enabled = val;
-        metalicTitle.enabled = val;
+    private void _setActive(bool visible) {
+        timeRemainText.enabled = visible;
+        iconImage.enabled = visible;
+        metalicTitle.enabled = visible;
     }
     
 

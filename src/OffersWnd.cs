@@ -91,7 +91,7 @@ public class OffersWnd : MonoBehaviour {
             Destroy(offersContainer.transform.GetChild(i).gameObject);
 
         foreach (var offerItem in offerItems) {
-            GameObject go = (GameObject)Instantiate(offerPrefab);
+            GameObject go = Instantiate(offerPrefab);
             OffersWndOfferRenderer renderer = go.GetComponent<OffersWndOfferRenderer>();
             renderer.Offer = offerItem;
             renderer.offerWnd = this;

@@ -57,7 +57,7 @@ public class OffersWndOfferRenderer : MonoBehaviour
 
         if (offer.rewards != null && offer.rewards.Count > 0) {
             foreach (var reward in offer.rewards) {
-                GameObject go = (GameObject)Instantiate(rewardRendererPrefab);
+                GameObject go = Instantiate(rewardRendererPrefab);
                 go.transform.SetParent(rewardContainer.transform, false);
                 OffersWndRewardRenderer renderer = go.GetComponent<OffersWndRewardRenderer>();               
                 renderer.iconId = reward.Key;

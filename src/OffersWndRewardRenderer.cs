@@ -37,7 +37,7 @@ public class OffersWndRewardRenderer : MonoBehaviour {
 
 		    // Icons assigned in the Inspector, named by item id, are preferred. The shared item
 		    // icon is the fallback.
-		    Sprite icon = Array.Find(itemsIcons, val => val.name == iconId.ToString());
+		    Sprite icon = Array.Find(itemsIcons, sprite => sprite.name == iconId.ToString());
             if(icon == null)
                 icon = UIController.GetController().GetItemIcon(iconId);
 
@@ -49,15 +49,15 @@ public class OffersWndRewardRenderer : MonoBehaviour {
     /// Shortens large counts to one decimal. For example, 1500 gives "1.5k" and 2,000,000 gives
     /// "2m".
     /// </summary>
-    private string RoundToString(float val) {
+    private string RoundToString(float amount) {
         string returnVal = string.Empty;
 
-        if (val >= 1000000) {
-            returnVal = (Math.Round(val / 1000000, 1)).ToString() + "m";
-        } else if (val >= 1000) {
-            returnVal = (Math.Round(val / 1000, 1)).ToString() + "k";
+        if (amount >= 1000000) {
+            returnVal = (Math.Round(amount / 1000000, 1)).ToString() + "m";
+        } else if (amount >= 1000) {
+            returnVal = (Math.Round(amount / 1000, 1)).ToString() + "k";
         } else {
-            returnVal = val.ToString();
+            returnVal = amount.ToString();
         }
         return returnVal;
     }
