@@ -131,12 +131,12 @@ public class PVP_Main : MonoBehaviour
     /// </summary>
     public void SetCost(Vector2 targetChild)
     {
-        int th = (int)Mathf.Clamp(targetChild.x, 0, (PVP_LeagueData.leagues.missions.Length));
+        int leagueIndex = (int)Mathf.Clamp(targetChild.x, 0, (PVP_LeagueData.leagues.missions.Length));
         RequiredLevel reqLevel = PlayBtn.GetComponent<RequiredLevel>();
         if (PVP_LeagueData.leagues.missions.Length > 0)
         {
             PlayBtn.interactable = true;
-            PVP_LeagueData.LeagueInfo mission = (PVP_LeagueData.LeagueInfo)PVP_LeagueData.leagues.missions[th];
+            PVP_LeagueData.LeagueInfo mission = (PVP_LeagueData.LeagueInfo)PVP_LeagueData.leagues.missions[leagueIndex];
             if (PVP_LeagueData.PvpSession.PvpLeagueId == 0)
                 leagueCostPanel.SetCost(mission.cost);
             else
@@ -146,16 +146,16 @@ public class PVP_Main : MonoBehaviour
             LevelInfo.Current = mission;
 
             divisionFlag.gameObject.SetActive(true);
-            divisionFlag.sprite = divisionFlags[th];
+            divisionFlag.sprite = divisionFlags[leagueIndex];
             divisionScore.text = mission.Score.ToString();
             divisionChevrone.sprite = divisionChevrones[PVP_LeagueData.GetDivision(mission.Score)];
             if (reqLevel == null)
                 reqLevel = PlayBtn.gameObject.AddComponent<RequiredLevel>();
-            reqLevel.Level = requiredTeamLevels[th];
+            reqLevel.Level = requiredTeamLevels[leagueIndex];
         }
         else
         {
-            Debug.LogError("count league not out of range: " + th);
+            Debug.LogError("count league not out of range: " + leagueIndex);
             PlayBtn.interactable = false;
             leagueCostPanel.SetCost(null);
             divisionFlag.gameObject.SetActive(false);

@@ -22,14 +22,14 @@ public class PVP_Shop : MonoBehaviour
     [SerializeField]
     private Text BuyInfoPanel_Desc;
 
-    float time_span;
+    float refreshTime;
     bool sendRequest;
 
     // Use this for initialization
     void Start()
     {
         // PvpShopRefreshTimeLeft is taken as minutes, counted from TeamData.initServerTime.
-        time_span = (float)TimeSpan.FromMinutes(TeamData.PvpShopRefreshTimeLeft).TotalMinutes;
+        refreshTime = (float)TimeSpan.FromMinutes(TeamData.PvpShopRefreshTimeLeft).TotalMinutes;
 
         for (int i = 0; i < PVP_LeagueData.shopItems.Length && i < items.Length; i++)
         {
@@ -45,10 +45,10 @@ public class PVP_Shop : MonoBehaviour
         // failed.
         if (!sendRequest)
         {
-            var dt = DateTime.Now - TeamData.initServerTime;
-            float time_pass = (float)dt.TotalMinutes;
-            float t_left = Mathf.Clamp(time_span - time_pass, 0, float.MaxValue);
-            if (t_left <= 0f)
+            var sinceInit = DateTime.Now - TeamData.initServerTime;
+            float timePassed = (float)sinceInit.TotalMinutes;
+            float timeLeft = Mathf.Clamp(refreshTime - timePassed, 0, float.MaxValue);
+            if (timeLeft <= 0f)
             {
                 sendRequest = true;
                 ServerSide.GetServerSide().PVP_GetShopItems((resp, error) =>
@@ -56,7 +56,7 @@ public class PVP_Shop : MonoBehaviour
                     if (resp != null && error == null)
                     {
                         PVP_LeagueData.UpdateInfo(resp);
-                        time_span = (float)TimeSpan.FromMinutes(TeamData.PvpShopRefreshTimeLeft).TotalMinutes;
+                        refreshTime = (float)TimeSpan.FromMinutes(TeamData.PvpShopRefreshTimeLeft).TotalMinutes;
                         for (int i = 0; i < PVP_LeagueData.shopItems.Length && i < items.Length; i++)
                         {
                             items[i].PVP_Item = PVP_LeagueData.shopItems[i];
@@ -73,11 +73,11 @@ public class PVP_Shop : MonoBehaviour
     public void ShowInfo()
     {
         PVP_StorageElementButton btn = PVP_StorageElementButton.pvp_selected;
-        StoreItem SItem = btn.PVP_Item;
+        StoreItem storeItem = btn.PVP_Item;
 
-        BuyInfoPanel_Icon.PVP_Item = SItem;
-        BuyInfoPanel_Name.text = SItem.Name.Text;
-        BuyInfoPanel_Desc.text = SItem.Description.Text;
+        BuyInfoPanel_Icon.PVP_Item = storeItem;
+        BuyInfoPanel_Name.text = storeItem.Name.Text;
+        BuyInfoPanel_Desc.text = storeItem.Description.Text;
 
         BuyInfoPanel.SetActive(true);
     }
@@ -89,30 +89,30 @@ public class PVP_Shop : MonoBehaviour
     public void BuySelected()
     {
         PVP_StorageElementButton btn = PVP_StorageElementButton.pvp_selected;
-        StoreItem SItem = btn.PVP_Item;
-        if (TeamData.items[SItem.source.ItemID].Count < SItem.source.Count)
+        StoreItem storeItem = btn.PVP_Item;
+        if (TeamData.items[storeItem.source.ItemID].Count < storeItem.source.Count)
         {
-            if (SItem.source.ItemID == 1)
+            if (storeItem.source.ItemID == (int)Currency.PvP)
             {
-                var sc = UIController.GetController().GotoScreenType<StandartErrorScreenScript>(Screens.StandartErrorScreen);
-                sc.type = StandartErrorScreenScript.ErrorType.MessageBox;
-                sc.SetMessage(GameLanguage.GetText("notenoughpvploot"));
+                var errorScreen = UIController.GetController().GotoScreenType<StandartErrorScreenScript>(Screens.StandartErrorScreen);
+                errorScreen.type = StandartErrorScreenScript.ErrorType.MessageBox;
+                errorScreen.SetMessage(GameLanguage.GetText("notenoughpvploot"));
             }
-            else if (SItem.source.ItemID == 2)
+            else if (storeItem.source.ItemID == (int)Currency.Gold)
             {
                 UIController.GetController().GotoScreen("ExchangeShop");
             }
-            else if (SItem.source.ItemID == 3)
+            else if (storeItem.source.ItemID == (int)Currency.Crystalls)
             {
                 UIController.GetController().GotoScreen("CristalShop");
             }
-            else if (SItem.source.ItemID == 7)
+            else if (storeItem.source.ItemID == (int)Currency.Energy)
             {
                 UIController.GetController().GotoScreen("ExchangeEnergyShop");
             }
             return;
         }
-        Exchange(SItem.ExchangeRateId);
+        Exchange(storeItem.ExchangeRateId);
 
     }
 

@@ -42,7 +42,7 @@ public class PVP_StorageElementButton : StorageElementButton
         else
             GetComponent<Image>().sprite = UIController.GetController().GetContractIcon(Item.id);
 
-        transform.FindAndSet<Text>("LevelBack/Text", val => val.text = _PVP_Item.dest.Count.ToString());
-        transform.FindAndSet<CostPanel>("CostPanel", val => val.SetCost(new[] { _PVP_Item.source }));
+        transform.FindAndSet<Text>("LevelBack/Text", label => label.text = _PVP_Item.dest.Count.ToString());
+        transform.FindAndSet<CostPanel>("CostPanel", panel => panel.SetCost(new[] { _PVP_Item.source }));
     }
 }
