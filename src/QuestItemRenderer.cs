@@ -91,12 +91,11 @@ public class QuestItemRenderer : MonoBehaviour
                 // (the zone's, taken once, plus a day so a zone west of UTC stays in the day) turns
                 // them into local clock hours and minutes for the description's format slots.
                 TimeSpan fromTime = TimeSpan.FromMinutes( quest.FromTime);
-                var timezoneFrom = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now) + TimeSpan.FromDays(1);
-				System.TimeSpan fromLocal = fromTime + timezoneFrom;
+                var localOffset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now) + TimeSpan.FromDays(1);
+				System.TimeSpan fromLocal = fromTime + localOffset;
 
                 TimeSpan toTime = TimeSpan.FromMinutes(quest.ToTime);
-                var timezoneTo = timezoneFrom;
-				System.TimeSpan toLocal = toTime + timezoneTo;
+				System.TimeSpan toLocal = toTime + localOffset;
 
                 DescriptionText.text = string.Format((string)GameLanguage.GetText(quest.Description),fromLocal.Hours,fromLocal.Minutes, toLocal.Hours,toLocal.Minutes);
 			} else {
@@ -153,12 +152,11 @@ public class QuestItemRenderer : MonoBehaviour
                 TimeBg.SetActive(true);
                 TimerText.gameObject.SetActive(true);
 
-                TimeSpan t1 = TimeSpan.FromMinutes(quest.ActiveTimeLeft);
-                var timezone = DateTime.Now - TeamData.initServerTime;
+                TimeSpan activeTime = TimeSpan.FromMinutes(quest.ActiveTimeLeft);
+                var sinceInit = DateTime.Now - TeamData.initServerTime;
 
-                float timeSec = Mathf.Clamp(  (float) ( t1.TotalMinutes- timezone.TotalMinutes), 0f, float.MaxValue );
-                TimeSpan t2 = TimeSpan.FromMinutes(t1.TotalMinutes - timezone.TotalMinutes);
-                TimerText.text= string.Format((string)GameLanguage.GetText("quest_time_format"),(int)t2.TotalHours, t2.Minutes, t2.Seconds);
+                TimeSpan timeLeft = TimeSpan.FromMinutes(activeTime.TotalMinutes - sinceInit.TotalMinutes);
+                TimerText.text= string.Format((string)GameLanguage.GetText("quest_time_format"),(int)timeLeft.TotalHours, timeLeft.Minutes, timeLeft.Seconds);
             }
             else
             {
@@ -197,17 +195,17 @@ public class QuestItemRenderer : MonoBehaviour
             {
                 ButtomList.SetActive(true);
 
-                HeroPackData pd;
-                if (TeamData.playerPacks.TryGetValue(quest.HeroPackId, out pd))
+                HeroPackData pack;
+                if (TeamData.playerPacks.TryGetValue(quest.HeroPackId, out pack))
                 {
-                    if (pd.Players != null)
+                    if (pack.Players != null)
                     {
-                        foreach (var p in pd.Players)
+                        foreach (var p in pack.Players)
                         {
-                            GameObject go = (GameObject)Instantiate(HeroRendererPrefab);
+                            GameObject go = Instantiate(HeroRendererPrefab);
                             go.transform.SetParent(BottomListContent.transform, false);
-                            QuestHeroRenderer qhr = go.GetComponent<QuestHeroRenderer>();
-                            qhr.pData = p;
+                            QuestHeroRenderer heroRenderer = go.GetComponent<QuestHeroRenderer>();
+                            heroRenderer.pData = p;
 
                         }
                     }
@@ -220,7 +218,7 @@ public class QuestItemRenderer : MonoBehaviour
                 leftBottomCostPanel.gameObject.SetActive(true);
                 // Item 2 is shown with the coins still missing, floored at 0 so an overshoot never
                 // shows a negative amount.
-                var cost = new ItemInfo.ItemValue[] { new ItemInfo.ItemValue(2, Mathf.Max(0, (int)(quest.ItemCount - quest.GatheredCount)), 0) };
+                var cost = new ItemInfo.ItemValue[] { new ItemInfo.ItemValue((int)Currency.Gold, Mathf.Max(0, (int)(quest.ItemCount - quest.GatheredCount)), 0) };
                 leftBottomCostPanel.SetCost(cost);
                 RightCircleText.gameObject.SetActive(false);
 
@@ -236,8 +234,8 @@ public class QuestItemRenderer : MonoBehaviour
             {
                 GameObject itemGo = UnityEngine.Object.Instantiate(ItemRendererPrefab);
                 itemGo.transform.SetParent(transform, false);
-                Image img = itemGo.GetComponent<Image>();
-                img.sprite = UIController.GetController().GetItemIcon(quest.ItemId);
+                Image itemImage = itemGo.GetComponent<Image>();
+                itemImage.sprite = UIController.GetController().GetItemIcon(quest.ItemId);
                 RectTransform imgRect = itemGo.transform as RectTransform;
                 // The icon position and the description's new rect are fixed layout values in this
                 // prefab's coordinate space.
@@ -355,21 +353,18 @@ public class QuestItemRenderer : MonoBehaviour
     private void GatherPack(int packId)
     {
 
-        int levelId = 0;
-
-
-        HeroPackData pd;
-        PlayerData availablePD = null;
+        HeroPackData pack;
+        PlayerData lockedHero = null;
         // Picks the first hero in the pack who is not yet available as the one to pursue.
-        if (TeamData.playerPacks.TryGetValue(quest.HeroPackId, out pd))
+        if (TeamData.playerPacks.TryGetValue(quest.HeroPackId, out pack))
         {
-            if (pd.Players != null)
+            if (pack.Players != null)
             {
-                foreach (var p in pd.Players)
+                foreach (var p in pack.Players)
                 {
                     if (!p.IsAvailable)
                     {
-                        availablePD = p;
+                        lockedHero = p;
                         break;
                     }
                 }
@@ -378,17 +373,17 @@ public class QuestItemRenderer : MonoBehaviour
         }
 
 
-        if (availablePD != null)
+        if (lockedHero != null)
         {
-            var mm = new KeyValuePair<int, int>[] { };
-            UIController.FindMission(availablePD.ContractItem, ref mm);
+            var missions = new KeyValuePair<int, int>[] { };
+            UIController.FindMission(lockedHero.ContractItem, ref missions);
 
-            if (mm.Length > 0)
+            if (missions.Length > 0)
             {
                 // The last mission found is used: the pair's Key is a level-table key and its
                 // Value a level ID within that campaign.
-                CampaignInfo.Current = TeamData.levels[mm[mm.Length - 1].Key];
-                LevelInfo.Current = CampaignInfo.Current.GetLevelByID(mm[mm.Length - 1].Value);
+                CampaignInfo.Current = TeamData.levels[missions[missions.Length - 1].Key];
+                LevelInfo.Current = CampaignInfo.Current.GetLevelByID(missions[missions.Length - 1].Value);
             }
             else
             {
@@ -406,20 +401,17 @@ public class QuestItemRenderer : MonoBehaviour
     public void GotoLevelFindItem(int itemId)
     {
 
-        int levelId = 0;
-        int missionId = 0;
-
         ItemInfo itemInfo;
         // An unknown item ID does nothing at all, not even navigation.
         if (TeamData.items.TryGetValue(itemId, out itemInfo))
         {
-            var mm = new KeyValuePair<int, int>[] { };
-            UIController.FindMission(itemInfo, ref mm);
+            var missions = new KeyValuePair<int, int>[] { };
+            UIController.FindMission(itemInfo, ref missions);
 
-            if (mm.Length > 0)
+            if (missions.Length > 0)
             {
-                CampaignInfo.Current = TeamData.levels[mm[mm.Length - 1].Key];
-                LevelInfo.Current = CampaignInfo.Current.GetLevelByID(mm[mm.Length - 1].Value);
+                CampaignInfo.Current = TeamData.levels[missions[missions.Length - 1].Key];
+                LevelInfo.Current = CampaignInfo.Current.GetLevelByID(missions[missions.Length - 1].Value);
             }
             else
             {
@@ -441,14 +433,13 @@ public class QuestItemRenderer : MonoBehaviour
 
         if (quest.ActiveTimeLeft > 0)
         {
-            TimeSpan t1 = TimeSpan.FromMinutes(quest.ActiveTimeLeft);
-            var timezone = DateTime.Now - TeamData.initServerTime;
+            TimeSpan activeTime = TimeSpan.FromMinutes(quest.ActiveTimeLeft);
+            var sinceInit = DateTime.Now - TeamData.initServerTime;
 
-			float timeSec = Mathf.Clamp(  (float) ( t1.TotalMinutes- timezone.TotalMinutes), 0f, float.MaxValue );
-			TimeSpan t2 = TimeSpan.FromMinutes(t1.TotalMinutes - timezone.TotalMinutes);
+			TimeSpan timeLeft = TimeSpan.FromMinutes(activeTime.TotalMinutes - sinceInit.TotalMinutes);
             // Once the countdown reaches zero the card closes itself.
-            if (t2.TotalSeconds > 0)
-                TimerText.text = string.Format((string)GameLanguage.GetText("quest_time_format"), (int)t2.TotalHours, t2.Minutes, t2.Seconds);
+            if (timeLeft.TotalSeconds > 0)
+                TimerText.text = string.Format((string)GameLanguage.GetText("quest_time_format"), (int)timeLeft.TotalHours, timeLeft.Minutes, timeLeft.Seconds);
             else
             {
                 closeMe();
@@ -485,13 +476,13 @@ public class QuestItemRenderer : MonoBehaviour
 
         switch (itemID)
         {
-            case 2: //Сереброи
+            case (int)Currency.Gold: //Сереброи
                 tooltipHandlerOpen("tooltip_quest_1_0");
                 break;
-            case 3://Хрусталь
+            case (int)Currency.Crystalls://Хрусталь
                 tooltipHandlerOpen("tooltip_quest_1_1");
                 break;
-            case 7://Ключи
+            case (int)Currency.Energy://Ключи
                 tooltipHandlerOpen("tooltip_quest_1_2");
                 break;
             case 5://Печати

@@ -53,17 +53,17 @@ public class QuestsWnd : MonoBehaviour {
         
     }
 
-    public void SingleQuestAdded(List<Quest> nQuests)
+    public void SingleQuestAdded(List<Quest> newQuests)
     {
-        foreach (var q in nQuests)
+        foreach (var q in newQuests)
         {
-            GameObject go = (GameObject)Instantiate(QuestPrefab);
+            GameObject go = Instantiate(QuestPrefab);
             go.transform.SetParent(QuestListGO.transform, false);
-            QuestItemRenderer qir = go.GetComponent<QuestItemRenderer>();
-            qir.quest = q;
-            qir.questWind = this;
-            qir.SetTooltipHandlerOpen(handler_tooltipOpen);
-            qir.SetTooltipHandlerClose(handler_tooltipClose);
+            QuestItemRenderer questRenderer = go.GetComponent<QuestItemRenderer>();
+            questRenderer.quest = q;
+            questRenderer.questWind = this;
+            questRenderer.SetTooltipHandlerOpen(handler_tooltipOpen);
+            questRenderer.SetTooltipHandlerClose(handler_tooltipClose);
         }
         // 0 is the bottom of a vertical ScrollRect, so the view scrolls to where the new cards
         // were appended.
@@ -81,13 +81,13 @@ public class QuestsWnd : MonoBehaviour {
         ToolTip.HideToolTip();
     }
 
-    private void parceXML(XMLParser parcer)
+    private void parceXML(XMLParser parser)
     {
 
         QuestsList = new List<Quest>();
-        if (parcer.MainNode["Quests"] != null)
+        if (parser.MainNode["Quests"] != null)
         {
-            foreach (var questData in parcer.MainNode["Quests"])
+            foreach (var questData in parser.MainNode["Quests"])
             {
                 QuestsList.Add(new Quest(questData));
             }
@@ -117,13 +117,13 @@ public class QuestsWnd : MonoBehaviour {
 
         foreach (var q in QuestsList)
         {
-            GameObject go = (GameObject)Instantiate(QuestPrefab);
+            GameObject go = Instantiate(QuestPrefab);
             go.transform.SetParent(QuestListGO.transform, false);
-            QuestItemRenderer qir = go.GetComponent<QuestItemRenderer>();
-            qir.quest = q;
-            qir.questWind = this;
-            qir.SetTooltipHandlerOpen(handler_tooltipOpen);
-            qir.SetTooltipHandlerClose(handler_tooltipClose);
+            QuestItemRenderer questRenderer = go.GetComponent<QuestItemRenderer>();
+            questRenderer.quest = q;
+            questRenderer.questWind = this;
+            questRenderer.SetTooltipHandlerOpen(handler_tooltipOpen);
+            questRenderer.SetTooltipHandlerClose(handler_tooltipClose);
         }
 
     }
