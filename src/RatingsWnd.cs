@@ -24,7 +24,7 @@ public class RatingsWnd : MonoBehaviour
 	List<RatingWndItem> ratingWndItems = new List<RatingWndItem>();
 
 	void Start() {
-		int img = 0;
+		int leagueIndex = 0;
 		bool first = true;
 		// Leagues, divisiones and the missions list are matched by index, so the arrays need at
 		// least as many entries as there are leagues. Null leagues still use up a slot.
@@ -34,16 +34,16 @@ public class RatingsWnd : MonoBehaviour
 				// toggled only if the player is involved.
 				if (league.IsInvolved && first) {
 					first = false;
-					Leagues [img].isOn = true;
+					Leagues [leagueIndex].isOn = true;
 				}
 
-				Leagues[img].interactable = league.IsInvolved;
-				divisiones[img].color = Leagues[img].interactable ? Color.white: Color.gray;
-				Image chevron = divisiones [img].transform.GetChild (0).GetComponent<Image> ();
+				Leagues[leagueIndex].interactable = league.IsInvolved;
+				divisiones[leagueIndex].color = Leagues[leagueIndex].interactable ? Color.white: Color.gray;
+				Image chevron = divisiones [leagueIndex].transform.GetChild (0).GetComponent<Image> ();
 				chevron.sprite = divisionChevrones [PVP_LeagueData.GetDivision (league.Score)];
-				chevron.color = divisiones[img].color;
+				chevron.color = divisiones[leagueIndex].color;
 			}
-			++img;
+			++leagueIndex;
 		}
 
 	}
@@ -78,17 +78,17 @@ public class RatingsWnd : MonoBehaviour
 		if (--ratingsPending == 0)
 			PVP_LeagueData.PvpRatings.RatingsReceived -= RatingsReceived;
 
-		int image = 0;
+		int rowCount = 0;
 		foreach (var item in ratingItems) {
-			var obj = Instantiate<RatingWndItem> (RatingItemPrefab);
-			ratingWndItems.Add (obj);
-			obj.Init (item);
-			obj.transform.SetParent (Container.transform);
-			obj.transform.localScale = Vector3.one;
+			var row = Instantiate<RatingWndItem> (RatingItemPrefab);
+			ratingWndItems.Add (row);
+			row.Init (item);
+			row.transform.SetParent (Container.transform);
+			row.transform.localScale = Vector3.one;
 			// Odd rows (1st, 3rd, ...) get a background and are 80 tall; even rows have none and
 			// are 70.
-			obj.Back.enabled = ((++image) % 2) > 0;
-			obj.GetComponent<LayoutElement> ().preferredHeight = obj.Back.enabled ? 80 : 70;
+			row.Back.enabled = ((++rowCount) % 2) > 0;
+			row.GetComponent<LayoutElement> ().preferredHeight = row.Back.enabled ? 80 : 70;
 		}
 	}
 }
