@@ -27,12 +27,12 @@ public class TrainingLobby : LoadingWindow
 		// One renderer per premium level 0..5; PremiumLevel doubles as the index into Renderers.
 		for (int i = 0; i < 6; i++)
 		{
-			var item = Instantiate(TrainingRendererPrefab);
-			item.transform.SetParent(Container, false);
-			item.Lobby = this;
-			item.ToolTipItem = ToolTipItem;
-			item.PremiumLevel = i;
-			Renderers.Add(item);
+			var renderer = Instantiate(TrainingRendererPrefab);
+			renderer.transform.SetParent(Container, false);
+			renderer.Lobby = this;
+			renderer.ToolTipItem = ToolTipItem;
+			renderer.PremiumLevel = i;
+			Renderers.Add(renderer);
 		}
 	}
 
@@ -142,14 +142,14 @@ public class TrainingLobby : LoadingWindow
 				
 			if (Model.Trainings != null)
 			{
-				var n = 0;
+				var slot = 0;
 				// Trainings fill renderers in order from slot 0; more than six entries would
 				// overrun Renderers.
 				foreach (var item in Model.Trainings)
 				{
-					Renderers[n].TrainigInstance = item;
-					Renderers[n].UpdateMe();
-					n++;
+					Renderers[slot].TrainigInstance = item;
+					Renderers[slot].UpdateMe();
+					slot++;
 				}
 			}
 		}

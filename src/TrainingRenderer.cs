@@ -52,9 +52,9 @@ public class TrainingRenderer : MonoBehaviour {
     public void handler_iconClick()
     {
         // Slots above the team's current premium level ignore clicks.
-        PremiumLevel _pLevel = TeamData.GetPremiumLevel();
+        PremiumLevel teamLevel = TeamData.GetPremiumLevel();
 
-        if (this.PremiumLevel <= _pLevel.Level)
+        if (this.PremiumLevel <= teamLevel.Level)
         {
             UIController.GetController().GotoScreen(Screens.TrainigPlayerSelectScreen);
             // Recorded so the lobby knows which slot gets the player chosen on the selection
@@ -148,19 +148,19 @@ public class TrainingRenderer : MonoBehaviour {
 		}
 
         // Both lock buttons show the next premium level for slots the team has not yet unlocked.
-        PremiumLevel _pLevel1 = TeamData.GetPremiumLevel(this.PremiumLevel + 1);
-        PremiumLevel _pLevelCur = TeamData.GetPremiumLevel();
+        PremiumLevel slotLevel = TeamData.GetPremiumLevel(this.PremiumLevel + 1);
+        PremiumLevel teamLevel = TeamData.GetPremiumLevel();
 
-        if (_pLevel1 != null && this.PremiumLevel > _pLevelCur.Level)
+        if (slotLevel != null && this.PremiumLevel > teamLevel.Level)
         {
             ToolTipButton1.SetActive(true);
-            ToolTipButton1Text.text = _pLevel1.Level.ToString();
-            var prem = ToolTipButton1.GetComponent<GreenPremiumCircleScript>();
-            prem.ItemToolTip = this.ToolTipItem;
+            ToolTipButton1Text.text = slotLevel.Level.ToString();
+            var premiumCircle1 = ToolTipButton1.GetComponent<GreenPremiumCircleScript>();
+            premiumCircle1.ItemToolTip = this.ToolTipItem;
             ToolTipButton2.SetActive(true);
-            ToolTipButton2Text.text = _pLevel1.Level.ToString();
-            var prem1 = ToolTipButton2.GetComponent<GreenPremiumCircleScript>();
-            prem1.ItemToolTip = this.ToolTipItem;
+            ToolTipButton2Text.text = slotLevel.Level.ToString();
+            var premiumCircle2 = ToolTipButton2.GetComponent<GreenPremiumCircleScript>();
+            premiumCircle2.ItemToolTip = this.ToolTipItem;
         }
         else 
         {

@@ -28,19 +28,19 @@ public class TrainingSelectionWindow : MonoBehaviour {
 		var allPacks = new HeroPackData[TeamData.playerPacks.Count];
 		TeamData.playerPacks.Values.CopyTo(allPacks, 0);
 
-		foreach (var item in allPacks)
+		foreach (var pack in allPacks)
 		{
-			var g = Instantiate(PlayerPacksPrefab);
-			g.name = "playerPack:(" + item.ID + ")";
-			g.transform.SetParent(parentBlocks, false);
+			var packScreen = Instantiate(PlayerPacksPrefab);
+			packScreen.name = "playerPack:(" + pack.ID + ")";
+			packScreen.transform.SetParent(parentBlocks, false);
 
 
-			var packIcon = AssetBundleLoader.GetPackIcon(item.ID);
+			var packIcon = AssetBundleLoader.GetPackIcon(pack.ID);
             
             // The sprite from packsImgBtns whose name equals the pack id becomes the default
             // player icon and the loaded pack icon becomes the pack image; a missing name yields
             // null.
-            g.SetParam(item, players, System.Array.Find(packsImgBtns, val => val.name == item.ID.ToString()), packIcon);
+            packScreen.SetParam(pack, players, System.Array.Find(packsImgBtns, sprite => sprite.name == pack.ID.ToString()), packIcon);
 
             // Builds one pack per frame to spread instantiation cost.
             yield return null;
