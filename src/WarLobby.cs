@@ -162,7 +162,7 @@ public class WarLobby : LoadingWindow {
 		}
 		if (TeamData.WarData.WarEnemyes != null) {
 			foreach(WarEnemyPlayer enemy in TeamData.WarData.WarEnemyes.Values) {
-				GameObject enemyInst = Instantiate(WarEnemyPrefab) as GameObject;
+				GameObject enemyInst = Instantiate(WarEnemyPrefab);
 				enemyInst.transform.SetParent(EnemiesBack, false);
 				EnemyCard enemyCard = enemyInst.GetComponent<EnemyCard>();
 				enemyCard.SetPlayer(enemy);
@@ -206,15 +206,15 @@ public class WarLobby : LoadingWindow {
     }
 
 	private void DisableAllEnemyButtons() {
-        foreach(Transform btn in EnemiesBack) {
-            EnemyCard card = btn.gameObject.GetComponent<EnemyCard>();
+        foreach(Transform child in EnemiesBack) {
+            EnemyCard card = child.gameObject.GetComponent<EnemyCard>();
             card.DisableButton();
         }
     }
 
     private void EnableAllEnemyButtons() {
-        foreach(Transform btn in EnemiesBack) {
-            EnemyCard card = btn.gameObject.GetComponent<EnemyCard>();
+        foreach(Transform child in EnemiesBack) {
+            EnemyCard card = child.gameObject.GetComponent<EnemyCard>();
             card.EnableButton();
         }
     }
@@ -283,7 +283,7 @@ public class WarLobby : LoadingWindow {
     /// With too few crystals in items[3], it opens the crystal shop instead.
     /// </summary>
     public void handler_resetButton() {
-        if (TeamData.items[3].Count < GetResetTimerPrice()) {
+        if (TeamData.items[(int)Currency.Crystalls].Count < GetResetTimerPrice()) {
             UIController.GetController().GotoScreen(Screens.CristalShop);
             return;
         }
@@ -324,7 +324,7 @@ public class WarLobby : LoadingWindow {
     /// Opens the crystal shop when crystals run short or no purchases are left.
     /// </summary>
     public void handler_buyAttemptsButton() {
-        if (TeamData.items[3].Count < GetFightRefreshPrice() || TeamData.WarData.FightPurchasesLeft == 0) {
+        if (TeamData.items[(int)Currency.Crystalls].Count < GetFightRefreshPrice() || TeamData.WarData.FightPurchasesLeft == 0) {
             UIController.GetController().GotoScreen(Screens.CristalShop);
             return;
         }

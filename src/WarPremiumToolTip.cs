@@ -10,10 +10,10 @@ public class WarPremiumToolTip : MonoBehaviour {
 	/// Shows the fight count for premium level id, labelled as id - 1; with id 3 the label reads 2.
 	/// </summary>
 	void Start () {
-        PremiumLevel pl = TeamData.GetPremiumLevel(id) as PremiumLevel;
+        PremiumLevel premiumLevel = TeamData.GetPremiumLevel(id);
 		Text text = GetComponent<Text>();
-		if (pl != null) {
-			text.text = (string)GameLanguage.GetText("war_premium_tolltip_universal") + " " + (id - 1) + " <color=#F7941EFF>" + pl.WarFightCount + "/" + pl.WarFightCount + "</color>";
+		if (premiumLevel != null) {
+			text.text = (string)GameLanguage.GetText("war_premium_tolltip_universal") + " " + (id - 1) + " <color=#F7941EFF>" + premiumLevel.WarFightCount + "/" + premiumLevel.WarFightCount + "</color>";
 		}
 	}
 }

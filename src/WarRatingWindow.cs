@@ -15,7 +15,7 @@ public class WarRatingWindow : LoadingWindow
     public GameObject ScrollerObject;
     public GameObject RateItemPrefab;
     private bool TopState = false;
-    private ScrollRect sRect;
+    private ScrollRect scrollRect;
 
     /// <summary>
     /// Every time the window is shown it resets to the own-place list, so the button text must
@@ -23,7 +23,7 @@ public class WarRatingWindow : LoadingWindow
     /// </summary>
     void OnEnable()
     {
-        sRect = ScrollerObject.GetComponent<ScrollRect>();
+        scrollRect = ScrollerObject.GetComponent<ScrollRect>();
         TopState = false;
         ToggleButtonText.text = GameLanguage.GetText("war_rate_top");
         LoadRates();
@@ -76,16 +76,16 @@ public class WarRatingWindow : LoadingWindow
     {
         var result = new List<WarEnemyPlayer>();
         var list = doc.MainNode["WarRatingPlayers"];
-        foreach (var pl in list)
+        foreach (var row in list)
         {
             WarEnemyPlayer player = new WarEnemyPlayer();
-            player.InitFromXML(pl);
+            player.InitFromXML(row);
             result.Add(player);
         }
         return result;
     }
 
-    private void UpdateRate(List<WarEnemyPlayer> arr)
+    private void UpdateRate(List<WarEnemyPlayer> players)
     {
         // DestroyImmediate is used so childCount drops at once; a deferred Destroy would keep the
         // child and this loop would never end.
@@ -94,37 +94,37 @@ public class WarRatingWindow : LoadingWindow
             DestroyImmediate(GridObject.GetChild(0).gameObject);
         }
 
-        // state alternates per row so renderers can stripe even and odd rows.
-        bool state = false;
+        // even alternates per row so renderers can stripe even and odd rows.
+        bool even = false;
         int i = 0;
-        int mIndex = -1;
-        foreach (WarEnemyPlayer item in arr)
+        int myIndex = -1;
+        foreach (WarEnemyPlayer item in players)
         {
-            GameObject obj = Instantiate(RateItemPrefab);
-            obj.transform.SetParent(GridObject, false);
-            WarRateItemRenderer renderer = obj.GetComponent<WarRateItemRenderer>();
-            // The user's row is found by nickname match; if no row matches, mIndex stays -1 and no
+            GameObject row = Instantiate(RateItemPrefab);
+            row.transform.SetParent(GridObject, false);
+            WarRateItemRenderer renderer = row.GetComponent<WarRateItemRenderer>();
+            // The user's row is found by nickname match; if no row matches, myIndex stays -1 and no
             // scroll happens.
             if (item.Nickname.Equals(TeamData.UserName))
             {
-                renderer.Init(item, state, true);
-                mIndex = i;
+                renderer.Init(item, even, true);
+                myIndex = i;
             }
             else
             {
-                renderer.Init(item, state, false);
+                renderer.Init(item, even, false);
             }
 
-            state = !state;
+            even = !even;
             i++;
         }
 
-        if (mIndex > -1 && i > 0)
+        if (myIndex > -1 && i > 0)
         {
             // Converts the row index to a scroll position where 1 is the top. Example: index 5 of
             // 20 rows gives 1 - 0.25 = 0.75.
-            float p = 1 - ((float)mIndex / (float)arr.Count);
-            StartCoroutine(PosOnElement(p));
+            float scrollTo = 1 - ((float)myIndex / (float)players.Count);
+            StartCoroutine(PosOnElement(scrollTo));
         }
     }
 
@@ -132,7 +132,7 @@ public class WarRatingWindow : LoadingWindow
     {
         // The short wait lets the layout build the new rows before the scroll position is applied.
         yield return new WaitForSeconds(0.2f);
-        sRect.verticalNormalizedPosition = scrollTo;
+        scrollRect.verticalNormalizedPosition = scrollTo;
     }
 
     public void handler_toggleButton()

@@ -42,9 +42,9 @@ public class WarStatWindow : LoadingWindow
         {
             foreach (var item in node)
             {
-                WarLogMatch lm = new WarLogMatch();
-                lm.InitFromXML(item);
-                items.Add(lm);
+                WarLogMatch match = new WarLogMatch();
+                match.InitFromXML(item);
+                items.Add(match);
             }
         }
 
@@ -61,9 +61,9 @@ public class WarStatWindow : LoadingWindow
         bool even = true;
         foreach (var item in list)
         {
-            GameObject obj = Instantiate(WarStatRendererPrefab);
-            obj.transform.SetParent(ScrollGrid, false);
-            WarStatRenderer renderer = obj.GetComponent<WarStatRenderer>();
+            GameObject row = Instantiate(WarStatRendererPrefab);
+            row.transform.SetParent(ScrollGrid, false);
+            WarStatRenderer renderer = row.GetComponent<WarStatRenderer>();
             renderer.Init(item, even);
             even = !even;
         }
