@@ -15,8 +15,8 @@ public class MiningPremiumToolTip : MonoBehaviour
         {
             var innerText = GetComponent<Text>();
             // Minutes for one session: IterationCount times IterationTime, e.g. 6 × 10 = 60.
-            var stepTime = caveMining.IterationCount*Lobby.Model.IterationTime;
-            innerText.text = GameLanguage.GetText("mining_premium_tooltip_level")+" "+(id-1) +" <color=#F7941EFF>"+GetIntervalTime(stepTime)+"</color>";
+            var sessionMinutes = caveMining.IterationCount*Lobby.Model.IterationTime;
+            innerText.text = GameLanguage.GetText("mining_premium_tooltip_level")+" "+(id-1) +" <color=#F7941EFF>"+GetIntervalTime(sessionMinutes)+"</color>";
         }
     }
 
