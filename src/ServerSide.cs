@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public partial class ServerSide : MonoBehaviour
+public class ServerSide : MonoBehaviour
 {
     private static bool autorizedError = false;
     public const string url = "http://game-server.example/";
@@ -225,11 +225,11 @@ public partial class ServerSide : MonoBehaviour
         return currentLang;
     }
 
-    void showError(string errorText)
+    void showError(string textId)
     {
         GameObject wndObject = Instantiate(loseConnectionWindowPrefab);
         StandartErrorScreenScript wnd = wndObject.GetComponent<StandartErrorScreenScript>();
-        wnd.SetMessage(GameLanguage.GetText(errorText));
+        wnd.SetMessage(GameLanguage.GetText(textId));
     }
 
     void initTeamData(XMLParser doc)
@@ -314,11 +314,10 @@ public partial class ServerSide : MonoBehaviour
 
     WWW POST_Request(string url, string key, string value)
     {
-        string url_req = url;
         Dictionary<string, string> values = new Dictionary<string, string>();
         values.Add(key, value);
 
-        return POST_Request(url_req, values);
+        return POST_Request(url, values);
     }
 
     WWW POST_Request(string url, Dictionary<string, string> pair)
@@ -328,9 +327,9 @@ public partial class ServerSide : MonoBehaviour
 
         if (pair != null)
         {
-            foreach (var forPairInfo in pair)
+            foreach (var field in pair)
             {
-                form.AddField(forPairInfo.Key, forPairInfo.Value);
+                form.AddField(field.Key, field.Value);
             }
         }
 
@@ -349,16 +348,16 @@ public partial class ServerSide : MonoBehaviour
 
     WWW GET_Request(string url, string method, Dictionary<string, string> pair)
     {
-        string url_req = string.Empty;
+        string query = string.Empty;
         if (pair != null)
         {
-            foreach (var forPairInfo in pair)
+            foreach (var field in pair)
             {
-                url_req = url_req + forPairInfo.Key + "=" + WWW.EscapeURL(forPairInfo.Value) + "&";
+                query = query + field.Key + "=" + WWW.EscapeURL(field.Value) + "&";
             }
         }
-        Debug.Log(url + method + "?" + url_req);
-        return new WWW(url + method + "?" + url_req + "token=" + token);
+        Debug.Log(url + method + "?" + query);
+        return new WWW(url + method + "?" + query + "token=" + token);
     }
     public delegate void ServerResponce();
     public delegate void ServerResponce<T, T1>(T resp, T1 error);
@@ -818,13 +817,13 @@ public partial class ServerSide : MonoBehaviour
         list.Add(param);
     }
 
-    private partial class ServerReqParams
+    private class ServerReqParams
     {
         private string urlReq;
         private Dictionary<string, string> attr;
         private ServerResponce<XMLParser, string> responce;
         private ServerSide server;
-        private float time;
+        private float startTime;
         private const float timeout = 30f;
         public string SpecificUrl;
 
@@ -861,16 +860,16 @@ public partial class ServerSide : MonoBehaviour
                 IsDone = true;
                 return;
             }
-            time = Time.time;
-            server.StartCoroutine(_invoke());
+            startTime = Time.time;
+            server.StartCoroutine(Send());
         }
 
-        IEnumerator _invoke()
+        IEnumerator Send()
         {
             WWW www = string.IsNullOrEmpty(SpecificUrl) ? server.GET_Request(urlReq, attr) : server.GET_Request(SpecificUrl, urlReq, attr);
 
             // The reply is awaited until the timeout has passed since Invoke.
-            while (!www.isDone && Time.time - time < timeout)
+            while (!www.isDone && Time.time - startTime < timeout)
                 yield return null;
             if (www.isDone)
             {
