@@ -14,7 +14,7 @@ public class LevelInfo
 
 		private int colorID;
 
-		private PlayerData p;
+		private PlayerData player;
 
 		private int contractLevel;
 
@@ -28,55 +28,55 @@ public class LevelInfo
 		{
 			get
 			{
-				if (p == null)
+				if (player == null)
 				{
 					// Lazily builds the enemy from the shared template on first access; ids absent
 					// from the enemy table fall back to the player table, and an id in neither
 					// throws.
-					Dictionary<int, PlayerData> dictionary = TeamData.enemies;
-					if (!dictionary.ContainsKey(ID))
+					Dictionary<int, PlayerData> templates = TeamData.enemies;
+					if (!templates.ContainsKey(ID))
 					{
-						dictionary = TeamData.players;
+						templates = TeamData.players;
 					}
 					// Copy so per-mission skills, sets and levels never touch the shared template.
-					p = dictionary[ID].Copy();
+					player = templates[ID].Copy();
 					if (skills != null)
 					{
 						// Skill overrides from XML replace the template's skills entirely, not
 						// merge with them.
-						p.playerSkills.Clear();
+						player.playerSkills.Clear();
 						foreach (KeyValuePair<int, int> skill in skills)
 						{
-							p.playerSkills[skill.Key] = new PlayerData.PlayerSkill(p, skill.Key, skill.Value);
+							player.playerSkills[skill.Key] = new PlayerData.PlayerSkill(player, skill.Key, skill.Value);
 						}
 						// Pending overrides are dropped once applied; later updates go straight to
-						// p.
+						// player.
 						skills.Clear();
 						skills = null;
 					}
 					if (levelUpgReqItems != null)
 					{
-						p.levelUpgReqItems.Clear();
+						player.levelUpgReqItems.Clear();
 						foreach (KeyValuePair<PlayerData.PlayerColor, PlayerData.RequiredItems> levelUpgReqItem in levelUpgReqItems)
 						{
-							p.levelUpgReqItems[levelUpgReqItem.Key] = new PlayerData.RequiredItems(levelUpgReqItem.Value.PlayerColor, levelUpgReqItem.Value.itemsID);
+							player.levelUpgReqItems[levelUpgReqItem.Key] = new PlayerData.RequiredItems(levelUpgReqItem.Value.PlayerColor, levelUpgReqItem.Value.itemsID);
 						}
 						levelUpgReqItems.Clear();
 						levelUpgReqItems = null;
 					}
 					// XP, colour and contract level are applied after the overrides and always
 					// overwrite the template values.
-					p.XP = xp;
-					p.CurrentColor = (PlayerData.PlayerColor)colorID;
-					p.ContractLevel = contractLevel;
+					player.XP = xp;
+					player.CurrentColor = (PlayerData.PlayerColor)colorID;
+					player.ContractLevel = contractLevel;
 				}
-				return p;
+				return player;
 			}
 		}
 
 		public EnemyInfo(XmlParserNode node)
 		{
-			p = null;
+			player = null;
 			// Mission enemy nodes may carry the id as EnemyId or as Id; EnemyId wins when both
 			// exist.
 			id = ((node["EnemyId"] != null) ? node.GetInnerTextValue<int>("EnemyId") : node.GetInnerTextValue<int>("Id"));
@@ -86,10 +86,10 @@ public class LevelInfo
 			if (node.ChildNodes["Skills"] != null)
 			{
 				skills = new Dictionary<int, int>();
-				foreach (XmlParserNode childNode in node.ChildNodes["Skills"].ChildNodes)
+				foreach (XmlParserNode skillNode in node.ChildNodes["Skills"].ChildNodes)
 				{
 					// Add throws on a repeated SkillId within one Skills node.
-					skills.Add(childNode.GetValue<int>("SkillId"), childNode.GetValue<int>("Level"));
+					skills.Add(skillNode.GetValue<int>("SkillId"), skillNode.GetValue<int>("Level"));
 				}
 			}
 			else
@@ -107,25 +107,25 @@ public class LevelInfo
 						// Set text is a ';'-separated list of "itemId,equipped" pairs, e.g.
 						// "12,1;15,0" gives item 12 equipped and 15 not; a pair missing its second
 						// field throws.
-						string[] array = item.InnerText.Split(new char[1]
+						string[] pairs = item.InnerText.Split(new char[1]
 						{
 							';'
 						}, StringSplitOptions.RemoveEmptyEntries);
-						PlayerData.RequiredItems.ItemInfo[] array2 = new PlayerData.RequiredItems.ItemInfo[array.Length];
-						for (int i = 0; i < array2.Length; i++)
+						PlayerData.RequiredItems.ItemInfo[] setItems = new PlayerData.RequiredItems.ItemInfo[pairs.Length];
+						for (int i = 0; i < setItems.Length; i++)
 						{
-							string[] array3 = array[i].Split(new char[1]
+							string[] fields = pairs[i].Split(new char[1]
 							{
 								','
 							}, StringSplitOptions.RemoveEmptyEntries);
-							array2[i] = new PlayerData.RequiredItems.ItemInfo
+							setItems[i] = new PlayerData.RequiredItems.ItemInfo
 							{
-								itemID = int.Parse(array3[0]),
-								equiped = (int.Parse(array3[1]) == 1)
+								itemID = int.Parse(fields[0]),
+								equiped = (int.Parse(fields[1]) == 1)
 							};
 						}
 						// Add throws if two sets share a ColourId.
-						levelUpgReqItems.Add(playerColor, new PlayerData.RequiredItems(playerColor, array2));
+						levelUpgReqItems.Add(playerColor, new PlayerData.RequiredItems(playerColor, setItems));
 					}
 					// Returns early so the null assignment below only runs when there is no Sets
 					// node.
@@ -142,12 +142,12 @@ public class LevelInfo
 
 		/// <summary>
 		/// Applies a partial update: only elements present in the node change. Before the player is
-		/// built, values are stored for the lazy build; afterwards they are written onto p
+		/// built, values are stored for the lazy build; afterwards they are written onto player
 		/// directly.
 		/// </summary>
 		public void UpdateLevel(XmlParserNode node)
 		{
-			if (p == null)
+			if (player == null)
 			{
 				if (node["ColourId"] != null)
 				{
@@ -164,34 +164,34 @@ public class LevelInfo
 				if (node.ChildNodes["Skills"] != null)
 				{
 					skills = new Dictionary<int, int>();
-					foreach (XmlParserNode childNode in node.ChildNodes["Skills"].ChildNodes)
+					foreach (XmlParserNode skillNode in node.ChildNodes["Skills"].ChildNodes)
 					{
-						skills.Add(childNode.GetValue<int>("SkillId"), childNode.GetValue<int>("Level"));
+						skills.Add(skillNode.GetValue<int>("SkillId"), skillNode.GetValue<int>("Level"));
 					}
-					p = null;
+					player = null;
 				}
 			}
 			else
 			{
 				if (node["ColourId"] != null)
 				{
-					p.CurrentColor = (PlayerData.PlayerColor)node.GetInnerTextValue<int>("ColourId");
+					player.CurrentColor = (PlayerData.PlayerColor)node.GetInnerTextValue<int>("ColourId");
 				}
 				if (node["Experience"] != null)
 				{
-					p.XP = node.GetInnerTextValue<float>("Experience");
+					player.XP = node.GetInnerTextValue<float>("Experience");
 				}
 				if (node["ContractLevel"] != null)
 				{
-					p.ContractLevel = node.GetInnerTextValue<int>("ContractLevel");
+					player.ContractLevel = node.GetInnerTextValue<int>("ContractLevel");
 				}
 				if (node.ChildNodes["Skills"] != null)
 				{
-					p.playerSkills.Clear();
-					foreach (XmlParserNode childNode2 in node.ChildNodes["Skills"].ChildNodes)
+					player.playerSkills.Clear();
+					foreach (XmlParserNode skillNode in node.ChildNodes["Skills"].ChildNodes)
 					{
-						PlayerData.PlayerSkill playerSkill = new PlayerData.PlayerSkill(p, childNode2.GetValue<int>("SkillId"), childNode2.GetValue<int>("Level"));
-						p.playerSkills[playerSkill.id] = playerSkill;
+						PlayerData.PlayerSkill playerSkill = new PlayerData.PlayerSkill(player, skillNode.GetValue<int>("SkillId"), skillNode.GetValue<int>("Level"));
+						player.playerSkills[playerSkill.id] = playerSkill;
 					}
 				}
 			}
@@ -307,8 +307,7 @@ public class LevelInfo
 			int result = 0;
 			if (Current.cost != null)
 			{
-				ItemInfo.ItemValue[] array = Current.cost;
-				foreach (ItemInfo.ItemValue itemValue in array)
+				foreach (ItemInfo.ItemValue itemValue in Current.cost)
 				{
 					if (itemValue.ItemID == 7)
 					{
@@ -327,25 +326,25 @@ public class LevelInfo
 		// ID at defaults, and a league gets only name and cost.
 		if (node.Name.Equals("PlayerMission", StringComparison.OrdinalIgnoreCase))
 		{
-			XmlParserNode xmlParserNode = node["MissionEnemies"];
-			enemies = new EnemyInfo[xmlParserNode.ChildNodes.Count];
+			XmlParserNode enemiesNode = node["MissionEnemies"];
+			enemies = new EnemyInfo[enemiesNode.ChildNodes.Count];
 			for (int i = 0; i < enemies.Length; i++)
 			{
-				enemies[i] = new EnemyInfo(xmlParserNode.ChildNodes[i]);
+				enemies[i] = new EnemyInfo(enemiesNode.ChildNodes[i]);
 			}
-			XmlParserNode xmlParserNode2 = node["MissionRewards"];
+			XmlParserNode rewardsNode = node["MissionRewards"];
 			// Rewards are a comma list of ids, e.g. "3,8" gives [3, 8]; missing or empty yields an
 			// empty array, never null.
-			if (xmlParserNode2 != null && !string.IsNullOrEmpty(xmlParserNode2.InnerText))
+			if (rewardsNode != null && !string.IsNullOrEmpty(rewardsNode.InnerText))
 			{
-				string[] array = xmlParserNode2.InnerText.Split(new char[1]
+				string[] ids = rewardsNode.InnerText.Split(new char[1]
 				{
 					','
 				}, StringSplitOptions.RemoveEmptyEntries);
-				rewardID = new int[array.Length];
+				rewardID = new int[ids.Length];
 				for (int j = 0; j < rewardID.Length; j++)
 				{
-					rewardID[j] = int.Parse(array[j]);
+					rewardID[j] = int.Parse(ids[j]);
 				}
 			}
 			else
@@ -359,12 +358,12 @@ public class LevelInfo
 			openedStars = node.GetInnerTextValue<int>("Stars");
 			if (node["Costs"] != null)
 			{
-				XmlParserNode xmlParserNode3 = node["Costs"];
-				cost = new ItemInfo.ItemValue[xmlParserNode3.ChildNodes.Count];
-				for (int k = 0; k < xmlParserNode3.ChildNodes.Count; k++)
+				XmlParserNode costsNode = node["Costs"];
+				cost = new ItemInfo.ItemValue[costsNode.ChildNodes.Count];
+				for (int k = 0; k < costsNode.ChildNodes.Count; k++)
 				{
-					XmlParserNode xmlParserNode4 = xmlParserNode3.ChildNodes[k];
-					cost[k] = new ItemInfo.ItemValue(xmlParserNode4.GetValue<int>("ItemId"), xmlParserNode4.GetValue<int>("BaseCost"), 0);
+					XmlParserNode costNode = costsNode.ChildNodes[k];
+					cost[k] = new ItemInfo.ItemValue(costNode.GetValue<int>("ItemId"), costNode.GetValue<int>("BaseCost"), 0);
 				}
 			}
 			isPassed = node.GetInnerTextValue<bool>("IsPassed");
@@ -391,12 +390,12 @@ public class LevelInfo
 			GameLanguage.RegisterName(node.GetInnerTextValue("Name"), levelName);
 			if (node["Costs"] != null)
 			{
-				XmlParserNode xmlParserNode5 = node["Costs"];
-				cost = new ItemInfo.ItemValue[xmlParserNode5.ChildNodes.Count];
-				for (int l = 0; l < xmlParserNode5.ChildNodes.Count; l++)
+				XmlParserNode costsNode = node["Costs"];
+				cost = new ItemInfo.ItemValue[costsNode.ChildNodes.Count];
+				for (int l = 0; l < costsNode.ChildNodes.Count; l++)
 				{
-					XmlParserNode xmlParserNode6 = xmlParserNode5.ChildNodes[l];
-					cost[l] = new ItemInfo.ItemValue(xmlParserNode6.GetValue<int>("ItemId"), xmlParserNode6.GetValue<int>("BaseCost"), 0);
+					XmlParserNode costNode = costsNode.ChildNodes[l];
+					cost[l] = new ItemInfo.ItemValue(costNode.GetValue<int>("ItemId"), costNode.GetValue<int>("BaseCost"), 0);
 				}
 			}
 		}
@@ -434,19 +433,19 @@ public class LevelInfo
 				}
 			}
 		}
-		XmlParserNode xmlParserNode = node["MissionRewards"];
-		if (xmlParserNode != null)
+		XmlParserNode rewardsNode = node["MissionRewards"];
+		if (rewardsNode != null)
 		{
-			if (!string.IsNullOrEmpty(xmlParserNode.InnerText))
+			if (!string.IsNullOrEmpty(rewardsNode.InnerText))
 			{
-				string[] array = xmlParserNode.InnerText.Split(new char[1]
+				string[] ids = rewardsNode.InnerText.Split(new char[1]
 				{
 					','
 				}, StringSplitOptions.RemoveEmptyEntries);
-				rewardID = new int[array.Length];
+				rewardID = new int[ids.Length];
 				for (int j = 0; j < rewardID.Length; j++)
 				{
-					rewardID[j] = int.Parse(array[j]);
+					rewardID[j] = int.Parse(ids[j]);
 				}
 			}
 			else
@@ -472,13 +471,13 @@ public class LevelInfo
 		}
 		if (node["Costs"] != null)
 		{
-			XmlParserNode xmlParserNode2 = node["Costs"];
+			XmlParserNode costsNode = node["Costs"];
 			// Costs are replaced wholesale, not merged.
-			cost = new ItemInfo.ItemValue[xmlParserNode2.ChildNodes.Count];
-			for (int k = 0; k < xmlParserNode2.ChildNodes.Count; k++)
+			cost = new ItemInfo.ItemValue[costsNode.ChildNodes.Count];
+			for (int k = 0; k < costsNode.ChildNodes.Count; k++)
 			{
-				XmlParserNode xmlParserNode3 = xmlParserNode2.ChildNodes[k];
-				cost[k] = new ItemInfo.ItemValue(xmlParserNode3.GetValue<int>("ItemId"), xmlParserNode3.GetValue<int>("BaseCost"), 0);
+				XmlParserNode costNode = costsNode.ChildNodes[k];
+				cost[k] = new ItemInfo.ItemValue(costNode.GetValue<int>("ItemId"), costNode.GetValue<int>("BaseCost"), 0);
 			}
 		}
 		if (node["IsPassed"] != null)

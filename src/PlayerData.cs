@@ -60,10 +60,10 @@ public class PlayerData
 
         /// <summary>
         /// The multiplier for the current contract level is a fraction added on top of the base.
-        /// Example: base 2, multiplier 0.25 gives 2.5. A missing level leaves f at 0, so the grow
-        /// is the base alone.
+        /// Example: base 2, multiplier 0.25 gives 2.5. A missing level leaves multiplier at 0, so the
+        /// grow is the base alone.
         /// </summary>
-        public float CurrentGrow { get { float f; TeamData.contractsMultiplicator.TryGetValue(player.ContractLevel, out f); return base_grow + (base_grow * f); } }
+        public float CurrentGrow { get { float multiplier; TeamData.contractsMultiplicator.TryGetValue(player.ContractLevel, out multiplier); return base_grow + (base_grow * multiplier); } }
 
         public PlayerData player { get; private set; }
 
@@ -87,31 +87,31 @@ public class PlayerData
         {
             get
             {
-                var res = count;
+                var countWithItems = count;
                 // Counts item bonuses from tier 2 up to the tier above the current one, since the
                 // items for the next tier can be equipped before the upgrade. Example:
                 // CurrentColor green_1 (2) checks green_1 and green_2 (3).
                 for (int lastColor = 2; lastColor <= (int)player.CurrentColor + 1; lastColor++)
                 {
-                    RequiredItems ItemInfo;
-                    if (player.levelUpgReqItems.TryGetValue((PlayerColor)lastColor, out ItemInfo))
-                        for (int itemIndex = 0; itemIndex < ItemInfo.itemsID.Length; itemIndex++)
+                    RequiredItems requiredItems;
+                    if (player.levelUpgReqItems.TryGetValue((PlayerColor)lastColor, out requiredItems))
+                        for (int itemIndex = 0; itemIndex < requiredItems.itemsID.Length; itemIndex++)
                         {
-                            var itemID = ItemInfo.itemsID[itemIndex];
-                            if (itemID.equiped)
+                            var requiredItem = requiredItems.itemsID[itemIndex];
+                            if (requiredItem.equiped)
                             {
                                 // Only the item effects whose ItemID matches this stat's effect
                                 // are added; a null Item from the lookup would throw here.
-                                var effects = Array.FindAll(itemID.Item.effects, val => val.ItemID == effect);
+                                var effects = Array.FindAll(requiredItem.Item.effects, val => val.ItemID == effect);
                                 foreach (var eff in effects)
-                                    res += eff.Count;
+                                    countWithItems += eff.Count;
                             }
                         }
                 }
 
                 // Growth is per level and already includes the contract multiplier. Example: count
                 // 10, CurrentGrow 1.5, level 4 gives 16.
-                float res2 = res + CurrentGrow * player.CurrentLevel;
+                float grownCount = countWithItems + CurrentGrow * player.CurrentLevel;
 
                 switch (effect)
                 {
@@ -120,7 +120,7 @@ public class PlayerData
                     case PlayerStatEffect.save:
                         // The three base stats are truncated to whole numbers; the derived stats
                         // below read these truncated values.
-                        return (int)res2;
+                        return (int)grownCount;
                     case PlayerStatEffect.kick:
                     case PlayerStatEffect.aim:
                     case PlayerStatEffect.dribble:
@@ -148,9 +148,9 @@ public class PlayerData
                     case PlayerStatEffect.luck:
                         // Luck and equip ignore level growth and use only the base count plus
                         // equipped item bonuses.
-                        return (int)res;
+                        return (int)countWithItems;
                     case PlayerStatEffect.equip:
-                        return (int)res;
+                        return (int)countWithItems;
                     case PlayerStatEffect.Endurance:
                         {
                             float attack = player.playerStats[PlayerStatEffect.attack].CurrentCount;
@@ -159,31 +159,31 @@ public class PlayerData
 
                             // Cube root of the level. Example: level 8 gives 2, so the sum of the
                             // base stats is doubled before the settings factor.
-                            float ext = Mathf.Pow(player.CurrentLevel, 1f / 3f);
+                            float levelCubeRoot = Mathf.Pow(player.CurrentLevel, 1f / 3f);
                             // Not truncated, unlike the other cases, so Endurance keeps its
                             // fraction. The "endurance" key must exist in TeamData.settings.
-                            return (attack + defence + save) * ext * TeamData.settings["endurance"].Value;
+                            return (attack + defence + save) * levelCubeRoot * TeamData.settings["endurance"].Value;
                         }
                     case PlayerStatEffect.EnduranceRegen:
                         {
                             float defence = player.playerStats[PlayerStatEffect.defence].CurrentCount;
-                            float ext = Mathf.Pow(player.CurrentLevel, 1f / 3f);
-                            return (defence) * TeamData.settings["regeneration"].Value * ext;
+                            float levelCubeRoot = Mathf.Pow(player.CurrentLevel, 1f / 3f);
+                            return (defence) * TeamData.settings["regeneration"].Value * levelCubeRoot;
                         }
                     case PlayerStatEffect.Might:
                         {
                             float attack = player.playerStats[PlayerStatEffect.attack].CurrentCount;
-                            float ext = Mathf.Pow(player.CurrentLevel, 1f / 3f);
-                            return (attack) * TeamData.settings["might"].Value * ext;
+                            float levelCubeRoot = Mathf.Pow(player.CurrentLevel, 1f / 3f);
+                            return (attack) * TeamData.settings["might"].Value * levelCubeRoot;
                         }
                     case PlayerStatEffect.Magic:
                         {
                             float save = player.playerStats[PlayerStatEffect.save].CurrentCount;
-                            float ext = Mathf.Pow(player.CurrentLevel, 1f / 3f);
-                            return (save) * TeamData.settings["magic"].Value * ext;
+                            float levelCubeRoot = Mathf.Pow(player.CurrentLevel, 1f / 3f);
+                            return (save) * TeamData.settings["magic"].Value * levelCubeRoot;
                         }
                     default:
-                        return (int)res;
+                        return (int)countWithItems;
                 }
             }
         }
@@ -425,9 +425,9 @@ public class PlayerData
     {
         get
         {
-            var d = TeamData.items.Where(val => val.Value.playerID == ID);
+            var heroItems = TeamData.items.Where(val => val.Value.playerID == ID);
             int res = 0;
-            foreach (var item in d)
+            foreach (var item in heroItems)
             {
                 res += item.Value.Count;
             }
@@ -446,9 +446,9 @@ public class PlayerData
     {
         get
         {
-            var d = TeamData.items.Where(val => val.Value.playerID == ID);
+            var heroItems = TeamData.items.Where(val => val.Value.playerID == ID);
             int res = 0;
-            foreach (var item in d)
+            foreach (var item in heroItems)
             {
                 res += item.Value.Count;
             }
@@ -486,7 +486,7 @@ public class PlayerData
             if (contractItemID == -1)
                 if (TeamData.items != null)
                 {
-                    var items = TeamData.items.Values.Where(_item => _item != null && _item.type == ItemInfo.ItemType.Contract && _item.playerID == this.ID).ToArray();
+                    var items = TeamData.items.Values.Where(item => item != null && item.type == ItemInfo.ItemType.Contract && item.playerID == this.ID).ToArray();
                     if (items != null && items.Length > 0)
                     {
                         if (items.Length > 1)
@@ -564,10 +564,10 @@ public class PlayerData
                 return 1;
             if (CurrentLevel > 0)
             {
-                var f_1 = (float)TeamData.playersExpTab[CurrentLevel + 1];
-                var f_0 = (float)(TeamData.playersExpTab.ContainsKey(CurrentLevel) ? TeamData.playersExpTab[CurrentLevel] : 0);
+                var nextLevelXP = (float)TeamData.playersExpTab[CurrentLevel + 1];
+                var levelXP = (float)(TeamData.playersExpTab.ContainsKey(CurrentLevel) ? TeamData.playersExpTab[CurrentLevel] : 0);
 
-                return Helper.GetProgress(this.XP, f_1, f_0);
+                return Helper.GetProgress(this.XP, nextLevelXP, levelXP);
             }
             return 0;
         }
@@ -594,10 +594,10 @@ public class PlayerData
         get
         {
             var fullSkillEnergyTime = TimeSpan.FromMinutes(TeamData.FullSkillEnergyTimeLeft);
-            var dt = (DateTime.Now - TeamData.initServerTime);
+            var sinceSync = (DateTime.Now - TeamData.initServerTime);
             // The remaining energy time counts down from the server sync moment and never goes
             // below zero.
-            float targetTimeUpgSkillCounter = Mathf.Clamp((float)(fullSkillEnergyTime.TotalMinutes - dt.TotalMinutes), 0, float.MaxValue);
+            float targetTimeUpgSkillCounter = Mathf.Clamp((float)(fullSkillEnergyTime.TotalMinutes - sinceSync.TotalMinutes), 0, float.MaxValue);
 
             // Shows the time left in the current 5-minute cycle. Example: 12.5 minutes left shows
             // 02:30.
@@ -610,26 +610,25 @@ public class PlayerData
     {
         get
         {
-            // Despite its name, this flag is true when all three base stats are present; any
-            // missing one makes Power 0.
-            bool isError = true;
+            // True when all three base stats are present; any missing one makes Power 0.
+            bool hasBaseStats = true;
             if (!playerStats.ContainsKey(PlayerStatEffect.attack))
             {
                 Debug.LogError("playerStats not exists effect 'attack'");
-                isError = false;
+                hasBaseStats = false;
             }
             if (!playerStats.ContainsKey(PlayerStatEffect.defence))
             {
                 Debug.LogError("playerStats not exists effect 'defence'");
-                isError = false;
+                hasBaseStats = false;
             }
             if (!playerStats.ContainsKey(PlayerStatEffect.save))
             {
                 Debug.LogError("playerStats not exists effect 'save'");
-                isError = false;
+                hasBaseStats = false;
             }
 
-            if (!isError)
+            if (!hasBaseStats)
                 return 0;
 
             return playerStats[PlayerStatEffect.attack].CurrentCount +
@@ -717,12 +716,12 @@ public class PlayerData
         if (node["ContractLevels"] != null)
         {
             var text = node.GetInnerTextValue("ContractLevels");
-            var arr = text.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            for (int i = 0; i < arr.Length; i++)
+            var requirements = text.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < requirements.Length; i++)
             {
                 // Contract levels are 1-based: the first comma-separated value is the requirement
                 // for level 1.
-                contractData.Add(i + 1, int.Parse(arr[i]));
+                contractData.Add(i + 1, int.Parse(requirements[i]));
             }
         }
 
@@ -731,10 +730,10 @@ public class PlayerData
         {
             foreach (var childNode in node["Skills"])
             {
-                var player = new PlayerSkill(childNode, this);
+                var playerSkill = new PlayerSkill(childNode, this);
                 // Keyed by the skill definition's id, so the skill must exist in TeamData.skills
                 // or this throws. A duplicate skill in the node throws as well.
-                playerSkills.Add(player.skill.id, player);
+                playerSkills.Add(playerSkill.skill.id, playerSkill);
             }
         }
 
@@ -857,12 +856,12 @@ public class PlayerData
                 contractData = new Dictionary<int, int>();
 
             var text = node.GetInnerTextValue("ContractLevels");
-            var arr = text.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            for (int i = 0; i < arr.Length; i++)
+            var requirements = text.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < requirements.Length; i++)
             {
                 // Overwrites levels by index but never removes any. A shorter list keeps the old
                 // higher levels.
-                contractData[i + 1] = int.Parse(arr[i]);
+                contractData[i + 1] = int.Parse(requirements[i]);
             }
         }
 
@@ -873,14 +872,14 @@ public class PlayerData
 
             foreach (var childNode in node["Skills"])
             {
-                var player = new PlayerSkill(childNode, this);
+                var playerSkill = new PlayerSkill(childNode, this);
                 // Replaces the skill wholesale, unlike stats, which are merged field by field.
-                if (!playerSkills.ContainsKey(player.skill.id))
+                if (!playerSkills.ContainsKey(playerSkill.skill.id))
                 {
-                    playerSkills.Add(player.skill.id, player);
+                    playerSkills.Add(playerSkill.skill.id, playerSkill);
                 }
                 else
-                    playerSkills[player.skill.id] = player;
+                    playerSkills[playerSkill.skill.id] = playerSkill;
             }
         }
 
