@@ -63,25 +63,25 @@ public class TeamData
         PremiumLevel result = null;
         if (items.ContainsKey(9))
         {
-            float level = items[9].Count;
+            float premiumExp = items[9].Count;
             if (!premiumLevels.TryGetValue(1, out result))
                 return null;
             // Exp at or below level 1's threshold stays on level 1. Beyond that, the loop takes
             // the first level whose PremiumExp is at or above the current exp. If no level fits,
             // the last level enumerated is returned.
-            if (level <= result.PremiumExp)
+            if (premiumExp <= result.PremiumExp)
                 return result;
             // The search relies on premiumLevels enumerating in ascending PremiumExp order.
             // Dictionary order is insertion order only as long as nothing has been removed, so the
             // server's order of PremuimLevels matters here.
-            foreach (PremiumLevel pl in premiumLevels.Values)
+            foreach (PremiumLevel premiumLevel in premiumLevels.Values)
             {
-                if (level > result.PremiumExp && level <= pl.PremiumExp)
+                if (premiumExp > result.PremiumExp && premiumExp <= premiumLevel.PremiumExp)
                 {
-                    result = pl;
+                    result = premiumLevel;
                     break;
                 }
-                result = pl;
+                result = premiumLevel;
             }
         }
         return result;
@@ -147,15 +147,15 @@ public class TeamData
             // filling in the server levels. UpdateServerData only does so if the table is null,
             // because it merges into an existing table.
             TeamMaxXP = expTab[1];
-            foreach (var a in expTab)
+            foreach (var row in expTab)
             {
-                TeamMaxXP = a.Value;
+                TeamMaxXP = row.Value;
                 // The comparison is strict. XP exactly equal to a threshold counts as having
                 // reached that level, so 100 XP with threshold 2:100 gives level 2.
-                if (a.Value > TeamXP)
+                if (row.Value > TeamXP)
                 {
-                    TeamMaxXP = a.Value;
-                    return a.Key - 1;
+                    TeamMaxXP = row.Value;
+                    return row.Key - 1;
                 }
                 TeamMinXP = TeamMaxXP;
             }
@@ -167,10 +167,10 @@ public class TeamData
 
     public static int CalculateLevel(int exp)
     {
-        foreach (var a in expTab)
+        foreach (var row in expTab)
         {
-            if (a.Value > exp)
-                return a.Key - 1;
+            if (row.Value > exp)
+                return row.Key - 1;
         }
         return expTab.Keys.Last();
     }
@@ -186,17 +186,17 @@ public class TeamData
         get {
             if (UnityEngine.PlayerPrefs.HasKey("FirstTimeLaunch"))
             {
-                long ki;
+                long launchTime;
                 // A value that cannot be parsed is replaced with the current time as a binary
                 // DateTime string, but this call still returns 0. Later calls return the stored
                 // value.
-                if (!long.TryParse(PlayerPrefs.GetString("FirstTimeLaunch"), out ki))
+                if (!long.TryParse(PlayerPrefs.GetString("FirstTimeLaunch"), out launchTime))
                 {
                     Debug.LogErrorFormat("error parse string first time launcher '{0}'", PlayerPrefs.GetString("FirstTimeLaunch"));
                     PlayerPrefs.SetString("FirstTimeLaunch", DateTime.Now.ToBinary().ToString());
                 }
                 
-                return ki;
+                return launchTime;
             }
             else
                 return 0;
@@ -209,28 +209,28 @@ public class TeamData
     public static PlayerData[] TeamPlayers(TeamType team = TeamType.Regular)
     {
         {
-            List<PlayerData> ls = new List<PlayerData>();
-            foreach (PlayerData pl in players.Values)
+            List<PlayerData> teamPlayers = new List<PlayerData>();
+            foreach (PlayerData player in players.Values)
             {
-                if (pl.IsAvailable && pl.IsInTeam(team))
+                if (player.IsAvailable && player.IsInTeam(team))
                 {
-                    ls.Add(pl);
+                    teamPlayers.Add(player);
                 }
             }
             // The team is expected to hold at most five heroes. More than five is logged, but all
             // of them are still returned.
-            if (ls.Count > 5)
+            if (teamPlayers.Count > 5)
                 Debug.LogError("TeamPlayers.Count > 5");
-            return ls.ToArray();
+            return teamPlayers.ToArray();
         }
     }
-    public static float TeamPlayersPower(PlayerData[] pla)
+    public static float TeamPlayersPower(PlayerData[] teamPlayers)
     {
         {
             float power = 0;
-            for (int i = 0; i < pla.Length; i++)
+            for (int i = 0; i < teamPlayers.Length; i++)
             {
-                power += pla[i].Power;
+                power += teamPlayers[i].Power;
             }
             return power;
         }
@@ -310,23 +310,23 @@ public class TeamData
             PlayerPrefs.SetString("FirstTimeLaunch", DateTime.Now.ToBinary().ToString());
 
         Debug.Log("init server data");
-        XmlParserNode PlayerNode = doc.MainNode["Player"];
+        XmlParserNode playerNode = doc.MainNode["Player"];
 
-        TeamXP = PlayerNode.GetInnerTextValue<int>("Experience");
+        TeamXP = playerNode.GetInnerTextValue<int>("Experience");
 		
-        FullEnergyTimeLeft = PlayerNode.GetInnerTextValue<float>("FullEnergyTimeLeft");
-        FullSkillEnergyTimeLeft = PlayerNode.GetInnerTextValue<float>("FullSkillEnergyTimeLeft");
-        ShopRefreshTimeLeft = PlayerNode.GetInnerTextValue<float>("ShopRefreshTimeLeft");
-        PvpShopRefreshTimeLeft = PlayerNode.GetInnerTextValue<float>("PvpShopRefreshTimeLeft");
+        FullEnergyTimeLeft = playerNode.GetInnerTextValue<float>("FullEnergyTimeLeft");
+        FullSkillEnergyTimeLeft = playerNode.GetInnerTextValue<float>("FullSkillEnergyTimeLeft");
+        ShopRefreshTimeLeft = playerNode.GetInnerTextValue<float>("ShopRefreshTimeLeft");
+        PvpShopRefreshTimeLeft = playerNode.GetInnerTextValue<float>("PvpShopRefreshTimeLeft");
 
-        TeamIconID = PlayerNode.GetInnerTextValue<int>("Icon");
-        UserName = PlayerNode["Nickname"].InnerText;
+        TeamIconID = playerNode.GetInnerTextValue<int>("Icon");
+        UserName = playerNode["Nickname"].InnerText;
 
-        PremiumDaysLeft = PlayerNode.GetInnerTextValue<int>("PremiumDaysLeft");
+        PremiumDaysLeft = playerNode.GetInnerTextValue<int>("PremiumDaysLeft");
 
-        MaxCountSkillUpgrade = PlayerNode.GetInnerTextValue<int>("MaxSkillEnergy");
+        MaxCountSkillUpgrade = playerNode.GetInnerTextValue<int>("MaxSkillEnergy");
 
-        TutorialStep = PlayerNode.GetInnerTextValue<int>("TutorialStep");
+        TutorialStep = playerNode.GetInnerTextValue<int>("TutorialStep");
 
         // A team with no experience restarts the lobby tutorial at step 0. For a returning team at
         // server step 8, the lobby tutorial is set to 10000. No other step changes it here.
@@ -340,8 +340,8 @@ public class TeamData
                 LobbyTutorial.s_SetStep(10000);
         }
 
-		if (PlayerNode["EnergyPurchasesLeft"] != null)
-			EnergyPurchasesLeft = PlayerNode.GetInnerTextValue<int>("EnergyPurchasesLeft");
+		if (playerNode["EnergyPurchasesLeft"] != null)
+			EnergyPurchasesLeft = playerNode.GetInnerTextValue<int>("EnergyPurchasesLeft");
 
         UserID = Social.localUser.id;
 
@@ -366,30 +366,30 @@ public class TeamData
         {
             levels.Add(a.GetInnerTextValue<int>("Id"), new CampaignInfo(a));
         }
-        int Camp = -1000;
+        int highestCampaignId = -1000;
         // The last mission that is available and not passed becomes the current mission, along
-        // with its campaign. Camp tracks the highest campaign id so there is a fallback when every
-        // mission is passed. Each mission's CampaignId must exist in Campaigns, or the indexer
-        // throws.
+        // with its campaign. highestCampaignId tracks the highest campaign id so there is a
+        // fallback when every mission is passed. Each mission's CampaignId must exist in
+        // Campaigns, or the indexer throws.
         foreach (XmlParserNode a in doc.MainNode["Missions"])
         {
-            int levelID = a.GetInnerTextValue<int>("CampaignId");
-            Camp = Mathf.Max(Camp, levelID);
-            var levInfo = new LevelInfo(a);
-            if (levInfo.available && !levInfo.isPassed)
+            int campaignId = a.GetInnerTextValue<int>("CampaignId");
+            highestCampaignId = Mathf.Max(highestCampaignId, campaignId);
+            var mission = new LevelInfo(a);
+            if (mission.available && !mission.isPassed)
             {
-                CampaignInfo.Current = levels[levelID];
-                LevelInfo.Current = levInfo;
+                CampaignInfo.Current = levels[campaignId];
+                LevelInfo.Current = mission;
             }
-            levels[levelID].AddMission(levInfo);
+            levels[campaignId].AddMission(mission);
         }
 
         // If no mission was open, this falls back to the highest-numbered campaign and its last
         // mission. That campaign needs at least one mission, and Missions must not be empty, or
-        // Camp stays -1000 and the lookup throws.
+        // highestCampaignId stays -1000 and the lookup throws.
         if (CampaignInfo.Current == null)
         {
-            CampaignInfo.Current = levels[Camp];
+            CampaignInfo.Current = levels[highestCampaignId];
         }
         if (LevelInfo.Current == null)
         {
@@ -410,38 +410,38 @@ public class TeamData
         stats = new Dictionary<PlayerStatEffect, Stat>();
         foreach (XmlParserNode a in doc.MainNode["Effects"])
         {
-            Stat val = new Stat(a);
-            if (!stats.ContainsKey(val.effect))
+            Stat stat = new Stat(a);
+            if (!stats.ContainsKey(stat.effect))
             {
-                stats.Add(val.effect, val);
+                stats.Add(stat.effect, stat);
             }
         }
 
         players = new Dictionary<int, PlayerData>();
         foreach (XmlParserNode a in doc.MainNode["PlayerHeroes"])
         {
-            PlayerData val = new PlayerData(a);
-            players.Add(val.ID, val);
+            PlayerData player = new PlayerData(a);
+            players.Add(player.ID, player);
         }
 
         enemies = new EnemyData();
         foreach (XmlParserNode a in doc.MainNode["Enemies"])
         {
-            PlayerData val = new PlayerData(a);
-            enemies.Add(val.ID, val);
+            PlayerData enemy = new PlayerData(a);
+            enemies.Add(enemy.ID, enemy);
         }
 
         // A duplicate item id is logged and dropped rather than thrown, so the first row wins.
         items = new Dictionary<int, ItemInfo>();
         foreach (XmlParserNode a in doc.MainNode["Items"])
         {
-            ItemInfo itm = new ItemInfo(a);
-            if (items.ContainsKey(itm.id))
+            ItemInfo item = new ItemInfo(a);
+            if (items.ContainsKey(item.id))
             {
-                Debug.LogError(itm.id);
+                Debug.LogError(item.id);
             }
             else
-                items.Add(itm.id, itm);
+                items.Add(item.id, item);
         }
         exchangeRates = new Dictionary<int, ExchangeRate>();
         foreach (XmlParserNode a in doc.MainNode["ExchangeRates"])
@@ -458,8 +458,8 @@ public class TeamData
 
         if (doc.MainNode["AdsInfo"] != null)
         {
-            XmlParserNode nt = doc.MainNode["AdsInfo"];
-            offersTimeLeft = nt.GetInnerTextValue<float>("MinActiveTimeLeft");
+            XmlParserNode adsInfo = doc.MainNode["AdsInfo"];
+            offersTimeLeft = adsInfo.GetInnerTextValue<float>("MinActiveTimeLeft");
         }
 
         if (doc.MainNode["NewAds"] != null)
@@ -476,12 +476,12 @@ public class TeamData
 
         if (doc.MainNode["QuestsInfo"] != null)
         {
-            XmlParserNode nt = doc.MainNode["QuestsInfo"];
+            XmlParserNode questsInfo = doc.MainNode["QuestsInfo"];
 
-            if (nt["NewCount"] != null)
-                newQuestsCount = nt.GetInnerTextValue<int>("NewCount");
-            if (nt["Count"] != null)
-                questCount = nt.GetInnerTextValue<int>("Count");
+            if (questsInfo["NewCount"] != null)
+                newQuestsCount = questsInfo.GetInnerTextValue<int>("NewCount");
+            if (questsInfo["Count"] != null)
+                questCount = questsInfo.GetInnerTextValue<int>("Count");
         }
         if (doc.MainNode["CompletedQuests"] != null)
         {
@@ -542,8 +542,8 @@ public class TeamData
         playerPacks = new Dictionary<int, HeroPackData>();
         foreach (XmlParserNode a in doc.MainNode["HeroPacks"])
         {
-            var val = new HeroPackData(a);
-            playerPacks.Add(val.ID, val);
+            var pack = new HeroPackData(a);
+            playerPacks.Add(pack.ID, pack);
         }
 
         if (doc.MainNode["NotifyModel"] != null)
@@ -561,29 +561,29 @@ public class TeamData
     public static void UpdateServerData(XMLParser doc)
     {
         initServerTime = DateTime.Now;
-        XmlParserNode PlayerNode = doc.MainNode["Player"];
-        if (PlayerNode != null)
+        XmlParserNode playerNode = doc.MainNode["Player"];
+        if (playerNode != null)
         {
-            if (PlayerNode["Nickname"] != null)
-                UserName = PlayerNode["Nickname"].InnerText;
-            if (PlayerNode["Experience"] != null)
-                TeamXP = PlayerNode.GetInnerTextValue<int>("Experience");
-            if (PlayerNode["FullEnergyTimeLeft"] != null)
-                FullEnergyTimeLeft = PlayerNode.GetInnerTextValue<float>("FullEnergyTimeLeft");
-            if (PlayerNode["FullSkillEnergyTimeLeft"] != null)
-                FullSkillEnergyTimeLeft = PlayerNode.GetInnerTextValue<float>("FullSkillEnergyTimeLeft");
-            if (PlayerNode["PvpShopRefreshTimeLeft"] != null)
-                PvpShopRefreshTimeLeft = PlayerNode.GetInnerTextValue<float>("PvpShopRefreshTimeLeft");
-            if (PlayerNode["Icon"] != null)
-                TeamIconID = PlayerNode.GetInnerTextValue<int>("Icon");
-            if (PlayerNode["PremiumDaysLeft"] != null)
-                PremiumDaysLeft = PlayerNode.GetInnerTextValue<int>("PremiumDaysLeft");
-			if (PlayerNode["EnergyPurchasesLeft"] != null)
-				EnergyPurchasesLeft = PlayerNode.GetInnerTextValue<int>("EnergyPurchasesLeft");
-            if (PlayerNode["MaxSkillEnergy"] != null)
-                MaxCountSkillUpgrade = PlayerNode.GetInnerTextValue<int>("MaxSkillEnergy");
-            if (PlayerNode["TutorialStep"] != null)
-                TutorialStep = PlayerNode.GetInnerTextValue<int>("TutorialStep");
+            if (playerNode["Nickname"] != null)
+                UserName = playerNode["Nickname"].InnerText;
+            if (playerNode["Experience"] != null)
+                TeamXP = playerNode.GetInnerTextValue<int>("Experience");
+            if (playerNode["FullEnergyTimeLeft"] != null)
+                FullEnergyTimeLeft = playerNode.GetInnerTextValue<float>("FullEnergyTimeLeft");
+            if (playerNode["FullSkillEnergyTimeLeft"] != null)
+                FullSkillEnergyTimeLeft = playerNode.GetInnerTextValue<float>("FullSkillEnergyTimeLeft");
+            if (playerNode["PvpShopRefreshTimeLeft"] != null)
+                PvpShopRefreshTimeLeft = playerNode.GetInnerTextValue<float>("PvpShopRefreshTimeLeft");
+            if (playerNode["Icon"] != null)
+                TeamIconID = playerNode.GetInnerTextValue<int>("Icon");
+            if (playerNode["PremiumDaysLeft"] != null)
+                PremiumDaysLeft = playerNode.GetInnerTextValue<int>("PremiumDaysLeft");
+			if (playerNode["EnergyPurchasesLeft"] != null)
+				EnergyPurchasesLeft = playerNode.GetInnerTextValue<int>("EnergyPurchasesLeft");
+            if (playerNode["MaxSkillEnergy"] != null)
+                MaxCountSkillUpgrade = playerNode.GetInnerTextValue<int>("MaxSkillEnergy");
+            if (playerNode["TutorialStep"] != null)
+                TutorialStep = playerNode.GetInnerTextValue<int>("TutorialStep");
         }
 
         if (doc.MainNode["Levels"] != null)
@@ -594,11 +594,11 @@ public class TeamData
             }
             foreach (XmlParserNode a in doc.MainNode["Levels"])
             {
-                int num = a.GetInnerTextValue<int>("LevelNumber");
-                if (!expTab.ContainsKey(num))
-                    expTab.Add(num, a.GetInnerTextValue<int>("Experience"));
+                int levelNumber = a.GetInnerTextValue<int>("LevelNumber");
+                if (!expTab.ContainsKey(levelNumber))
+                    expTab.Add(levelNumber, a.GetInnerTextValue<int>("Experience"));
                 else
-                    expTab[num] = a.GetInnerTextValue<int>("Experience");
+                    expTab[levelNumber] = a.GetInnerTextValue<int>("Experience");
             }
         }
         // Every read of TeamLevel reruns the walk and overwrites TeamMinXP and TeamMaxXP, so the
@@ -712,9 +712,9 @@ public class TeamData
                 int skillId = a.GetInnerTextValue<int>("Id");
                 if (!skills.ContainsKey(skillId))
                 {
-                    Skill ski = new Skill(a);
+                    Skill skill = new Skill(a);
 
-                    skills.Add(ski.id, ski);
+                    skills.Add(skill.id, skill);
                 }
                 else
                     skills[skillId].Update(a);
@@ -729,14 +729,14 @@ public class TeamData
             }
             foreach (XmlParserNode a in doc.MainNode["Effects"])
             {
-                Stat val = new Stat(a);
-                if (!stats.ContainsKey(val.effect))
+                Stat stat = new Stat(a);
+                if (!stats.ContainsKey(stat.effect))
                 {
-                    stats.Add(val.effect, val);
+                    stats.Add(stat.effect, stat);
                 }
                 else
                 {
-                    stats[val.effect].Update(a);
+                    stats[stat.effect].Update(a);
                 }
             }
         }
@@ -753,8 +753,8 @@ public class TeamData
                 int heroId = a.GetInnerTextValue<int>("Id");
                 if (!players.ContainsKey(heroId))
                 {
-                    PlayerData val = new PlayerData(a);
-                    players.Add(val.ID, val);
+                    PlayerData player = new PlayerData(a);
+                    players.Add(player.ID, player);
                 }
                 else
                 {
@@ -777,8 +777,8 @@ public class TeamData
 
                 if (!enemies.ContainsKey(enemyId))
                 {
-                    PlayerData val = new PlayerData(a);
-                    enemies.Add(val.ID, val);
+                    PlayerData enemy = new PlayerData(a);
+                    enemies.Add(enemy.ID, enemy);
                 }
                 else
                 {
@@ -861,10 +861,10 @@ public class TeamData
 
         if (doc.MainNode["AdsInfo"] != null)
         {
-            XmlParserNode nt = doc.MainNode["AdsInfo"];
+            XmlParserNode adsInfo = doc.MainNode["AdsInfo"];
 
-            offersTimeLeft = nt.GetInnerTextValue<float>("MinActiveTimeLeft");
-            int count = nt.GetInnerTextValue<int>("Count");
+            offersTimeLeft = adsInfo.GetInnerTextValue<float>("MinActiveTimeLeft");
+            int count = adsInfo.GetInnerTextValue<int>("Count");
 
             // A count of 0 active offers clears the timer, whatever MinActiveTimeLeft says.
             if (count == 0)
@@ -963,12 +963,12 @@ public class TeamData
         }
         if (doc.MainNode["QuestsInfo"] != null)
         {
-            XmlParserNode nt = doc.MainNode["QuestsInfo"];
+            XmlParserNode questsInfo = doc.MainNode["QuestsInfo"];
 
-            if (nt["NewCount"] != null)
-                newQuestsCount = nt.GetInnerTextValue<int>("NewCount");
-            if (nt["Count"] != null)
-                questCount = nt.GetInnerTextValue<int>("Count");
+            if (questsInfo["NewCount"] != null)
+                newQuestsCount = questsInfo.GetInnerTextValue<int>("NewCount");
+            if (questsInfo["Count"] != null)
+                questCount = questsInfo.GetInnerTextValue<int>("Count");
         }
         if (doc.MainNode["CompletedQuests"] != null)
         {
@@ -991,8 +991,8 @@ public class TeamData
                     playerPacks[id].UpdateResponce(a);
                 else
                 {
-                    var val = new HeroPackData(a);
-                    playerPacks.Add(val.ID, val);
+                    var pack = new HeroPackData(a);
+                    playerPacks.Add(pack.ID, pack);
                 }
             }
         }
@@ -1018,8 +1018,7 @@ public class TeamData
         if (levels.ContainsKey(companyNum))
         {
             // Returns null when the campaign is unknown or no mission has that id.
-            LevelInfo result = Array.Find(levels[companyNum].missions, (val) => val.ID == id);
-            return result;
+            return Array.Find(levels[companyNum].missions, (val) => val.ID == id);
         }
         else
             return null;
@@ -1052,23 +1051,23 @@ public class TeamData
             // each unit regenerates in 5 minutes. The clamp stops the remainder going negative
             // once the full time has passed. Example: FullEnergyTimeLeft 60, 20 minutes elapsed:
             // (60-20)/5 = 8 units missing, so it returns MaxCountEnergy - 8.
-            float num = Mathf.Clamp((float)(ts.TotalMinutes - current.TotalMinutes), 0, float.MaxValue) / 5f;
+            float missingUnits = Mathf.Clamp((float)(ts.TotalMinutes - current.TotalMinutes), 0, float.MaxValue) / 5f;
             
             // CeilToInt counts a partly regenerated unit as still missing. Example: 3 minutes left
             // gives 0.6, which rounds up to 1, so the count stays one below full until the
             // remainder reaches zero.
-            return MaxCountEnergy - Mathf.CeilToInt(num);
+            return MaxCountEnergy - Mathf.CeilToInt(missingUnits);
         }
 		else if (id == 8)
         {
             TimeSpan ts = TimeSpan.FromMinutes(FullSkillEnergyTimeLeft);
             TimeSpan current = DateTime.Now - initServerTime;
 
-            float num = Mathf.Clamp((float)(ts.TotalMinutes - current.TotalMinutes), 0, float.MaxValue) / 5f;
+            float missingUnits = Mathf.Clamp((float)(ts.TotalMinutes - current.TotalMinutes), 0, float.MaxValue) / 5f;
             // The skill pool tops out at MaxCountSkillUpgrade, the value the server sends as
             // MaxSkillEnergy. MaxCountEnergy is never read from the server here, so it keeps its
             // initial value of 100.
-            return MaxCountSkillUpgrade - Mathf.CeilToInt(num);
+            return MaxCountSkillUpgrade - Mathf.CeilToInt(missingUnits);
         }
         return 0;
     }
