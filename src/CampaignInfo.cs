@@ -77,10 +77,10 @@ public class CampaignInfo
     /// </summary>
     public LevelInfo GetLastAvailibleLevel()
     {
-        foreach (var i in missions)
+        foreach (var mission in missions)
         {
-            if (i.available && !i.isPassed)
-                return i;
+            if (mission.available && !mission.isPassed)
+                return mission;
         }
         return null;
     }

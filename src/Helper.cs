@@ -114,7 +114,7 @@ public class Helper {
     /// </summary>
     public static float GetProgress(float cur, float max,  float min)
     {
-        float lerp = max - min;
-        return (lerp - (max - cur)) / lerp;
+        float range = max - min;
+        return (range - (max - cur)) / range;
     }
 }

@@ -49,8 +49,8 @@ public class HeroPackData
         {
             TimeSpan time = TimeSpan.FromMinutes(ReleaseTimeLeft);
             TimeSpan curTime = (DateTime.Now - TeamData.initServerTime);
-            double d = Math.Max(time.TotalSeconds - curTime.TotalSeconds, 0);
-            return d > 0; 
+            double secondsLeft = Math.Max(time.TotalSeconds - curTime.TotalSeconds, 0);
+            return secondsLeft > 0; 
         }
     }
 
@@ -62,9 +62,9 @@ public class HeroPackData
         get
         {
             System.Collections.Generic.List<PlayerData> list = new System.Collections.Generic.List<PlayerData>();
-            foreach (var i in TeamData.players.Values)
-                if (i.packID == ID)
-                    list.Add(i);
+            foreach (var player in TeamData.players.Values)
+                if (player.packID == ID)
+                    list.Add(player);
             return list.ToArray();
         }
     }

@@ -242,9 +242,9 @@ public class ItemInfo {
                 }
                 else
                 {
-                    PlayerStatEffect ef_id = (PlayerStatEffect)effectNode.GetValue<int>("EffectId");
-                    ItemValue<PlayerStatEffect, int> existEF = Array.Find(effects, val=>val.ItemID == ef_id);
-                    if (existEF == null)
+                    PlayerStatEffect effectId = (PlayerStatEffect)effectNode.GetValue<int>("EffectId");
+                    ItemValue<PlayerStatEffect, int> existingEffect = Array.Find(effects, val=>val.ItemID == effectId);
+                    if (existingEffect == null)
                     {
                         // Effects not seen before are appended, so each one found grows the array
                         // by one.
@@ -253,16 +253,16 @@ public class ItemInfo {
                     }
                     else
                     {
-                        int? c = null;
+                        int? effectCount = null;
                         if (effectNode.Attributes["Count"] != null)
-                            c = effectNode.GetValue<int>("Count");
-                        int? p = null;
+                            effectCount = effectNode.GetValue<int>("Count");
+                        int? effectPrice = null;
                         if (effectNode.Attributes["Price"] != null)
-                            p = effectNode.GetValue<int>("Price");
+                            effectPrice = effectNode.GetValue<int>("Price");
 
                         // The effect id stays the same, and only the count and price present in
                         // the node change.
-                        existEF.UpdateValue(null, c, p);
+                        existingEffect.UpdateValue(null, effectCount, effectPrice);
                     }
                 }
             }

@@ -14,11 +14,11 @@ public class MapGen
 	/// </summary>
 	public static void Init( string xml ) {
 		var parser = new XMLParser(xml);
-		foreach(XmlParserNode n in parser.MainNode){
-			MapInfo mi = new MapInfo(n); 
-			CountColums = Mathf.Max(CountColums,mi.ColumnNum);
-			CountRows = Mathf.Max(CountRows,mi.RowNum);
-			maps_struct.Add(mi);
+		foreach(XmlParserNode node in parser.MainNode){
+			MapInfo map = new MapInfo(node); 
+			CountColums = Mathf.Max(CountColums,map.ColumnNum);
+			CountRows = Mathf.Max(CountRows,map.RowNum);
+			maps_struct.Add(map);
 		}
 		// Kept sorted by column so Next/Prev lookups can use Find and FindLast.
 		maps_struct.Sort(delegate(MapInfo a, MapInfo b) {
@@ -27,8 +27,7 @@ public class MapGen
 	}
 
 	public static MapInfo[] GetMaps( int mapID ) {
-		var rlist = maps_struct.FindAll(val => val.MapID == mapID);
-		return rlist.ToArray();
+		return maps_struct.FindAll(val => val.MapID == mapID).ToArray();
 	}
 
 	public static MapInfo GetMap( int mapID,int missionID) {
@@ -50,25 +49,25 @@ public class MapGen
 		return (maps_struct.Count > 0)?maps_struct[maps_struct.Count-1]:null;
 	}
 
-	public static bool GetMapNextID( int curentColumnNum, out MapInfo _mi ) {
+	public static bool GetMapNextID( int curentColumnNum, out MapInfo map ) {
 		int nextColumnNum = curentColumnNum + 1; 
 		// Returns the first page at or beyond the next column, skipping gaps; false when none or
 		// it has no elements.
-		_mi = maps_struct.Find(val => val.ColumnNum >= nextColumnNum);
+		map = maps_struct.Find(val => val.ColumnNum >= nextColumnNum);
 		
-		return  _mi != null && _mi.Elements != null && _mi.Elements.Length > 0;
+		return  map != null && map.Elements != null && map.Elements.Length > 0;
 	}
-	public static bool GetMapPrevID( int curentColumnNum, out MapInfo _mi ) {
+	public static bool GetMapPrevID( int curentColumnNum, out MapInfo map ) {
 		int prevColumnNum = curentColumnNum - 1; 
-		_mi = maps_struct.FindLast(val => val.ColumnNum <= prevColumnNum);
-		return  _mi != null && _mi.Elements != null && _mi.Elements.Length > 0;
+		map = maps_struct.FindLast(val => val.ColumnNum <= prevColumnNum);
+		return  map != null && map.Elements != null && map.Elements.Length > 0;
 	}
 	public static MapInfo GetFirst() {
 		if(maps_struct.Count == 0) return null;
 		return maps_struct[0];
 	}
-	public static int GetIndex(MapInfo mi) {
-		return maps_struct.FindIndex(val => val.ColumnNum == mi.ColumnNum && val.MapID == mi.MapID);
+	public static int GetIndex(MapInfo map) {
+		return maps_struct.FindIndex(val => val.ColumnNum == map.ColumnNum && val.MapID == map.MapID);
 	}
 
 	public class MapInfo 
@@ -81,23 +80,22 @@ public class MapGen
 			ContractID = node.GetValue<int>("ContractID");
 			// Sized to all children; the slots of untyped children are dropped at the end.
 			Elements = new MapElement[node.ChildNodes.Count];
-			int cnt = 0;
-			List<MissionInfo> tmpMisslist = new List<MissionInfo>();
+			int elementCount = 0;
+			List<MissionInfo> missions = new List<MissionInfo>();
 			foreach(XmlParserNode childNode in node) {
 				string type = childNode.GetValue("type");
 				if(type == "element") {
-					Elements[cnt ++] = new MapElement(childNode);
+					Elements[elementCount ++] = new MapElement(childNode);
 				} else if(type == "mission") {
-					MissionInfo mis = new MissionInfo(childNode);
-					tmpMisslist.Add(mis);
+					missions.Add(new MissionInfo(childNode));
 				}
 			}
-			tmpMisslist.Sort(delegate(MissionInfo a, MissionInfo b) {
+			missions.Sort(delegate(MissionInfo a, MissionInfo b) {
 				return a.MissionID.CompareTo(b.MissionID);
 			});
 			// Missions follow the plain elements, ordered by MissionID.
-			for(int i = cnt;i < cnt + tmpMisslist.Count;i ++) {
-				Elements[i] = tmpMisslist[i - cnt];
+			for(int i = elementCount;i < elementCount + missions.Count;i ++) {
+				Elements[i] = missions[i - elementCount];
 			}
 			Elements = Array.FindAll(Elements, el => el != null);
 		}
@@ -120,13 +118,13 @@ public class MapGen
 	public class MapElement 
 	{
 		public MapElement(XmlParserNode node) {
-			string coord = node["coord"].InnerText;
-			string[] coordinates = coord.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+			string text = node["coord"].InnerText;
+			string[] coordinates = text.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 			// Coord and size are "x;y" text, e.g. "120;45" gives (120, 45); a missing part throws.
 			this.coord = new Vector2(float.Parse(coordinates[0]),float.Parse(coordinates[1]));
 
-			coord = node["size"].InnerText;
-			coordinates = coord.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+			text = node["size"].InnerText;
+			coordinates = text.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 			this.iconSize = new Vector2(float.Parse(coordinates[0]),float.Parse(coordinates[1]));
 
 			iconID = node.GetInnerTextValue("iconId"); 

@@ -313,8 +313,6 @@ public class PVP_LeagueData
             if (leagues != null)
                 Array.ForEach(leagues.missions, val => ((LeagueInfo)val).Dispose());
 
-            leagues = null;
-
             leagues = new CampaignLeagueInfo();
             for (int i = 0; i < node.ChildNodes.Count; i++)
                 leagues.AddMission(new LeagueInfo(node.ChildNodes[i]));
@@ -399,13 +397,13 @@ public class PVP_LeagueData
         if (node != null)
             for (int i = 0; i < node.ChildNodes.Count; i++)
             {
-                XmlParserNode MissionNode = node.ChildNodes[i];
-                var mission = (LeagueInfo)leagues.GetLevelByID(MissionNode.GetInnerTextValue<int>("Id"));
+                XmlParserNode leagueNode = node.ChildNodes[i];
+                var league = (LeagueInfo)leagues.GetLevelByID(leagueNode.GetInnerTextValue<int>("Id"));
 
-                if (mission != null)
-                    mission.UpdateInfo(MissionNode);
+                if (league != null)
+                    league.UpdateInfo(leagueNode);
                 else
-                    leagues.AddMission(new LeagueInfo(MissionNode));
+                    leagues.AddMission(new LeagueInfo(leagueNode));
             }
 
         node = resp["PvpShopItems"];
@@ -423,12 +421,12 @@ public class PVP_LeagueData
             {
                 for (int i = 0; i < node.ChildNodes.Count; i++)
                 {
-                    XmlParserNode s_node = node.ChildNodes[i];
-                    int shopItem = Array.FindIndex(shopItems, val => val.Id == s_node.GetInnerTextValue<int>("Id"));
-                    if (shopItem >= 0)
-                        shopItems[shopItem] = new StoreItem(s_node);
+                    XmlParserNode itemNode = node.ChildNodes[i];
+                    int itemIndex = Array.FindIndex(shopItems, val => val.Id == itemNode.GetInnerTextValue<int>("Id"));
+                    if (itemIndex >= 0)
+                        shopItems[itemIndex] = new StoreItem(itemNode);
                     else
-                        Debug.LogErrorFormat("В списке товаров не найен товар id:'{0}'", s_node["Id"].InnerText);
+                        Debug.LogErrorFormat("В списке товаров не найен товар id:'{0}'", itemNode["Id"].InnerText);
                 }
             }
         }

@@ -66,9 +66,9 @@ public class Quest {
         // cannot arrive through it.
         GatheredCount = doc.GetInnerTextValue<int>("GatheredCount");
 
-        var nodes = doc["Rewards"];
-        if (nodes != null) {
-            foreach (XmlParserNode node in nodes) {
+        var rewardsNode = doc["Rewards"];
+        if (rewardsNode != null) {
+            foreach (XmlParserNode node in rewardsNode) {
                 var itemId = node.GetValue<int>("ItemId");
 
                 // Ids below 10 go into CostsItems and the rest into Rewards. Either collection

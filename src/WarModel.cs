@@ -28,46 +28,46 @@ public class WarModel
     {
         // Minutes since server init, added to server timers, e.g. 12 read 3 minutes later becomes
         // 15.
-        var timeSpan = (DateTime.Now - TeamData.initServerTime).TotalMinutes;
+        var minutesSinceInit = (DateTime.Now - TeamData.initServerTime).TotalMinutes;
 
         // WarPlayer and WarShopItems must be present here; only WarEnemyPlayers may be missing.
-        var wp = doc.MainNode["WarPlayer"];
+        var warPlayer = doc.MainNode["WarPlayer"];
         //DefenderData
-        inviteInCommand(wp.GetInnerTextValue<int>("DefHero1Id"), TeamType.WarDefender);
-        inviteInCommand(wp.GetInnerTextValue<int>("DefHero2Id"), TeamType.WarDefender);
-        inviteInCommand(wp.GetInnerTextValue<int>("DefHero3Id"), TeamType.WarDefender);
-        inviteInCommand(wp.GetInnerTextValue<int>("DefHero4Id"), TeamType.WarDefender);
-        inviteInCommand(wp.GetInnerTextValue<int>("DefHero5Id"), TeamType.WarDefender);
+        inviteInCommand(warPlayer.GetInnerTextValue<int>("DefHero1Id"), TeamType.WarDefender);
+        inviteInCommand(warPlayer.GetInnerTextValue<int>("DefHero2Id"), TeamType.WarDefender);
+        inviteInCommand(warPlayer.GetInnerTextValue<int>("DefHero3Id"), TeamType.WarDefender);
+        inviteInCommand(warPlayer.GetInnerTextValue<int>("DefHero4Id"), TeamType.WarDefender);
+        inviteInCommand(warPlayer.GetInnerTextValue<int>("DefHero5Id"), TeamType.WarDefender);
         //BattleTeam
-        inviteInCommand(wp.GetInnerTextValue<int>("Hero1Id"), TeamType.WarBattle);
-        inviteInCommand(wp.GetInnerTextValue<int>("Hero2Id"), TeamType.WarBattle);
-        inviteInCommand(wp.GetInnerTextValue<int>("Hero3Id"), TeamType.WarBattle);
-        inviteInCommand(wp.GetInnerTextValue<int>("Hero4Id"), TeamType.WarBattle);
-        inviteInCommand(wp.GetInnerTextValue<int>("Hero5Id"), TeamType.WarBattle);
+        inviteInCommand(warPlayer.GetInnerTextValue<int>("Hero1Id"), TeamType.WarBattle);
+        inviteInCommand(warPlayer.GetInnerTextValue<int>("Hero2Id"), TeamType.WarBattle);
+        inviteInCommand(warPlayer.GetInnerTextValue<int>("Hero3Id"), TeamType.WarBattle);
+        inviteInCommand(warPlayer.GetInnerTextValue<int>("Hero4Id"), TeamType.WarBattle);
+        inviteInCommand(warPlayer.GetInnerTextValue<int>("Hero5Id"), TeamType.WarBattle);
 
-        TodayFightsLeft = wp.GetInnerTextValue<int>("TodayFightsLeft");
-        FightPurchasesLeft = wp.GetInnerTextValue<int>("WarFightPurchasesLeft");
-        Place = wp.GetInnerTextValue<int>("Place");
+        TodayFightsLeft = warPlayer.GetInnerTextValue<int>("TodayFightsLeft");
+        FightPurchasesLeft = warPlayer.GetInnerTextValue<int>("WarFightPurchasesLeft");
+        Place = warPlayer.GetInnerTextValue<int>("Place");
 
         // Unlike UpdateFromXML, the offset is added even when the value is 0.
-        TimeToNextFightLeft = wp.GetInnerTextValue<float>("TimeToNextFightLeft")+ (float)timeSpan;
+        TimeToNextFightLeft = warPlayer.GetInnerTextValue<float>("TimeToNextFightLeft")+ (float)minutesSinceInit;
 
         WarEnemyes = new Dictionary<int, WarEnemyPlayer>();
-        var ewp = doc.MainNode["WarEnemyPlayers"];
-        if (ewp != null)
+        var enemiesNode = doc.MainNode["WarEnemyPlayers"];
+        if (enemiesNode != null)
         {
-            foreach (XmlParserNode node in ewp)
+            foreach (XmlParserNode node in enemiesNode)
             {
-                var ep = new WarEnemyPlayer();
-                ep.InitFromXML(node);
+                var enemy = new WarEnemyPlayer();
+                enemy.InitFromXML(node);
                 // Add throws on a duplicate enemy Id.
-                WarEnemyes.Add(ep.Id, ep);
+                WarEnemyes.Add(enemy.Id, enemy);
             }
         }
 
-        var swi = doc.MainNode["WarShopItems"];
+        var shopItemsNode = doc.MainNode["WarShopItems"];
         ShopItems = new Dictionary<int, StoreItem>();
-        foreach (XmlParserNode node in swi)
+        foreach (XmlParserNode node in shopItemsNode)
         {
             var storeItem = new StoreItem(node);
             ShopItems.Add(storeItem.Id, storeItem);
@@ -77,7 +77,7 @@ public class WarModel
 
     public void UpdateFromXML(XMLParser doc,bool isPrematch=false)
     {
-        var timeSpan = (DateTime.Now - TeamData.initServerTime).TotalMinutes;
+        var minutesSinceInit = (DateTime.Now - TeamData.initServerTime).TotalMinutes;
         if (doc.MainNode["WarPlayer"] != null)
         {
             XmlParserNode war_data = doc.MainNode["WarPlayer"];
@@ -110,23 +110,23 @@ public class WarModel
                 // Zero means no wait, so the offset is skipped and the timer is not pushed
                 // forward.
                 if (TimeToNextFightLeft != 0)
-                    TimeToNextFightLeft += (float)timeSpan;
+                    TimeToNextFightLeft += (float)minutesSinceInit;
             }
         }
         if (doc.MainNode["WarEnemyPlayers"] != null)
         {
-            var ewp = doc.MainNode["WarEnemyPlayers"];
+            var enemiesNode = doc.MainNode["WarEnemyPlayers"];
             // Before a match only known enemies are refreshed, keeping WarEnemyes and
             // SelectedPlayer references stable; otherwise the list is rebuilt.
             if (isPrematch)
             {
-                foreach (XmlParserNode node in ewp)
+                foreach (XmlParserNode node in enemiesNode)
                 {
-                    var eid = node.GetInnerTextValue<int>("Id");
-                    WarEnemyPlayer ep;
-                    if (WarEnemyes.TryGetValue(eid, out ep))
+                    var enemyId = node.GetInnerTextValue<int>("Id");
+                    WarEnemyPlayer enemy;
+                    if (WarEnemyes.TryGetValue(enemyId, out enemy))
                     {
-                        ep.UpdateFromXml(node);
+                        enemy.UpdateFromXml(node);
                     }else
                     {
                         Debug.LogError("WarModel, inconsistent enemy, i can't add new enemy in update method");
@@ -136,25 +136,25 @@ public class WarModel
             else
             {
                 WarEnemyes.Clear();
-                foreach (XmlParserNode node in ewp)
+                foreach (XmlParserNode node in enemiesNode)
                 {
-                    var ep = new WarEnemyPlayer();
-                    ep.InitFromXML(node);
-                    WarEnemyes.Add(ep.Id, ep);
+                    var enemy = new WarEnemyPlayer();
+                    enemy.InitFromXML(node);
+                    WarEnemyes.Add(enemy.Id, enemy);
                 }
             }
         }
 
-        var swi = doc.MainNode["WarShopItems"];
-        if (swi != null)
+        var shopItemsNode = doc.MainNode["WarShopItems"];
+        if (shopItemsNode != null)
         {
-            foreach (XmlParserNode node in swi)
+            foreach (XmlParserNode node in shopItemsNode)
             {
-                StoreItem si;
-                var iid = node.GetInnerTextValue<int>("Id");
+                StoreItem shopItem;
+                var itemId = node.GetInnerTextValue<int>("Id");
                 // Shop items the server sends that are not already known are ignored.
-                if(ShopItems.TryGetValue(iid,out si))                
-                    si.UpdateItem(node);
+                if(ShopItems.TryGetValue(itemId,out shopItem))                
+                    shopItem.UpdateItem(node);
             }
         }
 
@@ -178,18 +178,18 @@ public class WarModel
 
     private void kickDefenders()
     {
-        var pla = TeamData.TeamPlayers(TeamType.WarDefender);
-        foreach (var player in pla)
+        var defenders = TeamData.TeamPlayers(TeamType.WarDefender);
+        foreach (var player in defenders)
             player.SetInTeam(TeamType.WarDefender, false);
     }
 
     /// <summary>
     /// Ids with no matching player are skipped silently.
     /// </summary>
-    private void inviteInCommand(int pId, TeamType type)
+    private void inviteInCommand(int playerId, TeamType type)
     {
-        PlayerData pd;
-        if (TeamData.players.TryGetValue(pId, out pd))
-            pd.SetInTeam(type, true);
+        PlayerData player;
+        if (TeamData.players.TryGetValue(playerId, out player))
+            player.SetInTeam(type, true);
     }
 }

@@ -30,9 +30,9 @@ namespace Welradex
             registredAnalyticSystems.Add(new FlurryController());
             registredAnalyticSystems.Add(new MobileAppTracking());
             // Each system is initialised once, when the single instance is built.
-            foreach (var item in registredAnalyticSystems)
+            foreach (var system in registredAnalyticSystems)
             {
-                item.Init();
+                system.Init();
             }
         }
         public static AnalyticsManager Instance
@@ -55,9 +55,9 @@ namespace Welradex
 
         public static void WriteAnalyticData(string eventName, string paramName, string paramValue)
         {
-            foreach (var item in Instance.registredAnalyticSystems)
+            foreach (var system in Instance.registredAnalyticSystems)
             {
-                item.WriteAnalyticData(eventName, paramName, paramValue);
+                system.WriteAnalyticData(eventName, paramName, paramValue);
             }
         }
 
@@ -82,17 +82,17 @@ namespace Welradex
         public static void WriteAnalyticData(string eventName)
         {
             Debug.Log("WriteAnalyticData for event " + eventName + " with no paramets.");
-            foreach (var item in Instance.registredAnalyticSystems)
+            foreach (var system in Instance.registredAnalyticSystems)
             {
-                item.WriteAnalyticData(eventName);
+                system.WriteAnalyticData(eventName);
             }
         }
 
         public static void WritePurchaseData(float revenue, string currencyCode, string storeItem)
         {
-            foreach (var item in Instance.registredAnalyticSystems)
+            foreach (var system in Instance.registredAnalyticSystems)
             {
-                item.WritePurchaseData(revenue, currencyCode, storeItem);
+                system.WritePurchaseData(revenue, currencyCode, storeItem);
             }
         }
     }
