@@ -49,10 +49,9 @@ public class GameLanguage
 				
 				// Typewriter effect: one more character every 0.05 seconds since StartRuningLine,
 				// so after 1 second the first 20 characters show.
-				int val = (int)((Time.time-time)/0.05f);
-				val = Mathf.Clamp(val, 0, fullText.text.Length);
-				string txt = fullText.text.Substring(0, val);
-				return txt;
+				int shownLength = (int)((Time.time-time)/0.05f);
+				shownLength = Mathf.Clamp(shownLength, 0, fullText.text.Length);
+				return fullText.text.Substring(0, shownLength);
 			}
 		}
 		
@@ -385,9 +384,9 @@ public class GameLanguage
 	}
 
 	/// <summary>
-	/// Returns the number of lines for the event, not a chosen index.
+	/// Returns the number of lines for the event.
 	/// </summary>
-	public int GetBossTextRandomIndex(string bossName, string _event){
+	public int GetBossTextCount(string bossName, string _event){
 		return bossesText[bossName].GetCount(_event);
 	}
 	
@@ -421,9 +420,8 @@ public class GameLanguage
 	{
 		if(text.StartsWith("//") || text.StartsWith("\r") || text.StartsWith("\n") || string.IsNullOrEmpty(text)) return;
 
-		string t = text;
 		// Turns literal backslash-n sequences from the XML into real line breaks.
-		string fullText = t.Replace ("\\n", "\n");
+		string fullText = text.Replace ("\\n", "\n");
 
 		string textTitles = string.Empty;
 		string texts = string.Empty;

@@ -83,14 +83,14 @@ public class GameProfileController : MonoBehaviour
 			musicBtn.OnToggle ();
 		}
 
-		foreach (var v in TeamData.languages) 
+		foreach (var language in TeamData.languages) 
 		{
-			var btn = (GameObject)Instantiate (langButtonPref);
-			btn.transform.GetChild(0).GetComponent<Text> ().text = v.Value.caption;
+			var btn = Instantiate (langButtonPref);
+			btn.transform.GetChild(0).GetComponent<Text> ().text = language.Value.caption;
 			btn.transform.SetParent (langButtonGrid);
 			btn.transform.localScale = Vector3.one;
 			var langButton = btn.GetComponent<LangButton> ();
-			langButton.Code = v.Value.code;
+			langButton.Code = language.Value.code;
 			langButton.root = this;
 		}
 		// With more than six languages the list scrolls, and a top pivot keeps the grid growing

@@ -96,8 +96,8 @@ public class RateSystem : MonoBehaviour {
     /// EscapeURL turns spaces into "+", which mail clients show as a literal plus; "%20" keeps them
     /// as spaces.
     /// </summary>
-    string MyEscapeURL(string url) {
-        return WWW.EscapeURL(url).Replace("+", "%20");
+    string MyEscapeURL(string text) {
+        return WWW.EscapeURL(text).Replace("+", "%20");
     }
 
     public void GotoRateInStore() {

@@ -8,7 +8,7 @@ public class TextLocalize : MonoBehaviour {
 	public string prefix;
 	public string postfix;
 	Localized TextParams;
-    RunningText run_txt;
+    RunningText runningText;
 
 	void Start()
     {
@@ -21,23 +21,23 @@ public class TextLocalize : MonoBehaviour {
         }
         if (!string.IsNullOrEmpty(localizeID))
 		{
-            run_txt = GetComponent<RunningText>();
+            runningText = GetComponent<RunningText>();
             // With RunningText present no Text is handed over; the text goes through
             // RunningTextChanged.
-            TextParams = new Localized((run_txt != null)? null: GetComponent<Text>());
+            TextParams = new Localized((runningText != null)? null: GetComponent<Text>());
 			TextParams.prefix = prefix;
 			TextParams.postfix = postfix;
             if (localizeID == "subscription")
             {
-                TextParams.OnSetText += Instance_ChangeLanguage;
+                TextParams.OnSetText += SetPremiumDaysPostfix;
             }
-            else if (run_txt != null)
+            else if (runningText != null)
                 TextParams.OnSetText += RunningTextChanged;
             GameLanguage.RegisterName(localizeID, TextParams);
 		}
 	}
 
-    private void Instance_ChangeLanguage(string text)
+    private void SetPremiumDaysPostfix(string text)
     {
         if (this.localizeID == "subscription" && TeamData.PremiumDaysLeft > 0)
         {
@@ -48,15 +48,15 @@ public class TextLocalize : MonoBehaviour {
     }
     private void RunningTextChanged(string text)
     {
-        run_txt.Text = text;
-        run_txt.reset = true;
+        runningText.Text = text;
+        runningText.reset = true;
     }
     private void OnDestroy()
 	{
         if (TextParams != null)
         {
             GameLanguage.UnregisterNameAction(TextParams);
-            TextParams.OnSetText -= Instance_ChangeLanguage;
+            TextParams.OnSetText -= SetPremiumDaysPostfix;
             TextParams = null;
         }
     }
