@@ -47,7 +47,7 @@ namespace XControls.Xml
         /// <summary>
         /// Attribute by name indexer
         /// </summary>
-        public XmlParserAttribute this[string name, bool registered]
+        public XmlParserAttribute this[string name, bool caseSensitive]
         {
             get
             {
@@ -56,7 +56,7 @@ namespace XControls.Xml
                 // matches.
                 for (int i = 0; i < Count; i++)
                 {
-                    if (registered)
+                    if (caseSensitive)
                     {
                         if (this[i].Name == name)
                             return this[i];

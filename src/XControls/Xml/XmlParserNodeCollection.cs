@@ -36,10 +36,10 @@ namespace XControls.Xml
 		}
 
 		/// <summary>
-		/// When registered is true the name must match exactly, else case is ignored; the first
+		/// When caseSensitive is true the name must match exactly, else case is ignored; the first
 		/// match wins and null means none.
 		/// </summary>
-		public XmlParserNode this[string name, bool registered]
+		public XmlParserNode this[string name, bool caseSensitive]
 		{
 			get
 			{
@@ -48,7 +48,7 @@ namespace XControls.Xml
 					return null;
 				}
 
-				if (registered)
+				if (caseSensitive)
 				{
 					for (int i = 0; i < base.Count; i++)
 					{
