@@ -85,7 +85,7 @@ public class LevelInfoRenderer : MonoBehaviour
         LevelInfo.Current = levelInfo;
         // During the tutorial (step below 10000) the match starts directly and the prematch screen
         // is skipped.
-        if ((int)TutorialController.GetStep() < 10000)
+        if (TutorialController.GetStep() < TutorialStep.Step_End)
         {
             UIController.GetController().OnMatchStart();
         }

@@ -105,7 +105,7 @@ public class LootsCanvas : MonoBehaviour
 
 	private void checkFoTutorButtons() {
 		// Below tutorial step 10000 the shop buttons on the base counters are disabled.
-		if ((int)TutorialController.GetStep () < 10000) {
+		if (TutorialController.GetStep () < TutorialStep.Step_End) {
 			disableLoot(lootsList [Currency.Crystalls]);
 			disableLoot(lootsList [Currency.Energy]);
 			disableLoot(lootsList [Currency.Gold]);

@@ -120,7 +120,7 @@ public class PrematchWnd1 : MonoBehaviour
     public void EndOfTutorial()
     {
         // Step 10000 is set to end the tutorial.
-        LobbyTutorial.s_SetStep(10000);
+        LobbyTutorial.s_SetStep((int)TutorialStep.Step_End);
         UnityEngine.Object.Destroy(tutorial);
     }
 
@@ -128,7 +128,7 @@ public class PrematchWnd1 : MonoBehaviour
     {
         // Overlay visibility is also refreshed each frame while TeamData.TutorialStep is 8, while
         // the tutorial object is kept alive.
-        if (TeamData.TutorialStep == 8)
+        if (TeamData.TutorialStep == (int)TutorialStep.Step_8)
         {
             if (UIController.GetController().CurrentScreen.GetComponent<UnlockScreen>() != null)
             {

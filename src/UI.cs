@@ -83,7 +83,7 @@ public class UI : MonoBehaviour
     private void Start()
     {
         // The pause button stays hidden until the tutorial has reached step 5.
-        if ((int)LobbyTutorial.s_GetStep() < 5)
+        if (LobbyTutorial.s_GetStep() < TutorialStep.Step_5)
             PauseButton.gameObject.SetActive(false);
 
         // Every tuning value starts at 0.5, the same value used when a field holds unparseable
