@@ -74,29 +74,29 @@ public class PrematchWnd1 : MonoBehaviour
             }
             for (int j = 0; j < LevelInfo.Current.rewardID.Length; j++)
             {
-                int num = LevelInfo.Current.rewardID[j];
+                int rewardId = LevelInfo.Current.rewardID[j];
                 // Each reward icon is built at runtime and named after its item id.
-                GameObject gameObject = new GameObject(num.ToString(), typeof(Image), typeof(EventTrigger), typeof(ButtonEvent));
-                gameObject.transform.SetParent(RewardBlock, true);
-                gameObject.transform.localScale = Vector3.one;
-                Image component = gameObject.GetComponent<Image>();
-                component.gameObject.SetActive(true);
-                component.sprite = GetRewardIcon(num);
-                ItemInfo itemInfo = TeamData.items[num];
+                GameObject reward = new GameObject(rewardId.ToString(), typeof(Image), typeof(EventTrigger), typeof(ButtonEvent));
+                reward.transform.SetParent(RewardBlock, true);
+                reward.transform.localScale = Vector3.one;
+                Image rewardImage = reward.GetComponent<Image>();
+                rewardImage.gameObject.SetActive(true);
+                rewardImage.sprite = GetRewardIcon(rewardId);
+                ItemInfo itemInfo = TeamData.items[rewardId];
                 // Contract rewards get a circle with the contracts still droppable on this level.
                 if (itemInfo.type == ItemInfo.ItemType.Contract)
                 {
-                    GameObject gameObject2 = UnityEngine.Object.Instantiate(GreenPremiumCircle);
-                    gameObject2.transform.SetParent(gameObject.transform, false);
-                    Text componentInChildren = gameObject2.GetComponentInChildren<Text>();
-                    componentInChildren.text = LevelInfo.Current.ContractDropsLeft.ToString();
-                    GreenPremiumCircleScript component2 = gameObject2.GetComponent<GreenPremiumCircleScript>();
-                    component2.ItemToolTip = WideToolTip;
+                    GameObject circle = UnityEngine.Object.Instantiate(GreenPremiumCircle);
+                    circle.transform.SetParent(reward.transform, false);
+                    Text dropsLeftText = circle.GetComponentInChildren<Text>();
+                    dropsLeftText.text = LevelInfo.Current.ContractDropsLeft.ToString();
+                    GreenPremiumCircleScript circleScript = circle.GetComponent<GreenPremiumCircleScript>();
+                    circleScript.ItemToolTip = WideToolTip;
                 }
-                ButtonEvent component3 = gameObject.GetComponent<ButtonEvent>();
+                ButtonEvent buttonEvent = reward.GetComponent<ButtonEvent>();
                 // ButtonEvent gets the reward's position in rewardID, not the item id.
-                component3.itemId = j;
-                component3.ItemToolTip = ItemToolTip;
+                buttonEvent.itemId = j;
+                buttonEvent.ItemToolTip = ItemToolTip;
             }
         }
     }

@@ -63,11 +63,10 @@ public class PrematchWnd2 : MonoBehaviour
     private void Start()
     {
         // A snapshot of all players taken once and given to every pack screen.
-        PlayerData[] array = new PlayerData[TeamData.players.Count];
-        TeamData.players.Values.CopyTo(array, 0);
-        foreach (HeroPackData value in TeamData.playerPacks.Values)
+        PlayerData[] players = new PlayerData[TeamData.players.Count];
+        TeamData.players.Values.CopyTo(players, 0);
+        foreach (HeroPackData pack in TeamData.playerPacks.Values)
         {
-            HeroPackData pack = value;
             if (pack.HasLocked)
             {
                 continue;
@@ -78,7 +77,7 @@ public class PrematchWnd2 : MonoBehaviour
             packInfoScreen.transform.localScale = Vector3.one;
             // Pack button sprites are found by name: the pack id for the button, "player_pack_"
             // plus id for the default player.
-            packInfoScreen.SetParam(pack, array, this, Array.Find(packsImgBtns, (Sprite val) => val.name == pack.ID.ToString()), Array.Find(packsImgDefPlayers, (Sprite val) => val.name == "player_pack_" + pack.ID));
+            packInfoScreen.SetParam(pack, players, this, Array.Find(packsImgBtns, (Sprite sprite) => sprite.name == pack.ID.ToString()), Array.Find(packsImgDefPlayers, (Sprite sprite) => sprite.name == "player_pack_" + pack.ID));
         }
         autoPlayCountLabel.text = LevelInfo.Current.AutoFightsLeft.ToString();
         // Auto play is offered only on a passed level; the play button moves to leave room for it.
@@ -96,10 +95,10 @@ public class PrematchWnd2 : MonoBehaviour
     }
 
 	/// <summary>
-	/// Rebuilds the line-up from TeamData.TeamPlayers and returns whether pd is still in the team,
-	/// or true when pd is null.
+	/// Rebuilds the line-up from TeamData.TeamPlayers and returns whether player is still in the
+	/// team, or true when player is null.
 	/// </summary>
-	public bool UpdateMatchPlayersIcons(PlayerData pd, bool set_check = false)
+	public bool UpdateMatchPlayersIcons(PlayerData player, bool set_check = false)
 	{
         print("UpdateMatchPlayersIcons");
         // All slots are emptied first (id -1) so each is filled again in team order.
@@ -151,56 +150,56 @@ public class PrematchWnd2 : MonoBehaviour
         // Both branches run the same card update, so set_check does not change the outcome.
         if (set_check)
         {
-            PackInfoScreen[] componentsInChildren = playersPanel.GetComponentsInChildren<PackInfoScreen>();
-            foreach (PackInfoScreen packInfoScreen in componentsInChildren)
+            PackInfoScreen[] packScreens = playersPanel.GetComponentsInChildren<PackInfoScreen>();
+            foreach (PackInfoScreen packScreen in packScreens)
             {
-                PlayerCardInfoSetting[] cards = packInfoScreen.cards;
-                foreach (PlayerCardInfoSetting playerCardInfoSetting in cards)
+                PlayerCardInfoSetting[] cards = packScreen.cards;
+                foreach (PlayerCardInfoSetting card in cards)
                 {
-                    if (!playerCardInfoSetting.HasPlayer)
+                    if (!card.HasPlayer)
                     {
                         continue;
                     }
                     // Cards already in the team lose their press transition.
-                    if (playerCardInfoSetting.player.IsInTeam(teamType))
+                    if (card.player.IsInTeam(teamType))
                     {
-                        playerCardInfoSetting.GetComponentInChildren<Button>().transition = Selectable.Transition.None;
+                        card.GetComponentInChildren<Button>().transition = Selectable.Transition.None;
                     }
-                    else if ((playerCardInfoSetting.player.playerType == PlayerData.PlayerType.Goalkeeper && addGK) || (playerCardInfoSetting.player.playerType == PlayerData.PlayerType.Defender && addDEF) || (playerCardInfoSetting.player.playerType == PlayerData.PlayerType.Forward && addFOR))
+                    else if ((card.player.playerType == PlayerData.PlayerType.Goalkeeper && addGK) || (card.player.playerType == PlayerData.PlayerType.Defender && addDEF) || (card.player.playerType == PlayerData.PlayerType.Forward && addFOR))
                     {
-                        playerCardInfoSetting.GetComponentInChildren<Button>().transition = Selectable.Transition.ColorTint;
+                        card.GetComponentInChildren<Button>().transition = Selectable.Transition.ColorTint;
                     }
-                    playerCardInfoSetting.UpdateCheck();
+                    card.UpdateCheck();
                 }
             }
         }
         else
         {
-            PackInfoScreen[] componentsInChildren2 = playersPanel.GetComponentsInChildren<PackInfoScreen>();
-            foreach (PackInfoScreen packInfoScreen2 in componentsInChildren2)
+            PackInfoScreen[] packScreens = playersPanel.GetComponentsInChildren<PackInfoScreen>();
+            foreach (PackInfoScreen packScreen in packScreens)
             {
-                PlayerCardInfoSetting[] cards2 = packInfoScreen2.cards;
-                foreach (PlayerCardInfoSetting playerCardInfoSetting2 in cards2)
+                PlayerCardInfoSetting[] cards = packScreen.cards;
+                foreach (PlayerCardInfoSetting card in cards)
                 {
-                    if (!playerCardInfoSetting2.HasPlayer)
+                    if (!card.HasPlayer)
                     {
                         continue;
                     }
-                    if (playerCardInfoSetting2.player.IsInTeam(teamType))
+                    if (card.player.IsInTeam(teamType))
                     {
-                        playerCardInfoSetting2.GetComponentInChildren<Button>().transition = Selectable.Transition.None;
+                        card.GetComponentInChildren<Button>().transition = Selectable.Transition.None;
                     }
-                    else if ((playerCardInfoSetting2.player.playerType == PlayerData.PlayerType.Goalkeeper && addGK) || (playerCardInfoSetting2.player.playerType == PlayerData.PlayerType.Defender && addDEF) || (playerCardInfoSetting2.player.playerType == PlayerData.PlayerType.Forward && addFOR))
+                    else if ((card.player.playerType == PlayerData.PlayerType.Goalkeeper && addGK) || (card.player.playerType == PlayerData.PlayerType.Defender && addDEF) || (card.player.playerType == PlayerData.PlayerType.Forward && addFOR))
                     {
-                        playerCardInfoSetting2.GetComponentInChildren<Button>().transition = Selectable.Transition.ColorTint;
+                        card.GetComponentInChildren<Button>().transition = Selectable.Transition.ColorTint;
                     }
-                    playerCardInfoSetting2.UpdateCheck();
+                    card.UpdateCheck();
                 }
             }
         }
-        if (pd != null)
+        if (player != null)
         {
-            return pd.IsInTeam(teamType);
+            return player.IsInTeam(teamType);
         }
         return true;
     }
