@@ -29,7 +29,7 @@ public class PackInfoScreen : MonoBehaviour
 		{
 			// Sorting by type only orders the heroes; each slot still searches by its own type, so
 			// card order need not match type order.
-			var playersArray = Array.FindAll(playersArr, val => { return val.packID == pack.ID; });
+			var playersArray = Array.FindAll(playersArr, hero => { return hero.packID == pack.ID; });
 			Array.Sort(playersArray, (x, y) => { return x.playerType.CompareTo(y.playerType); });
 			packPanel.SetActive(true);
 			lockPanel.SetActive(false);
@@ -41,7 +41,7 @@ public class PackInfoScreen : MonoBehaviour
 			{
 				// Each card slot takes the first pack hero of its type not yet placed, so two
 				// slots of the same type get two different heroes instead of the same one twice.
-				var player = Array.Find(playersArray, val => { return val.playerType == cards[i].PlayerTypeCell && !usedID.Contains(val.ID); });
+				var player = Array.Find(playersArray, hero => { return hero.playerType == cards[i].PlayerTypeCell && !usedID.Contains(hero.ID); });
 				if (player != null)
 				{
 					usedID.Add(player.ID);
@@ -81,7 +81,7 @@ public class PackInfoScreen : MonoBehaviour
 
 		if (!pack.HasLocked)
 		{
-			var playersArray = Array.FindAll(playersArr, val => { return val.packID == pack.ID; });
+			var playersArray = Array.FindAll(playersArr, hero => { return hero.packID == pack.ID; });
 			Array.Sort(playersArray, (x, y) => { return x.playerType.CompareTo(y.playerType); });
 				
 			packPanel.SetActive(true);
@@ -92,7 +92,7 @@ public class PackInfoScreen : MonoBehaviour
 			fullPack = true;
 			for (int i = 0; i < cards.Length; ++i)
 			{
-                var player = Array.Find(playersArray, val => { return val.playerType == cards[i].PlayerTypeCell && !usedID.Contains(val.ID); });
+                var player = Array.Find(playersArray, hero => { return hero.playerType == cards[i].PlayerTypeCell && !usedID.Contains(hero.ID); });
 				// A locked hero shows on its card only when its contract can be found; otherwise
 				// the slot shows the default icon.
 				if (player != null && (player.IsAvailable || (!player.IsAvailable && player.CanFindContract)))

@@ -37,7 +37,7 @@ public class PackInfoScreenLight : MonoBehaviour {
     {
         if (!pack.HasLocked)
         {
-            var players = System.Array.FindAll(playersArr, val => val.packID == pack.ID);
+            var players = System.Array.FindAll(playersArr, hero => hero.packID == pack.ID);
             // Sorting by type keeps slot assignment stable between refreshes.
             System.Array.Sort(players, (x, y) => x.playerType.CompareTo(y.playerType));
 
@@ -45,18 +45,18 @@ public class PackInfoScreenLight : MonoBehaviour {
             for (int i = 0; i < cards.Length; i++)
             {
                 // usedID stops two slots of the same type from showing the same player.
-                var card = System.Array.Find(players, val => val.playerType == cards[i].PlayerTypeCell && !usedID.Contains(val.ID));
-                if (card != null && (card.IsAvailable || !card.IsAvailable && card.CanFindContract))
+                var player = System.Array.Find(players, hero => hero.playerType == cards[i].PlayerTypeCell && !usedID.Contains(hero.ID));
+                if (player != null && (player.IsAvailable || !player.IsAvailable && player.CanFindContract))
                 {
-                    usedID.Add(card.ID);
-                    cards[i].SetParamTrainingSelector(card.ID);
+                    usedID.Add(player.ID);
+                    cards[i].SetParamTrainingSelector(player.ID);
                 }
                 else
                 {
                     // An unusable player still consumes its id, so a later slot of the same type
                     // takes the next player instead of repeating it.
-                    if (card != null)
-                        usedID.Add(card.ID);
+                    if (player != null)
+                        usedID.Add(player.ID);
 
                     cards[i].Icon.sprite = defPlayersIcon;
                 }

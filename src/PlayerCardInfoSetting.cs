@@ -32,7 +32,7 @@ public class PlayerCardInfoSetting : MonoBehaviour
 
     [SerializeField] private GameObject checkImg;
 
-    KeyValuePair<int,int>[] comp  = new KeyValuePair<int, int>[0];
+    KeyValuePair<int,int>[] contractMissions  = new KeyValuePair<int, int>[0];
 
     /// <summary>
     /// True when the ID belongs to an owned hero or to an enemy hero.
@@ -118,16 +118,16 @@ public class PlayerCardInfoSetting : MonoBehaviour
         // contract blocks.
         if (!isApplyXP)
         {
-            PlayerData.RequiredItems req;
+            PlayerData.RequiredItems requiredItems;
             // The plus sign shows when some unequipped item for the next color is owned and
             // allowed at the team level, and only on the team screen.
-            if (player.IsAvailable && player.levelUpgReqItems.TryGetValue((PlayerData.PlayerColor)(player.CurrentColor + 1), out req))
+            if (player.IsAvailable && player.levelUpgReqItems.TryGetValue((PlayerData.PlayerColor)(player.CurrentColor + 1), out requiredItems))
             {
                 if (teamScreen != null)
                 {
-                    for (int i = 0; i < req.itemsID.Length; ++i)
+                    for (int i = 0; i < requiredItems.itemsID.Length; ++i)
                     {
-                        var itemInfo = req.itemsID[i];
+                        var itemInfo = requiredItems.itemsID[i];
                         if (!itemInfo.equiped && itemInfo.Item.Count > 0 && TeamData.TeamLevel >= itemInfo.Item.RequiredUserLvl)
                         {
                             if (plus != null)
@@ -145,16 +145,16 @@ public class PlayerCardInfoSetting : MonoBehaviour
                     plus.SetActive(false);
                 ContractBlock.SetActive(true);
                 levelText.transform.parent.gameObject.SetActive(false);
-                // Fills comp with the missions that give this hero's contract item; FindContract
-                // does nothing while comp is empty.
-                UIController.FindMission(player.ContractItem ,ref comp);
+                // Fills contractMissions with the missions that give this hero's contract item;
+                // FindContract does nothing while contractMissions is empty.
+                UIController.FindMission(player.ContractItem ,ref contractMissions);
                 lockedBlockContractText.text = player.ContractCount + "/" + player.ContractCountRequired;
             }
         }
         else
         {
-            var XP = transform.Find("XPText").gameObject;
-            XP.GetComponent<Text>().text = player.XP + " / " + player.NextXP;
+            var xpText = transform.Find("XPText").gameObject;
+            xpText.GetComponent<Text>().text = player.XP + " / " + player.NextXP;
         }
 
         SetPlayerData(player);
@@ -173,7 +173,7 @@ public class PlayerCardInfoSetting : MonoBehaviour
     {
         // With no mission that gives the contract item there is nowhere to search, so nothing
         // opens.
-        if (comp.Length <= 0)
+        if (contractMissions.Length <= 0)
             return;
 
         if (teamScreen != null)
@@ -258,11 +258,11 @@ public class PlayerCardInfoSetting : MonoBehaviour
             }
         }
 
-        // comp is looked up once per card and kept; it is not refreshed when the card later shows
-        // a different hero.
-        if (comp.Length == 0)
+        // contractMissions is looked up once per card and kept; it is not refreshed when the card
+        // later shows a different hero.
+        if (contractMissions.Length == 0)
         {
-            UIController.FindMission(player.ContractItem ,ref comp);
+            UIController.FindMission(player.ContractItem ,ref contractMissions);
         }
 
 
@@ -280,16 +280,14 @@ public class PlayerCardInfoSetting : MonoBehaviour
             if (resp != null && error == null)
             {
                 TeamData.UpdateServerData(resp);
-                ProgressBarExtension prevXP;
-                prevXP = transform.Find("ProgressInfo/ProgressBar/Progress").GetComponent <ProgressBarExtension>();
-                prevXP.Progress = player.XP_Progress;
+                ProgressBarExtension xpProgress = transform.Find("ProgressInfo/ProgressBar/Progress").GetComponent <ProgressBarExtension>();
+                xpProgress.Progress = player.XP_Progress;
 
-                Text lvl;
-                lvl = transform.Find("ProgressInfo/Text").GetComponent<Text>();
-                lvl.text = player.CurrentLevel.ToString();
+                Text levelLabel = transform.Find("ProgressInfo/Text").GetComponent<Text>();
+                levelLabel.text = player.CurrentLevel.ToString();
 
-                var XP = transform.Find("XPText").gameObject;
-                XP.GetComponent<Text>().text = player.XP + " / " + player.NextXP;
+                var xpText = transform.Find("XPText").gameObject;
+                xpText.GetComponent<Text>().text = player.XP + " / " + player.NextXP;
             }
         });
     }

@@ -67,12 +67,12 @@ public class TeamCarddLoader : MonoBehaviour
     {
         // Tooltip sprites are matched by the bare pack id, while pack buttons use "player_pack_" +
         // id.
-        Sprite sprPack = Array.Find( packsImgBtns, ( Sprite val ) => { return val.name == packId.ToString(); } );
-        HeroPackData[] params_arr = new HeroPackData[ TeamData.playerPacks.Count ];
-        TeamData.playerPacks.Values.CopyTo( params_arr, 0 );
+        Sprite packSprite = Array.Find( packsImgBtns, ( Sprite sprite ) => { return sprite.name == packId.ToString(); } );
+        HeroPackData[] packs = new HeroPackData[ TeamData.playerPacks.Count ];
+        TeamData.playerPacks.Values.CopyTo( packs, 0 );
 
-        HeroPackData packF = Array.Find( params_arr, ( HeroPackData va ) => { return va.ID == packId; } );
-        PackToolTip.ShowPackTooltip( packF.Name, packF.Desc, sprPack );
+        HeroPackData pack = Array.Find( packs, ( HeroPackData p ) => { return p.ID == packId; } );
+        PackToolTip.ShowPackTooltip( pack.Name, pack.Desc, packSprite );
     }
     private void handlerTooltipClose()
     {
@@ -89,31 +89,31 @@ public class TeamCarddLoader : MonoBehaviour
         PlayerData[] players = new PlayerData[TeamData.players.Count];
         TeamData.players.Values.CopyTo(players, 0);
 
-        HeroPackData[] params_arr = new HeroPackData[ TeamData.playerPacks.Count ];
-        TeamData.playerPacks.Values.CopyTo( params_arr, 0 );
+        HeroPackData[] packs = new HeroPackData[ TeamData.playerPacks.Count ];
+        TeamData.playerPacks.Values.CopyTo( packs, 0 );
 
         // Strongest active skill first.
-        HeroPackData[] params_arr_sort = ( from va in params_arr orderby (float)va.ActiveSkillPower descending select va ).ToArray();
+        HeroPackData[] sortedPacks = ( from p in packs orderby (float)p.ActiveSkillPower descending select p ).ToArray();
         // For equal neighbouring powers, the later pack gets the earlier one's decOrderPower + 1
         // and the earlier one is lowered by 1. For example, with 0 and 0 and five packs, this
         // gives -1 and 1. Values at or above the pack count are handled by the other branch.
-        for( int i = 1; i < params_arr_sort.Length; ++i )
+        for( int i = 1; i < sortedPacks.Length; ++i )
         {
-            if( params_arr_sort[ i ].ActiveSkillPower == params_arr_sort[ i - 1 ].ActiveSkillPower )
+            if( sortedPacks[ i ].ActiveSkillPower == sortedPacks[ i - 1 ].ActiveSkillPower )
             {
-                params_arr_sort[ i ].decOrderPower = ( params_arr_sort[ i ].decOrderPower < params_arr_sort.Length ) ? ( params_arr_sort[ i - 1 ].decOrderPower + 1 ) : params_arr_sort[ i ].decOrderPower;
-                params_arr_sort[ i - 1 ].decOrderPower = ( params_arr_sort[ i - 1 ].decOrderPower < params_arr_sort.Length ) ? ( params_arr_sort[ i - 1 ].decOrderPower - 1 ) : params_arr_sort[ i ].decOrderPower;
+                sortedPacks[ i ].decOrderPower = ( sortedPacks[ i ].decOrderPower < sortedPacks.Length ) ? ( sortedPacks[ i - 1 ].decOrderPower + 1 ) : sortedPacks[ i ].decOrderPower;
+                sortedPacks[ i - 1 ].decOrderPower = ( sortedPacks[ i - 1 ].decOrderPower < sortedPacks.Length ) ? ( sortedPacks[ i - 1 ].decOrderPower - 1 ) : sortedPacks[ i ].decOrderPower;
             }
         }
 
         PackInfoScreen lastScreen = null;
-        for( int i = 0; i < params_arr_sort.Length; ++i )
+        for( int i = 0; i < sortedPacks.Length; ++i )
         {
-            HeroPackData packDatos = params_arr_sort[ i ];
+            HeroPackData packData = sortedPacks[ i ];
             // Pack with ID 1 is never shown.
-            if( packDatos.ID == 1 )
+            if( packData.ID == 1 )
                 continue;
-            PackInfoScreen pack = (Instantiate( PlayerPacksPrefab.gameObject ) as GameObject).GetComponent<PackInfoScreen>();
+            PackInfoScreen pack = Instantiate( PlayerPacksPrefab.gameObject ).GetComponent<PackInfoScreen>();
             pack.transform.SetParent( parentBlocks );
             pack.transform.localScale = Vector3.one;
 
@@ -121,23 +121,23 @@ public class TeamCarddLoader : MonoBehaviour
 
             // Card sprites are matched by name against the selected player ids. If none matches,
             // the sprite is left null.
-            Sprite playerSpr1 = Array.Find( packsImgDefPlayers, ( Sprite val ) => { return val.name == packDatos.selectedPlayer1.ToString(); } );
+            Sprite playerSpr1 = Array.Find( packsImgDefPlayers, ( Sprite sprite ) => { return sprite.name == packData.selectedPlayer1.ToString(); } );
             Image player1 = leftPart.FindChild("CharacterCard_def_plr1").GetComponent<Image>();
             player1.sprite = playerSpr1;
 
-            Sprite playerSpr2 = Array.Find( packsImgDefPlayers, ( Sprite val ) => { return val.name == packDatos.selectedPlayer2.ToString(); } );
+            Sprite playerSpr2 = Array.Find( packsImgDefPlayers, ( Sprite sprite ) => { return sprite.name == packData.selectedPlayer2.ToString(); } );
             Image player2 = leftPart.FindChild("CharacterCard_def_plr2").GetComponent<Image>();
             player2.sprite = playerSpr2;
 
             Image packBtn = pack.transform.Find("Button/Image").GetComponent<Image>();
-            packBtn.sprite = Array.Find( packsImgBtns, ( Sprite val ) => { return val.name == ("player_pack_" + packDatos.ID); } );
-            pack.SetParam(this, packDatos, players, packBtn.sprite, playerSpr1);
+            packBtn.sprite = Array.Find( packsImgBtns, ( Sprite sprite ) => { return sprite.name == ("player_pack_" + packData.ID); } );
+            pack.SetParam(this, packData, players, packBtn.sprite, playerSpr1);
             lastScreen = pack;
             pack.SetTooltipHandlerOpen(handlerTooltipOpen);
             pack.SetTooltipHandlerClose(handlerTooltipClose);
         }
-        ScrollRect scrollR = scroller.GetComponent<ScrollRect>();
-        scrollR.verticalNormalizedPosition = 1f;
+        ScrollRect scrollRect = scroller.GetComponent<ScrollRect>();
+        scrollRect.verticalNormalizedPosition = 1f;
         // Nothing here yields, so the whole build runs within the StartCoroutine call.
         yield break;
     }
@@ -154,9 +154,7 @@ public class TeamCarddLoader : MonoBehaviour
 
     internal Sprite GetItemIcon(int id)
     {
-        Sprite spr = UIController.GetController().GetItemIcon(id);
-
-        return spr;
+        return UIController.GetController().GetItemIcon(id);
     }
 
     void Update()
