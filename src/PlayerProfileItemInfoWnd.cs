@@ -22,7 +22,7 @@ public class PlayerProfileItemInfoWnd : MonoBehaviour
     /// Missions filled in by UIController.FindMission; an empty array means no known source and
     /// disables the find button.
     /// </summary>
-    private KeyValuePair<int, int>[] comp;
+    private KeyValuePair<int, int>[] missions;
 
     [SerializeField]
     private GameObject Panel_WhereFind;
@@ -43,7 +43,7 @@ public class PlayerProfileItemInfoWnd : MonoBehaviour
     public void FillItemInfo(ItemInfo item, bool needFind = false, int slotNum = -1, bool equiped = false)
     {
         selectedItem = item;
-        UIController uIController = UIController.GetController();
+        UIController ui = UIController.GetController();
         // Panel_SkillInfo and Panel_TryEquip may be unassigned here, so they are null-checked;
         // Panel_WhereFind is always used.
         if (Panel_SkillInfo != null)
@@ -56,37 +56,37 @@ public class PlayerProfileItemInfoWnd : MonoBehaviour
             {
                 Panel_TryEquip.SetActive(false);
             }
-            Transform transform = Panel_WhereFind.transform;
-            transform.gameObject.SetActive(true);
-            transform.Find("Title/Text").GetComponent<Text>().text = item.name;
-            transform.Find("ItemPlate/Desc").GetComponent<Text>().text = item.description;
+            Transform panel = Panel_WhereFind.transform;
+            panel.gameObject.SetActive(true);
+            panel.Find("Title/Text").GetComponent<Text>().text = item.name;
+            panel.Find("ItemPlate/Desc").GetComponent<Text>().text = item.description;
             if (equiped)
             {
-                Text component = transform.Find("ItemPlate/State_text").GetComponent<Text>();
-                component.text = GameLanguage.GetText("item_equiped");
-                component.gameObject.SetActive(true);
+                Text stateText = panel.Find("ItemPlate/State_text").GetComponent<Text>();
+                stateText.text = GameLanguage.GetText("item_equiped");
+                stateText.gameObject.SetActive(true);
             }
             else
             {
-                Text component2 = transform.Find("ItemPlate/State_text").GetComponent<Text>();
-                component2.gameObject.SetActive(false);
+                Text stateText = panel.Find("ItemPlate/State_text").GetComponent<Text>();
+                stateText.gameObject.SetActive(false);
             }
-            transform.Find("ItemPlate/Icon/Count_Back/Text").GetComponent<Text>().text = item.Count.ToString();
-            transform.Find("ItemPlate/Icon").GetComponent<Image>().sprite = uIController.GetItemIcon(item.id);
-            Button component3 = transform.Find("FindBtn").GetComponent<Button>();
+            panel.Find("ItemPlate/Icon/Count_Back/Text").GetComponent<Text>().text = item.Count.ToString();
+            panel.Find("ItemPlate/Icon").GetComponent<Image>().sprite = ui.GetItemIcon(item.id);
+            Button findButton = panel.Find("FindBtn").GetComponent<Button>();
             // Reset before the lookup so a mission list from the previously shown item cannot
             // enable the button.
-            comp = new KeyValuePair<int, int>[0];
+            missions = new KeyValuePair<int, int>[0];
             FindMission(item);
-            if (comp.Length == 0)
+            if (missions.Length == 0)
             {
-                component3.interactable = false;
-                component3.GetComponentInChildren<Text>().color = new Color32(64, 64, 64, 192);
+                findButton.interactable = false;
+                findButton.GetComponentInChildren<Text>().color = new Color32(64, 64, 64, 192);
             }
             else
             {
-                component3.interactable = true;
-                component3.GetComponentInChildren<Text>().color = new Color32(55, 68, 42, byte.MaxValue);
+                findButton.interactable = true;
+                findButton.GetComponentInChildren<Text>().color = new Color32(55, 68, 42, byte.MaxValue);
             }
         }
         else
@@ -99,25 +99,25 @@ public class PlayerProfileItemInfoWnd : MonoBehaviour
                 Panel_TryEquip.transform.Find("Title/Text").GetComponent<Text>().text = item.name;
                 Panel_TryEquip.transform.Find("ItemPlate/Desc").GetComponent<Text>().text = item.description;
                 Panel_TryEquip.transform.Find("ItemPlate/Icon/Count_Back/Text").GetComponent<Text>().text = item.Count.ToString();
-                Panel_TryEquip.transform.Find("ItemPlate/Icon").GetComponent<Image>().sprite = uIController.GetItemIcon(item.id);
-                Button component4 = Panel_TryEquip.transform.Find("EquipBtn").GetComponent<Button>();
-                component4.gameObject.SetActive(true);
+                Panel_TryEquip.transform.Find("ItemPlate/Icon").GetComponent<Image>().sprite = ui.GetItemIcon(item.id);
+                Button equipButton = Panel_TryEquip.transform.Find("EquipBtn").GetComponent<Button>();
+                equipButton.gameObject.SetActive(true);
                 // Equipping needs both: the item is not already equipped in that slot, and the
                 // player's level reaches RequiredUserLvl.
-                component4.interactable = (!selectedPlayer.HasEquipedItem(item.id, slotNum) && item.RequiredUserLvl <= selectedPlayer.CurrentLevel);
-                component4.transform.Find("Text").GetComponent<Text>().color = ((!component4.interactable) ? disableColor : enableColor);
-                Text component5 = Panel_TryEquip.transform.Find("ItemPlate/LevelReq").GetComponent<Text>();
+                equipButton.interactable = (!selectedPlayer.HasEquipedItem(item.id, slotNum) && item.RequiredUserLvl <= selectedPlayer.CurrentLevel);
+                equipButton.transform.Find("Text").GetComponent<Text>().color = ((!equipButton.interactable) ? disableColor : enableColor);
+                Text levelReqText = Panel_TryEquip.transform.Find("ItemPlate/LevelReq").GetComponent<Text>();
                 // The red level requirement is shown only while the player is below it.
-                component5.gameObject.SetActive(item.RequiredUserLvl > selectedPlayer.CurrentLevel);
-                component5.text = GameLanguage.GetText("level_req") + item.RequiredUserLvl;
-                component5.color = Color.red;
+                levelReqText.gameObject.SetActive(item.RequiredUserLvl > selectedPlayer.CurrentLevel);
+                levelReqText.text = GameLanguage.GetText("level_req") + item.RequiredUserLvl;
+                levelReqText.color = Color.red;
             }
         }
     }
 
     private void FindMission(ItemInfo item)
     {
-        UIController.FindMission(item, ref comp);
+        UIController.FindMission(item, ref missions);
     }
 
     /// <summary>
@@ -126,26 +126,25 @@ public class PlayerProfileItemInfoWnd : MonoBehaviour
     /// </summary>
     public void FillSkillInfo(PlayerData.PlayerSkill skill)
     {
-        PlayerProfileController componentInParent = GetComponentInParent<PlayerProfileController>();
-        PlayerData selectedPlayer = PlayerCardInfoSetting.selectedPlayer;
         Panel_WhereFind.SetActive(false);
         Panel_TryEquip.SetActive(false);
         Panel_SkillInfo.gameObject.SetActive(true);
         Panel_SkillInfo.transform.Find("Title/Text").GetComponent<Text>().text = skill.name;
         Panel_SkillInfo.transform.Find("ItemPlate/Desc").GetComponent<Text>().text = skill.desc;
         Panel_SkillInfo.transform.Find("ItemPlate/Icon/Count_Back/Text").GetComponent<Text>().text = skill.level.ToString();
-        Image component = Panel_SkillInfo.transform.Find("ItemPlate/Icon").GetComponent<Image>();
-        component.sprite = AssetBundleLoader.GetSkillIcon(skill.id);
+        Image icon = Panel_SkillInfo.transform.Find("ItemPlate/Icon").GetComponent<Image>();
+        icon.sprite = AssetBundleLoader.GetSkillIcon(skill.id);
     }
 
     /// <summary>
-    /// Jumps to the last entry of comp: Key indexes TeamData.levels, Value is the level id in that
-    /// campaign. Only reachable while the find button is interactable, i.e. comp is not empty.
+    /// Jumps to the last entry of missions: Key indexes TeamData.levels, Value is the level id in
+    /// that campaign. Only reachable while the find button is interactable, i.e. missions is not
+    /// empty.
     /// </summary>
     public void GotoLevelFindItem()
     {
-        CampaignInfo.Current = TeamData.levels[comp[comp.Length - 1].Key];
-        LevelInfo.Current = CampaignInfo.Current.GetLevelByID(comp[comp.Length - 1].Value);
+        CampaignInfo.Current = TeamData.levels[missions[missions.Length - 1].Key];
+        LevelInfo.Current = CampaignInfo.Current.GetLevelByID(missions[missions.Length - 1].Value);
         // The map is generated before switching to the lobby so the screen opens on the chosen
         // level.
         MapGenController.GenerateCurrentMap();
@@ -165,8 +164,8 @@ public class PlayerProfileItemInfoWnd : MonoBehaviour
                 {
                     LobbyTutorial.s_CompleteStep();
                 }
-                PlayerProfileController componentInParent = GetComponentInParent<PlayerProfileController>();
-                componentInParent.FillInfo();
+                PlayerProfileController profile = GetComponentInParent<PlayerProfileController>();
+                profile.FillInfo();
                 base.gameObject.SetActive(false);
             }
         };

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public class StorageController : MonoBehaviour
 {
-    private KeyValuePair<int, int>[] comp;
+    private KeyValuePair<int, int>[] missions;
     /// <summary>
     /// Static so other screens can read the current pick (TeamCarddLoader polls its Count). It is
     /// cleared in OnDestroy so a pick does not outlive this screen.
@@ -74,7 +74,7 @@ public class StorageController : MonoBehaviour
 
         if( SelectedItem == null )
         {
-            itemNameText.text = (string)GameLanguage.GetText("item_not_select");
+            itemNameText.text = GameLanguage.GetText("item_not_select");
             DescIconImg.gameObject.SetActive(false);
             itemCost.gameObject.SetActive(false);
             itemSellBtn.gameObject.SetActive(false);
@@ -87,7 +87,7 @@ public class StorageController : MonoBehaviour
 
         // Cleared before FindMission fills it by ref, so a route found for the previous item
         // cannot enable the where-to-find button for this one.
-        comp = new KeyValuePair<int, int>[0];
+        missions = new KeyValuePair<int, int>[0];
         itemNameText.text = item.name;
         itemDescText.text = item.description;
         leftPanel.gameObject.SetActive( true );
@@ -106,25 +106,25 @@ public class StorageController : MonoBehaviour
 
         // DestroyImmediate removes the old portrait at once. A deferred Destroy would leave two
         // children named "portrait" until the frame ends.
-        Transform oldIco = DescIconImg.Find("portrait");
-        if (oldIco != null)
-            DestroyImmediate(oldIco.gameObject);
+        Transform oldPortrait = DescIconImg.Find("portrait");
+        if (oldPortrait != null)
+            DestroyImmediate(oldPortrait.gameObject);
 
-        GameObject ico = Instantiate(itemBtnPref);
-        ico.name = "portrait";
+        GameObject portrait = Instantiate(itemBtnPref);
+        portrait.name = "portrait";
         // The copied cell is display-only. Setting ItemID afterwards runs FillInfo to set its icon
         // and count.
-        Destroy(ico.GetComponent<Button>());
-        ico.GetComponent<StorageElementButton>().ItemID = item.id;
-        ico.transform.SetParent(DescIconImg, true);
-        ico.transform.localScale = Vector3.one;
-        ico.transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector2(53f, 47f);
-        (ico.transform as RectTransform).sizeDelta = DescIconImg.GetComponent<RectTransform>().sizeDelta;
-        (ico.transform as RectTransform).anchoredPosition = Vector2.zero;
+        Destroy(portrait.GetComponent<Button>());
+        portrait.GetComponent<StorageElementButton>().ItemID = item.id;
+        portrait.transform.SetParent(DescIconImg, true);
+        portrait.transform.localScale = Vector3.one;
+        portrait.transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector2(53f, 47f);
+        (portrait.transform as RectTransform).sizeDelta = DescIconImg.GetComponent<RectTransform>().sizeDelta;
+        (portrait.transform as RectTransform).anchoredPosition = Vector2.zero;
         FindMission(item);
         // With no drop location the button stays visible but greyed out and disabled, rather than
         // hidden.
-        if (comp.Length == 0)
+        if (missions.Length == 0)
         {
             WhereFind_Btn.gameObject.SetActive(true);
             WhereFind_Btn.interactable = false;
@@ -141,7 +141,7 @@ public class StorageController : MonoBehaviour
 
     void FindMission(ItemInfo item)
     {
-        UIController.FindMission(item,ref comp);
+        UIController.FindMission(item,ref missions);
     }
 
     public void SellItem()
@@ -181,9 +181,9 @@ public class StorageController : MonoBehaviour
     public void GotoLevelFindItem()
     {
         // Uses the last entry found. Key indexes TeamData.levels and Value is a level id in that
-        // campaign. comp must not be empty, or the index is -1.
-        CampaignInfo.Current = TeamData.levels[comp[comp.Length - 1].Key];
-        LevelInfo.Current = CampaignInfo.Current.GetLevelByID(comp[comp.Length -1].Value);
+        // campaign. missions must not be empty, or the index is -1.
+        CampaignInfo.Current = TeamData.levels[missions[missions.Length - 1].Key];
+        LevelInfo.Current = CampaignInfo.Current.GetLevelByID(missions[missions.Length -1].Value);
         MapGenController.GenerateCurrentMap();
         UIController.GetController().GotoScreen(Screens.Lobby);
     }
@@ -194,8 +194,8 @@ public class StorageController : MonoBehaviour
             Transform child = grid.GetChild(i);
             StorageElementButton btn = child.GetComponent< StorageElementButton >();
 
-            ItemInfo.ItemType itType = btn.Item.type;
-            Debug.Log("ItemType " + itType);
+            ItemInfo.ItemType itemType = btn.Item.type;
+            Debug.Log("ItemType " + itemType);
         }
     }
 
@@ -211,7 +211,7 @@ public class StorageController : MonoBehaviour
             DestroyImmediate( grid.GetChild( 0 ).gameObject );
         // True when a selected item still has stock. When false, the first listed button becomes
         // the selection.
-        bool notEq = SelectedItem != null && SelectedItem.Count > 0;
+        bool hasSelection = SelectedItem != null && SelectedItem.Count > 0;
 
         foreach( var item in TeamData.items )
         {
@@ -227,18 +227,18 @@ public class StorageController : MonoBehaviour
                 || (item.Value.type == ItemInfo.ItemType.Ticket && !toggle_ticket.isOn)
                 || (item.Value.type == ItemInfo.ItemType.Contract && !toggle_contracts.isOn)) continue;
 
-            GameObject btn = Instantiate(itemBtnPref);
-            StorageElementButton btnComp = btn.GetComponent<StorageElementButton>();
-            btnComp.ItemID = item.Value.id;
-            btnComp.controller = this;
-            btn.transform.SetParent(grid, true);
-            btn.transform.localScale = Vector3.one;
+            GameObject cell = Instantiate(itemBtnPref);
+            StorageElementButton cellButton = cell.GetComponent<StorageElementButton>();
+            cellButton.ItemID = item.Value.id;
+            cellButton.controller = this;
+            cell.transform.SetParent(grid, true);
+            cell.transform.localScale = Vector3.one;
             // Selects the first button when there is no live selection, otherwise the button whose
-            // id matches. Setting notEq stops later buttons from taking the first-button path.
-            if (!notEq || (( SelectedItem != null ) && ( item.Value.id == SelectedItem.id )))
+            // id matches. Setting hasSelection stops later buttons from taking the first-button path.
+            if (!hasSelection || (( SelectedItem != null ) && ( item.Value.id == SelectedItem.id )))
             {
-                notEq = true;
-                btnComp.OnSelect();
+                hasSelection = true;
+                cellButton.OnSelect();
             }
         }
 
@@ -248,8 +248,8 @@ public class StorageController : MonoBehaviour
             SetSelectedItem(SelectedItem);
         }
 
-        ScrollRect scrollR = grid.parent.GetComponent<ScrollRect>();
+        ScrollRect scrollRect = grid.parent.GetComponent<ScrollRect>();
         // 1 is the top of the scroll view.
-        scrollR.verticalNormalizedPosition = 1f;
+        scrollRect.verticalNormalizedPosition = 1f;
     }
 }

@@ -839,9 +839,9 @@ public class UIController : MonoBehaviour
         if (item == null)
             return false;
         
-        foreach (var camp in TeamData.levels)
+        foreach (var campaign in TeamData.levels)
         {
-            var levels = camp.Value.missions;
+            var levels = campaign.Value.missions;
             
             foreach (var level in levels)
             {
@@ -850,8 +850,8 @@ public class UIController : MonoBehaviour
                 
                 var rewards = level.rewardID;
                 
-                foreach (var rew in rewards) 
-                    if(level.available && rew == item.id)
+                foreach (var rewardId in rewards) 
+                    if(level.available && rewardId == item.id)
                         return true;
             }
         }
@@ -859,16 +859,16 @@ public class UIController : MonoBehaviour
         return false;
     }
 
-    public static void FindMission(ItemInfo item, ref KeyValuePair<int, int>[] comp)
+    public static void FindMission(ItemInfo item, ref KeyValuePair<int, int>[] missions)
     {
         if (item == null)
             return;
         
-        var tempComp = new List<KeyValuePair<int, int>>();
+        var found = new List<KeyValuePair<int, int>>();
         
-        foreach (var camp in TeamData.levels)
+        foreach (var campaign in TeamData.levels)
         {
-            var levels = camp.Value.missions;
+            var levels = campaign.Value.missions;
             
             foreach (var level in levels)
             {
@@ -877,19 +877,19 @@ public class UIController : MonoBehaviour
                 
                 var rewards = level.rewardID;
                     
-                foreach (var rew in rewards)
-                    if(level.available && rew == item.id)
-                        tempComp.Add(new KeyValuePair<int, int>(camp.Key, level.ID));
+                foreach (var rewardId in rewards)
+                    if(level.available && rewardId == item.id)
+                        found.Add(new KeyValuePair<int, int>(campaign.Key, level.ID));
             }
         }
 
         // The second sort is not stable, so the result is ordered by level ID only; the campaign
         // order is not kept.
-        tempComp.Sort((a, b) => a.Key.CompareTo(b.Key));
-        tempComp.Sort((a, b) => a.Value.CompareTo(b.Value));
+        found.Sort((a, b) => a.Key.CompareTo(b.Key));
+        found.Sort((a, b) => a.Value.CompareTo(b.Value));
 
-        // Array.Resize creates a new array when comp is null, so the copy always fits.
-        Array.Resize(ref comp, tempComp.Count);
-        tempComp.CopyTo(0, comp, 0, Mathf.Min(tempComp.Count, comp.Length));
+        // Array.Resize creates a new array when missions is null, so the copy always fits.
+        Array.Resize(ref missions, found.Count);
+        found.CopyTo(0, missions, 0, Mathf.Min(found.Count, missions.Length));
     }
 }
