@@ -47,8 +47,8 @@ public class UIController : MonoBehaviour
     [SerializeField] AudioSource volumeSource;
     [SerializeField] AudioSource musicSource;
     GameObject menu;
-    static List<GameObject> list = new List<GameObject>();
-    public static List<GameObject> sreensList { get { return list; } }
+    static List<GameObject> screenStack = new List<GameObject>();
+    public static List<GameObject> sreensList { get { return screenStack; } }
     /// <summary>
     /// Raised with the tag of the new top screen whenever the stack changes.
     /// </summary>
@@ -87,13 +87,13 @@ public class UIController : MonoBehaviour
     void Start()
     {
         menu = GameObject.FindGameObjectWithTag("MenuInterface");
-        list.Clear();
+        screenStack.Clear();
 
         if (!string.IsNullOrEmpty(firstScreenTag))
         {
             // The first screen prefab must exist with the given tag; if Array.Find returns null,
             // Instantiate throws.
-            list.Add((GameObject)Instantiate(System.Array.Find(screenPrefabs, val => val.tag == firstScreenTag)));
+            screenStack.Add(Instantiate(System.Array.Find(screenPrefabs, prefab => prefab.tag == firstScreenTag)));
         }
 
 
@@ -132,7 +132,7 @@ public class UIController : MonoBehaviour
     public GameObject CurrentScreen
     {
         // The top of the stack is the last list entry; null when the stack is empty.
-        get { return list.Count > 0 ? list[list.Count - 1] : null; }
+        get { return screenStack.Count > 0 ? screenStack[screenStack.Count - 1] : null; }
     }
 
     /// <summary>
@@ -151,17 +151,17 @@ public class UIController : MonoBehaviour
     {
         // An existing instance is reused and moved to the top rather than instantiated again, so
         // each tag appears at most once in the stack.
-        GameObject screen = list.Find(val => val.tag == screenTag);
+        GameObject screen = screenStack.Find(s => s.tag == screenTag);
 
         if (screen == null)
         {
             // If no prefab has the tag, Array.Find returns null and Instantiate throws, so the
             // null check below never sees a missing prefab.
-            screen = (GameObject)Instantiate(System.Array.Find(screenPrefabs, val => val.tag == screenTag));
+            screen = Instantiate(System.Array.Find(screenPrefabs, prefab => prefab.tag == screenTag));
         }
         else
         {
-            list.Remove(screen);
+            screenStack.Remove(screen);
         }
 
         if (screen != null)
@@ -176,7 +176,7 @@ public class UIController : MonoBehaviour
                 fromLobby = (CurrentScreen.GetComponent<LobbyController>() != null);
             }
 
-            list.Add(screen);
+            screenStack.Add(screen);
 
             screen.SetActive(true);
             // Screens get an Activated(bool fromLobby) message; receivers are optional.
@@ -200,15 +200,15 @@ public class UIController : MonoBehaviour
     /// </summary>
     public void GotoScreen(string screenTag)
     {
-        GameObject screen = list.Find(val => val.tag == screenTag);
+        GameObject screen = screenStack.Find(s => s.tag == screenTag);
 
         if (screen == null)
         {
-            screen = (GameObject)Instantiate(System.Array.Find(screenPrefabs, val => val.tag == screenTag));
+            screen = Instantiate(System.Array.Find(screenPrefabs, prefab => prefab.tag == screenTag));
         }
         else
         {
-            list.Remove(screen);
+            screenStack.Remove(screen);
         }
 
         if (screen != null)
@@ -221,7 +221,7 @@ public class UIController : MonoBehaviour
                 fromLobby = (CurrentScreen.GetComponent<LobbyController>() != null);
             }
 
-            list.Add(screen);
+            screenStack.Add(screen);
 
             screen.SetActive(true);
             screen.SendMessage("Activated", fromLobby, SendMessageOptions.DontRequireReceiver);
@@ -260,18 +260,18 @@ public class UIController : MonoBehaviour
         // Pushes an overlay: the previous screen stays active and no Activated message or sibling
         // reordering is done.
         Debug.Log($"GotoScreenNotHidePrev with tag: {screenTag}");
-        GameObject screen = list.Find(val => val.tag == screenTag);
+        GameObject screen = screenStack.Find(s => s.tag == screenTag);
         if (screen == null)
         {
-            screen = (GameObject)Instantiate(System.Array.Find(screenPrefabs, val => val.tag == screenTag));
+            screen = Instantiate(System.Array.Find(screenPrefabs, prefab => prefab.tag == screenTag));
         }
         else
         {
-            list.Remove(screen);
+            screenStack.Remove(screen);
         }
 
         screen.SetActive(true);
-        list.Add(screen);
+        screenStack.Add(screen);
 
         OnPlayClick();
         WindowChanged();
@@ -297,12 +297,12 @@ public class UIController : MonoBehaviour
         releaseAll = true;
 
         DestroyImmediate(GameObject.FindGameObjectWithTag("MenuInterface"));
-        list.ForEach(val => DestroyImmediate(val));
-        list.Clear();
+        screenStack.ForEach(s => DestroyImmediate(s));
+        screenStack.Clear();
         LevelInfo.EnemyInfo[] enemies = LevelInfo.Current.enemies;
         Debug.Log("LOAD MATCH ID: " + LevelInfo.Current.ID, gameObject);
         // Assumes the level defines at least five enemies; fewer throws IndexOutOfRangeException.
-        PlayerData[] tmpEnemies =
+        PlayerData[] enemyPlayers =
             {
                 enemies[0].Player,
                 enemies[1].Player,
@@ -315,15 +315,15 @@ public class UIController : MonoBehaviour
         // level data stays unchanged.
         if (LobbyTutorial.s_GetStep() == TutorialStep.Step_4)
         {
-            for (int idx = 0; idx < tmpEnemies.Length; ++idx)
+            for (int idx = 0; idx < enemyPlayers.Length; ++idx)
             {
-                PlayerData enemyData = tmpEnemies[idx].Copy();
+                PlayerData enemyData = enemyPlayers[idx].Copy();
                 enemyData.LevelAddition = 4;
-                tmpEnemies[idx] = enemyData;
+                enemyPlayers[idx] = enemyData;
             }
         }
         
-        GameController.InitMatch(TeamData.TeamPlayers(), tmpEnemies);
+        GameController.InitMatch(TeamData.TeamPlayers(), enemyPlayers);
 
         AsyncLoader.LoadLevel(sceneName, true, true);
     }
@@ -334,11 +334,11 @@ public class UIController : MonoBehaviour
     public void Back()
     {
         // The bottom screen is never popped, so Back on a single screen only plays the click.
-        if (list.Count > 1)
+        if (screenStack.Count > 1)
         {
             // This index is always the last one, so the top screen is always destroyed.
-            int currScrInd = list.IndexOf(CurrentScreen);
-            if(currScrInd == (list.Count - 1)){
+            int currentIndex = screenStack.IndexOf(CurrentScreen);
+            if(currentIndex == (screenStack.Count - 1)){
                 Destroy(CurrentScreen);
             }
             else
@@ -346,7 +346,7 @@ public class UIController : MonoBehaviour
                 CurrentScreen.SetActive(false);
             }
 
-            list.RemoveAt(list.Count - 1);
+            screenStack.RemoveAt(screenStack.Count - 1);
 
             if (CurrentScreen != null)
                 {
@@ -371,11 +371,11 @@ public class UIController : MonoBehaviour
         print("GOback");
         // Pops only the top screen, then pushes or reuses the target; deeper screens stay in the
         // stack.
-        if (list.Count > 1 && CurrentScreen != null && CurrentScreen.tag != screen)
+        if (screenStack.Count > 1 && CurrentScreen != null && CurrentScreen.tag != screen)
         {
             Debug.Log($"destroy screen {CurrentScreen}");
             Destroy(CurrentScreen);
-            list.RemoveAt(list.Count - 1);
+            screenStack.RemoveAt(screenStack.Count - 1);
             GotoScreen(screen);
         }
 
@@ -445,7 +445,7 @@ public class UIController : MonoBehaviour
             // Missing portraits fall back to a pack-specific placeholder for owned players, or to
             // the generic empty icon.
             if (TeamData.players.ContainsKey(id))
-                sprite = Array.Find(emptyIconsPack, val => val.name == "player_pack_" + TeamData.players[id].packID);
+                sprite = Array.Find(emptyIconsPack, icon => icon.name == "player_pack_" + TeamData.players[id].packID);
             else
                 sprite = emptyIcon;
         }
@@ -456,7 +456,7 @@ public class UIController : MonoBehaviour
     public Sprite GetPlayerTypeIcon(string name)
     {
         // Matching ignores case, and the name must not be null.
-        Sprite sprite = Array.Find(playerTypeIcons, val => val.name.ToLower() == name.ToLower());
+        Sprite sprite = Array.Find(playerTypeIcons, icon => icon.name.ToLower() == name.ToLower());
         if (sprite == null)
         {
             Debug.LogWarning("unknown type: " + name);
@@ -573,10 +573,10 @@ public class UIController : MonoBehaviour
                 // Only the connection error and code 1004 get a screen; other errors are ignored.
                 if (error == "connecterror")
                 {
-                    StandartErrorScreenScript ssss =
+                    StandartErrorScreenScript errorScreen =
                        GetController().GotoScreenType<StandartErrorScreenScript>(Screens.StandartErrorScreen);
-                    if (ssss != null)
-                        ssss.SetMessage(GameLanguage.GetText("connectionTimeout"));
+                    if (errorScreen != null)
+                        errorScreen.SetMessage(GameLanguage.GetText("connectionTimeout"));
                 }
 
                 else if (error == "1004")
@@ -635,10 +635,10 @@ public class UIController : MonoBehaviour
                 {
                     if (error == "connecterror")
                     {
-                        StandartErrorScreenScript ssss =
+                        StandartErrorScreenScript errorScreen =
                             GetController().GotoScreenType<StandartErrorScreenScript>(Screens.StandartErrorScreen);
-                        if (ssss != null)
-                            ssss.SetMessage(GameLanguage.GetText("connectionTimeout"));
+                        if (errorScreen != null)
+                            errorScreen.SetMessage(GameLanguage.GetText("connectionTimeout"));
                     }
                     else if (error == "Not enough energy")
                     {
@@ -666,10 +666,10 @@ public class UIController : MonoBehaviour
                         matchStartPending = error == "1006";
                         if (error == "connecterror")
                         {
-                            StandartErrorScreenScript ssss =
+                            StandartErrorScreenScript errorScreen =
                                 GetController().GotoScreenType<StandartErrorScreenScript>(Screens.StandartErrorScreen);
-                            if (ssss != null)
-                                ssss.SetMessage(GameLanguage.GetText("connectionTimeout"));
+                            if (errorScreen != null)
+                                errorScreen.SetMessage(GameLanguage.GetText("connectionTimeout"));
                         }
                         else if (error == "Not enough energy")
                         {
@@ -696,41 +696,41 @@ public class UIController : MonoBehaviour
     /// Rebuilds the league's enemies from the PvpEnemies node, sets the team line-up, then loads
     /// the match.
     /// </summary>
-    private void _PVP_StartMissionResponce(XMLParser m_resp, string m_error)
+    private void _PVP_StartMissionResponce(XMLParser resp, string error)
     {
         matchStartPending = false;
-        if (m_error != null)
+        if (error != null)
         {
-            StandartErrorScreenScript sss = GetController().GotoScreenType<StandartErrorScreenScript>(Screens.StandartErrorScreen.ToString());
-            if (sss != null)
-                sss.SetMessage(m_error);
+            StandartErrorScreenScript errorScreen = GetController().GotoScreenType<StandartErrorScreenScript>(Screens.StandartErrorScreen.ToString());
+            if (errorScreen != null)
+                errorScreen.SetMessage(error);
         }
         else
         {
             // The reply's league (the session's heroes) and session; it ends in UpdateServerData.
-            PVP_LeagueData.UpdateInfo(m_resp);
+            PVP_LeagueData.UpdateInfo(resp);
 
             // Without enemy data the match is not loaded and no screen is shown.
-            if (m_resp["PvpEnemies"] == null)
+            if (resp["PvpEnemies"] == null)
             {
                 Debug.LogError("node 'PvpEnemies' is empty");
                 return;
             }
 
             PVP_LeagueData.LeagueInfo league = (PVP_LeagueData.LeagueInfo)LevelInfo.Current;
-            league.enemies = new LevelInfo.EnemyInfo[m_resp["PvpEnemies"].ChildNodes.Count];
+            league.enemies = new LevelInfo.EnemyInfo[resp["PvpEnemies"].ChildNodes.Count];
 
             for (int i = 0; i < league.enemies.Length; i++)
             {
-                league.enemies[i] = new LevelInfo.EnemyInfo(m_resp["PvpEnemies"].ChildNodes[i]);
+                league.enemies[i] = new LevelInfo.EnemyInfo(resp["PvpEnemies"].ChildNodes[i]);
             }
 
             // Apply teams
             if (league.players != null && league.players.Length > 0)
             {
-                foreach (var t in TeamData.players.Values)
+                foreach (var player in TeamData.players.Values)
                 {
-                    t.InTeam = false;
+                    player.InTeam = false;
                 }
                 for (int i = 0; i < league.players.Length; i++)
                 {
@@ -779,10 +779,10 @@ public class UIController : MonoBehaviour
     /// </summary>
     void OnDestroy()
     {
-        if (list != null)
+        if (screenStack != null)
         {
-            list.ForEach(val => DestroyImmediate(val));
-            list.Clear();
+            screenStack.ForEach(s => DestroyImmediate(s));
+            screenStack.Clear();
         }
     }
 
@@ -807,10 +807,10 @@ public class UIController : MonoBehaviour
     /// </summary>
     public void SetCurrentMission()
     {
-        int campMax = -1000;
+        int maxCampaignId = -1000;
         foreach (var company in TeamData.levels)
         {
-            campMax = Mathf.Max(campMax, company.Key);
+            maxCampaignId = Mathf.Max(maxCampaignId, company.Key);
 
             for (int mission = 0; mission < company.Value.missions.Length; mission++)
             {
@@ -826,7 +826,7 @@ public class UIController : MonoBehaviour
         // If there is still no campaign, the highest campaign key is used; if levels is empty this
         // key is -1000 and the lookup throws.
         if (CampaignInfo.Current == null)
-            CampaignInfo.Current = TeamData.levels[campMax];
+            CampaignInfo.Current = TeamData.levels[maxCampaignId];
         if (LevelInfo.Current == null)
             LevelInfo.Current = CampaignInfo.Current.missions[CampaignInfo.Current.missions.Length-1];
     }
