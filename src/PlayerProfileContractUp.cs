@@ -49,18 +49,18 @@ public class PlayerProfileContractUp : MonoBehaviour
 	{
 		// Lines 0 to 2 hold attack, defence and save; stats with no growth fill lines from 3
 		// upward in dictionary order.
-		int ind = 3;
+		int freeLine = 3;
 
 		foreach (var item in this.old_playerStats)
 		{
-			string msg = GameLanguage.GetText(item.Key.ToString());
+			string statName = GameLanguage.GetText(item.Key.ToString());
 
 			// A stat with zero base growth has no bonus column, so it goes to the next free line.
 			if (item.Value.base_grow == 0)
 			{
-				playerInfoLines[ind].Find("Desc").GetComponent<Text>().text = msg + ":";
+				playerInfoLines[freeLine].Find("Desc").GetComponent<Text>().text = statName + ":";
 
-				playerInfoLines[ind++].Find("Value").GetComponent<Text>().text = item.Value.CurrentCount.ToString();
+				playerInfoLines[freeLine++].Find("Value").GetComponent<Text>().text = item.Value.CurrentCount.ToString();
 			}
 			else
 			{
@@ -81,7 +81,7 @@ public class PlayerProfileContractUp : MonoBehaviour
 					lineNum = 2;
 				}
 
-				playerInfoLines[lineNum].Find("Desc").GetComponent<Text>().text = msg + ":";
+				playerInfoLines[lineNum].Find("Desc").GetComponent<Text>().text = statName + ":";
 
 				playerInfoLines[lineNum].Find("Value").GetComponent<Text>().text = item.Value.CurrentCount.ToString();
 
@@ -99,22 +99,22 @@ public class PlayerProfileContractUp : MonoBehaviour
 
 	public void ShowNewParams()
 	{
-		PlayerData data = PlayerCardInfoSetting.selectedPlayer;
+		PlayerData player = PlayerCardInfoSetting.selectedPlayer;
 
 		// Stops any running star animation before the new values are written.
 		this.isAnimateStar = false;
 
-		int ind = 3;
+		int freeLine = 3;
 
-		foreach (var item in data.playerStats)
+		foreach (var item in player.playerStats)
 		{
-			string msg = GameLanguage.GetText(item.Key.ToString());
+			string statName = GameLanguage.GetText(item.Key.ToString());
 
 			if (item.Value.base_grow == 0)
 			{
-				playerInfoLines[ind].Find("Desc").GetComponent<Text>().text = msg + ":";
+				playerInfoLines[freeLine].Find("Desc").GetComponent<Text>().text = statName + ":";
 
-				playerInfoLines[ind++].Find("Value").GetComponent<Text>().text = item.Value.CurrentCount.ToString();
+				playerInfoLines[freeLine++].Find("Value").GetComponent<Text>().text = item.Value.CurrentCount.ToString();
 			}
 			else
 			{
@@ -133,7 +133,7 @@ public class PlayerProfileContractUp : MonoBehaviour
 					lineNum = 2;
 				}
 
-				playerInfoLines[lineNum].Find("Desc").GetComponent<Text>().text = msg + ":";
+				playerInfoLines[lineNum].Find("Desc").GetComponent<Text>().text = statName + ":";
 
 				playerInfoLines[lineNum].Find("Value").GetComponent<Text>().text = item.Value.CurrentCount.ToString();
 

@@ -156,7 +156,7 @@ public class PlayerProfileController : MonoBehaviour {
 	void Update () {
         if (curInfo == CurrentPlayerInfo.Skills)
         {
-            PlayerData data = PlayerCardInfoSetting.selectedPlayer;
+            PlayerData player = PlayerCardInfoSetting.selectedPlayer;
 
             // The 8 is passed as it stands to TeamData.GetEnergyTimeCount.
             int skillEnergyTimers = TeamData.GetEnergyTimeCount(8);
@@ -181,7 +181,7 @@ public class PlayerProfileController : MonoBehaviour {
                 
                 availableScores.text = skillEnergyTimers.ToString();
 
-                skillTimerLbl.text = "(" + data.SkillUpgTimer + ")";
+                skillTimerLbl.text = "(" + player.SkillUpgTimer + ")";
             }
         }
 	}
@@ -326,12 +326,12 @@ public class PlayerProfileController : MonoBehaviour {
 		// clamped to 1 and enables the button.
 		if(player.ContractCountRequired != 0)
 		{
-			float perc = (float)(player.ContractCount)/(float)(player.ContractCountRequired);
-			float val = Mathf.Clamp(perc, 0f, 1f);
+			float ratio = (float)(player.ContractCount)/(float)(player.ContractCountRequired);
+			float fill = Mathf.Clamp(ratio, 0f, 1f);
 
-			this.contractProgress.SetProgress(val, player.ContractCount, player.ContractCountRequired);
+			this.contractProgress.SetProgress(fill, player.ContractCount, player.ContractCountRequired);
 
-			if(perc >= 1)
+			if(ratio >= 1)
 			{
 				this.ContractUpUpgradeBtn.GetComponent<Image>().material = this.shineMat;
 				this.ContractUpUpgradeBtn.interactable = true;
@@ -364,25 +364,25 @@ public class PlayerProfileController : MonoBehaviour {
 		case CurrentPlayerInfo.Params:
 			//set params spec lines
 			var playerParameter = player.playerStats [PlayerStatEffect.attack];
-			string msg = GameLanguage.GetText (playerParameter.effect.ToString ());
-			Transform tmp = this.playerInfoLinesGrid.transform.GetChild (0);
-			tmp.Find ("Desc").GetComponent <Text> ().text = msg + ":";
-			tmp.Find ("Value").GetComponent <Text> ().text = Mathf.CeilToInt(playerParameter.CurrentCount).ToString();
-			tmp.Find ("Bonus").GetComponent <Text> ().text = "+" + playerParameter.CurrentGrow.ToString ();
+			string statName = GameLanguage.GetText (playerParameter.effect.ToString ());
+			Transform line = this.playerInfoLinesGrid.transform.GetChild (0);
+			line.Find ("Desc").GetComponent <Text> ().text = statName + ":";
+			line.Find ("Value").GetComponent <Text> ().text = Mathf.CeilToInt(playerParameter.CurrentCount).ToString();
+			line.Find ("Bonus").GetComponent <Text> ().text = "+" + playerParameter.CurrentGrow.ToString ();
 
 			playerParameter = player.playerStats [PlayerStatEffect.defence];
-			msg = GameLanguage.GetText (playerParameter.effect.ToString ());
-			tmp = this.playerInfoLinesGrid.transform.GetChild (1);
-			tmp.Find ("Desc").GetComponent <Text> ().text = msg + ":";
-			tmp.Find ("Value").GetComponent <Text> ().text =  Mathf.CeilToInt(playerParameter.CurrentCount).ToString();
-			tmp.Find ("Bonus").GetComponent <Text> ().text = "+" + playerParameter.CurrentGrow.ToString ();
+			statName = GameLanguage.GetText (playerParameter.effect.ToString ());
+			line = this.playerInfoLinesGrid.transform.GetChild (1);
+			line.Find ("Desc").GetComponent <Text> ().text = statName + ":";
+			line.Find ("Value").GetComponent <Text> ().text =  Mathf.CeilToInt(playerParameter.CurrentCount).ToString();
+			line.Find ("Bonus").GetComponent <Text> ().text = "+" + playerParameter.CurrentGrow.ToString ();
 
 			playerParameter = player.playerStats [PlayerStatEffect.save];
-			msg = GameLanguage.GetText (playerParameter.effect.ToString ());
-			tmp = this.playerInfoLinesGrid.transform.GetChild (2);
-			tmp.Find ("Desc").GetComponent <Text> ().text = msg + ":";
-			tmp.Find ("Value").GetComponent <Text> ().text = Mathf.CeilToInt(playerParameter.CurrentCount).ToString();
-			tmp.Find ("Bonus").GetComponent <Text> ().text = "+" + playerParameter.CurrentGrow.ToString ();
+			statName = GameLanguage.GetText (playerParameter.effect.ToString ());
+			line = this.playerInfoLinesGrid.transform.GetChild (2);
+			line.Find ("Desc").GetComponent <Text> ().text = statName + ":";
+			line.Find ("Value").GetComponent <Text> ().text = Mathf.CeilToInt(playerParameter.CurrentCount).ToString();
+			line.Find ("Bonus").GetComponent <Text> ().text = "+" + playerParameter.CurrentGrow.ToString ();
 
 			playerParameter = player.playerStats [PlayerStatEffect.Endurance];
 			this.Endurance.text =  Mathf.CeilToInt(playerParameter.CurrentCount).ToString();
@@ -412,9 +412,9 @@ public class PlayerProfileController : MonoBehaviour {
 			this.StoryPanelText.text = player.description;
 			break;
 		case CurrentPlayerInfo.XPBooks:
-			foreach (PlayerXPBook xPBook in this.XPBooks)
+			foreach (PlayerXPBook book in this.XPBooks)
 			{
-				xPBook.UpdateInfo();
+				book.UpdateInfo();
 			}
 			break;
 		}
@@ -438,11 +438,11 @@ public class PlayerProfileController : MonoBehaviour {
 						GetUIPos getPos = this.tutorial_step_4.GetComponent<GetUIPos>();
 						getPos.source_ui = this.slots[i].GetComponent<RectTransform>();
 						
-						Button source_btn = getPos.dest_ui.GetComponent<Button>();
-						Button dest_btn = this.slots[i].GetComponent<Button>();
+						Button tutorialButton = getPos.dest_ui.GetComponent<Button>();
+						Button slotButton = this.slots[i].GetComponent<Button>();
 						
-						source_btn.targetGraphic = dest_btn.targetGraphic;
-						source_btn.onClick = dest_btn.onClick;
+						tutorialButton.targetGraphic = slotButton.targetGraphic;
+						tutorialButton.onClick = slotButton.onClick;
 						break;
 					}
 				}
@@ -469,9 +469,7 @@ public class PlayerProfileController : MonoBehaviour {
 		if (index < 0 || index >= playersPref.Length)
 			return null;
 
-		GameObject preview = Instantiate (this.playersPref [index]) as GameObject;
-
-		return preview;
+		return Instantiate (this.playersPref [index]);
 	}
 
 	void OnDestroy()
@@ -519,11 +517,11 @@ public class PlayerProfileController : MonoBehaviour {
 
 		this.ItemInfoWnd.gameObject.SetActive(true);
 
-		PlayerProfileItemInfoWnd playerProfileItemInfoWnd = this.ItemInfoWnd.GetComponent<PlayerProfileItemInfoWnd>();
+		PlayerProfileItemInfoWnd itemInfoWindow = this.ItemInfoWnd.GetComponent<PlayerProfileItemInfoWnd>();
 
 		if (!itemInfo.equiped)
 		{
-			playerProfileItemInfoWnd.FillItemInfo(itemInfo.Item, false, slotNum - 1, false);
+			itemInfoWindow.FillItemInfo(itemInfo.Item, false, slotNum - 1, false);
 
 			if(LobbyTutorial.s_GetStep() == TutorialStep.Step_4)
 			{
@@ -533,7 +531,7 @@ public class PlayerProfileController : MonoBehaviour {
 		}
 		else
 		{
-			playerProfileItemInfoWnd.FillItemInfo(itemInfo.Item, true, slotNum - 1, false);
+			itemInfoWindow.FillItemInfo(itemInfo.Item, true, slotNum - 1, false);
 		}
 	}
 
@@ -558,21 +556,21 @@ public class PlayerProfileController : MonoBehaviour {
 						// Level and stat copies are taken before UpdateServerData, which
 						// overwrites the player's live values; the stats read a copy of the player
 						// as it was.
-						int ctrLvl1 = player.ContractLevel;
-						PlayerData old = player.Copy();
-						old.CurrentColor = player.CurrentColor;
-						Dictionary<PlayerStatEffect, PlayerData.PlayerStat> stats = new Dictionary<PlayerStatEffect, PlayerData.PlayerStat>();
+						int oldContractLevel = player.ContractLevel;
+						PlayerData oldPlayer = player.Copy();
+						oldPlayer.CurrentColor = player.CurrentColor;
+						Dictionary<PlayerStatEffect, PlayerData.PlayerStat> oldStats = new Dictionary<PlayerStatEffect, PlayerData.PlayerStat>();
 
 						foreach (var item in player.playerStats) {
-							stats.Add(item.Key, item.Value.Copy(old));
+							oldStats.Add(item.Key, item.Value.Copy(oldPlayer));
 						}
 
 						TeamData.UpdateServerData(resp);
 
-						int ctrLvl2 = player.ContractLevel;
+						int newContractLevel = player.ContractLevel;
 
-						if (ctrLvl1 != ctrLvl2) {
-							this.ContractUp.ShowContractLevelUp(ctrLvl1, stats);
+						if (oldContractLevel != newContractLevel) {
+							this.ContractUp.ShowContractLevelUp(oldContractLevel, oldStats);
 							this.ContractUp.gameObject.SetActive(true);
 						}
 
@@ -597,8 +595,8 @@ public class PlayerProfileController : MonoBehaviour {
 					}
 				}
 				
-				PlayerProfileItemInfoWnd playerProfileItemInfoWnd = this.ItemInfoWnd.GetComponent<PlayerProfileItemInfoWnd>();
-				playerProfileItemInfoWnd.FillItemInfo(contract, true, -1, false);
+				PlayerProfileItemInfoWnd itemInfoWindow = this.ItemInfoWnd.GetComponent<PlayerProfileItemInfoWnd>();
+				itemInfoWindow.FillItemInfo(contract, true, -1, false);
 			}
 		}
 	}
@@ -612,13 +610,11 @@ public class PlayerProfileController : MonoBehaviour {
 	/// Always returns a sprite through res; it falls back to def_unknown_Sprite, or to unknownItem
 	/// when that is null, and then returns false.
 	/// </summary>
-	internal bool GetIcon (Sprite[] array, string name, out Sprite res, Sprite def_unknown_Sprite = null)
+	internal bool GetIcon (Sprite[] sprites, string name, out Sprite res, Sprite def_unknown_Sprite = null)
 	{
-		res = null;
-
-		res = System.Array.Find (array, delegate(Sprite val) {
-			if (val != null) {
-				return val.name == name;
+		res = System.Array.Find (sprites, delegate(Sprite candidate) {
+			if (candidate != null) {
+				return candidate.name == name;
 			}
 			
 			return false;
@@ -644,7 +640,7 @@ public class PlayerProfileController : MonoBehaviour {
 		{
 			// Child i shows items for colour i + 2, so children must follow the colour order
 			// starting at that value.
-			PlayerData.PlayerColor newColor = (PlayerData.PlayerColor)(i + 2);
+			PlayerData.PlayerColor color = (PlayerData.PlayerColor)(i + 2);
 
 			Transform grid = this.ItemRequiredGrid.GetChild(i).GetComponentInChildren<GridLayoutGroup>().transform;
 			
@@ -654,7 +650,7 @@ public class PlayerProfileController : MonoBehaviour {
 
 				if (img != null)
 				{
-					int itemId = player.levelUpgReqItems [newColor].itemsID [j].itemID;
+					int itemId = player.levelUpgReqItems [color].itemsID [j].itemID;
 					img.sprite = GetItemIcon(itemId);
 				}
 			}

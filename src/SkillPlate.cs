@@ -37,7 +37,6 @@ public class SkillPlate : MonoBehaviour {
 		// current cost, and the skill level below the player's level.
 		bool available = skill.AvailableColorStatus && TeamData.items.ContainsKey(skill.cost_itemID) && TeamData.items[skill.cost_itemID].Count >= skill.CurrentCost && skill.level < skill.player.CurrentLevel
 			;
-		Transform t = transform;
 
 		IconSkill.sprite = AssetBundleLoader.GetSkillIcon(skill.id);
 		// Locked skills at level zero are dimmed; any skill with a level stays fully opaque even
@@ -56,17 +55,16 @@ public class SkillPlate : MonoBehaviour {
 			Debug.LogFormat("AvailableColorStatus:{0}, TeamData.items.Contains cost({1}):{2}, cost.Count:{3}, skill.level < skill.player.CurrentLevel={4}", skill.AvailableColorStatus, skill.cost_itemID, hasCostItem, hasCostItem ? TeamData.items[skill.cost_itemID].Count : 0, skill.level < skill.player.CurrentLevel);
 		}
 		costText.text = skill.CurrentCost.ToString();
-		var TDTV = costText.GetComponent<TeamDataTextViewer>();
-		TDTV.TeamItem = skill.cost_itemID;
+		var costViewer = costText.GetComponent<TeamDataTextViewer>();
+		costViewer.TeamItem = skill.cost_itemID;
 		// Handlers are set on every refresh, so they read the current skill object.
 		// Reports an error when the cost item is missing or its count is below the current
 		// cost.
-		TDTV.OnError = () =>
+		costViewer.OnError = () =>
 		{
 			if (TeamData.items.ContainsKey(skill.cost_itemID))
 			{
-				bool RetVal = TeamData.items[skill.cost_itemID].Count < skill.CurrentCost; 
-				return RetVal;
+				return TeamData.items[skill.cost_itemID].Count < skill.CurrentCost;
 			}
 			else
 			{
@@ -74,7 +72,7 @@ public class SkillPlate : MonoBehaviour {
 			}				
 		};
 
-		TDTV.OnGetValue = () =>
+		costViewer.OnGetValue = () =>
 		{
             return skill.CurrentCost;
 		};
@@ -126,7 +124,7 @@ public class SkillPlate : MonoBehaviour {
 		// The skill is read again here so the window gets current data, not what the card last
 		// drew.
 		PlayerData.PlayerSkill skill = TeamData.players[playerID].playerSkills[skillID];
-		PlayerProfileItemInfoWnd Wnd = ItemInfoWnd.GetComponent<PlayerProfileItemInfoWnd>();
-		Wnd.FillSkillInfo(skill);
+		PlayerProfileItemInfoWnd infoWindow = ItemInfoWnd.GetComponent<PlayerProfileItemInfoWnd>();
+		infoWindow.FillSkillInfo(skill);
 	}
 }
