@@ -34,24 +34,24 @@ public class CompanyLevels : MonoBehaviour
         Debug.LogWarning("=========OnEnable============");
         for (int i = 0; i < levels.Length; i++)
         {
-            var li = levels[i];
-            var lvl = TeamData.GetLevelInfo(CompanyID, li.ID);
-            if (lvl == null)
+            var node = levels[i];
+            var level = TeamData.GetLevelInfo(CompanyID, node.ID);
+            if (level == null)
             {
                 Debug.LogErrorFormat("levelinfo is null::\nCompanyID:{0}\nlevelID:{1}", CompanyID, levels[i].ID);
                 // Nodes without server data are hidden so they can't be tapped.
-                li.gameObject.SetActive(false);
+                node.gameObject.SetActive(false);
                 continue;
             }
             Image img = levels[i].GetComponent<Image>();
             // Highlights the node of the level that is currently selected: big levels get a flag
             // when passed or swords otherwise; small levels always get swords.
-            if (CampaignInfo.Current != null && LevelInfo.Current != null && CampaignInfo.Current.id == CompanyID && LevelInfo.Current.ID == lvl.ID)
+            if (CampaignInfo.Current != null && LevelInfo.Current != null && CampaignInfo.Current.id == CompanyID && LevelInfo.Current.ID == level.ID)
             {
                 img.sprite = levels[i].highlightSprite;
-                if (lvl.IsBig)
+                if (level.IsBig)
                 {
-                    if (lvl.isPassed)
+                    if (level.isPassed)
                     {
                         CreatePassedFlag(img, true);
                     }
@@ -66,17 +66,17 @@ public class CompanyLevels : MonoBehaviour
 
                 }
             }
-            else if (lvl.available)
+            else if (level.available)
             {
                 img.sprite = levels[i].highlightSprite;
-                if (lvl.isPassed)
+                if (level.isPassed)
                 {
                     // Passed small levels have their button turned off so they can't be replayed;
                     // passed big levels stay clickable and get a plain flag.
-                    if (!lvl.IsBig)
+                    if (!level.IsBig)
                     {
                         var btn = levels[i].GetComponent<Button>();
-                        if (btn != null && !lvl.IsBig)
+                        if (btn != null && !level.IsBig)
                             btn.enabled = false;
                     }
                     else
@@ -141,15 +141,15 @@ public class CompanyLevels : MonoBehaviour
         Debug.Log("_UpdateMissionsInfo");
         for (var i = 0; i < levels.Length; i++)
         {
-            var lvlInf = levels[i];
-            var lvl = TeamData.GetLevelInfo(CompanyID, lvlInf.ID);
-            if (lvl == null)
+            var node = levels[i];
+            var level = TeamData.GetLevelInfo(CompanyID, node.ID);
+            if (level == null)
             {
                 Debug.LogError("levelinfo is null::\nCompanyID:" + CompanyID, levels[i]);
-                lvlInf.gameObject.SetActive(false);
+                node.gameObject.SetActive(false);
                 continue;
             }
-            if (!lvl.available && !lvl.isPassed)
+            if (!level.available && !level.isPassed)
             {
                 levels[i].gameObject.SetActive(false);
                 continue;
@@ -160,12 +160,12 @@ public class CompanyLevels : MonoBehaviour
             if (button != null)
                 button.enabled = true;
             Image img = levels[i].GetComponent<Image>();
-            if (CampaignInfo.Current != null && LevelInfo.Current != null && CampaignInfo.Current.id == CompanyID && LevelInfo.Current.ID == lvl.ID)
+            if (CampaignInfo.Current != null && LevelInfo.Current != null && CampaignInfo.Current.id == CompanyID && LevelInfo.Current.ID == level.ID)
             {
                 img.sprite = levels[i].highlightSprite;
-                if (lvl.IsBig)
+                if (level.IsBig)
                 {
-                    if (lvl.isPassed)
+                    if (level.isPassed)
                     {
                         CreatePassedFlag(img, true);
                     }
@@ -180,15 +180,15 @@ public class CompanyLevels : MonoBehaviour
 
                 }
             }
-            else if (lvl.available)
+            else if (level.available)
             {
                 img.sprite = levels[i].highlightSprite;
-                if (lvl.isPassed)
+                if (level.isPassed)
                 {
-                    if (!lvl.IsBig)
+                    if (!level.IsBig)
                     {
                         var btn = levels[i].GetComponent<Button>();
-                        if (btn != null && !lvl.IsBig)
+                        if (btn != null && !level.IsBig)
                             btn.enabled = false;
                     }
                     else
@@ -205,7 +205,7 @@ public class CompanyLevels : MonoBehaviour
                     btn.enabled = false;
             }
             // Repeated runs add another flag or swords marker on top of any existing one.
-            yield return lvlInf;
+            yield return node;
         }
     }
 
@@ -249,22 +249,22 @@ public class CompanyLevels : MonoBehaviour
             var signX = Mathf.Sign(delta);
             if (signX > 0)
             {
-                CompanyLevels cLevel;
+                CompanyLevels neighbour;
                 // Ignored while the slider is destroyed or already moving, so one swipe starts at
                 // most one slide.
                 if (SliderComponent != null && !SliderComponent.destroyed && !SliderComponent.SlideMoved
-                    && mapGenController.GenerateNext(mapInfo, out cLevel))
+                    && mapGenController.GenerateNext(mapInfo, out neighbour))
                 {
-                    SliderComponent.SlideToLeft(cLevel.SliderComponent, false);
+                    SliderComponent.SlideToLeft(neighbour.SliderComponent, false);
                 }
             }
             else
             {
-                CompanyLevels cLevel;
+                CompanyLevels neighbour;
                 if (SliderComponent != null && !SliderComponent.destroyed && !SliderComponent.SlideMoved
-                    && mapGenController.GeneratePrev(mapInfo, out cLevel))
+                    && mapGenController.GeneratePrev(mapInfo, out neighbour))
                 {
-                    SliderComponent.SlideToRight(cLevel.SliderComponent, false);
+                    SliderComponent.SlideToRight(neighbour.SliderComponent, false);
                 }
             }
 

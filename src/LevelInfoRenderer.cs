@@ -14,9 +14,9 @@ public class LevelInfoRenderer : MonoBehaviour
     /// Only levels that are available and not yet passed, or big levels, get an image and a button.
     /// Other levels are left untouched.
     /// </summary>
-    public void Init(LevelInfo li)
+    public void Init(LevelInfo level)
     {
-        levelInfo = li;
+        levelInfo = level;
         if ((!levelInfo.isPassed && levelInfo.available) || levelInfo.IsBig)
         {
             image = gameObject.GetComponent<Image>();
@@ -32,7 +32,7 @@ public class LevelInfoRenderer : MonoBehaviour
             else
             {
                 // The sprite name is built from the campaign code, "_big_" and the level code.
-                image.sprite = AssetBundleLoader.GetMapItem(li.campaign.Code + "_big_" + li.Code.ToString());
+                image.sprite = AssetBundleLoader.GetMapItem(level.campaign.Code + "_big_" + level.Code.ToString());
             }
 
             if (levelInfo.IsBig && levelInfo.available)

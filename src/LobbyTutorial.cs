@@ -21,18 +21,18 @@ public class LobbyTutorial : MonoBehaviour {
 	
     void OnEnable()
     {
-        int _step = (int)s_GetStep();
+        int step = (int)s_GetStep();
 #if UNITY_EDITOR
 #if DEVELOPMENT_BUILD
-        string debug_step = EditorPrefs.GetString("debug.tutor.step.value", "");
-        int _step_debug = 0;
-        if (int.TryParse(debug_step, out _step_debug))
+        string debugStepText = EditorPrefs.GetString("debug.tutor.step.value", "");
+        int debugStep = 0;
+        if (int.TryParse(debugStepText, out debugStep))
         {
-            _step = _step_debug;
+            step = debugStep;
         }
 #endif
 #endif
-        if (_step == 0)
+        if (step == 0)
         {
             UIController.GetController().SetCurrentMission();
             if (LevelInfo.Current.Index == 1 && !LevelInfo.Current.isPassed)
@@ -41,7 +41,7 @@ public class LobbyTutorial : MonoBehaviour {
                 return;
             }
         }
-        if (_step < StepObjects.Length)
+        if (step < StepObjects.Length)
         {
             nameField.text = TeamData.UserName;
             for (int i = 0; i < elementsInterfaces.Length; ++i)
@@ -51,7 +51,7 @@ public class LobbyTutorial : MonoBehaviour {
             }
             for (int i = 0; i < StepObjects.Length; i++)
             {
-                StepObjects[i].SetActive(_step == i);
+                StepObjects[i].SetActive(step == i);
             }
 
         }
@@ -91,29 +91,29 @@ public class LobbyTutorial : MonoBehaviour {
         Destroy(gameObject);
     }
 
-    public void SetStep(int _step)
+    public void SetStep(int step)
     {
-        s_SetStep(_step);
+        s_SetStep(step);
     }
 
     public static void s_CompleteStep()
     {
-        int _step = (int)s_GetStep();
-        s_SetStep(_step + 1);
+        int step = (int)s_GetStep();
+        s_SetStep(step + 1);
     }
 
-    public static void s_SetStep(int _step)
+    public static void s_SetStep(int step)
     {        
-        _step = Mathf.Max(0, _step);
-        Debug.LogWarning("SET STEP: " + _step);            
-            ServerSide.GetServerSide().TutorialStep(_step, (resp, error) =>
+        step = Mathf.Max(0, step);
+        Debug.LogWarning("SET STEP: " + step);            
+            ServerSide.GetServerSide().TutorialStep(step, (resp, error) =>
         {
             if (resp != null)
             {
                  TeamData.UpdateServerData(resp);
             }
         });
-        TeamData.TutorialStep = _step;
+        TeamData.TutorialStep = step;
     }
     public static TutorialStep s_GetStep()
     {
@@ -134,16 +134,16 @@ public class LobbyTutorial : MonoBehaviour {
         {
             yield return null;
         }
-        RectTransform tr = MapGenController.CurrentCompanyMap.transform.Find(LevelInfo.Current.ID.ToString()).GetComponent<RectTransform>();
-        tutorial.source_ui = tr;
+        RectTransform missionRect = MapGenController.CurrentCompanyMap.transform.Find(LevelInfo.Current.ID.ToString()).GetComponent<RectTransform>();
+        tutorial.source_ui = missionRect;
 
-        Button btn = tutorial.dest_ui.gameObject.GetComponent<Button>();
-        if (btn == null)
+        Button button = tutorial.dest_ui.gameObject.GetComponent<Button>();
+        if (button == null)
         {
-            btn = tutorial.dest_ui.gameObject.AddComponent<Button>();
+            button = tutorial.dest_ui.gameObject.AddComponent<Button>();
         }
-        btn.targetGraphic = tr.GetComponent<Button>().targetGraphic;
-        btn.onClick = tr.GetComponent<Button>().onClick;
+        button.targetGraphic = missionRect.GetComponent<Button>().targetGraphic;
+        button.onClick = missionRect.GetComponent<Button>().onClick;
 
     }
 }

@@ -40,31 +40,31 @@ public class MapController : MonoBehaviour {
 
 
 
-    MapItem FocusOnComp(CampaignInfo ci)
+    MapItem FocusOnComp(CampaignInfo campaign)
     {
-        MapItem map = GetMapItemByCompId(ci.Code);
+        MapItem map = GetMapItemByCompId(campaign.Code);
         if (map != null)
         {
-            map.Init(ci);
+            map.Init(campaign);
             return map;
         }
         else
         {
-            Debug.LogError("the are no compaigh for id: " + ci.id);
+            Debug.LogError("the are no compaigh for id: " + campaign.id);
             return null;
         }
     }
 
     MapItem GetMapItemByCompId(String id)
     {
-        foreach (Transform chiled in CampaignCoitainer)
+        foreach (Transform child in CampaignCoitainer)
         {
-            MapItem mi = chiled.GetComponent<MapItem>();
-            if (mi != null)
+            MapItem mapItem = child.GetComponent<MapItem>();
+            if (mapItem != null)
             {
-                if (mi.CampId == id)
+                if (mapItem.CampId == id)
                 {
-                    return mi;
+                    return mapItem;
                 }
             }
         }
@@ -101,10 +101,10 @@ public class MapController : MonoBehaviour {
         ScrollLeftButton.interactable = false;
         ScrollRightButton.interactable = false;
 
-        CampaignInfo temp = CampaignInfo.Current.GetPrevCompaign();
-        if (temp != null)
+        CampaignInfo prev = CampaignInfo.Current.GetPrevCompaign();
+        if (prev != null)
         {
-            CampaignInfo.Current = temp;
+            CampaignInfo.Current = prev;
             prevMapItem = curentMap;
             curentMap = FocusOnComp(CampaignInfo.Current);
         }
@@ -115,10 +115,10 @@ public class MapController : MonoBehaviour {
         ScrollRightButton.interactable = false;
         ScrollLeftButton.interactable = false;
 
-        CampaignInfo temp = CampaignInfo.Current.GetNextCompaign();
-        if (temp != null)
+        CampaignInfo next = CampaignInfo.Current.GetNextCompaign();
+        if (next != null)
         {
-            CampaignInfo.Current = temp;
+            CampaignInfo.Current = next;
             prevMapItem = curentMap;
             curentMap = FocusOnComp(CampaignInfo.Current);
         }
@@ -166,9 +166,9 @@ public class MapController : MonoBehaviour {
 
     void PosContainer()
     {
-        float algnPos = 0 - hardcodedWidth * CampaignInfo.Current.SerialNumber - leftShift;
+        float alignedX = 0 - hardcodedWidth * CampaignInfo.Current.SerialNumber - leftShift;
         Vector3 newPos = CampaignCoitainer.anchoredPosition;
-        newPos.x = algnPos;
+        newPos.x = alignedX;
         CampaignCoitainer.anchoredPosition = newPos;
     }
 }

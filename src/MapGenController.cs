@@ -7,7 +7,7 @@ public class MapGenController : MonoBehaviour
 {
     private class Point
     {
-        public Vector2 p;
+        public Vector2 position;
         public Vector2 forwardPoint;
         public Vector2 backwardPoint;
     }
@@ -27,46 +27,45 @@ public class MapGenController : MonoBehaviour
 
     public static MapGenController instance;
 
-    public bool GenerateNext(MapInfo mi, out CompanyLevels companyMap)
+    public bool GenerateNext(MapInfo mapInfo, out CompanyLevels companyMap)
     {
         Debug.Log("GenerateNext map");
-        MapInfo l;
-        if (GetMapNextID(mi.ColumnNum, out l))
+        MapInfo next;
+        if (GetMapNextID(mapInfo.ColumnNum, out next))
         {
             bool isAvailable = false;
-            if (TeamData.levels.ContainsKey(l.MapID))
-                isAvailable = System.Array.Exists(TeamData.levels[l.MapID].missions, val => val.available || val.isPassed);
+            if (TeamData.levels.ContainsKey(next.MapID))
+                isAvailable = System.Array.Exists(TeamData.levels[next.MapID].missions, mission => mission.available || mission.isPassed);
             
             // A next page is built only once one of its missions is available or passed. Pages
             // missing from TeamData.levels count as locked.
             if(isAvailable)
-                return GenerateMap(l, out companyMap);
+                return GenerateMap(next, out companyMap);
         }
         companyMap = null;
         return false;
     }
 
-    public bool GeneratePrev(MapInfo mi, out CompanyLevels companyMap)
+    public bool GeneratePrev(MapInfo mapInfo, out CompanyLevels companyMap)
     {
         Debug.Log("GeneratePrev map");
-        MapInfo l;
-        if (GetMapPrevID(mi.ColumnNum, out l))
+        MapInfo prev;
+        if (GetMapPrevID(mapInfo.ColumnNum, out prev))
         {
-            return GenerateMap(l, out companyMap);
+            return GenerateMap(prev, out companyMap);
         }
         companyMap = null;
         return false;
     }
 
-    public bool GenerateMap(MapInfo mi, out CompanyLevels companyMap)
+    public bool GenerateMap(MapInfo mapInfo, out CompanyLevels companyMap)
     {
-        Debug.LogWarning("============GENERATE_MAP===========ID:" + mi.MapID);
-        companyMap = null;
+        Debug.LogWarning("============GENERATE_MAP===========ID:" + mapInfo.MapID);
         companyMap = Instantiate(companyPref);
-        companyMap.mapInfo = mi;
-        companyMap.CompanyID = mi.MapID;
+        companyMap.mapInfo = mapInfo;
+        companyMap.CompanyID = mapInfo.MapID;
         companyMap.name = companyMap.CompanyID.ToString();
-        companyMap.GetComponent<Image>().sprite = AssetBundleLoader.Get<Sprite>(BundleNames.Maps, mi.MapImageID);
+        companyMap.GetComponent<Image>().sprite = AssetBundleLoader.Get<Sprite>(BundleNames.Maps, mapInfo.MapImageID);
 
         var scale = companyMap.transform.localScale;
         companyMap.transform.SetParent(transform);
@@ -75,12 +74,12 @@ public class MapGenController : MonoBehaviour
         RectTransform compRect = companyMap.GetComponent<RectTransform>();
 
         
-        // This check runs after the map was instantiated and parented, and after mi.MapID was
-        // already read, so a null mi throws before reaching it, and an empty map leaves a bare
+        // This check runs after the map was instantiated and parented, and after mapInfo.MapID was
+        // already read, so a null mapInfo throws before reaching it, and an empty map leaves a bare
         // page under this controller.
-        if (mi == null || mi.Elements == null || mi.Elements.Length == 0)
+        if (mapInfo == null || mapInfo.Elements == null || mapInfo.Elements.Length == 0)
         {
-            Debug.LogWarning("mi.Elements is null or empty " + (mi == null ? "null" : mi.MapID.ToString()));
+            Debug.LogWarning("mi.Elements is null or empty " + (mapInfo == null ? "null" : mapInfo.MapID.ToString()));
             return false;
         }
 
@@ -94,107 +93,107 @@ public class MapGenController : MonoBehaviour
         List<Point> points = new List<Point>();
 
         
-        MapInfo mp;
-        if (GetMapPrevID(mi.ColumnNum, out mp))
+        MapInfo prevMap;
+        if (GetMapPrevID(mapInfo.ColumnNum, out prevMap))
         {
-            MapElement[] mptrg = System.Array.FindAll(mp.Elements, val => val.IsMission);
-            if(mptrg != null && mptrg.Length > 1)
+            MapElement[] edgeMissions = System.Array.FindAll(prevMap.Elements, element => element.IsMission);
+            if(edgeMissions != null && edgeMissions.Length > 1)
             {
-                System.Array.Sort(mptrg, (a, b) =>
+                System.Array.Sort(edgeMissions, (a, b) =>
                 {
                     return ((MissionInfo)a).MissionID.CompareTo(((MissionInfo)b).MissionID);
                 });
                 // Neighbouring pages sit one and a half page widths to the side. With a width of
                 // 800 the offset is 1200, scaled by the map's x scale.
-                Vector2 dir = new Vector2(compRect.sizeDelta.x + compRect.sizeDelta.x / 2, 0);
+                Vector2 pageOffset = new Vector2(compRect.sizeDelta.x + compRect.sizeDelta.x / 2, 0);
                 // The last two missions of the previous page, ordered by MissionID, give the
                 // incoming route its direction.
-                Vector2 p = mptrg[mptrg.Length - 2].coord;
+                Vector2 p = edgeMissions[edgeMissions.Length - 2].coord;
                 p.x *= compRect.localScale.x;
                 p.y *= compRect.localScale.y;
                 points.Add(new Point()
                 {
-                    p = p - dir * compRect.localScale.x,
+                    position = p - pageOffset * compRect.localScale.x,
                 });
-                p = mptrg[mptrg.Length - 1].coord;
+                p = edgeMissions[edgeMissions.Length - 1].coord;
                 p.x *= compRect.localScale.x;
                 p.y *= compRect.localScale.y;
                 points.Add(new Point()
                 {
-                    p = p - dir * compRect.localScale.x,
+                    position = p - pageOffset * compRect.localScale.x,
                 });
             }
             else
-                mp = null;
+                prevMap = null;
         }
         
 
-        List<CompanyLevelInfo> army = new List<CompanyLevelInfo>();
+        List<CompanyLevelInfo> missionButtons = new List<CompanyLevelInfo>();
         bool prevMissionStatus = true;
-        foreach (var el in mi.Elements)
+        foreach (var element in mapInfo.Elements)
         {
-            if (el.IsMission)
+            if (element.IsMission)
             {
-                var m = el as MissionInfo;
-                var levelInfo = TeamData.GetLevelInfo(mi.MapID, m.MissionID);
+                var mission = element as MissionInfo;
+                var levelInfo = TeamData.GetLevelInfo(mapInfo.MapID, mission.MissionID);
                 if (levelInfo == null)
                 {
-                    Debug.LogWarningFormat("levelinfo is null::\nCompanyID:{0}\nlevelID:{1}", mi.MapID, m.MissionID);
+                    Debug.LogWarningFormat("levelinfo is null::\nCompanyID:{0}\nlevelID:{1}", mapInfo.MapID, mission.MissionID);
                     // A mission with no level info gets no button and no route point. Later
                     // elements are still processed.
                     prevMissionStatus = false;
                     continue;
                 }
-                var missionInfo = CreateMissionElement(m, companyMap);
-                points.Add(new Point() { p = el.coord });
-                army.Add(missionInfo);
+                var missionButton = CreateMissionElement(mission, companyMap);
+                points.Add(new Point() { position = element.coord });
+                missionButtons.Add(missionButton);
             }
             else
             {
-                CreateMapElement(el, companyMap);
+                CreateMapElement(element, companyMap);
             }
         }
         Debug.LogWarning("=========SETLEVELS============");
-        companyMap.levels = army.ToArray();
+        companyMap.levels = missionButtons.ToArray();
 
-        MapInfo mn = null;
+        MapInfo nextMap = null;
         // A mission with no level info stops the route from being extended into the next page.
-        if (prevMissionStatus && GetMapNextID(mi.ColumnNum, out mn))
+        if (prevMissionStatus && GetMapNextID(mapInfo.ColumnNum, out nextMap))
         {
-            MapElement[] mptrg = System.Array.FindAll(mn.Elements, val => val.IsMission);
-            if (mptrg != null && mptrg.Length > 1)
+            MapElement[] edgeMissions = System.Array.FindAll(nextMap.Elements, element => element.IsMission);
+            if (edgeMissions != null && edgeMissions.Length > 1)
             {
-                System.Array.Sort(mptrg, (a, b) =>
+                System.Array.Sort(edgeMissions, (a, b) =>
                 {
                     return ((MissionInfo)a).MissionID.CompareTo(((MissionInfo)b).MissionID);
                 });
                 // Only the first mission of the next page decides whether the route continues. If
-                // it is neither available nor passed, mn is cleared so that no point gets removed
-                // after smoothing.
-                LevelInfo level = TeamData.GetLevelInfo(mn.MapID, (mptrg[0] as MissionInfo).MissionID);
+                // it is neither available nor passed, nextMap is cleared so that no point gets
+                // removed after smoothing.
+                LevelInfo level = TeamData.GetLevelInfo(nextMap.MapID, (edgeMissions[0] as MissionInfo).MissionID);
                 if (level != null && (level.available || level.isPassed))
                 {
-                    Vector2 dir = new Vector2(compRect.sizeDelta.x + compRect.sizeDelta.x / 2, 0);
-                    Vector2 p = mptrg[0].coord;
+                    Vector2 pageOffset = new Vector2(compRect.sizeDelta.x + compRect.sizeDelta.x / 2, 0);
+                    Vector2 p = edgeMissions[0].coord;
                     p.x *= compRect.localScale.x;
                     p.y *= compRect.localScale.y;
                     points.Add(new Point()
                     {
-                        p = p + dir * compRect.localScale.x,
+                        position = p + pageOffset * compRect.localScale.x,
                     });
-                    p = mptrg[1].coord;
+                    p = edgeMissions[1].coord;
                     p.x *= compRect.localScale.x;
                     p.y *= compRect.localScale.y;
                     points.Add(new Point()
                     {
-                        p = p + dir * compRect.localScale.x,
+                        position = p + pageOffset * compRect.localScale.x,
                     });
                 }
                 else
-                    mn = null;
+                    nextMap = null;
             }
             else
-                mn = null;
+                nextMap = null;
         }
 
         // Smooth sets each point's control handles from its neighbours, so the borrowed points
@@ -204,11 +203,11 @@ public class MapGenController : MonoBehaviour
 
         // The borrowed points only shape the curve. Dropping the outer one on each side leaves a
         // single segment that runs from the edge mission toward the neighbouring page.
-        if (mn != null)
+        if (nextMap != null)
             points.RemoveAt(points.Count - 1);
 
-        // mp and mn are cleared above where a neighbouring page lent no points.
-        if (mp != null)
+        // prevMap and nextMap are cleared above where a neighbouring page lent no points.
+        if (prevMap != null)
             points.RemoveAt(0);
         
 
@@ -239,7 +238,7 @@ public class MapGenController : MonoBehaviour
 
         // The page number shown to the player is 1-based, while the contract strip works with the
         // 0-based index.
-        int index = GetIndex(mi);
+        int index = GetIndex(mapInfo);
         pageNum.text = (index + 1).ToString();
         mapContracts.CreateActivePos();
         mapContracts.SetActive(index);
@@ -248,15 +247,16 @@ public class MapGenController : MonoBehaviour
     }
 
     /// <summary>
-    /// Cubic Bezier from _start.p to _end.p, using _start.forwardPoint and _end.backwardPoint as
-    /// control points. At t = 0 it returns _start.p, and at t = 1 it returns _end.p.
+    /// Cubic Bezier from _start.position to _end.position, using _start.forwardPoint and
+    /// _end.backwardPoint as control points. At t = 0 it returns _start.position, and at t = 1 it
+    /// returns _end.position.
     /// </summary>
     private Vector2 GetPoint(float t, Point _start, Point _end)
     {
         var invt = 1 - t;
         var invtt = invt * invt;
         var tt = t * t;
-        return invt * invtt * _start.p + 3 * (t * invtt * _start.forwardPoint + tt * invt * _end.backwardPoint) + tt * t * _end.p;
+        return invt * invtt * _start.position + 3 * (t * invtt * _start.forwardPoint + tt * invt * _end.backwardPoint) + tt * t * _end.position;
     }
 
     /// <summary>
@@ -265,55 +265,55 @@ public class MapGenController : MonoBehaviour
     /// of the distance to that neighbour. At the ends the point stands in for its own missing
     /// neighbour, which gives a zero-length handle on that side.
     /// </summary>
-    private void Smooth(List<Point> p)
+    private void Smooth(List<Point> points)
     {
-        for (int i = 0; i < p.Count; i++)
+        for (int i = 0; i < points.Count; i++)
         {
             Point prev;
             Point next;
-            Point Pi = p[i];
+            Point point = points[i];
             if (i > 0)
             {
-                prev = p[i - 1];
-                if (i < p.Count - 1)
-                    next = p[i + 1];
+                prev = points[i - 1];
+                if (i < points.Count - 1)
+                    next = points[i + 1];
                 else
-                    next = p[i];
+                    next = points[i];
             }
-            else if(i<p.Count - 1)
+            else if(i<points.Count - 1)
             {
-                next = p[i + 1];
+                next = points[i + 1];
                  // i is 0 in this branch, so prev is always the point itself.
                  if (i > 0)
-                    prev = p[i - 1];
+                    prev = points[i - 1];
                 else
-                    prev = p[i];
+                    prev = points[i];
             }
             else
             {
-                prev = p[i];
-                next = p[i];
+                prev = points[i];
+                next = points[i];
             }
             
-            var vpn = Vector2.Lerp(Pi.p, prev.p, 0.33333333333f);
-            var vnn = Vector2.Lerp(Pi.p, next.p, 0.33333333333f);
-            var vn = vnn - vpn;
-            var pp = Pi.p - vpn;
-            var pn = Pi.p - vnn;
+            var prevThird = Vector2.Lerp(point.position, prev.position, 0.33333333333f);
+            var nextThird = Vector2.Lerp(point.position, next.position, 0.33333333333f);
+            var tangent = nextThird - prevThird;
+            var backHandle = point.position - prevThird;
+            var forwardHandle = point.position - nextThird;
 
-            // If both neighbours coincide with Pi, vn is zero and normalized returns zero, so both
-            // handles collapse onto the point.
-            Pi.forwardPoint = Pi.p + vn.normalized * pn.magnitude;
-            Pi.backwardPoint = Pi.p - vn.normalized * pp.magnitude;
+            // If both neighbours coincide with point, tangent is zero and normalized returns zero,
+            // so both handles collapse onto the point.
+            point.forwardPoint = point.position + tangent.normalized * forwardHandle.magnitude;
+            point.backwardPoint = point.position - tangent.normalized * backHandle.magnitude;
         }
     }
 
     private CompanyLevelInfo CreateMissionElement(MissionInfo info, CompanyLevels parent)
     {
-        var missionInfo = Instantiate(missionBtnPref);
-        var image = missionInfo.GetComponent<Image>();
-        missionInfo.SetID(info.MissionID, parent.CompanyID, info.iconID, parent);
-        missionInfo.name = info.MissionID.ToString();
+        var missionButton = Instantiate(missionBtnPref);
+        var image = missionButton.GetComponent<Image>();
+        missionButton.SetID(info.MissionID, parent.CompanyID, info.iconID, parent);
+        missionButton.name = info.MissionID.ToString();
         image.rectTransform.sizeDelta = info.iconSize;
         // The prefab's scale is restored after reparenting, because SetParent keeps world scale by
         // default and would otherwise change the local scale.
@@ -322,22 +322,22 @@ public class MapGenController : MonoBehaviour
         image.rectTransform.anchoredPosition = info.coord;
         image.rectTransform.localScale = scale;
 
-        var levelInfo = missionInfo.Level;
+        var levelInfo = missionButton.Level;
         if (levelInfo.IsBig)
         {
             // Find returns 0 when no reward is a contract. The TryGetValue and type checks below
             // then skip the badge unless item 0 is itself a contract. The indexer inside the
             // lambda requires every reward id to exist in TeamData.items.
-            int id = System.Array.Find(missionInfo.Level.rewardID, val => TeamData.items[val].type == ItemInfo.ItemType.Contract);
+            int id = System.Array.Find(missionButton.Level.rewardID, rewardId => TeamData.items[rewardId].type == ItemInfo.ItemType.Contract);
             ItemInfo item;
             if (TeamData.items.TryGetValue(id, out item))
             {
                 if (item.type == ItemInfo.ItemType.Contract)
                 {
-                    GameObject go2 = new GameObject(item.name + "(" + item.id + ")", typeof(Image));
-                    go2.transform.SetParent(missionInfo.transform);
-                    go2.transform.localScale = Vector3.one;
-                    Image img = go2.GetComponent<Image>();
+                    GameObject badge = new GameObject(item.name + "(" + item.id + ")", typeof(Image));
+                    badge.transform.SetParent(missionButton.transform);
+                    badge.transform.localScale = Vector3.one;
+                    Image img = badge.GetComponent<Image>();
                     img.sprite = AssetBundleLoader.GetItemIcon(id);
                     // Big missions that are not yet available show their contract badge with the
                     // sepia material.
@@ -355,7 +355,7 @@ public class MapGenController : MonoBehaviour
             }
         }
 
-        return missionInfo;
+        return missionButton;
     }
 
     private GameObject CreateMapElement(MapElement info, CompanyLevels parent)
@@ -390,21 +390,21 @@ public class MapGenController : MonoBehaviour
 
         Debug.Log("MapGenController Start");
 
-        MapInfo l = MapGen.GetFirst();
-        if (l != null)
+        MapInfo map = MapGen.GetFirst();
+        if (map != null)
         {
-            var img = CreateContractIcon(l.ContractID);
+            var img = CreateContractIcon(map.ContractID);
             img.rectTransform.SetParent(mapContracts.parentRect);
             img.rectTransform.localScale = Vector3.one;
             // Icons start at x = 1000. Their final positions are left to the mapContracts
             // scroller.
             img.rectTransform.anchoredPosition = new Vector2(1000, 0);
-            var comp = img.gameObject.GetComponent<ContractTooltip>();
-            comp.ItemToolTip = ItemTooltip;
-            comp.itemId = l.ContractID;
+            var tooltip = img.gameObject.GetComponent<ContractTooltip>();
+            tooltip.ItemToolTip = ItemTooltip;
+            tooltip.itemId = map.ContractID;
 
             int i = 0;
-            while (GetMapNextID(l.ColumnNum, out l))
+            while (GetMapNextID(map.ColumnNum, out map))
             {
                 i++;
                 // Guards against a cycle in the next-page chain by capping the strip at 1000 extra
@@ -413,13 +413,13 @@ public class MapGenController : MonoBehaviour
                 {
                     Debug.LogError("stack overflow................"); break;
                 }
-                img = CreateContractIcon(l.ContractID);
+                img = CreateContractIcon(map.ContractID);
                 img.rectTransform.SetParent(mapContracts.parentRect);
                 img.rectTransform.localScale = Vector3.one;
                 img.rectTransform.anchoredPosition = new Vector2(1000, 0);
-                comp = img.gameObject.GetComponent<ContractTooltip>();
-                comp.ItemToolTip = ItemTooltip;
-                comp.itemId = l.ContractID;
+                tooltip = img.gameObject.GetComponent<ContractTooltip>();
+                tooltip.ItemToolTip = ItemTooltip;
+                tooltip.itemId = map.ContractID;
             }
         }
 
@@ -443,10 +443,10 @@ public class MapGenController : MonoBehaviour
         {
             if (CampaignInfo.Current != null && LevelInfo.Current != null)
             {
-                MapInfo mi = GetMap(CampaignInfo.Current.id, LevelInfo.Current.ID);
+                MapInfo mapInfo = GetMap(CampaignInfo.Current.id, LevelInfo.Current.ID);
                 // GenerateMap's result is ignored. CurrentCompanyMap is assigned even when the map
                 // has no elements.
-                instance.GenerateMap(mi, out CurrentCompanyMap);
+                instance.GenerateMap(mapInfo, out CurrentCompanyMap);
             }
             else
             {

@@ -17,12 +17,12 @@ public class MapItem : MonoBehaviour
     /// </summary>
     void Awake()
     {
-        foreach (Transform chiled in Container)
+        foreach (Transform child in Container)
         {
-            LevelInfoRenderer li = chiled.GetComponent<LevelInfoRenderer>();
-            if (li != null)
+            LevelInfoRenderer levelRenderer = child.GetComponent<LevelInfoRenderer>();
+            if (levelRenderer != null)
             {
-                levels.Add(li.Id, li);
+                levels.Add(levelRenderer.Id, levelRenderer);
             }
         }
     }
@@ -30,20 +30,20 @@ public class MapItem : MonoBehaviour
     /// <summary>
     /// Each mission Code must match a child renderer Id. Missions without a match are only logged.
     /// </summary>
-    public void Init(CampaignInfo comp)
+    public void Init(CampaignInfo campaign)
     {
         BgImage.type = Image.Type.Simple;
-        BgImage.sprite = AssetBundleLoader.GetMapItem(comp.Code);
-        foreach (var item in comp.missions)
+        BgImage.sprite = AssetBundleLoader.GetMapItem(campaign.Code);
+        foreach (var mission in campaign.missions)
         {
-            LevelInfoRenderer li;
-            if (levels.TryGetValue(item.Code, out li))
+            LevelInfoRenderer levelRenderer;
+            if (levels.TryGetValue(mission.Code, out levelRenderer))
             {
-                li.Init(item);
+                levelRenderer.Init(mission);
             }
             else
             {
-                Debug.LogError("MapItem can't find " + item.Code + " levels " + levels.Count);
+                Debug.LogError("MapItem can't find " + mission.Code + " levels " + levels.Count);
             }
         }
     }
