@@ -10,7 +10,7 @@ public class GetUIPos : MonoBehaviour
 
     public bool inParentPos = true;
 
-    Vector2 anc_pos = Vector2.zero;
+    Vector2 lastAnchoredPosition = Vector2.zero;
 
     public void Calculate()
     {
@@ -29,9 +29,9 @@ public class GetUIPos : MonoBehaviour
         }
 
         // After a move it waits one frame for the layout to settle, then recalculates.
-        if (source_ui.anchoredPosition != anc_pos)//позиция изменилась, нужно пересчитать
+        if (source_ui.anchoredPosition != lastAnchoredPosition)//позиция изменилась, нужно пересчитать
         {
-            anc_pos = source_ui.anchoredPosition;
+            lastAnchoredPosition = source_ui.anchoredPosition;
             isset = false;
             return;
         }
@@ -50,9 +50,9 @@ public class GetUIPos : MonoBehaviour
                     Vector2 size = source_ui.rect.size;
                     // Offset from the pivot to the rect centre, for example pivot (0,0) on a
                     // 100x40 rect gives (50,20).
-                    Vector2 d = new Vector2(0.5f, 0.5f) - source_ui.pivot;
-                    d.x *= size.x; d.y *= size.y;
-                    dest_ui.anchoredPosition = posSourceLocal + d;
+                    Vector2 toCenter = new Vector2(0.5f, 0.5f) - source_ui.pivot;
+                    toCenter.x *= size.x; toCenter.y *= size.y;
+                    dest_ui.anchoredPosition = posSourceLocal + toCenter;
                 }
             }
             else
@@ -62,11 +62,11 @@ public class GetUIPos : MonoBehaviour
                     isset = true;
 
                     Vector2 size = source_ui.rect.size;
-                    Vector2 d = new Vector2(0.5f, 0.5f) - source_ui.pivot;
-                    d.x *= size.x; d.y *= size.y;
+                    Vector2 toCenter = new Vector2(0.5f, 0.5f) - source_ui.pivot;
+                    toCenter.x *= size.x; toCenter.y *= size.y;
                     // Adds to the current anchored position because the point is expressed in
                     // dest_ui's own local space.
-                    dest_ui.anchoredPosition += posSourceLocal + d;
+                    dest_ui.anchoredPosition += posSourceLocal + toCenter;
                 }
             }
         }

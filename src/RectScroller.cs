@@ -31,7 +31,7 @@ public class RectScroller : MonoBehaviour
 
     private float t;
     private Vector2 center = Vector2.zero;
-    private Rectable[] _rects;
+    private Rectable[] moves;
     private bool scroll = true;
 
     // Use this for initialization
@@ -50,8 +50,8 @@ public class RectScroller : MonoBehaviour
 
         // count is how many slots fit in half the parent's width; a 400 wide parent with space 62
         // gives count 3.
-        float max = parentRect.sizeDelta.x/2 ;
-        int count = (int) (max / space);
+        float halfWidth = parentRect.sizeDelta.x/2 ;
+        int count = (int) (halfWidth / space);
         activeIndx = 0;
 
         switch (typeActivation)
@@ -110,14 +110,14 @@ public class RectScroller : MonoBehaviour
             t = 0;
             scroll = true;
 
-            _rects = new Rectable[rects.Length];
-            for (int i = 0; i < _rects.Length; i++)
+            moves = new Rectable[rects.Length];
+            for (int i = 0; i < moves.Length; i++)
             {
                 // Each rect goes to (i - index) * space from center; with space 62 and index 2,
                 // rect 0 goes to -124.
                 Vector2 toPos = new Vector2((i - index)*space,0) + center;
                 Vector2 toSize = (i == index) ? activeSize : normalSize;
-                _rects[i] = new Rectable() { rect = rects[i], toPos = toPos, toSize = toSize};
+                moves[i] = new Rectable() { rect = rects[i], toPos = toPos, toSize = toSize};
             }
         }
     }
@@ -125,25 +125,25 @@ public class RectScroller : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
     {
-        if (scroll && _rects!=null)
+        if (scroll && moves!=null)
         {
 
-            foreach (Rectable r in _rects)
+            foreach (Rectable move in moves)
             {
                 // Lerping from the current value with a growing t/ScrollTime eases toward the
                 // target; the end snap removes any remaining gap.
-                r.rect.anchoredPosition = Vector2.Lerp(r.rect.anchoredPosition, r.toPos, t / ScrollTime);
-                r.rect.sizeDelta =  Vector2.Lerp(r.rect.sizeDelta, r.toSize, t / ScrollTime);
+                move.rect.anchoredPosition = Vector2.Lerp(move.rect.anchoredPosition, move.toPos, t / ScrollTime);
+                move.rect.sizeDelta =  Vector2.Lerp(move.rect.sizeDelta, move.toSize, t / ScrollTime);
             }
 
             t += Time.deltaTime;
             scroll = t < ScrollTime;
             if (!scroll)
             {
-                foreach (Rectable r in _rects)
+                foreach (Rectable move in moves)
                 {
-                    r.rect.anchoredPosition = r.toPos;
-                    r.rect.sizeDelta = r.toSize;
+                    move.rect.anchoredPosition = move.toPos;
+                    move.rect.sizeDelta = move.toSize;
                 }
 
             }

@@ -43,8 +43,7 @@ public class X_Slider : MonoBehaviour{
         }
         else {
             if(t / Speed < 1) {
-                Vector2 _from = from;
-                Vector2 pos = Vector2.Lerp(_from, target, t / Speed);
+                Vector2 pos = Vector2.Lerp(from, target, t / Speed);
                 _r_transform.anchoredPosition = pos;
                 t += Time.deltaTime;
                 // fromPrev is the panel being replaced, so the two panels share t and stay edge to
@@ -54,9 +53,9 @@ public class X_Slider : MonoBehaviour{
                     // dir is the side of the target this panel is on, so the previous panel sits
                     // one scaled width on the opposite side.
                     float dir = Mathf.Sign((_r_transform.anchoredPosition - target).x);
-                    Vector2 apos = fromPrev.anchoredPosition;
-                    apos.x = _r_transform.anchoredPosition.x - _r_transform.sizeDelta.x * _r_transform.localScale.x * dir;
-                    fromPrev.anchoredPosition = apos;
+                    Vector2 prevPos = fromPrev.anchoredPosition;
+                    prevPos.x = _r_transform.anchoredPosition.x - _r_transform.sizeDelta.x * _r_transform.localScale.x * dir;
+                    fromPrev.anchoredPosition = prevPos;
                 }
 
                 // Comparing the clamped value to 1 catches the frame where t passes Speed; the
@@ -93,21 +92,21 @@ public class X_Slider : MonoBehaviour{
                 _r_transform = gameObject.AddComponent<RectTransform>();
         }
         GameObject slideGO = instantiate ? Instantiate(slide).gameObject : slide.gameObject;
-        CanvasGroup c = slideGO.GetComponent<CanvasGroup>();
-        if(c != null)
-            c.alpha = 1;
-        RectTransform r = slideGO.GetComponent<RectTransform>();
-        Vector3 scale = r.localScale;
+        CanvasGroup group = slideGO.GetComponent<CanvasGroup>();
+        if(group != null)
+            group.alpha = 1;
+        RectTransform slideRect = slideGO.GetComponent<RectTransform>();
+        Vector3 scale = slideRect.localScale;
         // The width uses the incoming panel's scale, e.g. width 800 at scale 1.5 gives an offset
         // of 1200.
         float width = _r_transform.sizeDelta.x * scale.x;
         // Both panels must share a parent so that their anchored positions use the same space.
-        r.SetParent(this.transform.parent);
+        slideRect.SetParent(this.transform.parent);
         X_Slider newSlider = slideGO.GetComponent<X_Slider>();
         // The incoming panel starts right next to this panel's current position, so a slide
         // already in progress continues without a jump.
-        newSlider.from = r.anchoredPosition = new Vector2(width + _r_transform.anchoredPosition.x, 0);
-        r.localScale = scale;
+        newSlider.from = slideRect.anchoredPosition = new Vector2(width + _r_transform.anchoredPosition.x, 0);
+        slideRect.localScale = scale;
         newSlider.target = Vector3.zero;
         // Stored on the incoming panel, which from then on drives this panel's position and
         // deletes it.
@@ -126,18 +125,18 @@ public class X_Slider : MonoBehaviour{
                 _r_transform = gameObject.AddComponent<RectTransform>();
         }
         GameObject slideGO = instantiate ? Instantiate(slide).gameObject : slide.gameObject;
-        CanvasGroup c = slideGO.GetComponent<CanvasGroup>();
-        if(c != null)
-            c.alpha = 1;
-        RectTransform r = slideGO.GetComponent<RectTransform>();        
-        Vector3 scale = r.localScale;
+        CanvasGroup group = slideGO.GetComponent<CanvasGroup>();
+        if(group != null)
+            group.alpha = 1;
+        RectTransform slideRect = slideGO.GetComponent<RectTransform>();        
+        Vector3 scale = slideRect.localScale;
         float width = _r_transform.sizeDelta.x * scale.x;
-        r.SetParent(this.transform.parent);
+        slideRect.SetParent(this.transform.parent);
         X_Slider newSlider = slideGO.GetComponent<X_Slider>();
         // Uses this panel's lerped position rather than anchoredPosition, so a reversal during a
         // slide starts from where the panel would be at time t.
-        newSlider.from = r.anchoredPosition = new Vector2(-width + Vector2.Lerp(from, target, t / Speed).x, 0);
-        r.localScale = scale;
+        newSlider.from = slideRect.anchoredPosition = new Vector2(-width + Vector2.Lerp(from, target, t / Speed).x, 0);
+        slideRect.localScale = scale;
         newSlider.target = Vector3.zero;
         newSlider.fromPrev = _r_transform;
         from = _r_transform.anchoredPosition;
