@@ -90,12 +90,12 @@ public class CircleProgressBar : MonoBehaviour
 				}
 			}
 
-			float y   = Curve.Evaluate(evaluteTime);
+			float alpha   = Curve.Evaluate(evaluteTime);
 
 			var image = sectors[lastSegment];
-			var _c = image.color;
+			var color = image.color;
 				image.color = 
-					new Color(_c.r, _c.g, _c.b, Mathf.Clamp(y, 0f, 1f));
+					new Color(color.r, color.g, color.b, Mathf.Clamp(alpha, 0f, 1f));
 		}
 	}
 		
@@ -114,10 +114,10 @@ public class CircleProgressBar : MonoBehaviour
 		//hide all
 		for (int i = 0; i < 8; i++)
 		{
-			Image _i;
-			if (sectors.TryGetValue(i, out _i))
+			Image sector;
+			if (sectors.TryGetValue(i, out sector))
 			{
-				_i.enabled = false;
+				sector.enabled = false;
 			}
 		}
 
@@ -137,9 +137,9 @@ public class CircleProgressBar : MonoBehaviour
 				// Only the last sector is dimmed to 0.6 alpha when the dial is full.
 				if (i == sectors.Count - 1)
 				{
-					var _c = image.color;
+					var color = image.color;
 					image.color = 
-						new Color(_c.r, _c.g, _c.b, 0.6f);
+						new Color(color.r, color.g, color.b, 0.6f);
 				}
 			}
 		}

@@ -41,7 +41,7 @@ public class DragController : MonoBehaviour
 
 	private float target = 0;
 	private bool hasClick;
-	private float temp = 0;
+	private float moveTime = 0;
 	private bool leftButtonActive;
 	private bool rightButtonActive;
 
@@ -135,7 +135,7 @@ public class DragController : MonoBehaviour
 			Init();
 
 		hasClick = true;
-		temp = 0f;
+		moveTime = 0f;
 
 		if(snapping)
 		{
@@ -179,7 +179,7 @@ public class DragController : MonoBehaviour
 			Init();
 
 		hasClick = true;
-		temp = 0;
+		moveTime = 0;
 
 		if(snapping)
 		{
@@ -220,22 +220,22 @@ public class DragController : MonoBehaviour
 		if(!isInit)
 			Init();
 
-		// The lerp factor temp/0.2 grows with elapsed time, and the move is forced to finish once
-		// 0.2 seconds have passed.
+		// The lerp factor moveTime/0.2 grows with elapsed time, and the move is forced to finish
+		// once 0.2 seconds have passed.
 		if(hasClick || (snapping && isSnappingMove))
 		{
-			if(temp > 0.2f)
-				temp = 0.2f;
+			if(moveTime > 0.2f)
+				moveTime = 0.2f;
 
 			if(orientation == Orientation.Horizontal)
 			{
-				_ourScroller.horizontalNormalizedPosition = Mathf.Lerp(_ourScroller.horizontalNormalizedPosition, target, temp / 0.2f);
-				hasClick = !(temp >= 0.2f || _ourScroller.horizontalNormalizedPosition == target);
+				_ourScroller.horizontalNormalizedPosition = Mathf.Lerp(_ourScroller.horizontalNormalizedPosition, target, moveTime / 0.2f);
+				hasClick = !(moveTime >= 0.2f || _ourScroller.horizontalNormalizedPosition == target);
 			}
 			else
 			{
-				_ourScroller.verticalNormalizedPosition = Mathf.Lerp(_ourScroller.verticalNormalizedPosition, target, temp / 0.2f);
-				hasClick = !(temp >= 0.2f || _ourScroller.verticalNormalizedPosition == target);
+				_ourScroller.verticalNormalizedPosition = Mathf.Lerp(_ourScroller.verticalNormalizedPosition, target, moveTime / 0.2f);
+				hasClick = !(moveTime >= 0.2f || _ourScroller.verticalNormalizedPosition == target);
 			}
 
 			if(!hasClick)
@@ -282,7 +282,7 @@ public class DragController : MonoBehaviour
 			else
 				oldValue = _ourScroller.verticalNormalizedPosition;
 
-			temp += Time.deltaTime;
+			moveTime += Time.deltaTime;
 		}
 	}
 
@@ -314,13 +314,13 @@ public class DragController : MonoBehaviour
 		
 		// Step is the normalized distance per extra row or column. For example 10 children in 2
 		// lines with 3 visible gives 5 - 3 = 2 pages, a Step of 0.5.
-		var count = System.Math.Ceiling((float)childCount/line) - viewedItemsCount;
+		var pages = System.Math.Ceiling((float)childCount/line) - viewedItemsCount;
 
 		// If all content fits, Step is 0; callers check for 0 before dividing by it.
-		if(count == 0)
+		if(pages == 0)
 			return 0;
 		else
-			return 1f/(float)count;
+			return 1f/(float)pages;
 	}
 
 	public void handler_scrollValueChanged(Vector2 newValue)
@@ -335,11 +335,11 @@ public class DragController : MonoBehaviour
 		// direction, then clamps near the ends.
 		if(!hasClick)
 		{
-			float nVal = (orientation == Orientation.Horizontal)?newValue.x:newValue.y;
+			float position = (orientation == Orientation.Horizontal)?newValue.x:newValue.y;
 
-			if(nVal != oldValue)
+			if(position != oldValue)
 			{
-				next = nVal > oldValue;
+				next = position > oldValue;
 
 				if(orientation == Orientation.Horizontal)
 				{
@@ -369,7 +369,7 @@ public class DragController : MonoBehaviour
 	public void SetScrollOnChild(int childIndex)
 	{
 		hasClick = true;
-		temp = 0;
+		moveTime = 0;
 
 		target = Mathf.Min(1, (Step*childIndex));	
 		
@@ -380,23 +380,23 @@ public class DragController : MonoBehaviour
 
 	private void setButtonVisibility()
 	{
-		float sContainnerHeight = 0;
-		float sContainnerDelta = 0;
+		float contentLength = 0;
+		float viewLength = 0;
 		
 		if(orientation == Orientation.Vertical)
 		{
-			sContainnerHeight = scrolledContainner.GetComponent<RectTransform>().rect.height;
-			sContainnerDelta = _ourScroller.GetComponent<RectTransform>().rect.height;
+			contentLength = scrolledContainner.GetComponent<RectTransform>().rect.height;
+			viewLength = _ourScroller.GetComponent<RectTransform>().rect.height;
 		}
 		else
 		{
-			sContainnerHeight = scrolledContainner.GetComponent<RectTransform>().rect.width;
-			sContainnerDelta = _ourScroller.GetComponent<RectTransform>().rect.width;
+			contentLength = scrolledContainner.GetComponent<RectTransform>().rect.width;
+			viewLength = _ourScroller.GetComponent<RectTransform>().rect.width;
 		}
 
 		// Both arrows are hidden when the content is no longer than the viewport along the scroll
 		// axis.
-		if(sContainnerHeight <= sContainnerDelta)
+		if(contentLength <= viewLength)
 		{
 			leftButton.gameObject.SetActive(false);
 			rightButton.gameObject.SetActive(false);
@@ -417,14 +417,14 @@ public class DragController : MonoBehaviour
 		
 		// Rounds to two decimals and treats positions within 0.04 of an end as that end, so tiny
 		// scroll offsets do not leave an arrow enabled.
-		var rValue = System.Math.Round(value,2);
+		var rounded = System.Math.Round(value,2);
 		
-		if(rValue <= 0.04f)
+		if(rounded <= 0.04f)
 			leftButton.interactable = false;
 		else
 			leftButton.interactable = leftButtonActive;
 		
-		if(rValue >= 0.96f)
+		if(rounded >= 0.96f)
 			rightButton.interactable = false;
 		else
 			rightButton.interactable = rightButtonActive;

@@ -7,15 +7,15 @@ public class LootItem : MonoBehaviour
     public Currency currency;
 
     float targetCount;
-    float tempCount;
+    float shownCount;
 
     /// <summary>
     /// Start snaps to the real count. Later changes animate toward it in Update.
     /// </summary>
     void Start()
     {
-        tempCount = targetCount = Count;
-        QuantityText.text = tempCount.ToString();
+        shownCount = targetCount = Count;
+        QuantityText.text = shownCount.ToString();
     }
 
     /// <summary>
@@ -38,17 +38,17 @@ public class LootItem : MonoBehaviour
     /// </summary>
     void Update()
     {
-        if (tempCount != targetCount)
+        if (shownCount != targetCount)
         {
-            if (tempCount < targetCount)
+            if (shownCount < targetCount)
             {
-                tempCount = Mathf.Min(targetCount, tempCount + Mathf.Ceil((targetCount - tempCount) / 2f));
+                shownCount = Mathf.Min(targetCount, shownCount + Mathf.Ceil((targetCount - shownCount) / 2f));
             }
             else
             {
-                tempCount = Mathf.Max(targetCount, tempCount - Mathf.Ceil((tempCount - targetCount) / 2f));
+                shownCount = Mathf.Max(targetCount, shownCount - Mathf.Ceil((shownCount - targetCount) / 2f));
             }
-            QuantityText.text = tempCount.ToString();
+            QuantityText.text = shownCount.ToString();
         }
     }
 

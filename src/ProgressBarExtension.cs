@@ -48,7 +48,7 @@ public class ProgressBarExtension : MonoBehaviour
 
 	private float curentWidth;
 
-	private List<V> list = new List<V>();
+	private List<V> segments = new List<V>();
 
 	/// <summary>
 	/// Reading returns the currently displayed fill, which lags behind the last value set while
@@ -62,23 +62,23 @@ public class ProgressBarExtension : MonoBehaviour
         }
 		set
 		{
-			float result = value;
-			float num = progress;
+			float target = value;
+			float current = progress;
 			// A lower target is treated as wrapping around, e.g. a level-up: 0.8 then 0.3 queues
 			// 0.8 to 1 and then 0 to 0.3.
-			if (result < num)
+			if (target < current)
 			{
-				V item = new V(num, 1f);
-				list.Add(item);
-				item = new V(0f, result);
-				list.Add(item);
+				V segment = new V(current, 1f);
+				segments.Add(segment);
+				segment = new V(0f, target);
+				segments.Add(segment);
 				progress = value;
 			}
 			else
 			{
-				V item2 = new V(num, result);
-				list.Add(item2);
-				progress = result;
+				V segment = new V(current, target);
+				segments.Add(segment);
+				progress = target;
 			}
 			// Each set restarts animationDelay before the queue is played.
 			timeAfterStart = 0f;
@@ -116,40 +116,40 @@ public class ProgressBarExtension : MonoBehaviour
         // positive.
         if (!(animationDelay > 0f) || !(timeAfterStart < animationDelay))
         {
-            if (list.Count > 0)
+            if (segments.Count > 0)
             {
-                V v = list[0];
+                V segment = segments[0];
                 // Zero-length segments are not animated, only snapped, and they skip moving the
                 // separator.
-                if (v.from != v.to)
+                if (segment.from != segment.to)
                 {
-                    if (v.t >= 1f)
+                    if (segment.t >= 1f)
                     {
-                        img.fillAmount = v.to;
-                        positionWhiteLine(v.to);
-                        list.RemoveAt(0);
+                        img.fillAmount = segment.to;
+                        positionWhiteLine(segment.to);
+                        segments.RemoveAt(0);
                         mat.SetFloat("_lerpT", 0f);
                     }
                     else
                     {
-                        float num = Mathf.Lerp(v.from, v.to, v.t);
-                        img.fillAmount = num;
-                        positionWhiteLine(num);
+                        float fill = Mathf.Lerp(segment.from, segment.to, segment.t);
+                        img.fillAmount = fill;
+                        positionWhiteLine(fill);
                         // PingPong over 0.5 raises the shine to 0.5 at mid-segment and back to 0.
-                        mat.SetFloat("_lerpT", Mathf.PingPong(v.t, 0.5f));
+                        mat.SetFloat("_lerpT", Mathf.PingPong(segment.t, 0.5f));
                         // Speed 8 makes each segment last about 1/8 second.
-                        v.t += Time.deltaTime * 8f;
+                        segment.t += Time.deltaTime * 8f;
                     }
                 }
-                else if (img.fillAmount != v.to)
+                else if (img.fillAmount != segment.to)
                 {
-                    img.fillAmount = v.to;
-                    list.RemoveAt(0);
+                    img.fillAmount = segment.to;
+                    segments.RemoveAt(0);
                     mat.SetFloat("_lerpT", 0f);
                 }
                 else
                 {
-                    list.RemoveAt(0);
+                    segments.RemoveAt(0);
                 }
             }
         }

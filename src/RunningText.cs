@@ -18,7 +18,7 @@ public class RunningText : MonoBehaviour
 
     public bool reset = true;
 
-    private int old_n = -1;
+    private int lastVisible = -1;
 
     void Update()
     {
@@ -41,21 +41,20 @@ public class RunningText : MonoBehaviour
             time = 0f;
         }
 
-        // With speed 0.05, after 0.5 seconds n is 10 and ten characters show.
-        int n = (int)(time / speed);
-        n = Mathf.Clamp(n, 0, Text.Length);
-        if (this.old_n != n && n < Text.Length)
+        // With speed 0.05, after 0.5 seconds visible is 10 and ten characters show.
+        int visible = (int)(time / speed);
+        visible = Mathf.Clamp(visible, 0, Text.Length);
+        if (this.lastVisible != visible && visible < Text.Length)
         {
             // The hidden tail is kept in the string with a fully transparent colour, so the layout
             // stays fixed while it reveals.
-            string insert = Text.Insert(n, "<color=\"#00000000\">") + "</color>";
-            ui_text.text = insert;
+            ui_text.text = Text.Insert(visible, "<color=\"#00000000\">") + "</color>";
 
-            this.old_n = n;
+            this.lastVisible = visible;
         }
         else
         {
-            if (n >= Text.Length)
+            if (visible >= Text.Length)
             {
                 // Once everything is shown the plain text is used with no colour tags.
                 ui_text.text = Text;

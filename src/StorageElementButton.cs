@@ -83,9 +83,9 @@ public class StorageElementButton : MonoBehaviour
         if (selected == this && shineMaterial != null)
         { 
             // With a length of 0.75 the value runs 0 → 0.75 → 0, a cycle every 1.5 seconds.
-            float v = Mathf.PingPong(Time.time, 0.75f);
+            float lerp = Mathf.PingPong(Time.time, 0.75f);
 
-            material.SetFloat("_lerpT", v);
+            material.SetFloat("_lerpT", lerp);
         }
     }
 

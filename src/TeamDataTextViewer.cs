@@ -30,20 +30,20 @@ public class TeamDataTextViewer : MonoBehaviour {
     /// Returns true when the shown value or the error state differs from what was last drawn, so
     /// Update only rewrites the text on change.
     /// </summary>
-    public bool IsChangeValue(int loot)
+    public bool IsChangeValue(int itemId)
 	{ 
         if (TeamData.items == null) return false;
 		if (OnGetValue == null) 
 		{	
 	        // Item id 0 is treated as no item and never triggers a redraw.
-	        if (loot == 0) return false;
-	        int _itemCntMineral = 0;
+	        if (itemId == 0) return false;
+	        int itemCount = 0;
 	        if (TeamData.items[TeamItem].type == ItemInfo.ItemType.Energy) 	
-		        _itemCntMineral = TeamData.GetEnergyTimeCount(TeamItem);
-	        else _itemCntMineral = TeamData.items[TeamItem].Count;
-			// Compares against items[loot].Count, and Update passes TeamItem as loot, so both read
-			// the same item.
-			return (TeamData.items[loot].Count != old_TeamItemValue) || (oldOnError != (OnError != null && OnError()));
+		        itemCount = TeamData.GetEnergyTimeCount(TeamItem);
+	        else itemCount = TeamData.items[TeamItem].Count;
+			// Compares against items[itemId].Count, and Update passes TeamItem as itemId, so both
+			// read the same item.
+			return (TeamData.items[itemId].Count != old_TeamItemValue) || (oldOnError != (OnError != null && OnError()));
 		}
 		else 
 		{

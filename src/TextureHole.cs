@@ -24,8 +24,8 @@ public class TextureHole : MonoBehaviour {
 			if (holeObj.name !=  "Hole") holeObj = null;
 			else 
 			{ 
-				var img = holeObj.GetComponent<Image>();
-				if (img != null && img.sprite != null) holeTex = img.sprite.texture;
+				var holeImage = holeObj.GetComponent<Image>();
+				if (holeImage != null && holeImage.sprite != null) holeTex = holeImage.sprite.texture;
 			}
 		}
 		if (holeTex == null)
@@ -62,10 +62,10 @@ public class TextureHole : MonoBehaviour {
 	  		// Bottom-left corner of the hole inside the parent: anchorMin times parent size, plus
 	  		// anchoredPosition, minus pivot times size. Anchors 0.5 in a 400 wide parent with
 	  		// width 100, pivot 0.5 and offset 0 give x 150.
-	  		Vector2 posX = new Vector2(sizeBack.x * holeObj.anchorMin.x, sizeBack.y * holeObj.anchorMin.y) 
+	  		Vector2 holeCorner = new Vector2(sizeBack.x * holeObj.anchorMin.x, sizeBack.y * holeObj.anchorMin.y) 
 	  											+ holeObj.anchoredPosition 
 	  											- new Vector2(holeObj.sizeDelta.x * holeObj.pivot.x, holeObj.sizeDelta.y * holeObj.pivot.y);
-			holePos = posX;
+			holePos = holeCorner;
 			holeSize = holeObj.sizeDelta;
 	  	}
 	  	
@@ -81,10 +81,10 @@ public class TextureHole : MonoBehaviour {
     	if (holeObj != null)
 	  	{
 	  		Vector2 sizeBack = img.rectTransform.rect.size;
-	  		Vector2 posX = new Vector2(sizeBack.x * holeObj.anchorMin.x, sizeBack.y * holeObj.anchorMin.y) 
+	  		Vector2 holeCorner = new Vector2(sizeBack.x * holeObj.anchorMin.x, sizeBack.y * holeObj.anchorMin.y) 
 	  											+ holeObj.anchoredPosition 
 	  											- new Vector2(holeObj.sizeDelta.x * holeObj.pivot.x, holeObj.sizeDelta.y * holeObj.pivot.y);
-			holePos = posX;
+			holePos = holeCorner;
 			holeSize = holeObj.sizeDelta;
 	  	}
     	// Material values are only pushed again when the hole moves or resizes.

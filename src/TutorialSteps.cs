@@ -69,8 +69,8 @@ public class TutorialSteps : MonoBehaviour
 	{
 		// Assumes fadePanel carries a TextureHole; the hole size is set directly in RectTransform
 		// units.
-		var mat = fadePanel.GetComponent<TextureHole> ();
-		mat.holeObj.sizeDelta = size;
+		var hole = fadePanel.GetComponent<TextureHole> ();
+		hole.holeObj.sizeDelta = size;
 	}
 
 }
