@@ -16,24 +16,24 @@ public class ChangeIconController : MonoBehaviour {
                                            20, 21, 22, 23, 24, 25, 27, 28, 29,
                                            37, 38, 39, 40};
 
-	private List<PlayerIconSelector> pIcons;
+	private List<PlayerIconSelector> selectors;
 	// Use this for initialization
 	void Start () {
-		pIcons = new List<PlayerIconSelector>();
+		selectors = new List<PlayerIconSelector>();
 
 		foreach (int id in avatersIds) {
 			GameObject icon = Instantiate(PlayerIconSelectorPrefab);
 			icon.transform.SetParent(AvatarsGrid, false);
 
-			PlayerIconSelector piconcontrol = icon.GetComponent<PlayerIconSelector>();
-			piconcontrol.Init(id, gpController);
-			pIcons.Add (piconcontrol);
+			PlayerIconSelector selector = icon.GetComponent<PlayerIconSelector>();
+			selector.Init(id, gpController);
+			selectors.Add (selector);
 		}
     }
 
 	public void Refresh (){
-		if (pIcons != null) {
-			foreach (PlayerIconSelector icon in pIcons) {
+		if (selectors != null) {
+			foreach (PlayerIconSelector icon in selectors) {
 				icon.UpdateMe ();
 			}
 		}

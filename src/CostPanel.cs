@@ -35,45 +35,45 @@ public class CostPanel : MonoBehaviour
 
     private void CreateText(string id,string text)
     {
-        var obj = new GameObject(id, typeof(Text),typeof(LayoutElement));
+        var entry = new GameObject(id, typeof(Text),typeof(LayoutElement));
 		// The Outline reuses the shadow direction and colour settings.
 		if (TextOutline) {
-			var shad = obj.AddComponent<UnityEngine.UI.Outline> ();
-			shad.effectDistance = shadowDir;
-			shad.effectColor = shadowColor;
+			var outline = entry.AddComponent<UnityEngine.UI.Outline> ();
+			outline.effectDistance = shadowDir;
+			outline.effectColor = shadowColor;
 		}
         if (TextShadow)
         {
-            var shad = obj.AddComponent<Shadow>();
-            shad.effectDistance = shadowDir;
-            shad.effectColor = shadowColor;
+            var shadow = entry.AddComponent<Shadow>();
+            shadow.effectDistance = shadowDir;
+            shadow.effectColor = shadowColor;
         }
-        var textObj = obj.GetComponent<Text>();
-        textObj.font = textFont;
-        textObj.fontSize = fontSize;
+        var label = entry.GetComponent<Text>();
+        label.font = textFont;
+        label.fontSize = fontSize;
         // Best fit lets the text shrink for long numbers but never grow past fontSize.
-        textObj.resizeTextForBestFit = true;
-        textObj.resizeTextMaxSize = fontSize;
-        textObj.alignment = TextAnchor.MiddleCenter;
-        textObj.color = textColor;
-        textObj.text = text;
-        var layObj = obj.GetComponent<LayoutElement>();
-        layObj.preferredWidth = preferredWidthText;
-        obj.transform.SetParent(parentElement);
-        obj.transform.localScale = Vector3.one;
+        label.resizeTextForBestFit = true;
+        label.resizeTextMaxSize = fontSize;
+        label.alignment = TextAnchor.MiddleCenter;
+        label.color = textColor;
+        label.text = text;
+        var layout = entry.GetComponent<LayoutElement>();
+        layout.preferredWidth = preferredWidthText;
+        entry.transform.SetParent(parentElement);
+        entry.transform.localScale = Vector3.one;
     }
 
     private void CreateIcon(Sprite sprite)
     {
         // A missing icon still creates a placeholder object with a null sprite.
-        var obj = new GameObject(sprite != null ? sprite.name : "emptySPRITE", typeof(Image),typeof(LayoutElement));
-        var imgObj = obj.GetComponent<Image>();
-        imgObj.sprite = sprite;
-        imgObj.preserveAspect = true;
-        imgObj.type = Image.Type.Simple;
-        obj.GetComponent<LayoutElement>().preferredWidth = preferredWidthIcon;
-        obj.transform.SetParent(parentElement);
-        obj.transform.localScale = Vector3.one;
+        var entry = new GameObject(sprite != null ? sprite.name : "emptySPRITE", typeof(Image),typeof(LayoutElement));
+        var image = entry.GetComponent<Image>();
+        image.sprite = sprite;
+        image.preserveAspect = true;
+        image.type = Image.Type.Simple;
+        entry.GetComponent<LayoutElement>().preferredWidth = preferredWidthIcon;
+        entry.transform.SetParent(parentElement);
+        entry.transform.localScale = Vector3.one;
     }
 
     public void SetCost(params ItemInfo.ItemValue[] cost)
@@ -99,7 +99,7 @@ public class CostPanel : MonoBehaviour
             CreateText(cost[i].ItemID+"_count" ,cost[i].Count.ToString());
             // Icons are matched by sprite name equal to the item ID; a null entry in itemsIcons
             // would throw here.
-            CreateIcon(System.Array.Find(itemsIcons, (val) => val.name == cost[i].ItemID.ToString()));
+            CreateIcon(System.Array.Find(itemsIcons, (icon) => icon.name == cost[i].ItemID.ToString()));
         }
     }
 }

@@ -26,14 +26,14 @@ public class ExchangeEnergyShop : ExchangeShop {
 			destImage.sprite = sourceImage.sprite;
 				
 			Transform button = preset.Find("Button");
-			Button b = button.GetComponent<Button>();
+			Button buyButton = button.GetComponent<Button>();
 
 			// Buying is disabled while energy is already full, that is while the full-energy time
 			// left is 0.
 			if(TeamData.FullEnergyTimeLeft == 0)
-				b.interactable = false;
+				buyButton.interactable = false;
 			else
-				b.interactable = true;
+				buyButton.interactable = true;
 
 		premiumText.text = TeamData.EnergyPurchasesLeft.ToString();
 	}

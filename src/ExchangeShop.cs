@@ -35,7 +35,7 @@ public class ExchangeShop : MonoBehaviour {
 	public Sprite GetItemIcon(int id)
 	{
 		// Icons are matched by sprite name against the decimal item id, ignoring case.
-		var result = System.Array.Find<Sprite> (currencyIcons, val => val.name.ToLower () == id.ToString ().ToLower ());
+		var result = System.Array.Find<Sprite> (currencyIcons, icon => icon.name.ToLower () == id.ToString ().ToLower ());
 
 		// An unknown id falls back to unknownCurrencyIcon and logs a warning instead of failing.
 		if (result == null) {

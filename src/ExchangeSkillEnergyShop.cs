@@ -32,12 +32,12 @@ public class ExchangeSkillEnergyShop : ExchangeShop {
 		destImage.sprite = sourceImage.sprite;
 		
 		Transform button = preset.Find("Button");
-		Button b = button.GetComponent<Button>();
+		Button buyButton = button.GetComponent<Button>();
 		
 		if(TeamData.FullSkillEnergyTimeLeft == 0)
-			b.interactable = false;
+			buyButton.interactable = false;
 		else
-			b.interactable = true;
+			buyButton.interactable = true;
 	}
 
 	public void handler_buyClick()

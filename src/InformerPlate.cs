@@ -12,7 +12,7 @@ public class InformerPlate : MonoBehaviour {
     /// </summary>
     public void OnAnimationEnd()
     {
-        InformerScreen ins = GetComponentInParent<InformerScreen>();
-        ins.OnAnimationEnd(this);
+        InformerScreen screen = GetComponentInParent<InformerScreen>();
+        screen.OnAnimationEnd(this);
     }
 }

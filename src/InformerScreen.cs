@@ -77,7 +77,7 @@ public class InformerScreen : MonoBehaviour
     InformerPlate[] plates;
 
     /// <summary>
-    /// The spelling is kept as it is. The only instance is set in Awake.
+    /// The only instance, set in Awake.
     /// </summary>
     static InformerScreen instatce;
 
@@ -110,7 +110,7 @@ public class InformerScreen : MonoBehaviour
         {
             // At most one notice is shown per frame, and only when a plate is inactive. Otherwise
             // the queue waits.
-            InformerPlate plate = Array.Find(plates, val=>!val.gameObject.activeSelf);
+            InformerPlate plate = Array.Find(plates, p=>!p.gameObject.activeSelf);
             if (plate != null)
             {
                 plate.title.text = informers[0].title;

@@ -50,8 +50,8 @@ public class LobbyController : MonoBehaviour
 		// those hierarchy names must not change.
 		if(userLevel == null)
 		{
-			var tdtv = transform.Find("PlayerProfile/Text").GetComponent<TeamDataTextViewer>();
-			tdtv.OnGetValue = () => TeamData.TeamLevel;
+			var levelViewer = transform.Find("PlayerProfile/Text").GetComponent<TeamDataTextViewer>();
+			levelViewer.OnGetValue = () => TeamData.TeamLevel;
 		}
 		else
 		{

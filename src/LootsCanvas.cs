@@ -81,7 +81,7 @@ public class LootsCanvas : MonoBehaviour
         GameObject lootObject;
         if (!lootsList.TryGetValue(currency, out lootObject))
         {
-            GameObject newObject = Instantiate(prefab) as GameObject;
+            GameObject newObject = Instantiate(prefab);
 			newObject.transform.SetParent(lootsPanel, false);
             // Each new counter goes first. Energy, Crystalls, Gold added in that order end up with
             // Gold leftmost, and later PvP or War counters go before them.
@@ -117,15 +117,15 @@ public class LootsCanvas : MonoBehaviour
 	}
 	
 	private void disableLoot(GameObject loot) {
-        LootItem li = loot.GetComponent<LootItem>();
-        if (li != null) {
-			li.DisableMe ();
+        LootItem lootItem = loot.GetComponent<LootItem>();
+        if (lootItem != null) {
+			lootItem.DisableMe ();
 		}
 	}
 	private void enableLoot(GameObject loot) {
-        LootItem li = loot.GetComponent<LootItem>();
-        if (li != null) {
-			li.EnableMe ();
+        LootItem lootItem = loot.GetComponent<LootItem>();
+        if (lootItem != null) {
+			lootItem.EnableMe ();
 		}
 	}
 }

@@ -24,14 +24,14 @@ public class PlayerProfileRequiredWindow : MonoBehaviour
             var gridRequired = ItemRequiredGrid.GetChild(i).GetComponentInChildren<GridLayoutGroup>().transform;
             for(var j=0; j < gridRequired.childCount;j++)
             {
-                var newIcon = gridRequired.GetChild(j).GetComponent<Image>();
+                var icon = gridRequired.GetChild(j).GetComponent<Image>();
 
-                if(newIcon!=null)
+                if(icon!=null)
                 {
                     // The j-th child maps to the j-th required item; more children than items
                     // throws.
                     var itemId = selectedPlayer.levelUpgReqItems[selectedColor].itemsID[j].itemID;
-                    newIcon.sprite = UIController.GetController().GetItemIcon(itemId);
+                    icon.sprite = UIController.GetController().GetItemIcon(itemId);
 
                 }
             }

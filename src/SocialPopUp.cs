@@ -5,14 +5,14 @@ using Welradex;
 public class SocialPopUp : MonoBehaviour
 {
     /// <summary>
-    /// val is a short key set on the button. Unknown keys still mark the popup shown but open
+    /// network is a short key set on the button. Unknown keys still mark the popup shown but open
     /// nothing.
     /// </summary>
-    public void handler_buttonClick(string val)
+    public void handler_buttonClick(string network)
     {
         // Set before the switch so any click counts as shown.
         PlayerPrefs.SetInt("socshown",1);
-        switch(val)
+        switch(network)
         {
             case "vk":
                 AnalyticsManager.WriteAnalyticData("socialButton", "net", "vk");

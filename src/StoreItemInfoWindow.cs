@@ -13,12 +13,12 @@ public class StoreItemInfoWindow : MonoBehaviour
 
     System.Action handlerBuy;
 
-    public void Show(StoreItem sItem, System.Action _handlerBuy)
+    public void Show(StoreItem storeItem, System.Action _handlerBuy)
     {
         handlerBuy = _handlerBuy;
-        Icon.sprite = UIController.GetController().GetItemIcon(sItem.dest.ItemID);
-        Name.text = sItem.Name.Text;
-        Description.text = sItem.Description.Text;
+        Icon.sprite = UIController.GetController().GetItemIcon(storeItem.dest.ItemID);
+        Name.text = storeItem.Name.Text;
+        Description.text = storeItem.Description.Text;
         gameObject.SetActive(true);
     }
 

@@ -116,11 +116,11 @@ public class ToolTip : MonoBehaviour {
 	/// Finds a sprite by name, falling back to def_unknown_Sprite or else LockedSkillImage, and
 	/// returns false on a miss.
 	/// </summary>
-	bool GetIcon(Sprite[] array, string name, out Sprite res, Sprite def_unknown_Sprite = null)
+	bool GetIcon(Sprite[] sprites, string name, out Sprite res, Sprite def_unknown_Sprite = null)
 	{
-		res = System.Array.Find(array, (val) => 
+		res = System.Array.Find(sprites, (candidate) => 
 		{ 
-			if (val != null) return val.name == name;
+			if (candidate != null) return candidate.name == name;
 			return false;
 		});
 		if (res == null)
@@ -136,21 +136,21 @@ public class ToolTip : MonoBehaviour {
     {
         ItemImage.enabled = true;
         ItemImage.sprite = UIController.GetController().GetItemIcon(itemId);
-        ItemInfo value;
-        if (TeamData.items.TryGetValue(itemId, out value))
+        ItemInfo item;
+        if (TeamData.items.TryGetValue(itemId, out item))
         {
-            ItemName.text = value.name;
-            string text = value.description;
+            ItemName.text = item.name;
+            string description = item.description;
             // count is the number of newlines; with two or more, the text around the first newline
             // is joined with two spaces and two characters after it are skipped.
-            int count = text.Split('\n').Length - 1;
+            int count = description.Split('\n').Length - 1;
             if (count > 1)
             {
-                count = text.IndexOf("\n");
-                ItemDescription.text = text.Substring(0, count) + "  " + text.Substring(count+2, text.Length - count - 2);
+                count = description.IndexOf("\n");
+                ItemDescription.text = description.Substring(0, count) + "  " + description.Substring(count+2, description.Length - count - 2);
             }
             else
-                ItemDescription.text = text;
+                ItemDescription.text = description;
         }
         // An unknown itemId still opens the tooltip with the icon and the earlier texts left in
         // place.

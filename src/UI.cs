@@ -106,11 +106,11 @@ public class UI : MonoBehaviour
         if (Match.Instance == null)
             return;
 
-        float t1 = Match.Instance.Team1.Initiative * 100f;
-        float t2 = Match.Instance.Team2.Initiative * 100f;
-        float angel = (t1 / t2 > 1) ? t1 : -t2;
-        Quaternion rot = Quaternion.AngleAxis(angel, Vector3.forward);
-        float value = GameController.Instance.Team1.Mana;
+        float team1Initiative = Match.Instance.Team1.Initiative * 100f;
+        float team2Initiative = Match.Instance.Team2.Initiative * 100f;
+        float angle = (team1Initiative / team2Initiative > 1) ? team1Initiative : -team2Initiative;
+        Quaternion rot = Quaternion.AngleAxis(angle, Vector3.forward);
+        float mana = GameController.Instance.Team1.Mana;
         TimeText.text = string.Format("{0:0#}", GameController.Instance.MatchTime);
     }
 

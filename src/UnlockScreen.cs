@@ -13,7 +13,7 @@ public class UnlockScreen : MonoBehaviour
     [SerializeField] private GameObject[] playersPref;
 
     private int frame = 0;
-    private float t = 0;
+    private float elapsed = 0;
 
     private GameObject previewPlayer;
 
@@ -60,7 +60,7 @@ public class UnlockScreen : MonoBehaviour
     {
         if (previewPlayer != null)
         {
-            if (t > 2)
+            if (elapsed > 2)
             {
                 if ((frame >= 3) && (frame < 5))
                 {
@@ -86,7 +86,7 @@ public class UnlockScreen : MonoBehaviour
             }
             else
             {
-                t += Time.deltaTime;
+                elapsed += Time.deltaTime;
             }
         }
     }
@@ -94,12 +94,12 @@ public class UnlockScreen : MonoBehaviour
     private GameObject LoadPreviewPlayer()
     {
         // Preview prefabs are indexed from player ID 11; IDs outside the array show no preview.
-        int ind = (player.ID - 11);
-        if (ind < 0 || ind >= playersPref.Length)
+        int prefabIndex = (player.ID - 11);
+        if (prefabIndex < 0 || prefabIndex >= playersPref.Length)
             return null;
         else
         {
-            return (GameObject)(Instantiate(playersPref[ind]));
+            return Instantiate(playersPref[prefabIndex]);
         }
     }
 
