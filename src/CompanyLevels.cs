@@ -101,8 +101,8 @@ public class CompanyLevels : MonoBehaviour
     {
         // The marker keeps its native size and local scale when reparented. It is placed at half
         // the parent's scaled height above the parent's anchor.
-        GameObject obj = new GameObject(string.Empty, typeof(Image));
-        Image img = obj.GetComponent<Image>();
+        GameObject marker = new GameObject(string.Empty, typeof(Image));
+        Image img = marker.GetComponent<Image>();
         img.sprite = AssetBundleLoader.Get<Sprite>(BundleNames.Maps, "map_gui_swords_highlight");
         img.SetNativeSize();
         var localScale = img.rectTransform.localScale;
@@ -114,8 +114,8 @@ public class CompanyLevels : MonoBehaviour
 
     private static void CreatePassedFlag(Image parent, bool selected)
     {
-        GameObject obj = new GameObject(string.Empty, typeof(Image));
-        Image img = obj.GetComponent<Image>();
+        GameObject marker = new GameObject(string.Empty, typeof(Image));
+        Image img = marker.GetComponent<Image>();
         img.sprite = AssetBundleLoader.Get<Sprite>(BundleNames.Maps, selected ? "map_gui_flag_highlight" : "map_gui_flag");
         img.SetNativeSize();
         var localScale = img.rectTransform.localScale;

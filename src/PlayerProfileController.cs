@@ -158,7 +158,7 @@ public class PlayerProfileController : MonoBehaviour {
         {
             PlayerData player = PlayerCardInfoSetting.selectedPlayer;
 
-            // The 8 is passed as it stands to TeamData.GetEnergyTimeCount.
+            // Item 8 holds the skill energy.
             int skillEnergyTimers = TeamData.GetEnergyTimeCount(8);
 
             if (skillEnergyTimers == TeamData.MaxCountSkillUpgrade) 
