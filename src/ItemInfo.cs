@@ -163,7 +163,7 @@ public class ItemInfo {
                     // A notice is queued when energy (id 7) or skill energy (id 8) reaches its
                     // cap. The first time this happens is skipped so that loading does not show a
                     // notice.
-                    if ((id == 7 && count == TeamData.MaxCountEnergy) ||
+                    if ((id == (int)Currency.Energy && count == TeamData.MaxCountEnergy) ||
                         (id == 8 && count == TeamData.MaxCountSkillUpgrade))
                     {
                         if (isFirstEnergyInformer)

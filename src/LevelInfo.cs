@@ -309,7 +309,7 @@ public class LevelInfo
 			{
 				foreach (ItemInfo.ItemValue itemValue in Current.cost)
 				{
-					if (itemValue.ItemID == 7)
+					if (itemValue.ItemID == (int)Currency.Energy)
 					{
 						result = itemValue.Count;
 					}

@@ -1040,9 +1040,9 @@ public class TeamData
     /// full-regeneration time received at the last sync (initServerTime). Id 7 uses the match
     /// energy pool and id 8 uses the skill upgrade pool. Any other id returns 0.
     /// </summary>
-    internal static int GetEnergyTimeCount(int id = 7)
+    internal static int GetEnergyTimeCount(int id = (int)Currency.Energy)
     {
-		if (id == 7)
+		if (id == (int)Currency.Energy)
         {
             TimeSpan ts = TimeSpan.FromMinutes(FullEnergyTimeLeft);
             TimeSpan current = DateTime.Now - initServerTime;
